@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Signal-only event with no payload.
+/// </summary>
+public class AcceptButtonClicked {}

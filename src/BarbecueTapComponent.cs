@@ -1,0 +1,9 @@
+using AlphaECS.Unity;
+using UnityEngine;
+
+/// <summary>
+/// Holds no fields, so only its presence on an object carries meaning.
+/// </summary>
+public class BarbecueTapComponent : ComponentBehaviour
+{
+}

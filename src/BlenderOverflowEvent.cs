@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Signal-only event.
+/// </summary>
+class BlenderOverflowEvent{}

@@ -1,0 +1,83 @@
+using AlphaECS;
+using AlphaECS.Unity;
+using DG.Tweening;
+using UniRx;
+
+/// <summary>
+/// Drives camera shake and fades for the first camera entity only; later cameras in the group get
+/// no handlers.
+/// </summary>
+public class CameraVFXSystem : SystemBehaviour
+{
+    private CameraVFXComponent MainCameraSFX;
+    private IGroup Cameras;
+
+    public CameraVFXSystem()
+    {
+    }
+
+    public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
+    {
+        base.Initialize(eventSystem, poolManager, groupFactory);
+        this.Cameras = base.CreateGroup(new System.Type[] { typeof(ViewComponent), typeof(UnityEngine.Camera), typeof(CameraVFXComponent) });
+    }
+
+    public override void OnEnable()
+    {
+        base.OnEnable();
+        // First() binds only the first camera added, so MainCameraSFX and every subscription below
+        // belong to that one entity.
+        this.Cameras.OnAdd().First<IEntity>().Subscribe(new System.Action<IEntity>(delegate (IEntity entity) {
+            ViewComponent component = entity.GetComponent<ViewComponent>();
+            UnityEngine.Transform targetTransform = component.Transforms[0];
+            CameraVFXComponent SFXComponent = entity.GetComponent<CameraVFXComponent>();
+            MainCameraSFX = SFXComponent;
+            Tweener Tweener = null;
+            base.EventSystem.OnEvent<CameraVFXEvent>().Subscribe(new System.Action<CameraVFXEvent>(delegate (CameraVFXEvent e) {
+                SFXComponent.VFX.Value = e.VFX;
+            })).AddTo(base.Disposer).AddTo(component.Disposer);
+
+            (from a in SFXComponent.VFX.DistinctUntilChanged<CameraVFX>()
+             where a != CameraVFX.None
+             select a).Subscribe(delegate (CameraVFX e) {
+                 // Killing without completing skips the old tween's OnComplete, so a new effect is
+                 // not cut short by a stale reset to None.
+                 if (Tweener != null)
+                 {
+                     Tweener.Kill(false);
+                 }
+                 switch (e)
+                 {
+                     case CameraVFX.Shake:
+                         Tweener = targetTransform.DOShakePosition(SFXComponent.ShakeDuration, SFXComponent.ShakeStrength, 100, 90f, false, true);
+                         break;
+
+                     case CameraVFX.FadeIn:
+                         Tweener = SFXComponent.CameraMask.DOFade(1f, SFXComponent.FadeDuration);
+                         break;
+
+                     case CameraVFX.FadeOut:
+                         Tweener = SFXComponent.CameraMask.DOFade(0f, SFXComponent.FadeDuration);
+                         break;
+                 }
+                 // Resetting to None after the tween ends is what lets the same effect be
+                 // requested again through the distinct filter.
+                 Tweener.OnComplete<Tweener>(delegate ()
+                 {
+                     SFXComponent.VFX.Value = CameraVFX.None;
+                 }); ;
+             }).AddTo(base.Disposer).AddTo(component.Disposer);
+        })).AddTo(base.Disposer);
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        if (this.MainCameraSFX != null)
+        {
+            // On dispose the camera is asked to fade in, so the mask is set back to opaque
+            // whenever this system is torn down.
+            this.MainCameraSFX.VFX.Value = CameraVFX.FadeIn;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using AlphaECS;
+using UnityEngine;
+
+/// <summary>
+/// Character is read-only after the event is constructed.
+/// </summary>
+public class CharacterEnteredRestaurantEvent
+{
+	public CharacterEnteredRestaurantEvent(IEntity character)
+	{
+		Character = character;
+	}
+
+	public IEntity Character { get; private set; }
+}

@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+
+namespace DRATEREX.Base.EventAggregator
+{
+    #region DPBaseEventBase
+
+    public abstract class DPBaseEventBase<T>
+    {
+        /// <summary>
+        /// Handlers take one argument of the event's type parameter.
+        /// </summary>
+        public delegate void EventAction(T arg);
+
+        private List<EventAction> _subscriptions = new List<EventAction>();
+
+        protected DPBaseEventBase()
+        {
+
+        }
+
+        // Add new subscriber to event
+        public void Subscribe(EventAction action)
+        {
+            // Removing first keeps each delegate in the list once; a repeat Subscribe moves it to
+            // the end of the call order.
+            _subscriptions.Remove(action);
+            _subscriptions.Add(action);
+        }
+
+        // Remove subscriber from event
+        public void Unsubscribe(EventAction action)
+        {
+            _subscriptions.Remove(action);
+        }
+
+        // Notify subscribers
+        public void Publish(T arg)
+        {
+            // Count is read on every pass, so a handler that subscribes while Publish runs is also
+            // called in that pass. One that unsubscribes can make the next handler be skipped.
+            for (var index = 0; index < _subscriptions.Count; index++)
+            {
+                _subscriptions[index].Invoke(arg);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Version without an argument; it behaves like the generic one.
+    /// </summary>
+    public abstract class DPBaseEventBase
+    {
+        public delegate void EventAction();
+
+        private List<EventAction> _subscriptions = new List<EventAction>();
+
+        protected DPBaseEventBase()
+        {
+
+        }
+
+        // Add new subscriber to event
+        public void Subscribe(EventAction action)
+        {
+            // Removing first keeps each delegate once and moves a repeat to the end of the order.
+            _subscriptions.Remove(action);
+            _subscriptions.Add(action);
+        }
+
+        // Remove subscriber from event
+        public void Unsubscribe(EventAction action)
+        {
+            _subscriptions.Remove(action);
+        }
+
+        // Notify subscribers
+        public void Publish()
+        {
+            // Count is read on every pass, so a list changed by a handler affects this same pass.
+            for (var i = 0; i < _subscriptions.Count; i++)
+            {
+                _subscriptions[i]();
+            }
+        }
+    }
+    #endregion
+
+    #region DPBase Activity Event Args
+    public class OnModuleInitializedEvent : DPBaseEventBase<string>
+    {
+    }
+
+    /// <summary>
+    /// Derives from a two-argument DPBaseEventBase&lt;string, bool&gt;.
+    /// </summary>
+    public class OnModuleOnScreenEvent : DPBaseEventBase<string, bool>
+    {
+    }
+
+    public class OnUtilitiesAndModulesLaunchedEvent : DPBaseEventBase
+    {
+    }
+
+    public class OnTestModeToggledEvent : DPBaseEventBase<bool>
+    {
+    }
+
+    public class OnCPReceiveDataEvent : DPBaseEventBase<string>
+    {
+    }
+
+    public class OnIAPReceiveDataEvent : DPBaseEventBase<string>
+    {
+    }
+
+    public class OnDataFetchStartedEvent : DPBaseEventBase
+    {
+    }
+
+    public class OnDataFetchFailureEvent : DPBaseEventBase
+    {
+    }
+    #endregion
+
+    #region DPSpeak2 Event Args
+    public class OnDataFetchNotAllowedEvent : DPBaseEventBase
+    {
+    }
+    #endregion
+
+    #region DPCrosspromotion Event Args
+    public class OnDataReFetchRequestedEvent : DPBaseEventBase
+    {
+    }
+    #endregion
+}

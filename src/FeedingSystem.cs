@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AlphaECS;
+using AlphaECS.Unity;
+using UniRx;
+using Zenject;
+
+/// <summary>
+/// Passes the player's current dish-part selection to every seated customer as their SelectedFood.
+/// </summary>
+public class FeedingSystem : SystemBehaviour
+{
+    /// <summary>
+    /// Index-aligned with dishParts.Entities; removal below relies on the group index.
+    /// </summary>
+    private readonly List<InteractableComponent> interactableComponents = new List<InteractableComponent>();
+
+    [Inject]
+    private StreamSystem StreamSystem { get; set; }
+
+    [Inject]
+    private SeatedCustomers SeatedCustomers { get; set; }
+
+    private bool foodSelected = false;
+    private Group dishParts;
+    private DishPartComponent selectedDish;
+
+    public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
+    {
+        base.Initialize(eventSystem, poolManager, groupFactory);
+
+        dishParts = CreateGroup(typeof(DishPartComponent), typeof(InteractableComponent));
+    }
+
+    public override void OnEnable()
+    {
+        base.OnEnable();
+
+        dishParts.OnAdd().Subscribe(entity =>
+        {
+            var dish = entity.GetComponent<DishPartComponent>();
+            var interactable = entity.GetComponent<InteractableComponent>();
+
+            interactableComponents.Add(interactable);
+
+            interactable.IsSelected
+                .DistinctUntilChanged()
+                .Subscribe(isSelected =>
+                {
+                    //check if we can eat at this point
+                    if (!StreamSystem.FoodReady) return;
+
+                    // Checks every part, so deselecting one part keeps food selected while another
+                    // is still selected.
+                    foodSelected = interactableComponents.Any(dpc => dpc.IsSelected.Value);
+
+                    //deselect
+                    if (!foodSelected)
+                    {
+                        selectedDish = null;
+                    }
+                    else
+                    {
+                        // Takes the first selected part in group order when several are selected.
+                        selectedDish = dishParts.Entities.FirstOrDefault(e => e.GetComponent<InteractableComponent>().IsSelected.Value).GetComponent<DishPartComponent>();
+                        EventSystem.Publish(new DishPartSelectedEvent());
+                    }
+
+                    this.SeatedCustomers.Entities.ForEachRun((e) =>
+                    {
+                        if (this.selectedDish == null)
+                        {
+                            e.GetComponent<EaterComponent>().SelectedFood.Value = null;
+                            return;
+                        }
+                        e.GetComponent<EaterComponent>().SelectedFood.Value = this.selectedDish;
+                    });
+                }).AddTo(Disposer).AddTo(dish.Disposer);
+        }).AddTo(Disposer);
+
+        dishParts.OnPreRemove().Subscribe(entity =>
+        {
+            var index = dishParts.Entities.IndexOf(entity);
+            interactableComponents.RemoveAt(index);
+        }).AddTo(Disposer);
+    }
+
+    public override void OnDisable()
+    {
+        base.OnDisable();
+
+        interactableComponents.Clear();
+    }
+}

@@ -1,0 +1,7 @@
+using AlphaECS;
+using UnityEngine;
+
+/// <summary>
+/// Signal-only event.
+/// </summary>
+public class OvenHeatingStarted {}

@@ -1,0 +1,21 @@
+using AlphaECS;
+using AlphaECS.Unity;
+
+/// <summary>
+/// Groups entities that have both a colour and a food type.
+/// </summary>
+public class PieceColorSystem : SystemBehaviour
+{
+    private IGroup PieceColorEntities;
+
+    public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
+    {
+        base.Initialize(eventSystem, poolManager, groupFactory);
+        PieceColorEntities = CreateGroup(new ColorComponent(), new FoodTypeComponent());
+    }
+
+    public override void OnEnable()
+    {
+        base.OnEnable();
+    }
+}

@@ -1,0 +1,9 @@
+using AlphaECS.Unity;
+using UnityEngine.UI.ProceduralImage;
+
+/// <summary>
+/// Carries no data; attaching it is what marks the entity.
+/// </summary>
+public class PieceComponent : ComponentBehaviour
+{
+}

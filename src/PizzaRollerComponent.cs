@@ -1,0 +1,9 @@
+using UnityEngine;
+using AlphaECS.Unity;
+
+public class PizzaRollerComponent : ComponentBehaviour {
+
+    public Transform Rotation;
+	public Transform Position;
+	public Transform Scale;	
+}

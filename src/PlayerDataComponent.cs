@@ -1,0 +1,11 @@
+using UnityEngine;
+using AlphaECS;
+using AlphaECS.Unity;
+
+/// <summary>
+/// Identifier of the player.
+/// </summary>
+public class PlayerDataComponent : ComponentBehaviour
+{
+    public string PlayerID;
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using AlphaECS;
+using UniRx;
+using UnityEngine;
+
+public class SauceMushFollowSystem : AlphaECS.Unity.SystemBehaviour
+{
+  private IGroup SauceMushEntities = null;
+
+  public SauceMushFollowSystem()
+  {
+  }
+
+  public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
+  {
+    base.Initialize(eventSystem, poolManager, groupFactory);
+
+    this.SauceMushEntities = this.CreateGroup(new HashSet<System.Type>
+    {
+      typeof(SauceMushComponent),
+      typeof(Animator),
+    });
+  }
+
+  public override void OnEnable()
+  {
+    base.OnEnable();
+
+    this.SauceMushEntities.OnAdd().Subscribe((entity) =>
+    {
+      var sauceMushComponent = entity.GetComponent<SauceMushComponent>();
+      // The bottom joint's starting local position is captured once here and reused on every
+      // selection change.
+      var bottomPosition = sauceMushComponent.BottomJoint.localPosition;
+
+      sauceMushComponent.IsSelected
+        .DistinctUntilChanged()
+        .Subscribe((b) =>
+        {
+          if (b)
+          {
+            // While selected, the bottom joint is reparented two levels up, so it stops following
+            // this object's own transform.
+            sauceMushComponent.BottomJoint.SetParent(sauceMushComponent.transform.parent.parent);
+          }
+          else
+          {
+            sauceMushComponent.BottomJoint.SetParent(sauceMushComponent.transform);
+          }
+
+          // The top joint is put back at the captured bottom position on every change, whichever
+          // way the selection went.
+          sauceMushComponent.TopJoint.localPosition = bottomPosition;
+        })
+        .AddTo(this.Disposer)
+        .AddTo(sauceMushComponent.Disposer);
+    })
+    .AddTo(this.Disposer);
+  }
+}

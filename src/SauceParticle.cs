@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// A sauce particle hit and its collision count.
+/// </summary>
+public class SauceParticle
+{
+    public ParticleSystem Origin;
+    public GameObject HitObject;
+    public int CollisionCount;
+
+    public SauceParticle(ParticleSystem part, GameObject col)
+    {
+        Origin = part;
+        HitObject = col;
+        // Each tracked hit begins with zero collisions.
+        CollisionCount = 0;
+    }
+}

@@ -1,0 +1,12 @@
+using AlphaECS.Unity;
+using UnityEngine.EventSystems;
+using UnityEngine.UI.ProceduralImage;
+
+public class SimulateBlenderCuttingComponent : ComponentBehaviour
+{
+    public bool IsEnabled;
+    /// <summary>
+    /// Speed defaults to one; cutting stays off until IsEnabled is set.
+    /// </summary>
+    public float Speed = 1;
+}

@@ -1,0 +1,11 @@
+using AlphaECS.Unity;
+using UnityEngine;
+using UniRx;
+using DG.Tweening;
+
+/// <summary>
+/// Marker component with no data.
+/// </summary>
+public class SliceMachineComponent : ComponentBehaviour
+{
+}

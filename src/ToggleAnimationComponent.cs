@@ -1,0 +1,16 @@
+using AlphaECS;
+using AlphaECS.Unity;
+using DG.Tweening;
+using UnityEngine;
+using UniRx;
+using FenvoVan.Game;
+
+public class ToggleAnimationComponent : ComponentBehaviour
+{
+	/// <summary>
+	/// ToggleName, IsOn and Trigger are plain serialized fields.
+	/// </summary>
+	public string ToggleName;
+	public bool IsOn;
+	public string Trigger;
+}
