@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using AlphaECS.Unity;
 using UniRx;
-using RouteFlowStage;
 using SubjectNerd.Utilities;
 
 /// <summary>

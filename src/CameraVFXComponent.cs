@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UniRx;
 using AlphaECS.Unity;
-using RouteFlowStage;
 using SubjectNerd.Utilities;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using AlphaECS;
+using AlphaECS.Unity;
 using DG.Tweening;
 using UniRx;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Linq;
 using AlphaECS;
-using ECS;
 using AlphaECS.Unity;
 using UniRx;
 using UniRx.Triggers;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AlphaECS.Unity;
+using AlphaECS;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

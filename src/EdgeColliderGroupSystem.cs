@@ -1,4 +1,5 @@
 using AlphaECS.Unity;
+using AlphaECS;
 using UniRx;
 using UnityEngine;
 

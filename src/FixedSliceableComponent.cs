@@ -4,7 +4,6 @@ using DG.Tweening;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Voodoo.Sauce.Internal.ThirdParties.Zenject;
 
 /// <summary>
 /// Holds the per-ingredient slicing and grating settings. Cut counts and thickness are plain

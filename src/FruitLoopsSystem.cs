@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AlphaECS;
+using AlphaECS.Unity;
 using UniRx;
 using UnityEngine;
 

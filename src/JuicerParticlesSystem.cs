@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using System.Linq;
-using UI.Experiences;
 
 /// <summary>
 /// Tints the juicer's particles with the blender colour of a randomly chosen absorbed item.

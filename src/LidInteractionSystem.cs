@@ -4,6 +4,7 @@ using UnityEngine;
 using AlphaECS;
 using AlphaECS.Unity;
 using UniRx;
+using UniRx.Triggers;
 
 /// <summary>
 /// Toggles a lid open or shut each time one of its touch areas is clicked.

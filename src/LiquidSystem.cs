@@ -1,5 +1,6 @@
 using System;
 using AlphaECS;
+using AlphaECS.Unity;
 using DG.Tweening;
 using UniRx;
 using UnityEngine;

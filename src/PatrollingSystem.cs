@@ -3,7 +3,6 @@ using AlphaECS.Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Utils;
 using UnityEngine;
 using UniRx;
 using UniRx.Diagnostics;

@@ -1,5 +1,4 @@
 using AlphaECS.Unity;
-using UnityEngine.UI.ProceduralImage;
 
 /// <summary>
 /// Carries no data; attaching it is what marks the entity.

@@ -4,7 +4,6 @@ using DG.Tweening;
 using UniRx;
 using AlphaECS;
 using AlphaECS.Unity;
-using Utilities.Reactive;
 
 /// <summary>
 /// Particle pouring toward a target.

@@ -3,7 +3,6 @@ using AlphaECS.Unity;
 using System;
 using UniRx;
 using UnityEngine;
-using Utilities;
 using Zenject;
 
 public class RecipeSceneDependencyLoadingSystem : SystemBehaviour

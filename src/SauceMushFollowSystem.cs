@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AlphaECS;
+using AlphaECS.Unity;
 using UniRx;
 using UnityEngine;
 

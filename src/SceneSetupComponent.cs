@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utilities;
 using AlphaECS;
 using AlphaECS.Unity;
 

@@ -6,7 +6,6 @@ using Zenject;
 using System;
 using System.Linq;
 using UnityEngine;
-using UI.Experiences;
 
 /// <summary>
 /// Sets each panel's StageToggle.isOn from the camera's state and target, then shows or hides the

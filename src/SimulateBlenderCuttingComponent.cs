@@ -1,6 +1,5 @@
 using AlphaECS.Unity;
 using UnityEngine.EventSystems;
-using UnityEngine.UI.ProceduralImage;
 
 public class SimulateBlenderCuttingComponent : ComponentBehaviour
 {

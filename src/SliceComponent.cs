@@ -4,7 +4,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using Voodoo.Sauce.Internal.ThirdParties.Zenject;
 
 /// <summary>
 /// Holds an ingredient's volume, its cut limits and its particle pool. Volume is reactive, so every

@@ -1,5 +1,4 @@
 using AlphaECS;
-using SpriteGlow;
 using UnityEngine;
 
 public class SliceProgressEvent

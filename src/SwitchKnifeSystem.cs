@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using System;
 using UniRx;
 using System.Linq;
-using UI.Experiences;
 
 /// <summary>
 /// Keeps the knife type, cutting-board visibility and the Slice touch item in step. Picking a board

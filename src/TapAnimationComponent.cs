@@ -2,7 +2,6 @@ using AlphaECS.Unity;
 using DG.Tweening;
 using UnityEngine;
 using UniRx;
-using FenvoVan.Game;
 
 public class TapAnimationComponent : ComponentBehaviour
 {

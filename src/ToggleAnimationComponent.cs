@@ -3,7 +3,6 @@ using AlphaECS.Unity;
 using DG.Tweening;
 using UnityEngine;
 using UniRx;
-using FenvoVan.Game;
 
 public class ToggleAnimationComponent : ComponentBehaviour
 {

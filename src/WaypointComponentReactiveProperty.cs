@@ -3,7 +3,6 @@ using AlphaECS.Unity;
 using UnityEngine;
 using DG.Tweening;
 using UniRx;
-using FenvoVan.Game;
 
 /// <summary>
 /// A concrete subclass is needed so that Unity can serialize a generic ReactiveProperty.

@@ -6,7 +6,6 @@ using UnityEngine;
 using Zenject;
 using UniRx;
 using UniRx.Triggers;
-using LazyOptimization.Unity;
 
 public class WokStageSystem : SystemBehaviour
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using AlphaECS.Unity;
 using UniRx;
-using RouteFlowStage;
 using SubjectNerd.Utilities;
 
 /// <summary>

@@ -2,7 +2,6 @@ namespace Systems.Unity
 {
   using AlphaECS;
   using AlphaECS.Unity;
-  using Components.Unity;
   using UniRx;
   using UnityEngine;
 

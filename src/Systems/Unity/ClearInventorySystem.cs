@@ -2,8 +2,7 @@ namespace Systems.Unity
 {
   using System.Linq;
   using AlphaECS.Unity;
-  using Components.Unity;
-  using Data;
+  using AlphaECS;
   using UniRx;
   using UnityEngine;
   using Zenject;

@@ -5,9 +5,6 @@ namespace Systems.Unity
   using System.Collections.Generic;
   using AlphaECS;
   using AlphaECS.Unity;
-  using Components.Unity;
-  using Components.Unity.IAP;
-  using Data;
   using DG.Tweening;
   using DRATEREX.Base;
   using DRATEREX.Interstitial.Core;
@@ -17,7 +14,6 @@ namespace Systems.Unity
   using UnityEngine;
   using UnityEngine.UI;
   using Zenject;
-  using Logger = Utilities.Logger;
 
   /// <summary>
   /// Runs the intro scene: plays the intro animators once per session, skips to their end on later

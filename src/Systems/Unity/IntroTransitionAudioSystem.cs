@@ -1,7 +1,6 @@
 namespace Systems.Unity
 {
   using AlphaECS.Unity;
-  using Components.Unity;
   using UniRx;
   using UnityEngine;
   using Zenject;
@@ -27,14 +26,14 @@ namespace Systems.Unity
         // silent here.
         if (e.HasPlayedIntro == false)
         {
-          this.EventSystem.Publish(new Components.Unity.AudioEvent
+          this.EventSystem.Publish(new AudioEvent
             {
               EventName = "music/idle",
               Options = new AudioOptions { PlayType = PlayType.Play, PlayDuringFade = true }
             }
           );
 
-          this.EventSystem.Publish(new Components.Unity.AudioEvent
+          this.EventSystem.Publish(new AudioEvent
             {
               EventName = "introScene/sfx",
               Options = new AudioOptions { PlayType = PlayType.Play, PlayDuringFade = true }
@@ -48,7 +47,7 @@ namespace Systems.Unity
         // The intro effects stop when the OpenKitchen scene starts to load.
         if (e.SceneName == "Assets/Prototype/Scenes/OpenKitchen.unity")
         {
-          this.EventSystem.Publish(new Components.Unity.AudioEvent
+          this.EventSystem.Publish(new AudioEvent
             {
               EventName = "introScene/sfx",
               Options = new AudioOptions { PlayType = PlayType.Stop, PlayDuringFade = true }

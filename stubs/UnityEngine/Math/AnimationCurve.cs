@@ -1,0 +1,331 @@
+// Stand-in for Unity's AnimationCurve and Keyframe (UnityEngine): keyed float curve evaluated with cubic Hermite segments.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// One key of an AnimationCurve: a value at a time, with the slopes (value per unit time)
+    /// arriving at and leaving the key. An infinite tangent makes the segment a step.
+    /// </summary>
+    [Serializable]
+    public struct Keyframe
+    {
+        private float m_Time;
+        private float m_Value;
+        private float m_InTangent;
+        private float m_OutTangent;
+
+        public Keyframe(float time, float value)
+        {
+            m_Time = time;
+            m_Value = value;
+            m_InTangent = 0f;
+            m_OutTangent = 0f;
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            m_Time = time;
+            m_Value = value;
+            m_InTangent = inTangent;
+            m_OutTangent = outTangent;
+        }
+
+        public float time
+        {
+            get { return m_Time; }
+            set { m_Time = value; }
+        }
+
+        public float value
+        {
+            get { return m_Value; }
+            set { m_Value = value; }
+        }
+
+        public float inTangent
+        {
+            get { return m_InTangent; }
+            set { m_InTangent = value; }
+        }
+
+        public float outTangent
+        {
+            get { return m_OutTangent; }
+            set { m_OutTangent = value; }
+        }
+    }
+
+    /// <summary>
+    /// Float curve through keys sorted by time. Between two keys it follows a cubic Hermite
+    /// segment using the left key's outTangent and the right key's inTangent; before the first
+    /// key and after the last it holds the end value. Tangent weights and wrap modes other than
+    /// clamping are not modelled.
+    /// </summary>
+    [Serializable]
+    public class AnimationCurve : IEquatable<AnimationCurve>
+    {
+        private readonly List<Keyframe> m_Keys = new List<Keyframe>();
+
+        public AnimationCurve()
+        {
+        }
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            SetKeys(keys);
+        }
+
+        /// <summary>A copy of the keys in time order; assigning replaces them (they are sorted by time).</summary>
+        public Keyframe[] keys
+        {
+            get { return m_Keys.ToArray(); }
+            set { SetKeys(value); }
+        }
+
+        public int length
+        {
+            get { return m_Keys.Count; }
+        }
+
+        public Keyframe this[int index]
+        {
+            get { return m_Keys[index]; }
+        }
+
+        private void SetKeys(Keyframe[] keys)
+        {
+            m_Keys.Clear();
+            if (keys != null)
+            {
+                m_Keys.AddRange(keys);
+            }
+            SortKeys();
+        }
+
+        private void SortKeys()
+        {
+            // Stable sort so keys with equal times keep their given order.
+            Keyframe[] array = m_Keys.ToArray();
+            int[] order = new int[array.Length];
+            for (int i = 0; i < order.Length; i++)
+            {
+                order[i] = i;
+            }
+            Array.Sort(order, (p, q) =>
+            {
+                int byTime = array[p].time.CompareTo(array[q].time);
+                return byTime != 0 ? byTime : p.CompareTo(q);
+            });
+            m_Keys.Clear();
+            foreach (int i in order)
+            {
+                m_Keys.Add(array[i]);
+            }
+        }
+
+        /// <summary>The curve's value at time.</summary>
+        public float Evaluate(float time)
+        {
+            int count = m_Keys.Count;
+            if (count == 0)
+            {
+                return 0f;
+            }
+            Keyframe first = m_Keys[0];
+            if (count == 1 || time <= first.time)
+            {
+                return first.value;
+            }
+            Keyframe last = m_Keys[count - 1];
+            if (time >= last.time)
+            {
+                return last.value;
+            }
+
+            // Binary search for the segment [lo, lo + 1] that contains time.
+            int lo = 0;
+            int hi = count - 1;
+            while (hi - lo > 1)
+            {
+                int mid = (lo + hi) / 2;
+                if (m_Keys[mid].time <= time)
+                {
+                    lo = mid;
+                }
+                else
+                {
+                    hi = mid;
+                }
+            }
+            return EvaluateSegment(m_Keys[lo], m_Keys[hi], time);
+        }
+
+        private static float EvaluateSegment(Keyframe k0, Keyframe k1, float time)
+        {
+            float dt = k1.time - k0.time;
+            if (dt <= 0f)
+            {
+                return k0.value;
+            }
+            float m0 = k0.outTangent;
+            float m1 = k1.inTangent;
+            if (float.IsInfinity(m0) || float.IsInfinity(m1) || float.IsNaN(m0) || float.IsNaN(m1))
+            {
+                return k0.value;
+            }
+            float s = (time - k0.time) / dt;
+            float s2 = s * s;
+            float s3 = s2 * s;
+            float h00 = 2f * s3 - 3f * s2 + 1f;
+            float h10 = s3 - 2f * s2 + s;
+            float h01 = -2f * s3 + 3f * s2;
+            float h11 = s3 - s2;
+            return h00 * k0.value + h10 * dt * m0 + h01 * k1.value + h11 * dt * m1;
+        }
+
+        /// <summary>
+        /// Adds a key whose tangents follow the slope between its neighbours (flat at the ends).
+        /// Returns its index, or -1 when a key already sits at that time.
+        /// </summary>
+        public int AddKey(float time, float value)
+        {
+            int index = AddKey(new Keyframe(time, value));
+            if (index < 0)
+            {
+                return index;
+            }
+            SmoothTangentsFromNeighbours(index);
+            return index;
+        }
+
+        /// <summary>Adds key as given; returns its index, or -1 when a key already sits at that time.</summary>
+        public int AddKey(Keyframe key)
+        {
+            for (int i = 0; i < m_Keys.Count; i++)
+            {
+                if (m_Keys[i].time == key.time)
+                {
+                    return -1;
+                }
+            }
+            int index = 0;
+            while (index < m_Keys.Count && m_Keys[index].time < key.time)
+            {
+                index++;
+            }
+            m_Keys.Insert(index, key);
+            return index;
+        }
+
+        /// <summary>Replaces the key at index; returns its new index, or -1 if another key already sits at the new time.</summary>
+        public int MoveKey(int index, Keyframe key)
+        {
+            Keyframe old = m_Keys[index];
+            m_Keys.RemoveAt(index);
+            int newIndex = AddKey(key);
+            if (newIndex < 0)
+            {
+                m_Keys.Insert(index, old);
+            }
+            return newIndex;
+        }
+
+        public void RemoveKey(int index)
+        {
+            m_Keys.RemoveAt(index);
+        }
+
+        /// <summary>Sets the key's tangents to the slope between its neighbours (weight is ignored).</summary>
+        public void SmoothTangents(int index, float weight)
+        {
+            SmoothTangentsFromNeighbours(index);
+        }
+
+        private void SmoothTangentsFromNeighbours(int index)
+        {
+            Keyframe key = m_Keys[index];
+            float slope = 0f;
+            if (index > 0 && index < m_Keys.Count - 1)
+            {
+                Keyframe prev = m_Keys[index - 1];
+                Keyframe next = m_Keys[index + 1];
+                float dt = next.time - prev.time;
+                slope = dt > 0f ? (next.value - prev.value) / dt : 0f;
+            }
+            key.inTangent = slope;
+            key.outTangent = slope;
+            m_Keys[index] = key;
+        }
+
+        /// <summary>Straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+            {
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            }
+            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(
+                new Keyframe(timeStart, valueStart, 0f, slope),
+                new Keyframe(timeEnd, valueEnd, slope, 0f));
+        }
+
+        /// <summary>S-shaped curve, flat at both ends.</summary>
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+            {
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            }
+            return new AnimationCurve(
+                new Keyframe(timeStart, valueStart, 0f, 0f),
+                new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
+        {
+            return Linear(timeStart, value, timeEnd, value);
+        }
+
+        public bool Equals(AnimationCurve other)
+        {
+            if (ReferenceEquals(other, null))
+            {
+                return false;
+            }
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
+            if (m_Keys.Count != other.m_Keys.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < m_Keys.Count; i++)
+            {
+                if (!m_Keys[i].Equals(other.m_Keys[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public override bool Equals(object o)
+        {
+            return Equals(o as AnimationCurve);
+        }
+
+        public override int GetHashCode()
+        {
+            int hash = 17;
+            foreach (Keyframe key in m_Keys)
+            {
+                hash = hash * 31 + key.GetHashCode();
+            }
+            return hash;
+        }
+    }
+}

@@ -1,0 +1,155 @@
+// Stand-in for Unity's Plane (UnityEngine): infinite plane as unit normal + distance, with side tests, projection and ray casting.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// The plane of points p with Dot(normal, p) + distance == 0. The normal is kept unit length;
+    /// distances to points are signed, positive on the side the normal points to.
+    /// </summary>
+    [Serializable]
+    public struct Plane : IFormattable
+    {
+        private Vector3 m_Normal;
+        private float m_Distance;
+
+        /// <summary>Plane through inPoint facing inNormal.</summary>
+        public Plane(Vector3 inNormal, Vector3 inPoint)
+        {
+            m_Normal = Vector3.Normalize(inNormal);
+            m_Distance = -Vector3.Dot(m_Normal, inPoint);
+        }
+
+        /// <summary>Plane facing inNormal whose signed distance from the world origin is d (GetDistanceToPoint(zero) == d).</summary>
+        public Plane(Vector3 inNormal, float d)
+        {
+            m_Normal = Vector3.Normalize(inNormal);
+            m_Distance = d;
+        }
+
+        /// <summary>Plane through three points, with normal Cross(b - a, c - a) normalised.</summary>
+        public Plane(Vector3 a, Vector3 b, Vector3 c)
+        {
+            m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
+            m_Distance = -Vector3.Dot(m_Normal, a);
+        }
+
+        public Vector3 normal
+        {
+            get { return m_Normal; }
+            set { m_Normal = value; }
+        }
+
+        public float distance
+        {
+            get { return m_Distance; }
+            set { m_Distance = value; }
+        }
+
+        /// <summary>The same plane facing the other way.</summary>
+        public Plane flipped
+        {
+            get { return new Plane(-m_Normal, -m_Distance); }
+        }
+
+        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
+        {
+            m_Normal = Vector3.Normalize(inNormal);
+            m_Distance = -Vector3.Dot(m_Normal, inPoint);
+        }
+
+        public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
+        {
+            m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
+            m_Distance = -Vector3.Dot(m_Normal, a);
+        }
+
+        public void Flip()
+        {
+            m_Normal = -m_Normal;
+            m_Distance = -m_Distance;
+        }
+
+        /// <summary>Moves the plane by translation.</summary>
+        public void Translate(Vector3 translation)
+        {
+            m_Distance -= Vector3.Dot(m_Normal, translation);
+        }
+
+        public static Plane Translate(Plane plane, Vector3 translation)
+        {
+            plane.Translate(translation);
+            return plane;
+        }
+
+        /// <summary>The foot of the perpendicular from point onto the plane.</summary>
+        public Vector3 ClosestPointOnPlane(Vector3 point)
+        {
+            float d = Vector3.Dot(m_Normal, point) + m_Distance;
+            return point - m_Normal * d;
+        }
+
+        /// <summary>Signed distance: positive on the normal's side, negative behind.</summary>
+        public float GetDistanceToPoint(Vector3 point)
+        {
+            return Vector3.Dot(m_Normal, point) + m_Distance;
+        }
+
+        /// <summary>True when point is strictly on the side the normal points to.</summary>
+        public bool GetSide(Vector3 point)
+        {
+            return Vector3.Dot(m_Normal, point) + m_Distance > 0f;
+        }
+
+        /// <summary>True when both points are on the positive side, or both are on the plane or behind it.</summary>
+        public bool SameSide(Vector3 inPt0, Vector3 inPt1)
+        {
+            float d0 = GetDistanceToPoint(inPt0);
+            float d1 = GetDistanceToPoint(inPt1);
+            return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
+        }
+
+        /// <summary>
+        /// Intersects ray with the plane. Returns true with enter = distance along the ray when the
+        /// ray hits in front of its origin. A parallel ray gives false with enter 0; a plane behind
+        /// the ray gives false with enter set to that (negative) distance.
+        /// </summary>
+        public bool Raycast(Ray ray, out float enter)
+        {
+            float along = Vector3.Dot(ray.direction, m_Normal);
+            float toPlane = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+            if (Mathf.Approximately(along, 0f))
+            {
+                enter = 0f;
+                return false;
+            }
+            enter = toPlane / along;
+            return enter > 0f;
+        }
+
+        public override string ToString()
+        {
+            return ToString(null, null);
+        }
+
+        public string ToString(string format)
+        {
+            return ToString(format, null);
+        }
+
+        /// <summary>Formats as "(normal:(x, y, z), distance:d)".</summary>
+        public string ToString(string format, IFormatProvider formatProvider)
+        {
+            if (string.IsNullOrEmpty(format))
+            {
+                format = "F2";
+            }
+            if (formatProvider == null)
+            {
+                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
+            }
+            return "(normal:" + m_Normal.ToString(format, formatProvider) + ", distance:" + m_Distance.ToString(format, formatProvider) + ")";
+        }
+    }
+}

@@ -1,0 +1,156 @@
+// Stand-in for Unity's Random (UnityEngine): seedable random numbers, points and rotations backed by System.Random.
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Static random source shared by the whole game. InitState(seed) makes the sequence
+    /// repeatable. The numbers differ from Unity's own generator; only the ranges and
+    /// distributions match. Calls are serialised with a lock, so any thread may use it.
+    /// </summary>
+    public static class Random
+    {
+        private static readonly object Gate = new object();
+        private static System.Random generator = new System.Random();
+
+        /// <summary>Restarts the sequence from seed.</summary>
+        public static void InitState(int seed)
+        {
+            lock (Gate)
+            {
+                generator = new System.Random(seed);
+            }
+        }
+
+        /// <summary>Random float in [0, 1], both ends included.</summary>
+        public static float value
+        {
+            get
+            {
+                lock (Gate)
+                {
+                    return (float)(generator.Next() / (double)(int.MaxValue - 1));
+                }
+            }
+        }
+
+        /// <summary>Random float between min and max, both included (order of the bounds does not matter).</summary>
+        public static float Range(float minInclusive, float maxInclusive)
+        {
+            float t = value;
+            return minInclusive + (maxInclusive - minInclusive) * t;
+        }
+
+        /// <summary>
+        /// Random int from min up to but not including max; returns min when they are equal.
+        /// With max below min the result lies in (max, min].
+        /// </summary>
+        public static int Range(int minInclusive, int maxExclusive)
+        {
+            if (minInclusive == maxExclusive)
+            {
+                return minInclusive;
+            }
+            lock (Gate)
+            {
+                if (minInclusive < maxExclusive)
+                {
+                    return (int)(minInclusive + (long)(generator.NextDouble() * ((long)maxExclusive - minInclusive)));
+                }
+                return (int)(minInclusive - (long)(generator.NextDouble() * ((long)minInclusive - maxExclusive)));
+            }
+        }
+
+        private static double NextDouble()
+        {
+            lock (Gate)
+            {
+                return generator.NextDouble();
+            }
+        }
+
+        /// <summary>Uniform point inside (or on) the unit circle.</summary>
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                double angle = NextDouble() * 2.0 * Math.PI;
+                double radius = Math.Sqrt(value);
+                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
+            }
+        }
+
+        /// <summary>Uniform point on the surface of the unit sphere.</summary>
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                double z = NextDouble() * 2.0 - 1.0;
+                double angle = NextDouble() * 2.0 * Math.PI;
+                double r = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
+                return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
+            }
+        }
+
+        /// <summary>Uniform point inside (or on) the unit sphere.</summary>
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                Vector3 direction = onUnitSphere;
+                float radius = (float)Math.Pow(value, 1.0 / 3.0);
+                return direction * radius;
+            }
+        }
+
+        /// <summary>Uniformly distributed random rotation.</summary>
+        public static Quaternion rotation
+        {
+            get
+            {
+                double u1 = NextDouble();
+                double u2 = NextDouble() * 2.0 * Math.PI;
+                double u3 = NextDouble() * 2.0 * Math.PI;
+                double a = Math.Sqrt(1.0 - u1);
+                double b = Math.Sqrt(u1);
+                return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
+            }
+        }
+
+        public static Quaternion rotationUniform
+        {
+            get { return rotation; }
+        }
+
+        public static Color ColorHSV()
+        {
+            return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
+        }
+
+        public static Color ColorHSV(float hueMin, float hueMax)
+        {
+            return ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f);
+        }
+
+        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax)
+        {
+            return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, 0f, 1f, 1f, 1f);
+        }
+
+        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
+        {
+            return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, 1f, 1f);
+        }
+
+        /// <summary>Colour from a random hue, saturation, value and alpha, each drawn from its own range.</summary>
+        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
+        {
+            float h = Mathf.Lerp(hueMin, hueMax, value);
+            float s = Mathf.Lerp(saturationMin, saturationMax, value);
+            float v = Mathf.Lerp(valueMin, valueMax, value);
+            Color result = Color.HSVToRGB(h, s, v, true);
+            result.a = Mathf.Lerp(alphaMin, alphaMax, value);
+            return result;
+        }
+    }
+}

@@ -1,0 +1,469 @@
+// Stand-in for Unity's Vector3 (UnityEngine): 3D vector with Unity's operators, approximate ==, and static helpers.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// 3D vector in Unity's left-handed frame (x right, y up, z forward). == and != compare
+    /// approximately (difference shorter than 1e-5); Equals is exact.
+    /// </summary>
+    [Serializable]
+    public struct Vector3 : IEquatable<Vector3>, IFormattable
+    {
+        public const float kEpsilon = 0.00001f;
+        public const float kEpsilonNormalSqrt = 1e-15f;
+
+        public float x;
+        public float y;
+        public float z;
+
+        public Vector3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public Vector3(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = 0f;
+        }
+
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0:
+                        return x;
+                    case 1:
+                        return y;
+                    case 2:
+                        return z;
+                    default:
+                        throw new IndexOutOfRangeException("Invalid Vector3 index!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0:
+                        x = value;
+                        break;
+                    case 1:
+                        y = value;
+                        break;
+                    case 2:
+                        z = value;
+                        break;
+                    default:
+                        throw new IndexOutOfRangeException("Invalid Vector3 index!");
+                }
+            }
+        }
+
+        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+        public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+        public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
+        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
+        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
+        public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+        public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
+        public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
+        public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
+
+        public float magnitude
+        {
+            get { return (float)Math.Sqrt(x * x + y * y + z * z); }
+        }
+
+        public float sqrMagnitude
+        {
+            get { return x * x + y * y + z * z; }
+        }
+
+        public Vector3 normalized
+        {
+            get { return Normalize(this); }
+        }
+
+        public void Set(float newX, float newY, float newZ)
+        {
+            x = newX;
+            y = newY;
+            z = newZ;
+        }
+
+        /// <summary>Makes this vector length 1, or zero when it is too short to have a direction.</summary>
+        public void Normalize()
+        {
+            this = Normalize(this);
+        }
+
+        public void Scale(Vector3 scale)
+        {
+            x *= scale.x;
+            y *= scale.y;
+            z *= scale.z;
+        }
+
+        public static Vector3 Normalize(Vector3 value)
+        {
+            float mag = value.magnitude;
+            if (mag > kEpsilon)
+            {
+                return value / mag;
+            }
+            return zero;
+        }
+
+        public static float Magnitude(Vector3 vector)
+        {
+            return vector.magnitude;
+        }
+
+        public static float SqrMagnitude(Vector3 vector)
+        {
+            return vector.sqrMagnitude;
+        }
+
+        public static float Dot(Vector3 lhs, Vector3 rhs)
+        {
+            return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z;
+        }
+
+        public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
+        {
+            return new Vector3(
+                lhs.y * rhs.z - lhs.z * rhs.y,
+                lhs.z * rhs.x - lhs.x * rhs.z,
+                lhs.x * rhs.y - lhs.y * rhs.x);
+        }
+
+        public static float Distance(Vector3 a, Vector3 b)
+        {
+            return (a - b).magnitude;
+        }
+
+        public static Vector3 Scale(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        }
+
+        public static Vector3 Min(Vector3 lhs, Vector3 rhs)
+        {
+            return new Vector3(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y), Math.Min(lhs.z, rhs.z));
+        }
+
+        public static Vector3 Max(Vector3 lhs, Vector3 rhs)
+        {
+            return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z));
+        }
+
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+        {
+            return LerpUnclamped(a, b, Mathf.Clamp01(t));
+        }
+
+        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
+        {
+            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+        }
+
+        /// <summary>Moves current in a straight line toward target by at most maxDistanceDelta.</summary>
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        {
+            Vector3 delta = target - current;
+            float sqrDistance = delta.sqrMagnitude;
+            if (sqrDistance == 0f || (maxDistanceDelta >= 0f && sqrDistance <= maxDistanceDelta * maxDistanceDelta))
+            {
+                return target;
+            }
+            float distance = (float)Math.Sqrt(sqrDistance);
+            return current + delta / distance * maxDistanceDelta;
+        }
+
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
+        {
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
+        }
+
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
+        {
+            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
+        }
+
+        /// <summary>
+        /// Critically damped spring toward target (the vector form of Mathf.SmoothDamp):
+        /// the distance covered is capped by maxSpeed and the goal is never overshot.
+        /// </summary>
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+        {
+            smoothTime = Math.Max(0.0001f, smoothTime);
+            if (deltaTime <= 0f)
+            {
+                return current;
+            }
+            float omega = 2f / smoothTime;
+            float x = omega * deltaTime;
+            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+
+            Vector3 offset = current - target;
+            Vector3 goal = target;
+            offset = ClampMagnitude(offset, maxSpeed * smoothTime);
+            target = current - offset;
+
+            Vector3 temp = (currentVelocity + omega * offset) * deltaTime;
+            currentVelocity = (currentVelocity - omega * temp) * decay;
+            Vector3 output = target + (offset + temp) * decay;
+
+            if (Dot(goal - current, output - goal) > 0f)
+            {
+                output = goal;
+                currentVelocity = zero;
+            }
+            return output;
+        }
+
+        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
+        {
+            float sqr = vector.sqrMagnitude;
+            if (sqr > maxLength * maxLength)
+            {
+                float mag = (float)Math.Sqrt(sqr);
+                return vector / mag * maxLength;
+            }
+            return vector;
+        }
+
+        /// <summary>Component of vector along onNormal (which need not be unit length).</summary>
+        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
+        {
+            float sqr = Dot(onNormal, onNormal);
+            if (sqr < Mathf.Epsilon)
+            {
+                return zero;
+            }
+            return onNormal * (Dot(vector, onNormal) / sqr);
+        }
+
+        /// <summary>vector with its component along planeNormal removed.</summary>
+        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
+        {
+            float sqr = Dot(planeNormal, planeNormal);
+            if (sqr < Mathf.Epsilon)
+            {
+                return vector;
+            }
+            return vector - planeNormal * (Dot(vector, planeNormal) / sqr);
+        }
+
+        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
+        {
+            return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
+        }
+
+        /// <summary>Unsigned angle in degrees between from and to (0..180); 0 if either is near zero length.</summary>
+        public static float Angle(Vector3 from, Vector3 to)
+        {
+            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            if (denominator < kEpsilonNormalSqrt)
+            {
+                return 0f;
+            }
+            float cos = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
+            return (float)Math.Acos(cos) * Mathf.Rad2Deg;
+        }
+
+        /// <summary>Angle from 'from' to 'to', negative when the turn is clockwise seen down axis.</summary>
+        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
+        {
+            float unsigned = Angle(from, to);
+            float sign = Dot(axis, Cross(from, to)) < 0f ? -1f : 1f;
+            return unsigned * sign;
+        }
+
+        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
+        {
+            normal = Normalize(normal);
+            tangent = Normalize(ProjectOnPlane(tangent, normal));
+            if (tangent.sqrMagnitude == 0f)
+            {
+                tangent = AnyPerpendicular(normal);
+            }
+        }
+
+        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent, ref Vector3 binormal)
+        {
+            OrthoNormalize(ref normal, ref tangent);
+            binormal = binormal - Project(binormal, normal) - Project(binormal, tangent);
+            binormal = Normalize(binormal);
+            if (binormal.sqrMagnitude == 0f)
+            {
+                binormal = Cross(normal, tangent);
+            }
+        }
+
+        /// <summary>
+        /// Turns current toward target: the direction rotates by at most maxRadiansDelta and the
+        /// length changes by at most maxMagnitudeDelta.
+        /// </summary>
+        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
+        {
+            float currentMag = current.magnitude;
+            float targetMag = target.magnitude;
+            if (currentMag <= kEpsilon || targetMag <= kEpsilon)
+            {
+                return MoveTowards(current, target, maxMagnitudeDelta);
+            }
+            Vector3 from = current / currentMag;
+            Vector3 to = target / targetMag;
+            float angle = (float)Math.Acos(Mathf.Clamp(Dot(from, to), -1f, 1f));
+            float newMag = Mathf.MoveTowards(currentMag, targetMag, maxMagnitudeDelta);
+            Vector3 direction;
+            if (angle <= maxRadiansDelta || angle <= 1e-6f)
+            {
+                direction = to;
+            }
+            else
+            {
+                direction = RotateUnit(from, to, maxRadiansDelta);
+            }
+            return direction * newMag;
+        }
+
+        /// <summary>Spherical interpolation: direction turns at a steady rate, length is lerped. t is clamped.</summary>
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        {
+            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
+        }
+
+        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
+        {
+            float aMag = a.magnitude;
+            float bMag = b.magnitude;
+            if (aMag <= kEpsilon || bMag <= kEpsilon)
+            {
+                return LerpUnclamped(a, b, t);
+            }
+            Vector3 from = a / aMag;
+            Vector3 to = b / bMag;
+            float angle = (float)Math.Acos(Mathf.Clamp(Dot(from, to), -1f, 1f));
+            float mag = aMag + (bMag - aMag) * t;
+            if (angle <= 1e-6f)
+            {
+                return Normalize(LerpUnclamped(from, to, t)) * mag;
+            }
+            return RotateUnit(from, to, angle * t) * mag;
+        }
+
+        /// <summary>Rotates unit vector from by radians toward unit vector to (any axis if they are opposite).</summary>
+        private static Vector3 RotateUnit(Vector3 from, Vector3 to, float radians)
+        {
+            Vector3 axis = Cross(from, to);
+            if (axis.sqrMagnitude < 1e-12f)
+            {
+                axis = AnyPerpendicular(from);
+            }
+            axis = Normalize(axis);
+            // Rodrigues' rotation; the axis is perpendicular to from, so the axis*(axis.from) term vanishes.
+            float c = (float)Math.Cos(radians);
+            float s = (float)Math.Sin(radians);
+            return from * c + Cross(axis, from) * s;
+        }
+
+        internal static Vector3 AnyPerpendicular(Vector3 v)
+        {
+            Vector3 other = Math.Abs(v.x) < 0.9f ? right : up;
+            return Normalize(Cross(v, other));
+        }
+
+        public static Vector3 operator +(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        }
+
+        public static Vector3 operator -(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        }
+
+        public static Vector3 operator -(Vector3 a)
+        {
+            return new Vector3(-a.x, -a.y, -a.z);
+        }
+
+        public static Vector3 operator *(Vector3 a, float d)
+        {
+            return new Vector3(a.x * d, a.y * d, a.z * d);
+        }
+
+        public static Vector3 operator *(float d, Vector3 a)
+        {
+            return new Vector3(a.x * d, a.y * d, a.z * d);
+        }
+
+        public static Vector3 operator /(Vector3 a, float d)
+        {
+            return new Vector3(a.x / d, a.y / d, a.z / d);
+        }
+
+        public static bool operator ==(Vector3 lhs, Vector3 rhs)
+        {
+            float dx = lhs.x - rhs.x;
+            float dy = lhs.y - rhs.y;
+            float dz = lhs.z - rhs.z;
+            return dx * dx + dy * dy + dz * dz < kEpsilon * kEpsilon;
+        }
+
+        public static bool operator !=(Vector3 lhs, Vector3 rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Vector3 && Equals((Vector3)other);
+        }
+
+        public bool Equals(Vector3 other)
+        {
+            return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
+        }
+
+        public override int GetHashCode()
+        {
+            return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+        }
+
+        public override string ToString()
+        {
+            return ToString(null, null);
+        }
+
+        public string ToString(string format)
+        {
+            return ToString(format, null);
+        }
+
+        /// <summary>Formats as "(x, y, z)", one decimal place unless another format is given.</summary>
+        public string ToString(string format, IFormatProvider formatProvider)
+        {
+            if (string.IsNullOrEmpty(format))
+            {
+                format = "F1";
+            }
+            if (formatProvider == null)
+            {
+                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
+            }
+            return "(" + x.ToString(format, formatProvider) + ", " + y.ToString(format, formatProvider) + ", " + z.ToString(format, formatProvider) + ")";
+        }
+    }
+}

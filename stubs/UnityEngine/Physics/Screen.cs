@@ -1,0 +1,39 @@
+// Stand-in for Unity's Screen: the size and dpi the host sets (1920x1080 by default), read by the camera and the UI.
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        const int DefaultWidth = 1920;
+        const int DefaultHeight = 1080;
+        const float DefaultDpi = 96f;
+
+        static int widthValue = DefaultWidth;
+        static int heightValue = DefaultHeight;
+        static float dpiValue = DefaultDpi;
+
+        static Screen()
+        {
+            Host.Resetting += () =>
+            {
+                widthValue = DefaultWidth;
+                heightValue = DefaultHeight;
+                dpiValue = DefaultDpi;
+                fullScreen = true;
+            };
+        }
+
+        /// <summary>In pixels; the host may set it (stand-in only), or call SetResolution.</summary>
+        public static int width { get { return widthValue; } set { widthValue = value; } }
+        public static int height { get { return heightValue; } set { heightValue = value; } }
+        /// <summary>Dots per inch; the host may set it (stand-in only).</summary>
+        public static float dpi { get { return dpiValue; } set { dpiValue = value; } }
+        public static bool fullScreen { get; set; } = true;
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            widthValue = width;
+            heightValue = height;
+            fullScreen = fullscreen;
+        }
+    }
+}

@@ -1,0 +1,660 @@
+// Stand-in for Unity's Animator: parameters are stored and read back, and each layer walks the states of the controller the host built in code (RuntimeAnimatorController): its normalized time advances every frame, transitions are taken, and the state's StateMachineBehaviours and animation events are called as Unity calls them. Nothing is animated.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Animations;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        // ----- runtime (not copied by Instantiate: a copy starts from the controller's defaults, as in Unity) -----
+
+        sealed class Param
+        {
+            public string Name;
+            public int Hash;
+            public AnimatorControllerParameterType Type;
+            public bool Declared;
+            public float F;
+            public int I;
+            public bool B;
+            public float Velocity;
+        }
+
+        sealed class LayerRun
+        {
+            public AnimatorControllerLayer Def;
+            public int Index;
+            public AnimatorControllerState State;
+            public float NormalizedTime;
+            public bool Entered;
+            public float Weight;
+            public StateMachineBehaviour[] LayerBehaviours;
+            public Dictionary<AnimatorControllerState, StateMachineBehaviour[]> StateBehaviours;
+        }
+
+        sealed class Runtime
+        {
+            public RuntimeAnimatorController BoundTo;
+            public LayerRun[] Layers = new LayerRun[0];
+            public readonly Dictionary<int, Param> Params = new Dictionary<int, Param>();
+            public bool Registered;
+            public bool NeedsReset;
+        }
+
+        static readonly List<Animator> live = new List<Animator>();
+        static bool hooked;
+
+        RuntimeAnimatorController controller;
+        float speedValue = 1f;
+        readonly Runtime rt = new Runtime();
+
+        public static int StringToHash(string name) { return NameHashing.Hash(name); }
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return controller; }
+            set { controller = value; }
+        }
+
+        public Avatar avatar { get; set; }
+        public bool applyRootMotion { get; set; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public AnimatorUpdateMode updateMode { get; set; }
+        public bool keepAnimatorControllerStateOnDisable { get; set; }
+        public bool fireEvents { get; set; } = true;
+        public bool logWarnings { get; set; } = true;
+        public bool stabilizeFeet { get; set; }
+        public bool layersAffectMassCenter { get; set; }
+        public bool writeDefaultValuesOnDisable { get; set; }
+        public float speed { get { return speedValue; } set { speedValue = value; } }
+        public float playbackTime { get; set; } = -1f;
+        public bool isHuman { get { return avatar != null && avatar.isHuman; } }
+        public bool isOptimizable { get { return false; } }
+        public bool hasRootMotion { get { return false; } }
+        public bool hasTransformHierarchy { get { return true; } }
+        public Vector3 deltaPosition { get { return Vector3.zero; } }
+        public Quaternion deltaRotation { get { return Quaternion.identity; } }
+        public Vector3 velocity { get { return Vector3.zero; } }
+        public Vector3 angularVelocity { get { return Vector3.zero; } }
+        public Vector3 rootPosition { get { return transform.position; } set { } }
+        public Quaternion rootRotation { get { return transform.rotation; } set { } }
+        public Vector3 bodyPosition { get { return transform.position; } set { } }
+        public Quaternion bodyRotation { get { return transform.rotation; } set { } }
+        public float humanScale { get { return 1f; } }
+
+        /// <summary>Whether the animator runs a controller (it has one and is active and enabled).</summary>
+        public bool isInitialized { get { return controller != null && isActiveAndEnabled; } }
+        public bool hasBoundPlayables { get { return controller != null; } }
+
+        // ----- binding -----
+
+        Runtime R
+        {
+            get
+            {
+                if (!ReferenceEquals(rt.BoundTo, controller) || (controller == null && rt.Layers.Length > 0)) Bind();
+                return rt;
+            }
+        }
+
+        /// <summary>Builds the layers and parameters from the controller: default states (not yet entered), default values, this animator's own copies of the behaviours.</summary>
+        void Bind()
+        {
+            rt.BoundTo = controller;
+            rt.Params.Clear();
+            rt.NeedsReset = false;
+            if (controller == null) { rt.Layers = new LayerRun[0]; return; }
+            foreach (var p in controller.parameters)
+            {
+                rt.Params[p.nameHash] = new Param
+                {
+                    Name = p.name, Hash = p.nameHash, Type = p.type, Declared = true,
+                    F = p.defaultFloat, I = p.defaultInt, B = p.defaultBool,
+                };
+            }
+            var layers = new List<LayerRun>();
+            for (int i = 0; i < controller.layers.Count; i++)
+            {
+                var def = controller.layers[i];
+                foreach (var s in def.states) s.Layer = def;
+                var run = new LayerRun
+                {
+                    Def = def,
+                    Index = i,
+                    State = def.DefaultState,
+                    Weight = i == 0 ? 1f : def.defaultWeight,
+                    LayerBehaviours = def.behaviours.Where(b => b != null).Select(CopyBehaviour).ToArray(),
+                    StateBehaviours = new Dictionary<AnimatorControllerState, StateMachineBehaviour[]>(),
+                };
+                foreach (var s in def.states)
+                    run.StateBehaviours[s] = s.behaviours.Where(b => b != null).Select(CopyBehaviour).ToArray();
+                layers.Add(run);
+            }
+            rt.Layers = layers.ToArray();
+        }
+
+        static StateMachineBehaviour CopyBehaviour(StateMachineBehaviour template)
+        {
+            var copy = Instantiate(template);
+            copy.name = template.name;
+            return copy;
+        }
+
+        /// <summary>Back to the controller's defaults: default states (entered again at the next update) and default parameter values.</summary>
+        public void Rebind() { rt.BoundTo = null; Bind(); }
+
+        // ----- lifecycle -----
+
+        internal override void CallEnable()
+        {
+            base.CallEnable();
+            if (rt.NeedsReset && !keepAnimatorControllerStateOnDisable) Rebind();
+            rt.NeedsReset = false;
+            if (!rt.Registered)
+            {
+                rt.Registered = true;
+                live.Add(this);
+            }
+            if (!hooked)
+            {
+                hooked = true;
+                Host.UpdateHooks += () => UpdateAll(AnimatorUpdateMode.Normal);
+                Host.FixedUpdateHooks += () => UpdateAll(AnimatorUpdateMode.AnimatePhysics);
+                Host.Resetting += () => live.Clear();
+            }
+        }
+
+        /// <summary>A disabled animator (or one on an inactive object) starts again from its defaults when re-enabled, unless keepAnimatorControllerStateOnDisable.</summary>
+        internal override void CallDisable()
+        {
+            base.CallDisable();
+            live.Remove(this);
+            rt.Registered = false;
+            if (!keepAnimatorControllerStateOnDisable) rt.NeedsReset = true;
+        }
+
+        internal override void CallDestroy()
+        {
+            live.Remove(this);
+            rt.Registered = false;
+        }
+
+        static void UpdateAll(AnimatorUpdateMode phase)
+        {
+            foreach (var a in live.ToArray())
+            {
+                if (a.destroyed || !a.isActiveAndEnabled || a.controller == null) continue;
+                var mode = a.updateMode == AnimatorUpdateMode.AnimatePhysics ? AnimatorUpdateMode.AnimatePhysics : AnimatorUpdateMode.Normal;
+                if (mode != phase) continue;
+                float dt = a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime
+                    : a.updateMode == AnimatorUpdateMode.AnimatePhysics ? Time.fixedDeltaTime : Time.deltaTime;
+                a.Update(dt);
+            }
+        }
+
+        // ----- stepping -----
+
+        /// <summary>Advances every layer by deltaTime (times speed): enters the current state if not yet entered, moves the normalized time on,
+        /// fires the animation events passed, takes at most one transition per layer, and calls OnStateUpdate when it stays.</summary>
+        public void Update(float deltaTime)
+        {
+            var r = R;
+            foreach (var layer in r.Layers)
+            {
+                if (destroyed) return;
+                if (layer.State == null) continue;
+                if (!layer.Entered) { layer.Entered = true; CallEnter(layer); }
+                if (layer.State == null) continue;
+
+                var state = layer.State;
+                float length = Mathf.Max(1e-4f, state.length);
+                float before = layer.NormalizedTime;
+                layer.NormalizedTime += deltaTime * speedValue * state.speed / length;
+                FireEvents(layer, state, before, layer.NormalizedTime);
+                if (!ReferenceEquals(layer.State, state)) continue;
+
+                if (!TryTransition(layer)) CallUpdate(layer);
+            }
+        }
+
+        bool TryTransition(LayerRun layer)
+        {
+            var state = layer.State;
+            foreach (var t in layer.Def.anyStateTransitions)
+            {
+                if (t.destination == state.name) continue;
+                if (Holds(t, layer.NormalizedTime)) return Take(layer, t);
+            }
+            foreach (var t in state.transitions)
+                if (Holds(t, layer.NormalizedTime)) return Take(layer, t);
+            return false;
+        }
+
+        bool Holds(AnimatorControllerTransition t, float normalizedTime)
+        {
+            if (t.hasExitTime && normalizedTime < t.exitTime) return false;
+            if (!t.hasExitTime && t.conditions.Count == 0) return false;
+            foreach (var c in t.conditions)
+            {
+                Param p;
+                if (!rt.Params.TryGetValue(StringToHash(c.parameter), out p)) return false;
+                float v = p.Type == AnimatorControllerParameterType.Float ? p.F : p.Type == AnimatorControllerParameterType.Int ? p.I : (p.B ? 1f : 0f);
+                bool ok;
+                switch (c.mode)
+                {
+                    case AnimatorConditionMode.If: ok = p.B; break;
+                    case AnimatorConditionMode.IfNot: ok = !p.B; break;
+                    case AnimatorConditionMode.Greater: ok = v > c.threshold; break;
+                    case AnimatorConditionMode.Less: ok = v < c.threshold; break;
+                    case AnimatorConditionMode.Equals: ok = v == c.threshold; break;
+                    default: ok = v != c.threshold; break;
+                }
+                if (!ok) return false;
+            }
+            return true;
+        }
+
+        bool Take(LayerRun layer, AnimatorControllerTransition t)
+        {
+            var dest = layer.Def.FindState(t.destination);
+            if (dest == null)
+            {
+                Debug.LogWarning("Animator: state '" + t.destination + "' not found in layer '" + layer.Def.name + "'");
+                return false;
+            }
+            foreach (var c in t.conditions)
+            {
+                Param p;
+                if (rt.Params.TryGetValue(StringToHash(c.parameter), out p) && p.Type == AnimatorControllerParameterType.Trigger) p.B = false;
+            }
+            float overshoot = t.hasExitTime ? Mathf.Max(0f, layer.NormalizedTime - t.exitTime) * Mathf.Max(1e-4f, layer.State.length) : 0f;
+            GoTo(layer, dest, overshoot / Mathf.Max(1e-4f, dest.length), true);
+            return true;
+        }
+
+        /// <summary>Leaves the current state (OnStateExit) and enters the new one (OnStateEnter) at once, or at the next update while the animator is not running.</summary>
+        void GoTo(LayerRun layer, AnimatorControllerState dest, float normalizedTime, bool running)
+        {
+            if (layer.Entered && layer.State != null) CallExit(layer);
+            layer.State = dest;
+            layer.NormalizedTime = normalizedTime;
+            layer.Entered = false;
+            if (running)
+            {
+                layer.Entered = true;
+                CallEnter(layer);
+            }
+        }
+
+        IEnumerable<StateMachineBehaviour> BehavioursOf(LayerRun layer)
+        {
+            StateMachineBehaviour[] own;
+            var list = new List<StateMachineBehaviour>(layer.LayerBehaviours);
+            if (layer.State != null && layer.StateBehaviours.TryGetValue(layer.State, out own)) list.AddRange(own);
+            return list;
+        }
+
+        void CallEnter(LayerRun layer)
+        {
+            var info = Info(layer);
+            foreach (var b in BehavioursOf(layer))
+                Guard(() => { b.OnStateEnter(this, info, layer.Index); b.OnStateEnter(this, info, layer.Index, AnimatorControllerPlayable.Null); });
+        }
+
+        void CallUpdate(LayerRun layer)
+        {
+            var info = Info(layer);
+            foreach (var b in BehavioursOf(layer))
+                Guard(() => { b.OnStateUpdate(this, info, layer.Index); b.OnStateUpdate(this, info, layer.Index, AnimatorControllerPlayable.Null); });
+        }
+
+        void CallExit(LayerRun layer)
+        {
+            var info = Info(layer);
+            foreach (var b in BehavioursOf(layer))
+                Guard(() => { b.OnStateExit(this, info, layer.Index); b.OnStateExit(this, info, layer.Index, AnimatorControllerPlayable.Null); });
+        }
+
+        /// <summary>Runs one callback. Exceptions are not swallowed (Unity would log them and go on): they surface in the host, as the core's messages do.</summary>
+        static void Guard(Action a) { a(); }
+
+        void FireEvents(LayerRun layer, AnimatorControllerState state, float before, float after)
+        {
+            if (!fireEvents || state.events.Count == 0 || after <= before || gameObject == null) return;
+            float length = Mathf.Max(1e-4f, state.length);
+            int firstCycle = state.loop ? Mathf.FloorToInt(before) : 0;
+            int lastCycle = state.loop ? Mathf.FloorToInt(after) : 0;
+            var fired = new List<KeyValuePair<float, AnimationEvent>>();
+            for (int k = firstCycle; k <= lastCycle; k++)
+                foreach (var e in state.events)
+                {
+                    float at = k + e.time / length;
+                    if (at >= before && at < after) fired.Add(new KeyValuePair<float, AnimationEvent>(at, e));
+                }
+            if (fired.Count == 0) return;
+            var info = Info(layer);
+            var clipInfo = new AnimatorClipInfo { m_Clip = state.Clip, m_Weight = 1f };
+            foreach (var pair in fired.OrderBy(p => p.Key))
+            {
+                var evt = pair.Value.CopyFired(info, clipInfo);
+                foreach (var b in gameObject.GetComponents<MonoBehaviour>())
+                    Guard(() => InvokeEvent(b, evt));
+            }
+        }
+
+        /// <summary>Calls the event's method with the argument it takes: nothing, the AnimationEvent, a string, float, int or object parameter.</summary>
+        static void InvokeEvent(MonoBehaviour target, AnimationEvent evt)
+        {
+            var m = MonoBehaviour.FindMessage(target.GetType(), evt.functionName);
+            if (m == null) return;
+            var ps = m.GetParameters();
+            object arg = null;
+            if (ps.Length == 1)
+            {
+                var t = ps[0].ParameterType;
+                if (t == typeof(AnimationEvent)) arg = evt;
+                else if (t == typeof(string)) arg = evt.stringParameter;
+                else if (t == typeof(float)) arg = evt.floatParameter;
+                else if (t == typeof(int)) arg = evt.intParameter;
+                else if (t.IsEnum) arg = Enum.ToObject(t, evt.intParameter);
+                else if (typeof(Object).IsAssignableFrom(t)) arg = t.IsInstanceOfType(evt.objectReferenceParameter) ? evt.objectReferenceParameter : null;
+                else return;
+            }
+            try { m.Invoke(target, ps.Length == 0 ? null : new[] { arg }); }
+            catch (System.Reflection.TargetInvocationException tie) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(tie.InnerException).Throw(); }
+        }
+
+        AnimatorStateInfo Info(LayerRun layer)
+        {
+            var s = layer.State;
+            if (s == null) return default(AnimatorStateInfo);
+            return new AnimatorStateInfo
+            {
+                m_FullPath = s.fullPathHash,
+                m_ShortName = s.shortNameHash,
+                m_Tag = StringToHash(s.tag ?? string.Empty),
+                m_NormalizedTime = layer.NormalizedTime,
+                m_Length = s.length / Mathf.Max(1e-4f, Mathf.Abs(s.speed)),
+                m_Speed = s.speed,
+                m_SpeedMultiplier = speedValue,
+                m_Loop = s.loop,
+            };
+        }
+
+        LayerRun Layer(int layerIndex)
+        {
+            var r = R;
+            if (layerIndex < 0 || layerIndex >= r.Layers.Length) return null;
+            return r.Layers[layerIndex];
+        }
+
+        // ----- states -----
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            var layer = Layer(layerIndex);
+            return layer == null ? default(AnimatorStateInfo) : Info(layer);
+        }
+
+        /// <summary>Transitions are instant here, so there is never a next state.</summary>
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
+        public bool IsInTransition(int layerIndex) { return false; }
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return default(AnimatorTransitionInfo); }
+
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            var layer = Layer(layerIndex);
+            if (layer == null || layer.State == null) return new AnimatorClipInfo[0];
+            return new[] { new AnimatorClipInfo { m_Clip = layer.State.Clip, m_Weight = 1f } };
+        }
+        public int GetCurrentAnimatorClipInfoCount(int layerIndex) { return GetCurrentAnimatorClipInfo(layerIndex).Length; }
+        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
+
+        public bool HasState(int layerIndex, int stateID)
+        {
+            var layer = Layer(layerIndex);
+            return layer != null && layer.Def.FindState(stateID) != null;
+        }
+
+        public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
+        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
+        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
+        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
+        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
+
+        /// <summary>Goes to the state (full path or short name hash; layer -1: the first layer that has it) at once, calling OnStateExit and OnStateEnter.
+        /// A normalized time of -infinity keeps a state that is already playing as it is, and starts another at 0.</summary>
+        public void Play(int stateNameHash, int layer, float normalizedTime)
+        {
+            var r = R;
+            LayerRun target = null;
+            AnimatorControllerState state = null;
+            foreach (var l in r.Layers)
+            {
+                if (layer >= 0 && l.Index != layer) continue;
+                state = l.Def.FindState(stateNameHash);
+                if (state != null) { target = l; break; }
+            }
+            if (target == null)
+            {
+                if (logWarnings)
+                    Debug.LogWarning("Animator.GotoState: State could not be found (" + (NameHashing.NameOfHash(stateNameHash) ?? stateNameHash.ToString()) + ") on " + name);
+                return;
+            }
+            if (float.IsNegativeInfinity(normalizedTime))
+            {
+                if (ReferenceEquals(target.State, state)) return;
+                normalizedTime = 0f;
+            }
+            GoTo(target, state, normalizedTime, isActiveAndEnabled);
+        }
+
+        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) { PlayInFixedTime(StringToHash(stateName), layer, fixedTime); }
+        public void PlayInFixedTime(int stateNameHash, int layer = -1, float fixedTime = float.NegativeInfinity)
+        {
+            Play(stateNameHash, layer, float.IsNegativeInfinity(fixedTime) ? fixedTime : fixedTime / Mathf.Max(1e-4f, StateLength(stateNameHash, layer)));
+        }
+
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
+        {
+            CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, normalizedTimeOffset, normalizedTransitionTime);
+        }
+        /// <summary>Transitions are instant here: the same as Play.</summary>
+        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
+        {
+            Play(stateHashName, layer, normalizedTimeOffset);
+        }
+
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
+        {
+            CrossFadeInFixedTime(StringToHash(stateName), fixedTransitionDuration, layer, fixedTimeOffset, normalizedTransitionTime);
+        }
+        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
+        {
+            Play(stateHashName, layer, fixedTimeOffset / Mathf.Max(1e-4f, StateLength(stateHashName, layer)));
+        }
+
+        float StateLength(int hash, int layer)
+        {
+            foreach (var l in R.Layers)
+            {
+                if (layer >= 0 && l.Index != layer) continue;
+                var s = l.Def.FindState(hash);
+                if (s != null) return s.length;
+            }
+            return 1f;
+        }
+
+        // ----- layers -----
+
+        public int layerCount { get { return R.Layers.Length; } }
+
+        public string GetLayerName(int layerIndex)
+        {
+            var layer = Layer(layerIndex);
+            return layer == null ? null : layer.Def.name;
+        }
+
+        public int GetLayerIndex(string layerName)
+        {
+            foreach (var l in R.Layers)
+                if (l.Def.name == layerName) return l.Index;
+            return -1;
+        }
+
+        public float GetLayerWeight(int layerIndex)
+        {
+            var layer = Layer(layerIndex);
+            return layer == null ? 0f : layer.Weight;
+        }
+
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+            var layer = Layer(layerIndex);
+            if (layer != null && layerIndex > 0) layer.Weight = weight;
+        }
+
+        // ----- behaviours -----
+
+        IEnumerable<StateMachineBehaviour> AllBehaviours()
+        {
+            foreach (var l in R.Layers)
+            {
+                foreach (var b in l.LayerBehaviours) yield return b;
+                foreach (var s in l.Def.states)
+                {
+                    StateMachineBehaviour[] own;
+                    if (l.StateBehaviours.TryGetValue(s, out own))
+                        foreach (var b in own) yield return b;
+                }
+            }
+        }
+
+        /// <summary>This animator's own copy of the first behaviour of that type in its controller.</summary>
+        public T GetBehaviour<T>() where T : StateMachineBehaviour { return AllBehaviours().OfType<T>().FirstOrDefault(); }
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return AllBehaviours().OfType<T>().ToArray(); }
+        public StateMachineBehaviour[] GetBehaviours(int fullPathHash, int layerIndex)
+        {
+            var layer = Layer(layerIndex);
+            if (layer == null) return new StateMachineBehaviour[0];
+            var s = layer.Def.states.FirstOrDefault(x => x.fullPathHash == fullPathHash);
+            StateMachineBehaviour[] own;
+            return s != null && layer.StateBehaviours.TryGetValue(s, out own) ? own.ToArray() : new StateMachineBehaviour[0];
+        }
+
+        // ----- parameters -----
+
+        /// <summary>The parameters the controller declares (a new array of copies each call).</summary>
+        public AnimatorControllerParameter[] parameters
+        {
+            get { return controller == null ? new AnimatorControllerParameter[0] : controller.parameters.Select(p => p.Copy()).ToArray(); }
+        }
+        public int parameterCount { get { return controller == null ? 0 : controller.parameters.Count; } }
+        public AnimatorControllerParameter GetParameter(int index)
+        {
+            if (controller == null || index < 0 || index >= controller.parameters.Count) throw new IndexOutOfRangeException("Index must be between 0 and " + parameterCount);
+            return controller.parameters[index].Copy();
+        }
+
+        public bool IsParameterControlledByCurve(string name) { return false; }
+        public bool IsParameterControlledByCurve(int id) { return false; }
+
+        /// <summary>The stored parameter of that hash. One the controller does not declare is kept all the same (typed by the first setter), so values always read back.</summary>
+        Param Find(int id, AnimatorControllerParameterType setterType, bool create)
+        {
+            var r = R;
+            Param p;
+            if (r.Params.TryGetValue(id, out p)) return p;
+            if (!create) return null;
+            p = new Param { Hash = id, Name = NameHashing.NameOfHash(id), Type = setterType };
+            r.Params[id] = p;
+            return p;
+        }
+
+        static bool IsBoolLike(AnimatorControllerParameterType t) { return t == AnimatorControllerParameterType.Bool || t == AnimatorControllerParameterType.Trigger; }
+
+        bool Mismatch(Param p, AnimatorControllerParameterType wanted)
+        {
+            bool ok = p.Type == wanted || (IsBoolLike(p.Type) && IsBoolLike(wanted));
+            if (!ok && logWarnings) Debug.LogWarning("Animator: parameter type mismatch for '" + (p.Name ?? p.Hash.ToString()) + "' (" + p.Type + ", used as " + wanted + ")");
+            return !ok;
+        }
+
+        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
+        public void SetFloat(int id, float value)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Float, true);
+            if (!Mismatch(p, AnimatorControllerParameterType.Float)) { p.F = value; p.Velocity = 0f; }
+        }
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value, dampTime, deltaTime); }
+        /// <summary>Moves the value toward the target, smoothed over dampTime, by one step of deltaTime.</summary>
+        public void SetFloat(int id, float value, float dampTime, float deltaTime)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Float, true);
+            if (Mismatch(p, AnimatorControllerParameterType.Float)) return;
+            if (dampTime <= 0f) { p.F = value; p.Velocity = 0f; return; }
+            if (deltaTime <= 0f) return;
+            p.F = Mathf.SmoothDamp(p.F, value, ref p.Velocity, dampTime, float.PositiveInfinity, deltaTime);
+        }
+        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+        public float GetFloat(int id)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Float, false);
+            return p == null || Mismatch(p, AnimatorControllerParameterType.Float) ? 0f : p.F;
+        }
+
+        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
+        public void SetInteger(int id, int value)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Int, true);
+            if (!Mismatch(p, AnimatorControllerParameterType.Int)) p.I = value;
+        }
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public int GetInteger(int id)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Int, false);
+            return p == null || Mismatch(p, AnimatorControllerParameterType.Int) ? 0 : p.I;
+        }
+
+        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+        public void SetBool(int id, bool value)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Bool, true);
+            if (!Mismatch(p, AnimatorControllerParameterType.Bool)) p.B = value;
+        }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Bool, false);
+            return p != null && !Mismatch(p, AnimatorControllerParameterType.Bool) && p.B;
+        }
+
+        /// <summary>Sets the trigger; a transition that tests it consumes it.</summary>
+        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        public void SetTrigger(int id)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Trigger, true);
+            if (!Mismatch(p, AnimatorControllerParameterType.Trigger)) p.B = true;
+        }
+        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+        public void ResetTrigger(int id)
+        {
+            var p = Find(id, AnimatorControllerParameterType.Trigger, true);
+            if (!Mismatch(p, AnimatorControllerParameterType.Trigger)) p.B = false;
+        }
+
+        public void StartPlayback() { }
+        public void StopPlayback() { }
+        public void StartRecording(int frameCount) { }
+        public void StopRecording() { }
+        public void WriteDefaultValues() { }
+        public void ApplyBuiltinRootMotion() { }
+        public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return null; }
+        public void SetLookAtPosition(Vector3 lookAtPosition) { }
+        public void SetLookAtWeight(float weight) { }
+    }
+
+    public enum HumanBodyBones { Hips = 0, LeftUpperLeg = 1, RightUpperLeg = 2, LeftLowerLeg = 3, RightLowerLeg = 4, LeftFoot = 5, RightFoot = 6, Spine = 7, Chest = 8, Neck = 9, Head = 10, LeftShoulder = 11, RightShoulder = 12, LeftUpperArm = 13, RightUpperArm = 14, LeftLowerArm = 15, RightLowerArm = 16, LeftHand = 17, RightHand = 18, LastBone = 55 }
+}
