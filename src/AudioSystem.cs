@@ -48,7 +48,7 @@ public class AudioSystem : SystemBehaviour
             .Where(evt => {
                // While the screen fades only events flagged PlayDuringFade and stop or fade-out
                // requests get through, so sounds can always be silenced.
-               return SceneLoadingSystem.FadingState.Value == ScreenFadeState.None || evt.Options.PlayDuringFade || evt.Options.PlayType == PlayType.Stop || evt.Options.PlayType == PlayType.FadeOut;
+               return SceneLoadingSystem.FadingState.Value == FadeState.None || evt.Options.PlayDuringFade || evt.Options.PlayType == PlayType.Stop || evt.Options.PlayType == PlayType.FadeOut;
             })
             .BatchFrame(1)
             .Subscribe(evts => {

@@ -132,7 +132,7 @@ public class EatingSystem : SystemBehaviour
             // from the catch itself; an eater without a BiteParticle never publishes
             // FoodEatenEvent here.
             EventSystem.OnEvent<AnimatorStateEvent>()
-                .Where(evt => evt.Animator == animator && evt.State == TransitionState.Entered &&
+                .Where(evt => evt.Animator == animator && evt.State == AnimatorState.State &&
                               evt.PathHash == CharacterStates.Consume)
                 .ObserveOnMainThread()
                 .Subscribe(_ =>
@@ -158,7 +158,7 @@ public class EatingSystem : SystemBehaviour
             // Taste and affection values reach the animator only on Swallow, so reactions play
             // after swallowing rather than on the bite.
             EventSystem.OnEvent<AnimatorStateEvent>()
-                .Where(evt => evt.Animator == animator && evt.State == TransitionState.Entered &&
+                .Where(evt => evt.Animator == animator && evt.State == AnimatorState.State &&
                               evt.PathHash == CharacterStates.Swallow)
                 .ObserveOnMainThread()
                 .Subscribe(_ =>
@@ -175,7 +175,7 @@ public class EatingSystem : SystemBehaviour
             // Entering None or Swallow marks the eater ready again for following food.
             EventSystem.OnEvent<AnimatorStateEvent>()
                 .Where(evt =>
-                    evt.Animator == animator && evt.State == TransitionState.Entered &&
+                    evt.Animator == animator && evt.State == AnimatorState.State &&
                     (evt.PathHash == CharacterStates.None || evt.PathHash == CharacterStates.Swallow))
                 .ObserveOnMainThread()
                 .Subscribe(_ => { eater.IsReady.Value = true; })

@@ -73,12 +73,3 @@ public class ExitRestaurantSystem : SystemBehaviour {
         ExitButtonPanelToggle.isOn.Value = true;
     }
 }
-public static class SceneUtilities {
-
-    public static IEnumerable<string> GetScenesToUnload(MultiSceneSetup sourceSetup, MultiSceneSetup targetSetup) {
-        var targetScenes = targetSetup.Setups.Select(s => s.path);
-        // Keeps source paths absent from the target setup; with an empty target setup every source
-        // path is returned.
-        return sourceSetup.Setups.Select(s => s.path).Where(path => targetScenes.All(x => x != path));
-    }
-}

@@ -68,7 +68,7 @@ public class IAPListener : IIAPListener
 
     public void DoItemBought(string ID)
     {
-        DPLogger.Log("purchased item " + ID);
+        DRATEREX.Base.DPLogger.Log(typeof(IAPListener).Name, "purchased item " + ID);
         // An ID that matches no bundle changes nothing; every bundle that matches is unlocked.
         CompositeDataProxies.Where(compositeDataProxy => ID == DPIAPItemIDPrefix + compositeDataProxy.Id.AsString()).ForEach(compositeDataProxy => { compositeDataProxy.HasUnlocked.Value = true; });
     }

@@ -63,7 +63,7 @@ public class RecipeLayoutSystem : SystemBehaviour
          // when the food menu opens, return to the 0 page
          EventSystem.OnEvent<AnimatorStateEvent>()
                     .Where(evt => evt.Animator == animator &&
-                                  evt.State == AnimatorCommandState.End &&
+                                  evt.State == AnimatorState.State &&
                                   evt.PathHash == FoodMenuHashes.IdleOpen)
                     .ObserveOnMainThread()
                     .Subscribe(_ => recipeIndex.SetValueAndForceNotify(0))
@@ -71,7 +71,7 @@ public class RecipeLayoutSystem : SystemBehaviour
 
          EventSystem.OnEvent<AnimatorStateEvent>()
                     .Where(e => e.Animator == animator &&
-                                e.State == AnimatorCommandState.End &&
+                                e.State == AnimatorState.State &&
                                 e.PathHash == FoodMenuHashes.IdleOpen)
                     .Subscribe(_ => foodMenu.IsOrdering.Value = true)
                     .AddTo(Disposer)

@@ -1,4 +1,4 @@
-// Replacement for UniRx's static Observable factories (UniRx): Return, Empty, Never, Throw, Range, Create, Defer, Merge, CombineLatest, Zip, Concat, handed on to System.Reactive.
+// Replacement for UniRx's static Observable factories (UniRx): Return, Empty, Never, Throw, Range, Create, Defer, FromEvent, Merge, CombineLatest, Zip, Concat, handed on to System.Reactive.
 using System;
 using System.Collections.Generic;
 using Rx = System.Reactive.Linq.Observable;
@@ -10,6 +10,17 @@ namespace UniRx
         public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe)
         {
             return Rx.Create<T>(o => subscribe(o) ?? Disposable.Empty);
+        }
+
+        /// <summary>A Unit each time the event is raised, while subscribed.</summary>
+        public static IObservable<Unit> FromEvent(Action<Action> addHandler, Action<Action> removeHandler)
+        {
+            return Create<Unit>(o =>
+            {
+                Action handler = () => o.OnNext(Unit.Default);
+                addHandler(handler);
+                return Disposable.Create(() => removeHandler(handler));
+            });
         }
 
         public static IObservable<T> Defer<T>(Func<IObservable<T>> observableFactory)

@@ -11,6 +11,7 @@ namespace Systems.Unity
   using SubjectNerd.Utilities;
   using UniRx;
   using UniRx.Diagnostics;
+  using UniRx.Triggers;
   using UnityEngine;
   using UnityEngine.UI;
   using Zenject;
@@ -187,7 +188,7 @@ namespace Systems.Unity
           {
             this.EventSystem.OnEvent<AnimatorStateEvent>()
               .Where(evt => evt.Animator == this.UIAnimator
-                && evt.State == PlayState.FULL
+                && evt.State == AnimatorState.NormalizedTime
                 && evt.PathHash == IntroStates.Idle)
               .FirstOrDefault()
               .ObserveOnMainThread()

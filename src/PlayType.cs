@@ -1,0 +1,8 @@
+public enum PlayType
+{
+    None,
+    Play,
+    Stop,
+    FadeIn,
+    FadeOut,
+}
