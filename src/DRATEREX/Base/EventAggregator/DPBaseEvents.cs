@@ -46,6 +46,35 @@ namespace DRATEREX.Base.EventAggregator
     }
 
     /// <summary>
+    /// Version with two arguments; it behaves like the one-argument one.
+    /// </summary>
+    public abstract class DPBaseEventBase<T1, T2>
+    {
+        public delegate void EventAction(T1 arg1, T2 arg2);
+
+        private List<EventAction> _subscriptions = new List<EventAction>();
+
+        public void Subscribe(EventAction action)
+        {
+            _subscriptions.Remove(action);
+            _subscriptions.Add(action);
+        }
+
+        public void Unsubscribe(EventAction action)
+        {
+            _subscriptions.Remove(action);
+        }
+
+        public void Publish(T1 arg1, T2 arg2)
+        {
+            for (var index = 0; index < _subscriptions.Count; index++)
+            {
+                _subscriptions[index].Invoke(arg1, arg2);
+            }
+        }
+    }
+
+    /// <summary>
     /// Version without an argument; it behaves like the generic one.
     /// </summary>
     public abstract class DPBaseEventBase
