@@ -85,6 +85,8 @@ public static class CameraTargetUtilities
         {CameraTargetTag.TrashBin, "TrashBin"},
         {CameraTargetTag.MichelinAward, "MichelinAward"},
         {CameraTargetTag.None, "None"},
+        {CameraTargetTag.Home, "Home"},
+        {CameraTargetTag.Agnes, "Agnes"},
         {CameraTargetTag.Any, "Any"},
     };
     public static string AsString(this CameraTargetTag value)

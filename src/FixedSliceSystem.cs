@@ -27,6 +27,7 @@ public class FixedSliceSystem : SystemBehaviour
         {DevicePerformance.VeryHigh, 2},
         {DevicePerformance.High, 2},
         {DevicePerformance.MidHigh, 2},
+        {DevicePerformance.Medium, 2},
         {DevicePerformance.MidLow, 1},
         {DevicePerformance.Low, 1},
     };
@@ -39,6 +40,7 @@ public class FixedSliceSystem : SystemBehaviour
         {DevicePerformance.VeryHigh, 2},
         {DevicePerformance.High, 2},
         {DevicePerformance.MidHigh, 2},
+        {DevicePerformance.Medium, 2},
         {DevicePerformance.MidLow, 3},
         {DevicePerformance.Low, 3},
     };

@@ -99,7 +99,7 @@ public class JuicerSystem : SystemBehaviour
         // through the toggle subscription.
         StreamSystem.CameraStream.Subscribe(cc =>
         {
-            if (cc.CameraTarget.Value.Type == StageType.Step1)
+            if (StageNavigationEntities.CurrentStepStage.Value.Step == Step.Step1)
             {
                 foreach (var @juicer in juicers.Entities)
                 {

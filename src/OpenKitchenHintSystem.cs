@@ -129,7 +129,7 @@ public class OpenKitchenHintSystem : SystemBehaviour
                     }
                 }
 
-                if (evt.State.Step == Step.Step2 && evt.State.Stage == Stage.Kitchen)
+                if (evt.State.Step == Step.Step2 && evt.State.Stage == Stage.Stage1)
                 {
                     if (cameraTarget.Type == CameraTargetTag.Fridge)
                     {

@@ -56,7 +56,7 @@ public class RecipeSceneDependencyLoadingSystem : SystemBehaviour
             EventSystem.Publish(new LoadSceneEvent(setup.path, true));
          }
 
-         if (QualitySettingsSystem.Performance.Value > Performance.Medium)
+         if (QualitySettingsSystem.Performance.Value > DevicePerformance.Medium)
          {
          }
 
@@ -64,7 +64,7 @@ public class RecipeSceneDependencyLoadingSystem : SystemBehaviour
       .AddTo(Disposer);
 
       // Unload scenes upon leaving or finishing a recipe.
-      if (QualitySettingsSystem.Performance.Value <= Performance.Medium)
+      if (QualitySettingsSystem.Performance.Value <= DevicePerformance.Medium)
       {
          StreamSystem.RecipeCompletedAndFaded.Where(e => e != null)
                      .Merge(StreamSystem.RecipeRestartedAndFaded.Where(e => e != null))

@@ -77,7 +77,7 @@ public class StagePreference : ScriptableObject
 	public struct StageElement
 	{
 		public bool isOn;
-		public PanelTags Name;
+		public PanelTag Name;
 		public string customName;
 	}
 

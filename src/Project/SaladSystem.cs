@@ -70,13 +70,13 @@ namespace Project
                 // chosen one.
                 StreamSystem.ProgressionStream.Where(e => e.RecipeName == RecipeType.Salad).Subscribe(x =>
                 {
-                    if (x.State.Step == Step.Idle)
+                    if (x.State.Step == Step.None)
                     {
                         InstantiatedLettuce.ForEachRun(i => Destroy(i));
                         InstantiatedLettuce.Clear();
                     }
 
-                    else if (x.State.Step == Step.Step1 && x.State.Stage == Stage.Idle)
+                    else if (x.State.Step == Step.Step1 && x.State.Stage == Stage.Stage1)
                     {
                         InstantiatedLettuce.ForEachRun(j => Destroy(j));
                         InstantiatedLettuce.Clear();

@@ -1,0 +1,5 @@
+public enum AwardProgress
+{
+    UpgradingPanda,
+    UIExplosion
+}

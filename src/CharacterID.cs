@@ -1,0 +1,9 @@
+public enum CharacterID
+{
+    None,
+    Bip,
+    ZenleTix,
+    Hoopa,
+    Moo,
+    Olette
+}

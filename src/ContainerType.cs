@@ -1,0 +1,22 @@
+public enum ContainerType
+{
+    None,
+    TinyGlass,
+    Glass,
+    TinyPlastic,
+    Plastic,
+    Organic,
+    PastaSauce,
+    PizzaSauce,
+    Cheese,
+    CheeseStick,
+    FlagStick,
+    OliveStick,
+    Rice,
+    Salt,
+    Pepper,
+    ChiliPowder,
+    SaladDressing,
+    FruitLoops,
+    WhipCreamCan
+}

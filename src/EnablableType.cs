@@ -1,0 +1,14 @@
+public enum EnablableType
+{
+    DefaultShop,
+    TableViewShop,
+    FoodMenuShop,
+    FridgeShop,
+    ToolShop,
+    CuttingBoardShop,
+    StoveShop,
+    OvenShop,
+    BBQShop,
+    BlenderShop,
+    FoodMenu
+}

@@ -1,0 +1,10 @@
+public enum HeatType
+{
+    None,
+    Boil,
+    Fry,
+    Steam,
+    Deepfry,
+    DeepfryPot,
+    Grill
+}

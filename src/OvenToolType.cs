@@ -1,0 +1,7 @@
+public enum OvenToolType
+{
+    None,
+    Plate,
+    Grill,
+    Skewer
+}

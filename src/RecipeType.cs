@@ -1,0 +1,11 @@
+public enum RecipeType
+{
+    None,
+    Pasta,
+    Pizza,
+    Salad,
+    Sandwich,
+    Wok,
+    Smoothie,
+    Any
+}
