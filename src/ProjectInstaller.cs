@@ -22,6 +22,10 @@ public static class ProjectInstaller
     {
         AlphaECSInstaller.InstallBindings(Container);
         Container.Bind<InventoryEntities>().AsSingle();
+        Container.Bind<CameraEntities>().AsSingle();
+        Container.Bind<StageNavigationEntities>().AsSingle();
+        Container.Bind<StageToggleEntities>().AsSingle();
+        Container.Bind<SeatedCustomers>().AsSingle();
 
         SceneSystems.Clear();
         SceneManager.sceneBuilt += InjectScene;
