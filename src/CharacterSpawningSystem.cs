@@ -99,6 +99,7 @@ public class CharacterSpawningSystem : SystemBehaviour
             {
                 if (statePair.Previous == CharacterState.Leaving && statePair.Current == CharacterState.Patrolling)
                 {
+                    EventSystem.Publish(new CharacterExitedRestaurantEvent(entity));
                     // On the low-performance limit of 2, every returning character is replaced,
                     // not just the excess ones.
                     if (spawnedCharacters.Count > maxCharacters || maxCharacters == 2)

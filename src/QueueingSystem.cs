@@ -168,6 +168,7 @@ public class QueueingSystem : SystemBehaviour
     walker.Path.Value = path;
 
     customer.GetComponent<CharacterComponent>().State.Value = CharacterState.Entering;
+    EventSystem.Publish(new CharacterPreEnteredRestaurantEvent(customer));
     entryPaths[index].CurrentOccupant.Value = customer.GetComponent<ViewComponent>().Transforms[0];
 
     // Marks the customer as served so later rounds pick others until everyone has queued.

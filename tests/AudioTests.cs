@@ -117,4 +117,37 @@ public class AudioTests
         Assert.Equal(new Vector3(1, 2, 3), listener.transform.position);
         Assert.Equal(camera.transform.rotation, listener.transform.rotation);
     }
+
+    [Fact]
+    public void CustomersCarryTheirAmbienceFromEnteringUntilTheyHaveLeft()
+    {
+        CharacterComponent bip = null;
+        LoadAudio(() =>
+        {
+            bip = new GameObject("Bip", typeof(WalkerComponent), typeof(Animator), typeof(CustomerComponent)).AddComponent<CharacterComponent>();
+            var entry = new GameObject("Entry").AddComponent<PathComponent>();
+            entry.Waypoints.Add(new GameObject("Door").AddComponent<WaypointComponent>());
+            var queue = new GameObject("Customers", typeof(StreamSystem), typeof(QualitySettingsSystem), typeof(CharacterAudioSystem)).AddComponent<QueueingSystem>();
+            GameHost.SetField(queue, "entryPaths", new List<PathComponent> { entry });
+            GameHost.SetField(queue, "exitPaths", new List<PathComponent> { new GameObject("Exit").AddComponent<PathComponent>() });
+            var spawning = queue.gameObject.AddComponent<CharacterSpawningSystem>();
+            GameHost.SetField(spawning, "spawnedCharacters", new List<GameObject> { bip.gameObject, new GameObject("Moo") });
+        });
+        var loop = new GameObject("BipMainAudio");
+        loop.SetActive(false);
+        Resources.Register("BipMainAudio", loop);
+
+        Host.Frames(30);
+        Host.Seconds(0.2f);
+        Assert.Equal(CharacterState.Entering, bip.State.Value);
+        Assert.Equal(bip.transform, bip.AudioInstance.transform.parent);
+
+        bip.State.Value = CharacterState.Leaving;
+        Host.Frame();
+        Assert.NotNull(bip.AudioInstance);
+        bip.State.Value = CharacterState.Patrolling;
+        Host.Frame();
+        Assert.Null(bip.AudioInstance);
+        Assert.DoesNotContain(bip.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("BipMainAudio"));
+    }
 }
