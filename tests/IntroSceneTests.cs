@@ -125,7 +125,38 @@ public class IntroSceneTests
         Assert.False(PointerInput.Click(Start));
 
         Host.Seconds(2f);
+        DPBase.IsOnScreen = true;
         Assert.True(PointerInput.Click(Start));
+        Host.Seconds(2f);
+        Assert.True(SceneManager.GetSceneByPath(Intro).isLoaded);
+
+        DPBase.IsOnScreen = false;
+        Assert.True(PointerInput.Click(Start));
+        Host.Seconds(2f);
+        Assert.False(SceneManager.GetSceneByPath(Intro).IsValid());
+    }
+
+    [Fact]
+    public void BuyingEveryBundleButTheThemesTakesTheStarterOfferDown()
+    {
+        LoadIntro();
+        DPBase.Instance.LaunchUtilitiesAndModules();
+        Host.Seconds(4.5f);
+        var bundles = IAPListener.CompositeDataProxies.Where(dp => dp.Id != Id.themebundle_all01 && dp.Id != Id.themebundle_all02).ToList();
+        try
+        {
+            foreach (var bundle in bundles)
+            {
+                Assert.True(DRATEREX.IAP.IAP.IsStarterUIShown);
+                DRATEREX.IAP.IAP.Buy(IAPListener.DPIAPItemIDPrefix + bundle.Id.AsString());
+                Host.Frames(2);
+            }
+            Assert.False(DRATEREX.IAP.IAP.IsStarterUIShown);
+        }
+        finally
+        {
+            bundles.ForEach(dp => dp.HasUnlocked.Value = false);
+        }
     }
 
     [Fact]
