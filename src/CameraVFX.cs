@@ -1,0 +1,7 @@
+public enum CameraVFX
+{
+    None,
+    Shake,
+    FadeIn,
+    FadeOut
+}
