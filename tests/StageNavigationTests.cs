@@ -1,0 +1,190 @@
+using System.Collections.Generic;
+using UniRx;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class StageNavigationTests
+{
+    StageNavigationComponent navigation;
+    CameraTarget fridge, fridgeForStep2;
+    StageToggle stagePanel, fridgePanel;
+
+    static StagePreference.StageStep Stage(Step step, CameraTargetTag camera, params StagePreference.StageBehaviour[] behaviours)
+    {
+        var stage = new StagePreference.StageStep(step, global::Stage.Stage1);
+        stage.Camera.Name = camera;
+        stage.Targets[0] = new StagePreference.StageTarget { Camera = stage.Camera, Behaviours = new List<StagePreference.StageBehaviour>(behaviours) };
+        return stage;
+    }
+
+    static StagePreference.StageBehaviour When(CameraState state, params StagePreference.StageElement[] operations)
+    {
+        return new StagePreference.StageBehaviour { State = state, Operations = new List<StagePreference.StageElement>(operations) };
+    }
+
+    static StageToggle Toggle(string name, Transform parent)
+    {
+        var toggle = new GameObject(name).AddComponent<StageToggle>();
+        toggle.transform.SetParent(parent);
+        return toggle;
+    }
+
+    /// <summary>The kitchen: a pasta recipe whose Step1 goes to the fridge and opens the fridge panel on arrival, the stage systems, panels and targets.</summary>
+    void LoadKitchen(System.Action build = null)
+    {
+        GameHost.Start();
+        CameraTests.Load("Assets/Scenes/Kitchen.unity", () =>
+        {
+            new GameObject("StageNavigationSystem").AddComponent<StageNavigationSystem>();
+            new GameObject("StepActiveSystem").AddComponent<StepActiveSystem>();
+            new GameObject("EventMaskSystem").AddComponent<EventMaskSystem>();
+            new GameObject("ToggleActivationSystem").AddComponent<ToggleActivationSystem>();
+            var canvas = new GameObject("Canvas").transform;
+            stagePanel = Toggle("StagePanel", canvas);
+            fridgePanel = Toggle("FridgePanel", canvas);
+
+            CameraTests.Target(CameraTargetTag.Table, Vector3.zero);
+            fridge = CameraTests.Target(CameraTargetTag.Fridge, new Vector3(5, 0, 0));
+            fridgeForStep2 = CameraTests.Target(CameraTargetTag.Fridge, new Vector3(5, 2, 0));
+            fridgeForStep2.gameObject.AddComponent<StageTagComponent>().State = new StepStage((Step)(1 << (int)Step.Step2), (Stage)(1 << (int)global::Stage.Stage1));
+
+            var preference = ScriptableObject.CreateInstance<StagePreference>();
+            preference.Stages.Add(Stage(Step.None, CameraTargetTag.Table));
+            preference.Stages.Add(Stage(Step.Step1, CameraTargetTag.Fridge,
+                When(CameraState.Transitioning, new StagePreference.StageElement { Name = PanelTag.Custom, customName = "FridgePanel" }),
+                When(CameraState.Idle, new StagePreference.StageElement { Name = PanelTag.Custom, customName = "FridgePanel", isOn = true },
+                                       new StagePreference.StageElement { Name = PanelTag.StagePanel, isOn = true })));
+            preference.Stages.Add(Stage(Step.Step2, CameraTargetTag.Fridge));
+            var recipe = new GameObject("Pasta");
+            recipe.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pasta;
+            navigation = recipe.AddComponent<StageNavigationComponent>();
+            navigation.Preference = preference;
+            if (build != null) build();
+        });
+    }
+
+    void GoTo(Step step)
+    {
+        navigation.CurrentStage.Value = new StepStage(step, global::Stage.Stage1);
+    }
+
+    [Fact]
+    public void ChangingTheStageAimsTheCameraPublishesAndRunsThePanelOperations()
+    {
+        LoadKitchen();
+        var events = new List<StageNavigationEvent>();
+        CameraTests.Streams.ProgressionStream.Subscribe(events.Add);
+        stagePanel.IsOn = true;
+
+        GoTo(Step.Step1);
+        Assert.Same(fridge, CameraTests.Rig.CameraTarget.Value);
+        Assert.False(stagePanel.IsOn);
+        Assert.Equal(Step.Step1, ProjectInstaller.Container.Resolve<StageNavigationEntities>().CurrentStepStage.Value.Step);
+        Assert.Equal(CameraState.Transitioning, events[0].CameraState);
+        Assert.Equal(CameraTargetTag.Fridge, events[0].CameraTargetTag);
+        Assert.Equal(RecipeType.Pasta, events[0].RecipeName);
+        Assert.False(fridgePanel.IsOn);
+
+        Host.Seconds(1.1f);
+        Assert.Equal(CameraState.Idle, events[events.Count - 1].CameraState);
+        Assert.True(fridgePanel.IsOn);
+        Assert.True(stagePanel.IsOn);
+    }
+
+    [Fact]
+    public void ATargetTaggedWithStepsIsChosenOnlyInThoseSteps()
+    {
+        LoadKitchen();
+
+        GoTo(Step.Step1);
+        Assert.Same(fridge, CameraTests.Rig.CameraTarget.Value);
+        GoTo(Step.Step2);
+        Assert.Same(fridgeForStep2, CameraTests.Rig.CameraTarget.Value);
+    }
+
+    [Fact]
+    public void ARecipeStartingOrRestartingIsReportedOnceTheCameraHasArrived()
+    {
+        LoadKitchen();
+        var streams = CameraTests.Streams;
+
+        GoTo(Step.Step1);
+        Host.Seconds(0.5f);
+        Assert.Null(streams.RecipeStartedAndFaded.Value);
+        Host.Seconds(0.6f);
+        Assert.Same(navigation.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity, streams.RecipeStartedAndFaded.Value);
+
+        GoTo(Step.None);
+        Assert.Null(streams.RecipeRestartedAndFaded.Value);
+        Host.Seconds(1.1f);
+        Assert.Same(streams.RecipeStartedAndFaded.Value, streams.RecipeRestartedAndFaded.Value);
+        Assert.Null(streams.RecipeCompletedAndFaded.Value);
+    }
+
+    [Fact]
+    public void ObjectsAreShownOnlyDuringTheirSteps()
+    {
+        StepActivableComponent whisk = null;
+        LoadKitchen(() =>
+        {
+            whisk = new GameObject("Whisk").AddComponent<StepActivableComponent>();
+            whisk.ActiveSteps.Add(Step.Step2);
+        });
+        Host.Frame();
+        Assert.False(whisk.gameObject.activeSelf);
+
+        GoTo(Step.Step2);
+        Assert.True(whisk.gameObject.activeSelf);
+        GoTo(Step.Step1);
+        Assert.False(whisk.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WhatCanBeTouchedFollowsTheStationAndTheRecipesStage()
+    {
+        PhysicsRaycaster raycaster = null;
+        LoadKitchen(() =>
+        {
+            raycaster = CameraTests.Rig.gameObject.AddComponent<PhysicsRaycaster>();
+            raycaster.eventMask = 1;
+            new GameObject("GeneralMasks").AddComponent<EventMaskComponent>().Masks.Add(new EventMask { TargetName = CameraTargetTag.Fridge, LayerMask = 1 << 5 });
+            var pastaMasks = new GameObject("PastaStep2Masks");
+            pastaMasks.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pasta;
+            pastaMasks.AddComponent<StageTagComponent>().State = fridgeForStep2.GetComponent<StageTagComponent>().State;
+            pastaMasks.AddComponent<EventMaskComponent>().Masks.Add(new EventMask { TargetName = CameraTargetTag.Fridge, LayerMask = 1 << 6 });
+        });
+
+        GoTo(Step.Step1);
+        Host.Frame();
+        Assert.Equal(1 << 5, (int)raycaster.eventMask);
+        GoTo(Step.Step2);
+        Host.Frame();
+        Assert.Equal(1 << 6, (int)raycaster.eventMask);
+        GoTo(Step.None);
+        Host.Frame();
+        Assert.Equal(1, (int)raycaster.eventMask);
+    }
+
+    [Fact]
+    public void AToggleShowsItsTargetAfterItsDelay()
+    {
+        StageToggle toggle = null;
+        LoadKitchen(() =>
+        {
+            toggle = new GameObject("Lid").AddComponent<StageToggle>();
+            toggle.gameObject.AddComponent<ActivatableComponent>().EnableDelay = 0.5f;
+        });
+        // Hidden at once by its off toggle, then woken for one frame.
+        Host.Frames(2);
+        Assert.False(toggle.gameObject.activeSelf);
+
+        toggle.IsOn = true;
+        Host.Seconds(0.3f);
+        Assert.False(toggle.gameObject.activeSelf);
+        Host.Seconds(0.3f);
+        Assert.True(toggle.gameObject.activeSelf);
+        toggle.IsOn = false;
+        Assert.False(toggle.gameObject.activeSelf);
+    }
+}
