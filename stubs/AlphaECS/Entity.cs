@@ -12,13 +12,12 @@ namespace AlphaECS
         IEnumerable<object> Components { get; }
 
         T GetComponent<T>();
-        object GetComponent(Type componentType);
+
         bool HasComponent<T>();
         bool HasComponent(Type componentType);
-        bool HasComponents(params Type[] componentTypes);
 
         void AddComponent(object component);
-        void AddComponents(params object[] components);
+
         void RemoveComponent(object component);
         void RemoveComponent<T>();
 
@@ -68,27 +67,12 @@ namespace AlphaECS
         public bool HasComponent<T>() { return HasComponent(typeof(T)); }
         public bool HasComponent(Type componentType) { return GetComponent(componentType) != null; }
 
-        public bool HasComponents(params Type[] componentTypes)
-        {
-            foreach (var t in componentTypes)
-                if (!HasComponent(t)) return false;
-            return true;
-        }
-
         /// <summary>Adds the component (once: adding it again does nothing); the groups follow.</summary>
         public void AddComponent(object component)
         {
             if (component == null || components.Contains(component)) return;
             components.Add(component);
             Changed();
-        }
-
-        public void AddComponents(params object[] newComponents)
-        {
-            bool any = false;
-            foreach (var c in newComponents)
-                if (c != null && !components.Contains(c)) { components.Add(c); any = true; }
-            if (any) Changed();
         }
 
         /// <summary>Removes the component from the entity (not from its GameObject); the groups follow.</summary>

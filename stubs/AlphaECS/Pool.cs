@@ -1,6 +1,5 @@
 // Replacement for AlphaECS's pools and pool manager (AlphaECS): named sets of entities; the manager tells its groups
 // when an entity arrives, leaves, or gains or loses a component.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,21 +7,13 @@ namespace AlphaECS
 {
     public interface IPool
     {
-        string Name { get; }
-        IEnumerable<IEntity> Entities { get; }
-        IEntity CreateEntity();
         void RemoveEntity(IEntity entity);
     }
 
     public interface IPoolManager
     {
-        IEnumerable<IPool> Pools { get; }
         /// <summary>The named pool (the default one when name is null or empty), made if missing.</summary>
         IPool GetPool(string name = null);
-        IPool CreatePool(string name);
-        void RemovePool(string name);
-        /// <summary>Every entity of every pool.</summary>
-        IEnumerable<IEntity> GetAllEntities();
     }
 
     public class Pool : IPool
@@ -38,10 +29,6 @@ namespace AlphaECS
 
         public string Name { get; private set; }
         public IEnumerable<IEntity> Entities { get { return entities.ToArray(); } }
-        internal int Count { get { return entities.Count; } }
-
-        /// <summary>A new entity without components, already in the pool (and in the groups that need nothing).</summary>
-        public IEntity CreateEntity() { return CreateEntity(null); }
 
         /// <summary>A new entity holding the given components, offered to the groups once, with all of them.</summary>
         public IEntity CreateEntity(IEnumerable<object> components)
@@ -84,8 +71,6 @@ namespace AlphaECS
             CreatePool(DefaultPoolName);
         }
 
-        public IEnumerable<IPool> Pools { get { return pools.Values.ToArray(); } }
-
         public IPool GetPool(string name = null)
         {
             if (string.IsNullOrEmpty(name)) name = DefaultPoolName;
@@ -101,15 +86,6 @@ namespace AlphaECS
             pool = new Pool(name, this);
             pools.Add(name, pool);
             return pool;
-        }
-
-        public void RemovePool(string name)
-        {
-            Pool pool;
-            if (!pools.TryGetValue(name, out pool)) return;
-            foreach (var e in pool.Entities.ToArray())
-                pool.RemoveEntity(e);
-            pools.Remove(name);
         }
 
         public IEnumerable<IEntity> GetAllEntities()

@@ -28,12 +28,6 @@ namespace DG.Tweening
             tweens.Add(t);
         }
 
-        internal static IEnumerable<Tween> Running()
-        {
-            tweens.RemoveAll(t => !t.active || t.parent != null);
-            return tweens.ToArray();
-        }
-
         static void Update()
         {
             double dt = Time.deltaTime;
@@ -99,38 +93,6 @@ namespace DG.Tweening
         public static TweenerCore<Vector3, Vector3, VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
             return Register(TweenPlugins.Vector3(getter, setter, endValue, duration, AxisConstraint.None, false));
-        }
-
-        /// <summary>Kills every running tween whose target or id is targetOrId; returns how many.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
-        {
-            if (targetOrId == null) return 0;
-            int count = 0;
-            foreach (var t in TweenManager.Running())
-            {
-                if (!t.active) continue;
-                if (Equals(t.target, targetOrId) || Equals(t.id, targetOrId))
-                {
-                    if (complete) t.CompleteInternal();
-                    t.KillInternal();
-                    count++;
-                }
-            }
-            return count;
-        }
-
-        /// <summary>Kills every running tween; returns how many.</summary>
-        public static int KillAll(bool complete = false)
-        {
-            int count = 0;
-            foreach (var t in TweenManager.Running())
-            {
-                if (!t.active) continue;
-                if (complete) t.CompleteInternal();
-                t.KillInternal();
-                count++;
-            }
-            return count;
         }
 
         internal static T Register<T>(T t) where T : Tween

@@ -70,36 +70,6 @@ namespace DG.Tweening
             InsertTween(lastInsertAt, t);
         }
 
-        internal void PrependTween(Tween t)
-        {
-            if (!CanNest(t)) return;
-            double shift = t.SequencedDuration;
-            foreach (var item in items) item.at += shift;
-            duration += shift;
-            InsertTween(0, t);
-        }
-
-        internal void AddInterval(double interval)
-        {
-            if (interval > 0) duration += interval;
-        }
-
-        internal void AddPrependInterval(double interval)
-        {
-            if (interval <= 0) return;
-            foreach (var item in items) item.at += interval;
-            lastInsertAt += interval;
-            duration += interval;
-        }
-
-        internal void AddCallback(double at, TweenCallback callback)
-        {
-            if (!active || callback == null) return;
-            if (at < 0) at = 0;
-            items.Add(new Item { at = at, callback = callback });
-            Recalculate(at);
-        }
-
         internal override void DoStartup()
         {
         }

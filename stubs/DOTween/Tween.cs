@@ -7,9 +7,6 @@ namespace DG.Tweening
     /// <summary>A callback with no arguments, run by a tween (OnStart, OnUpdate, OnComplete, ...).</summary>
     public delegate void TweenCallback();
 
-    /// <summary>A callback with one argument.</summary>
-    public delegate void TweenCallback<in T>(T value);
-
     /// <summary>How a tween repeats: from the start each time, back and forth, or adding its change every loop.</summary>
     public enum LoopType
     {
@@ -40,8 +37,6 @@ namespace DG.Tweening
     {
         internal const double Epsilon = 1e-6;
 
-        /// <summary>The id given with SetId (DOTween.Kill accepts it).</summary>
-        public object id;
         /// <summary>The target given with SetTarget or by a shortcut (DOTween.Kill accepts it; a destroyed Unity target kills the tween).</summary>
         public object target;
 
@@ -230,18 +225,6 @@ namespace DG.Tweening
             elapsedDelay = delay;
             if (!isComplete) MoveTo(TotalDuration);
             if (active && autoKill) KillInternal();
-        }
-
-        /// <summary>Goes back to the start (values at their start), delay included again.</summary>
-        internal void RewindInternal(bool includeDelay)
-        {
-            if (!active || parent != null) return;
-            if (startupDone && (fullPosition > 0 || isComplete)) MoveTo(0);
-            fullPosition = 0;
-            completedLoops = 0;
-            isComplete = false;
-            elapsedDelay = 0;
-            delayComplete = !includeDelay || delay <= 0;
         }
     }
 

@@ -1,6 +1,5 @@
 // Replacement for DOTween's TweenerCore, DOGetter/DOSetter and plugin options (DOTween): a tweener reading and writing one value through a getter and a setter.
 using System;
-using DG.Tweening.Plugins.Options;
 
 namespace DG.Tweening
 {
@@ -11,8 +10,7 @@ namespace DG.Tweening
         None = 0,
         X = 2,
         Y = 4,
-        Z = 8,
-        W = 16
+        Z = 8
     }
 }
 

@@ -14,17 +14,9 @@ namespace UniRx
         bool isDisposed;
 
         public CompositeDisposable() { disposables = new List<IDisposable>(); }
-        public CompositeDisposable(int capacity) { disposables = new List<IDisposable>(capacity); }
-        public CompositeDisposable(params IDisposable[] disposables) : this((IEnumerable<IDisposable>)disposables) { }
-        public CompositeDisposable(IEnumerable<IDisposable> disposables)
-        {
-            if (disposables == null) throw new ArgumentNullException("disposables");
-            this.disposables = new List<IDisposable>(disposables);
-        }
 
         public int Count { get { return disposables.Count; } }
         public bool IsReadOnly { get { return false; } }
-        public bool IsDisposed { get { return isDisposed; } }
 
         public void Add(IDisposable item)
         {
@@ -66,78 +58,6 @@ namespace UniRx
         public void CopyTo(IDisposable[] array, int arrayIndex) { disposables.CopyTo(array, arrayIndex); }
         public IEnumerator<IDisposable> GetEnumerator() { return new List<IDisposable>(disposables).GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
-
-    /// <summary>Holds one disposable; setting a new one disposes the old one.</summary>
-    public sealed class SerialDisposable : IDisposable
-    {
-        IDisposable current;
-        bool isDisposed;
-
-        public bool IsDisposed { get { return isDisposed; } }
-
-        public IDisposable Disposable
-        {
-            get { return current; }
-            set
-            {
-                if (isDisposed)
-                {
-                    if (value != null) value.Dispose();
-                    return;
-                }
-                var old = current;
-                current = value;
-                if (old != null) old.Dispose();
-            }
-        }
-
-        public void Dispose()
-        {
-            if (isDisposed) return;
-            isDisposed = true;
-            var old = current;
-            current = null;
-            if (old != null) old.Dispose();
-        }
-    }
-
-    /// <summary>Holds one disposable that can be set once; disposing before it is set disposes it when set.</summary>
-    public sealed class SingleAssignmentDisposable : IDisposable
-    {
-        IDisposable current;
-        bool isDisposed;
-
-        public bool IsDisposed { get { return isDisposed; } }
-
-        public IDisposable Disposable
-        {
-            get { return current; }
-            set
-            {
-                if (current != null) throw new InvalidOperationException("Disposable is already set");
-                if (isDisposed)
-                {
-                    if (value != null) value.Dispose();
-                    return;
-                }
-                current = value;
-            }
-        }
-
-        public void Dispose()
-        {
-            if (isDisposed) return;
-            isDisposed = true;
-            if (current != null) current.Dispose();
-        }
-    }
-
-    /// <summary>A disposable that only records that it was disposed.</summary>
-    public sealed class BooleanDisposable : IDisposable
-    {
-        public bool IsDisposed { get; private set; }
-        public void Dispose() { IsDisposed = true; }
     }
 
     public static class Disposable

@@ -108,61 +108,10 @@ namespace UniRx
         static Subject<bool> onApplicationFocus = new Subject<bool>();
         static Subject<Unit> onApplicationQuit = new Subject<Unit>();
 
-        public static bool IsInMainThread { get { return true; } }
-
-        /// <summary>Stand-in entry: the application was paused (true) or resumed (false).</summary>
-        public static void ApplicationPause(bool pause)
-        {
-            onApplicationPause.OnNext(pause);
-        }
-
-        /// <summary>Stand-in entry: the application gained (true) or lost (false) focus.</summary>
-        public static void ApplicationFocus(bool focus)
-        {
-            onApplicationFocus.OnNext(focus);
-        }
-
-        /// <summary>Stand-in entry: the application is quitting.</summary>
-        public static void ApplicationQuit()
-        {
-            onApplicationQuit.OnNext(Unit.Default);
-            onApplicationQuit.OnCompleted();
-        }
-
         public static IObservable<bool> OnApplicationPauseAsObservable()
         {
             FrameTicker.EnsureHooked();
             return onApplicationPause;
-        }
-
-        public static IObservable<bool> OnApplicationFocusAsObservable()
-        {
-            FrameTicker.EnsureHooked();
-            return onApplicationFocus;
-        }
-
-        public static IObservable<Unit> OnApplicationQuitAsObservable()
-        {
-            FrameTicker.EnsureHooked();
-            return onApplicationQuit;
-        }
-
-        /// <summary>Runs the action in the next Update phase of the frame loop.</summary>
-        public static void Post(Action<object> action, object state)
-        {
-            FrameTicker.EnsureHooked();
-            IDisposable registration = null;
-            registration = FrameTicker.Register(FramePhase.Update, () =>
-            {
-                registration.Dispose();
-                action(state);
-            });
-        }
-
-        /// <summary>Runs the action now: everything is on the main thread.</summary>
-        public static void Send(Action<object> action, object state)
-        {
-            action(state);
         }
 
         internal static void Reset()

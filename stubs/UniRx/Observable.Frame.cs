@@ -1,7 +1,6 @@
 // Replacement for UniRx's frame-based operators (UniRx): EveryUpdate..., NextFrame, TimerFrame, IntervalFrame, DelayFrame, ThrottleFrame, ThrottleFirstFrame, SampleFrame, BatchFrame, ObserveEveryValueChanged, TakeUntilDestroy/Disable, counted in the stand-in Host's frames.
 using System;
 using System.Collections.Generic;
-using UniRx.Triggers;
 using UnityEngine;
 using Rx = System.Reactive.Linq.Observable;
 
@@ -32,38 +31,10 @@ namespace UniRx
             return EveryPhase(FramePhase.Update);
         }
 
-        /// <summary>Time.frameCount in every frame's FixedUpdate, from the frame after subscribing.</summary>
-        public static IObservable<long> EveryFixedUpdate()
-        {
-            return EveryPhase(FramePhase.FixedUpdate);
-        }
-
-        /// <summary>Time.frameCount in every frame's LateUpdate, from the frame after subscribing.</summary>
-        public static IObservable<long> EveryLateUpdate()
-        {
-            return EveryPhase(FramePhase.LateUpdate);
-        }
-
-        /// <summary>Time.frameCount at every frame's end, from the frame after subscribing.</summary>
-        public static IObservable<long> EveryEndOfFrame()
-        {
-            return EveryPhase(FramePhase.EndOfFrame);
-        }
-
         /// <summary>True when the application pauses, false when it resumes (sent by the host through MainThreadDispatcher.ApplicationPause).</summary>
         public static IObservable<bool> EveryApplicationPause()
         {
             return Rx.Defer(() => MainThreadDispatcher.OnApplicationPauseAsObservable());
-        }
-
-        public static IObservable<bool> EveryApplicationFocus()
-        {
-            return Rx.Defer(() => MainThreadDispatcher.OnApplicationFocusAsObservable());
-        }
-
-        public static IObservable<Unit> OnceApplicationQuit()
-        {
-            return Rx.Take(Rx.Defer(() => MainThreadDispatcher.OnApplicationQuitAsObservable()), 1);
         }
 
         /// <summary>One Unit in the next frame, then completes.</summary>
@@ -90,31 +61,6 @@ namespace UniRx
                 });
                 return registration;
             });
-        }
-
-        /// <summary>0 after the due frame count, then 1, 2, ... every period frames.</summary>
-        public static IObservable<long> TimerFrame(int dueTimeFrameCount, int periodFrameCount, FrameCountType frameCountType = FrameCountType.Update)
-        {
-            if (dueTimeFrameCount < 0) throw new ArgumentOutOfRangeException("dueTimeFrameCount");
-            if (periodFrameCount < 1) throw new ArgumentOutOfRangeException("periodFrameCount");
-            var phase = FrameTicker.ToPhase(frameCountType);
-            return Rx.Create<long>(observer =>
-            {
-                int dueFrame = Time.frameCount + dueTimeFrameCount;
-                long count = 0;
-                return FrameTicker.Register(phase, () =>
-                {
-                    if (Time.frameCount < dueFrame) return;
-                    dueFrame = Time.frameCount + periodFrameCount;
-                    observer.OnNext(count++);
-                });
-            });
-        }
-
-        /// <summary>0, 1, 2, ... every given number of frames.</summary>
-        public static IObservable<long> IntervalFrame(int intervalFrameCount, FrameCountType frameCountType = FrameCountType.Update)
-        {
-            return TimerFrame(intervalFrameCount, intervalFrameCount, frameCountType);
         }
 
         /// <summary>Each notification the given number of frames after it came (errors at once).</summary>
@@ -162,12 +108,6 @@ namespace UniRx
                     queue.Clear();
                 });
             });
-        }
-
-        /// <summary>Subscribes to the source the given number of frames after the subscription.</summary>
-        public static IObservable<T> DelayFrameSubscription<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update)
-        {
-            return Rx.SelectMany(TimerFrame(frameCount, frameCountType), _ => source);
         }
 
         /// <summary>Gives a value once no other value followed it for the given number of frames (the last value on completion).</summary>
@@ -246,44 +186,6 @@ namespace UniRx
                     observer.OnNext(value);
                 }, observer.OnError, observer.OnCompleted));
             });
-        }
-
-        /// <summary>Every given number of frames, the latest value if a new one came.</summary>
-        public static IObservable<T> SampleFrame<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update)
-        {
-            if (frameCount < 1) throw new ArgumentOutOfRangeException("frameCount");
-            var phase = FrameTicker.ToPhase(frameCountType);
-            return Rx.Create<T>(observer =>
-            {
-                T latest = default(T);
-                bool hasValue = false;
-                int dueFrame = Time.frameCount + frameCount;
-                var registration = FrameTicker.Register(phase, () =>
-                {
-                    if (Time.frameCount < dueFrame) return;
-                    dueFrame = Time.frameCount + frameCount;
-                    if (!hasValue) return;
-                    hasValue = false;
-                    var value = latest;
-                    latest = default(T);
-                    observer.OnNext(value);
-                });
-                var subscription = source.Subscribe(new AnonymousObserver<T>(
-                    value => { latest = value; hasValue = true; },
-                    error => { registration.Dispose(); observer.OnError(error); },
-                    () => { registration.Dispose(); observer.OnCompleted(); }));
-                return Disposable.Create(() =>
-                {
-                    registration.Dispose();
-                    subscription.Dispose();
-                });
-            });
-        }
-
-        /// <summary>The values that came within a frame's end, as one list.</summary>
-        public static IObservable<IList<T>> BatchFrame<T>(this IObservable<T> source)
-        {
-            return BatchFrame(source, 0, FrameCountType.EndOfFrame);
         }
 
         /// <summary>
@@ -402,51 +304,6 @@ namespace UniRx
             if (source == null) return true;
             var unityObject = source as UnityEngine.Object;
             return !ReferenceEquals(unityObject, null) && unityObject == null;
-        }
-
-        // Lifetimes of GameObjects
-
-        /// <summary>Completes when the component's GameObject is destroyed.</summary>
-        public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component target)
-        {
-            return Rx.TakeUntil(source, target.OnDestroyAsObservable());
-        }
-
-        public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, GameObject target)
-        {
-            return Rx.TakeUntil(source, target.OnDestroyAsObservable());
-        }
-
-        /// <summary>Completes when the component's GameObject is disabled.</summary>
-        public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, Component target)
-        {
-            return Rx.TakeUntil(source, target.OnDisableAsObservable());
-        }
-
-        public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, GameObject target)
-        {
-            return Rx.TakeUntil(source, target.OnDisableAsObservable());
-        }
-
-        /// <summary>Subscribes to the source again each time it completes, until the component's GameObject is destroyed.</summary>
-        public static IObservable<T> RepeatUntilDestroy<T>(this IObservable<T> source, Component target)
-        {
-            return RepeatUntilDestroy(source, target == null ? null : target.gameObject);
-        }
-
-        public static IObservable<T> RepeatUntilDestroy<T>(this IObservable<T> source, GameObject target)
-        {
-            return Rx.TakeUntil(Rx.Repeat(source), target.OnDestroyAsObservable());
-        }
-
-        public static IObservable<T> RepeatUntilDisable<T>(this IObservable<T> source, Component target)
-        {
-            return RepeatUntilDisable(source, target == null ? null : target.gameObject);
-        }
-
-        public static IObservable<T> RepeatUntilDisable<T>(this IObservable<T> source, GameObject target)
-        {
-            return Rx.TakeUntil(Rx.Repeat(source), target.OnDisableAsObservable());
         }
     }
 }

@@ -58,20 +58,5 @@ namespace UniRx
         {
             return System.ObservableExtensions.Subscribe(source, onNext);
         }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, OverloadTag unused = null)
-        {
-            return System.ObservableExtensions.Subscribe(source, onNext, onError);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted, OverloadTag unused = null)
-        {
-            return System.ObservableExtensions.Subscribe(source, onNext, onCompleted);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted, OverloadTag unused = null)
-        {
-            return System.ObservableExtensions.Subscribe(source, onNext, onError, onCompleted);
-        }
     }
 }

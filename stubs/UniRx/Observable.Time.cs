@@ -22,30 +22,10 @@ namespace UniRx
             return Rx.Timer(dueTime, period, TimeScheduler);
         }
 
-        public static IObservable<long> Timer(DateTimeOffset dueTime)
-        {
-            return Rx.Timer(dueTime, TimeScheduler);
-        }
-
-        public static IObservable<long> Timer(TimeSpan dueTime, IScheduler scheduler)
-        {
-            return Rx.Timer(dueTime, scheduler);
-        }
-
-        public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period, IScheduler scheduler)
-        {
-            return Rx.Timer(dueTime, period, scheduler);
-        }
-
         /// <summary>Gives 0, 1, 2, ... every period, the first one period after subscribing.</summary>
         public static IObservable<long> Interval(TimeSpan period)
         {
             return Rx.Interval(period, TimeScheduler);
-        }
-
-        public static IObservable<long> Interval(TimeSpan period, IScheduler scheduler)
-        {
-            return Rx.Interval(period, scheduler);
         }
 
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime)
@@ -53,26 +33,10 @@ namespace UniRx
             return Rx.Delay(source, dueTime, TimeScheduler);
         }
 
-        public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime, IScheduler scheduler)
-        {
-            return Rx.Delay(source, dueTime, scheduler);
-        }
-
-        /// <summary>Subscribes to the source after the due time.</summary>
-        public static IObservable<T> DelaySubscription<T>(this IObservable<T> source, TimeSpan dueTime)
-        {
-            return Rx.DelaySubscription(source, dueTime, TimeScheduler);
-        }
-
         /// <summary>Gives a value once no other value followed it for the due time (the last value on completion).</summary>
         public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime)
         {
             return Rx.Throttle(source, dueTime, TimeScheduler);
-        }
-
-        public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime, IScheduler scheduler)
-        {
-            return Rx.Throttle(source, dueTime, scheduler);
         }
 
         /// <summary>Gives a value, then drops the values that follow within the due time.</summary>
@@ -102,58 +66,6 @@ namespace UniRx
         public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, TimeSpan timeSpan)
         {
             return Rx.Buffer(source, timeSpan, TimeScheduler);
-        }
-
-        public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, TimeSpan timeSpan, int count)
-        {
-            return Rx.Buffer(source, timeSpan, count, TimeScheduler);
-        }
-
-        public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, TimeSpan timeSpan, TimeSpan timeShift)
-        {
-            return Rx.Buffer(source, timeSpan, timeShift, TimeScheduler);
-        }
-
-        public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, TimeSpan timeSpan, IScheduler scheduler)
-        {
-            return Rx.Buffer(source, timeSpan, scheduler);
-        }
-
-        /// <summary>Every interval, the latest value if a new one came.</summary>
-        public static IObservable<T> Sample<T>(this IObservable<T> source, TimeSpan interval)
-        {
-            return Rx.Sample(source, interval, TimeScheduler);
-        }
-
-        public static IObservable<T> Sample<T, TSample>(this IObservable<T> source, IObservable<TSample> sampler)
-        {
-            return Rx.Sample(source, sampler);
-        }
-
-        /// <summary>Fails with a TimeoutException when no value comes within the due time.</summary>
-        public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime)
-        {
-            return Rx.Timeout(source, dueTime, TimeScheduler);
-        }
-
-        public static IObservable<T> Skip<T>(this IObservable<T> source, TimeSpan duration)
-        {
-            return Rx.Skip(source, duration, TimeScheduler);
-        }
-
-        public static IObservable<T> Take<T>(this IObservable<T> source, TimeSpan duration)
-        {
-            return Rx.Take(source, duration, TimeScheduler);
-        }
-
-        public static IObservable<System.Reactive.TimeInterval<T>> TimeInterval<T>(this IObservable<T> source)
-        {
-            return Rx.TimeInterval(source, TimeScheduler);
-        }
-
-        public static IObservable<System.Reactive.Timestamped<T>> Timestamp<T>(this IObservable<T> source)
-        {
-            return Rx.Timestamp(source, TimeScheduler);
         }
     }
 }

@@ -45,13 +45,6 @@ namespace UniRx
         public int NewIndex { get; private set; }
         public T Value { get; private set; }
 
-        public CollectionMoveEvent(int oldIndex, int newIndex, T value) : this()
-        {
-            OldIndex = oldIndex;
-            NewIndex = newIndex;
-            Value = value;
-        }
-
         public bool Equals(CollectionMoveEvent<T> other) { return OldIndex == other.OldIndex && NewIndex == other.NewIndex && EqualityComparer<T>.Default.Equals(Value, other.Value); }
         public override bool Equals(object obj) { return obj is CollectionMoveEvent<T> && Equals((CollectionMoveEvent<T>)obj); }
         public override int GetHashCode() { return OldIndex.GetHashCode() ^ NewIndex.GetHashCode() << 2 ^ EqualityComparer<T>.Default.GetHashCode(Value) >> 2; }
@@ -82,21 +75,10 @@ namespace UniRx
 
     public interface IReadOnlyReactiveCollection<T> : IEnumerable<T>
     {
-        int Count { get; }
-        T this[int index] { get; }
-        IObservable<CollectionAddEvent<T>> ObserveAdd();
-        IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false);
-        IObservable<CollectionMoveEvent<T>> ObserveMove();
-        IObservable<CollectionRemoveEvent<T>> ObserveRemove();
-        IObservable<CollectionReplaceEvent<T>> ObserveReplace();
-        IObservable<Unit> ObserveReset();
     }
 
     public interface IReactiveCollection<T> : IList<T>, IReadOnlyReactiveCollection<T>
     {
-        new int Count { get; }
-        new T this[int index] { get; set; }
-        void Move(int oldIndex, int newIndex);
     }
 
     /// <summary>A list that reports each change as it happens; no event is sent while nobody observes.</summary>
@@ -119,8 +101,6 @@ namespace UniRx
             foreach (var item in collection) Items.Add(item);
         }
 
-        public ReactiveCollection(List<T> list) : base(list != null ? new List<T>(list) : null) { }
-
         protected override void ClearItems()
         {
             var beforeCount = Count;
@@ -134,16 +114,6 @@ namespace UniRx
             base.InsertItem(index, item);
             if (collectionAdd != null) collectionAdd.OnNext(new CollectionAddEvent<T>(index, item));
             if (countChanged != null) countChanged.OnNext(Count);
-        }
-
-        public void Move(int oldIndex, int newIndex) { MoveItem(oldIndex, newIndex); }
-
-        protected virtual void MoveItem(int oldIndex, int newIndex)
-        {
-            T item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            if (collectionMove != null) collectionMove.OnNext(new CollectionMoveEvent<T>(oldIndex, newIndex, item));
         }
 
         protected override void RemoveItem(int index)
@@ -170,34 +140,16 @@ namespace UniRx
             return subject;
         }
 
-        public IObservable<Unit> ObserveReset()
-        {
-            if (isDisposed) return Observable.Empty<Unit>();
-            return collectionReset ?? (collectionReset = new Subject<Unit>());
-        }
-
         public IObservable<CollectionAddEvent<T>> ObserveAdd()
         {
             if (isDisposed) return Observable.Empty<CollectionAddEvent<T>>();
             return collectionAdd ?? (collectionAdd = new Subject<CollectionAddEvent<T>>());
         }
 
-        public IObservable<CollectionMoveEvent<T>> ObserveMove()
-        {
-            if (isDisposed) return Observable.Empty<CollectionMoveEvent<T>>();
-            return collectionMove ?? (collectionMove = new Subject<CollectionMoveEvent<T>>());
-        }
-
         public IObservable<CollectionRemoveEvent<T>> ObserveRemove()
         {
             if (isDisposed) return Observable.Empty<CollectionRemoveEvent<T>>();
             return collectionRemove ?? (collectionRemove = new Subject<CollectionRemoveEvent<T>>());
-        }
-
-        public IObservable<CollectionReplaceEvent<T>> ObserveReplace()
-        {
-            if (isDisposed) return Observable.Empty<CollectionReplaceEvent<T>>();
-            return collectionReplace ?? (collectionReplace = new Subject<CollectionReplaceEvent<T>>());
         }
 
         /// <summary>Completes every stream of the collection.</summary>

@@ -16,21 +16,6 @@ namespace UniRx
 
         /// <summary>Unscaled time (Time.unscaledTime).</summary>
         public static FrameScheduler MainThreadIgnoreTimeScale { get { return mainThreadIgnoreTimeScale; } }
-
-        /// <summary>Runs work at once on the calling thread.</summary>
-        public static IScheduler Immediate { get { return ImmediateScheduler.Instance; } }
-
-        /// <summary>Runs work on the calling thread, queued after the work in progress.</summary>
-        public static IScheduler CurrentThread { get { return CurrentThreadScheduler.Instance; } }
-
-        public static class DefaultSchedulers
-        {
-            public static IScheduler ConstantTimeOperations { get { return Immediate; } }
-            public static IScheduler TailRecursion { get { return Immediate; } }
-            public static IScheduler Iteration { get { return CurrentThread; } }
-            public static IScheduler TimeBasedOperations { get { return MainThread; } }
-            public static IScheduler AsyncConversions { get { return MainThread; } }
-        }
     }
 
     /// <summary>
@@ -72,12 +57,6 @@ namespace UniRx
             return Enqueue((dueTime - Epoch).TotalSeconds, state, action);
         }
 
-        /// <summary>Runs an action after the given time.</summary>
-        public IDisposable Schedule(TimeSpan dueTime, Action action)
-        {
-            return Schedule(action, dueTime, (s, a) => { a(); return Disposable.Empty; });
-        }
-
         public IStopwatch StartStopwatch()
         {
             return new FrameStopwatch(this);
@@ -88,9 +67,6 @@ namespace UniRx
             if (serviceType == typeof(IStopwatchProvider)) return this;
             return null;
         }
-
-        /// <summary>How many scheduled actions wait to run.</summary>
-        public int PendingCount { get { return queue.Count; } }
 
         IDisposable Enqueue<TState>(double due, TState state, Func<IScheduler, TState, IDisposable> action)
         {

@@ -17,8 +17,6 @@ namespace UniRx
     {
         readonly List<IObserver<T>> observers = new List<IObserver<T>>();
 
-        public int Count { get { return observers.Count; } }
-
         public IDisposable Add(IObserver<T> observer)
         {
             var entry = new Entry(this, observer);
@@ -81,8 +79,6 @@ namespace UniRx
         Exception lastError;
         bool isDisposed;
 
-        public bool HasObservers { get { return observers.Count > 0; } }
-
         public void OnNext(T value)
         {
             if (isStopped) return;
@@ -123,138 +119,6 @@ namespace UniRx
             isDisposed = true;
             isStopped = true;
             observers.Clear();
-        }
-    }
-
-    /// <summary>A subject that holds a current value and gives it to each new observer first.</summary>
-    public sealed class BehaviorSubject<T> : ISubject<T>, IDisposable
-    {
-        readonly ObserverList<T> observers = new ObserverList<T>();
-        T value;
-        bool isStopped;
-        Exception lastError;
-        bool isDisposed;
-
-        public BehaviorSubject(T defaultValue) { value = defaultValue; }
-
-        public T Value
-        {
-            get
-            {
-                if (lastError != null) throw lastError;
-                return value;
-            }
-        }
-
-        public bool HasObservers { get { return observers.Count > 0; } }
-
-        public void OnNext(T value)
-        {
-            if (isStopped) return;
-            this.value = value;
-            observers.OnNext(value);
-        }
-
-        public void OnError(Exception error)
-        {
-            if (error == null) throw new ArgumentNullException("error");
-            if (isStopped) return;
-            isStopped = true;
-            lastError = error;
-            observers.OnError(error);
-        }
-
-        public void OnCompleted()
-        {
-            if (isStopped) return;
-            isStopped = true;
-            observers.OnCompleted();
-        }
-
-        public IDisposable Subscribe(IObserver<T> observer)
-        {
-            if (observer == null) throw new ArgumentNullException("observer");
-            if (isDisposed) throw new ObjectDisposedException("BehaviorSubject");
-            if (isStopped)
-            {
-                if (lastError != null) observer.OnError(lastError);
-                else observer.OnCompleted();
-                return Disposable.Empty;
-            }
-            var subscription = observers.Add(observer);
-            observer.OnNext(value);
-            return subscription;
-        }
-
-        public void Dispose()
-        {
-            isDisposed = true;
-            isStopped = true;
-            observers.Clear();
-        }
-    }
-
-    /// <summary>A subject that replays the values it saw (all, or the last bufferSize) to each new observer.</summary>
-    public sealed class ReplaySubject<T> : ISubject<T>, IDisposable
-    {
-        readonly ObserverList<T> observers = new ObserverList<T>();
-        readonly Queue<T> buffer = new Queue<T>();
-        readonly int bufferSize;
-        bool isStopped;
-        Exception lastError;
-        bool isDisposed;
-
-        public ReplaySubject() : this(int.MaxValue) { }
-        public ReplaySubject(int bufferSize)
-        {
-            if (bufferSize < 0) throw new ArgumentOutOfRangeException("bufferSize");
-            this.bufferSize = bufferSize;
-        }
-
-        public void OnNext(T value)
-        {
-            if (isStopped) return;
-            buffer.Enqueue(value);
-            while (buffer.Count > bufferSize) buffer.Dequeue();
-            observers.OnNext(value);
-        }
-
-        public void OnError(Exception error)
-        {
-            if (error == null) throw new ArgumentNullException("error");
-            if (isStopped) return;
-            isStopped = true;
-            lastError = error;
-            observers.OnError(error);
-        }
-
-        public void OnCompleted()
-        {
-            if (isStopped) return;
-            isStopped = true;
-            observers.OnCompleted();
-        }
-
-        public IDisposable Subscribe(IObserver<T> observer)
-        {
-            if (observer == null) throw new ArgumentNullException("observer");
-            if (isDisposed) throw new ObjectDisposedException("ReplaySubject");
-            foreach (var v in buffer.ToArray()) observer.OnNext(v);
-            if (isStopped)
-            {
-                if (lastError != null) observer.OnError(lastError);
-                else observer.OnCompleted();
-                return Disposable.Empty;
-            }
-            return observers.Add(observer);
-        }
-
-        public void Dispose()
-        {
-            isDisposed = true;
-            isStopped = true;
-            observers.Clear();
-            buffer.Clear();
         }
     }
 }

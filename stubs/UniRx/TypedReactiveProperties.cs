@@ -12,20 +12,6 @@ namespace UniRx
     }
 
     [Serializable]
-    public class LongReactiveProperty : ReactiveProperty<long>
-    {
-        public LongReactiveProperty() { }
-        public LongReactiveProperty(long initialValue) : base(initialValue) { }
-    }
-
-    [Serializable]
-    public class ByteReactiveProperty : ReactiveProperty<byte>
-    {
-        public ByteReactiveProperty() { }
-        public ByteReactiveProperty(byte initialValue) : base(initialValue) { }
-    }
-
-    [Serializable]
     public class FloatReactiveProperty : ReactiveProperty<float>
     {
         public FloatReactiveProperty() { }
@@ -33,17 +19,9 @@ namespace UniRx
     }
 
     [Serializable]
-    public class DoubleReactiveProperty : ReactiveProperty<double>
-    {
-        public DoubleReactiveProperty() { }
-        public DoubleReactiveProperty(double initialValue) : base(initialValue) { }
-    }
-
-    [Serializable]
     public class StringReactiveProperty : ReactiveProperty<string>
     {
         public StringReactiveProperty() { }
-        public StringReactiveProperty(string initialValue) : base(initialValue) { }
     }
 
     [Serializable]
@@ -57,7 +35,6 @@ namespace UniRx
     public class Vector2ReactiveProperty : ReactiveProperty<Vector2>
     {
         public Vector2ReactiveProperty() { }
-        public Vector2ReactiveProperty(Vector2 initialValue) : base(initialValue) { }
     }
 
     [Serializable]
@@ -68,23 +45,9 @@ namespace UniRx
     }
 
     [Serializable]
-    public class Vector4ReactiveProperty : ReactiveProperty<Vector4>
-    {
-        public Vector4ReactiveProperty() { }
-        public Vector4ReactiveProperty(Vector4 initialValue) : base(initialValue) { }
-    }
-
-    [Serializable]
     public class ColorReactiveProperty : ReactiveProperty<Color>
     {
         public ColorReactiveProperty() { }
         public ColorReactiveProperty(Color initialValue) : base(initialValue) { }
-    }
-
-    [Serializable]
-    public class QuaternionReactiveProperty : ReactiveProperty<Quaternion>
-    {
-        public QuaternionReactiveProperty() { }
-        public QuaternionReactiveProperty(Quaternion initialValue) : base(initialValue) { }
     }
 }

@@ -14,8 +14,6 @@ namespace UniRx
         public override bool Equals(object obj) { return obj is Unit; }
         public override int GetHashCode() { return 0; }
         public override string ToString() { return "()"; }
-        public static bool operator ==(Unit first, Unit second) { return true; }
-        public static bool operator !=(Unit first, Unit second) { return false; }
     }
 
     /// <summary>Two consecutive values of a stream.</summary>
@@ -46,8 +44,6 @@ namespace UniRx
             return comparer.GetHashCode(previous) * 31 + comparer.GetHashCode(current);
         }
         public override string ToString() { return "(" + previous + ", " + current + ")"; }
-        public static bool operator ==(Pair<T> a, Pair<T> b) { return a.Equals(b); }
-        public static bool operator !=(Pair<T> a, Pair<T> b) { return !a.Equals(b); }
     }
 
     /// <summary>Which part of the frame a frame-counting operator ticks in.</summary>

@@ -36,30 +36,6 @@ namespace Zenject
             return new BindBuilder(this, NewBinding(contractTypes));
         }
 
-        /// <summary>Binds the instance to its static type T (and to nothing else).</summary>
-        public BindBuilder<T> BindInstance<T>(T instance)
-        {
-            var builder = Bind<T>();
-            builder.FromInstance(instance);
-            return builder;
-        }
-
-        /// <summary>Binds T and every interface it implements to one T.</summary>
-        public BindBuilder BindInterfacesAndSelfTo<T>()
-        {
-            var types = new List<Type> { typeof(T) };
-            types.AddRange(typeof(T).GetInterfaces().Where(i => i != typeof(IDisposable)));
-            return Bind(types.ToArray()).To(typeof(T));
-        }
-
-        /// <summary>Binds every interface T implements to one T.</summary>
-        public BindBuilder BindInterfacesTo<T>()
-        {
-            return Bind(typeof(T).GetInterfaces().Where(i => i != typeof(IDisposable)).ToArray()).To(typeof(T));
-        }
-
-        /// <summary>Removes the binding of the contract type; true if there was one.</summary>
-        public bool Unbind<TContract>() { return Unbind(typeof(TContract)); }
         public bool Unbind(Type contractType) { return bindings.Remove(contractType); }
 
         public bool HasBinding<TContract>() { return HasBinding(typeof(TContract)); }
@@ -86,22 +62,6 @@ namespace Zenject
             return Provide(binding, contractType);
         }
 
-        /// <summary>The bound object, or null (default) when nothing is bound.</summary>
-        public TContract TryResolve<TContract>() where TContract : class { return (TContract)TryResolve(typeof(TContract)); }
-        public object TryResolve(Type contractType)
-        {
-            Binding binding;
-            return bindings.TryGetValue(contractType, out binding) ? Provide(binding, contractType) : null;
-        }
-
-        /// <summary>Every object bound to the contract (zero or one here).</summary>
-        public List<TContract> ResolveAll<TContract>()
-        {
-            var list = new List<TContract>();
-            if (HasBinding<TContract>()) list.Add(Resolve<TContract>());
-            return list;
-        }
-
         object Provide(Binding binding, Type contractType)
         {
             if (binding.HasInstance) return binding.Instance;
@@ -119,10 +79,6 @@ namespace Zenject
             return made;
         }
 
-        // ---- Building ----
-
-        public T Instantiate<T>() { return (T)Instantiate(typeof(T), null); }
-        public T Instantiate<T>(IEnumerable<object> extraArgs) { return (T)Instantiate(typeof(T), extraArgs); }
         public object Instantiate(Type concreteType) { return Instantiate(concreteType, null); }
 
         /// <summary>Builds a plain class: its constructor gets resolved arguments (or matching extra ones), then Inject.</summary>
@@ -251,19 +207,6 @@ namespace Zenject
                 Inject(behaviour);
         }
 
-        /// <summary>Injects the GameObject's hierarchy and returns its first component of type T.</summary>
-        public T InjectGameObjectForComponent<T>(GameObject gameObject) where T : Component
-        {
-            InjectGameObject(gameObject);
-            return gameObject.GetComponent<T>();
-        }
-
-        /// <summary>
-        /// Copies the prefab and injects the copy's MonoBehaviours before any of them gets Awake or OnEnable:
-        /// the copy is made under an inactive staging object, injected, then moved to its parent (which activates it).
-        /// </summary>
-        public GameObject InstantiatePrefab(GameObject prefab) { return InstantiatePrefab(prefab, null, false); }
-        public GameObject InstantiatePrefab(GameObject prefab, Transform parent) { return InstantiatePrefab(prefab, parent, false); }
         public GameObject InstantiatePrefab(GameObject prefab, Transform parent, bool instantiateInWorldSpace)
         {
             if (prefab == null) throw new ArgumentNullException("prefab");
@@ -281,11 +224,6 @@ namespace Zenject
             {
                 UnityEngine.Object.DestroyImmediate(staging);
             }
-        }
-
-        public T InstantiatePrefabForComponent<T>(GameObject prefab, Transform parent = null)
-        {
-            return InstantiatePrefab(prefab, parent).GetComponent<T>();
         }
 
         // ---- Bookkeeping ----
@@ -385,21 +323,8 @@ namespace Zenject
             return this;
         }
 
-        /// <summary>Builds a new object (or returns the instance) each time.</summary>
-        public BindBuilder FromNew() { return this; }
-
         /// <summary>One object per concrete type in the container, built on first use.</summary>
         public BindBuilder AsSingle() { Binding.Scope = DiContainer.BindScope.Single; return this; }
-        /// <summary>One object for this binding, built on first use.</summary>
-        public BindBuilder AsCached() { Binding.Scope = DiContainer.BindScope.Cached; return this; }
-        /// <summary>A new object each time it is resolved.</summary>
-        public BindBuilder AsTransient() { Binding.Scope = DiContainer.BindScope.Transient; return this; }
-        /// <summary>Builds the object now instead of on first use.</summary>
-        public BindBuilder NonLazy()
-        {
-            Container.Resolve(Binding.Contracts[0]);
-            return this;
-        }
     }
 
     /// <summary>The fluent binding returned by Bind&lt;TContract&gt;().</summary>
@@ -407,12 +332,8 @@ namespace Zenject
     {
         internal BindBuilder(DiContainer container, DiContainer.Binding binding) : base(container, binding) { }
 
-        public new BindBuilder<TContract> To<TConcrete>() where TConcrete : TContract { To(typeof(TConcrete)); return this; }
         public BindBuilder<TContract> FromInstance(TContract instance) { base.FromInstance(instance); return this; }
-        public new BindBuilder<TContract> FromNew() { return this; }
+
         public new BindBuilder<TContract> AsSingle() { base.AsSingle(); return this; }
-        public new BindBuilder<TContract> AsCached() { base.AsCached(); return this; }
-        public new BindBuilder<TContract> AsTransient() { base.AsTransient(); return this; }
-        public new BindBuilder<TContract> NonLazy() { base.NonLazy(); return this; }
     }
 }

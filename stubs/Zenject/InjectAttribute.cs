@@ -9,16 +9,6 @@ namespace Zenject
     {
         /// <summary>When true, a missing binding leaves the member as it is instead of throwing.</summary>
         public bool Optional { get; set; }
-
-        /// <summary>Binding identifier (kept for compatibility; bindings here are by type only).</summary>
-        public object Id { get; set; }
-    }
-
-    /// <summary>Like [Inject], but a missing binding is not an error.</summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method | AttributeTargets.Parameter, AllowMultiple = false, Inherited = true)]
-    public class InjectOptionalAttribute : InjectAttribute
-    {
-        public InjectOptionalAttribute() { Optional = true; }
     }
 
     /// <summary>Raised when a binding is missing or an object cannot be built.</summary>

@@ -13,8 +13,6 @@ namespace Zenject
 
         public DiContainer Container { get { return container; } }
 
-        public static bool HasInstance { get { return instance != null; } }
-
         public static ProjectContext Instance
         {
             get

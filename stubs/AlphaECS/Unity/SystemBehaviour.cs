@@ -32,8 +32,6 @@ namespace AlphaECS.Unity
             protected set { disposer = value; }
         }
 
-        public bool IsInitialized { get { return initialized; } }
-
         /// <summary>Called by injection: Initialize, once.</summary>
         [Inject]
         public void Setup(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)

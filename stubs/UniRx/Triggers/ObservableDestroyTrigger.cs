@@ -9,9 +9,6 @@ namespace UniRx.Triggers
         Subject<Unit> onDestroy;
         CompositeDisposable disposablesOnDestroy;
 
-        /// <summary>Whether the GameObject was destroyed already.</summary>
-        public bool IsCalledOnDestroy { get { return IsDestroyed; } }
-
         /// <summary>One Unit when the GameObject is destroyed (at once if it already was), then completes.</summary>
         public IObservable<Unit> OnDestroyAsObservable()
         {

@@ -1,5 +1,4 @@
 // Replacement for UniRx.Triggers' ObservableTriggerBase (UniRx): the base of the trigger components, which complete their streams when destroyed.
-using System;
 using UnityEngine;
 
 namespace UniRx.Triggers

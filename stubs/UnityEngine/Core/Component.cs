@@ -18,28 +18,14 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return gameObject_.CompareTag(tag); }
         public T GetComponent<T>() { return gameObject_.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject_.GetComponent(type); }
-        public Component GetComponent(string type) { return gameObject_.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return gameObject_.TryGetComponent(out component); }
+
         public T[] GetComponents<T>() { return gameObject_.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return gameObject_.GetComponents(type); }
-        public void GetComponents<T>(List<T> results) { gameObject_.GetComponents(results); }
+
         public T GetComponentInChildren<T>() { return gameObject_.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return gameObject_.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type t) { return gameObject_.GetComponentInChildren(t); }
-        public Component GetComponentInChildren(Type t, bool includeInactive) { return gameObject_.GetComponentInChildren(t, includeInactive); }
+
         public T[] GetComponentsInChildren<T>() { return gameObject_.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject_.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { gameObject_.GetComponentsInChildren(includeInactive, result); }
-        public Component[] GetComponentsInChildren(Type t) { return gameObject_.GetComponentsInChildren(t); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return gameObject_.GetComponentsInChildren(t, includeInactive); }
-        public T GetComponentInParent<T>() { return gameObject_.GetComponentInParent<T>(); }
-        public T GetComponentInParent<T>(bool includeInactive) { return gameObject_.GetComponentInParent<T>(includeInactive); }
-        public Component GetComponentInParent(Type t) { return gameObject_.GetComponentInParent(t); }
-        public T[] GetComponentsInParent<T>() { return gameObject_.GetComponentsInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObject_.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName) { gameObject_.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { gameObject_.SendMessage(methodName, value); }
 
         /// <summary>The GameObject became active in the hierarchy, or this component was added to an active one.</summary>
         internal virtual void Activate() { }
@@ -111,8 +97,6 @@ namespace UnityEngine
         internal bool started;
         internal bool startQueued;
 
-        public bool useGUILayout { get; set; }
-
         internal static MethodInfo FindMessage(Type type, string name)
         {
             var key = (type, name);
@@ -139,9 +123,6 @@ namespace UnityEngine
             catch (TargetInvocationException tie) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(tie.InnerException).Throw(); throw; }
             if (result is IEnumerator e) StartCoroutine(e);
         }
-
-        /// <summary>Whether this behaviour has the given Unity message.</summary>
-        internal bool HasMessage(string name) { return FindMessage(GetType(), name) != null; }
 
         internal override void CallAwake() { base.CallAwake(); InvokeMessage("Awake"); }
         internal override void CallEnable()
@@ -178,11 +159,7 @@ namespace UnityEngine
             var m = FindMessage(GetType(), methodName);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; coroutines.Remove(routine); } }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in coroutines.Where(c => c.Routine == routine).ToArray()) StopCoroutine(c);
-        }
+
         public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.done = true; coroutines.Clear(); }
 
         internal void RunCoroutines(CoroutinePhase phase)
@@ -195,61 +172,17 @@ namespace UnityEngine
         }
 
         readonly List<KeyValuePair<float, string>> invokes = new List<KeyValuePair<float, string>>();
-        IDisposable invokeHook;
-        public void Invoke(string methodName, float time)
-        {
-            invokes.Add(new KeyValuePair<float, string>(Time.time + time, methodName));
-            if (invokeHook == null)
-                StartCoroutine(RunInvokes());
-        }
-        IEnumerator RunInvokes()
-        {
-            invokeHook = new Disposed();
-            while (invokes.Count > 0)
-            {
-                foreach (var due in invokes.Where(i => i.Key <= Time.time + 1e-5f).ToArray())
-                {
-                    invokes.Remove(due);
-                    InvokeMessage(due.Value);
-                }
-                yield return null;
-            }
-            invokeHook = null;
-        }
-        class Disposed : IDisposable { public void Dispose() { } }
-        public void CancelInvoke() { invokes.Clear(); }
-        public bool IsInvoking(string methodName) { return invokes.Any(i => i.Value == methodName); }
 
-        public static void print(object message) { Debug.Log(message); }
+        public void CancelInvoke() { invokes.Clear(); }
     }
 
     public class YieldInstruction { }
 
     public class WaitForEndOfFrame : YieldInstruction { }
-    public class WaitForFixedUpdate : YieldInstruction { }
+
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float Seconds;
-        public WaitForSeconds(float seconds) { Seconds = seconds; }
-    }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     /// <summary>A running coroutine: a stack of enumerators stepped once a frame in the phase its last yield asked for.</summary>

@@ -40,7 +40,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool isStatic { get; set; }
+
         public Scene scene { get { return transform.root.gameObject.scene_; } internal set { scene_ = value; } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
@@ -104,21 +104,16 @@ namespace UnityEngine
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type)
         {
             return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
         }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
@@ -128,11 +123,7 @@ namespace UnityEngine
         {
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var found = new List<Component>();
@@ -149,16 +140,12 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
+
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             return GetComponentsInParent(type, includeInactive).FirstOrDefault();
         }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-        }
+
         public Component[] GetComponentsInParent(Type type, bool includeInactive)
         {
             var found = new List<Component>();
@@ -166,47 +153,6 @@ namespace UnityEngine
                 if (includeInactive || t.gameObject.activeInHierarchy)
                     found.AddRange(t.gameObject.GetComponents(type));
             return found.ToArray();
-        }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var b in components.OfType<MonoBehaviour>().ToArray())
-                b.InvokeMessage(methodName, value);
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                var parts = name.TrimStart('/').Split('/');
-                foreach (var root in Host.AllGameObjects.Where(g => g.transform.parent == null && g.activeInHierarchy && g.name == parts[0]).ToArray())
-                {
-                    var t = root.transform.Find(string.Join("/", parts.Skip(1)));
-                    if (parts.Length == 1) return root;
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
-            return Host.AllGameObjects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
-        }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return Host.AllGameObjects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag);
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Host.AllGameObjects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
-        }
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-            else go.AddComponent<BoxCollider>();
-            return go;
         }
 
         internal override void DestroyNow()

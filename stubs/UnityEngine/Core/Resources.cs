@@ -94,16 +94,14 @@ namespace UnityEngine
         public TextAsset() : this(string.Empty) { }
         public TextAsset(string text) { content = text; }
         public string text { get { return content; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
+
         public override string ToString() { return content; }
     }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
+
         public event Action<AsyncOperation> completed;
 
         internal static AsyncOperation Completed() { return new AsyncOperation { isDone = true }; }

@@ -12,13 +12,11 @@ namespace UnityEngine.SceneManagement
         internal int handle;
 
         internal SceneManager.SceneData Data { get { return SceneManager.Find(handle); } }
-        public string name { get { return Data?.Name; } }
+
         public string path { get { return Data?.Path; } }
         public bool isLoaded { get { return Data != null && Data.Loaded; } }
-        public int buildIndex { get { return Data == null ? -1 : Data.BuildIndex; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
+
         public bool IsValid() { return Data != null; }
-        public int handleValue { get { return handle; } }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -91,16 +89,12 @@ namespace UnityEngine.SceneManagement
             return byHandle.TryGetValue(handle, out d) && scenes.Contains(d) ? d : null;
         }
 
-        internal static Scene DontDestroyOnLoadScene { get { return dontDestroyOnLoad; } }
         /// <summary>The scene that new objects go into: the one being built, else the active one.</summary>
         internal static Scene CurrentBuildScene { get { return building ?? activeScene; } }
 
         /// <summary>Stand-in only: the host says how to build a scene's content in code (the scene files are not here).</summary>
         public static void RegisterScene(string path, Action build) { builders[path] = build; }
 
-        public static int sceneCount { get { return scenes.Count(s => s.Handle != dontDestroyOnLoad.handle); } }
-        public static Scene GetSceneAt(int index) { return new Scene { handle = scenes.Where(s => s.Handle != dontDestroyOnLoad.handle).ElementAt(index).Handle }; }
-        public static Scene GetActiveScene() { return activeScene; }
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded) return false;
@@ -133,15 +127,6 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(Resolve(sceneName), mode); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            var path = Resolve(sceneName);
-            var op = new AsyncOperation();
-            NextFrame(() => { Load(path, mode); op.Complete(); });
-            return op;
-        }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene)

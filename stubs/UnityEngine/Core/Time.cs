@@ -8,8 +8,7 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = Host.FrameDelta;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
+
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 

@@ -24,14 +24,6 @@ namespace UnityEngine
             m_OutTangent = 0f;
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
-        }
-
         public float time
         {
             get { return m_Time; }
@@ -183,110 +175,6 @@ namespace UnityEngine
             float h01 = -2f * s3 + 3f * s2;
             float h11 = s3 - s2;
             return h00 * k0.value + h10 * dt * m0 + h01 * k1.value + h11 * dt * m1;
-        }
-
-        /// <summary>
-        /// Adds a key whose tangents follow the slope between its neighbours (flat at the ends).
-        /// Returns its index, or -1 when a key already sits at that time.
-        /// </summary>
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index < 0)
-            {
-                return index;
-            }
-            SmoothTangentsFromNeighbours(index);
-            return index;
-        }
-
-        /// <summary>Adds key as given; returns its index, or -1 when a key already sits at that time.</summary>
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Count; i++)
-            {
-                if (m_Keys[i].time == key.time)
-                {
-                    return -1;
-                }
-            }
-            int index = 0;
-            while (index < m_Keys.Count && m_Keys[index].time < key.time)
-            {
-                index++;
-            }
-            m_Keys.Insert(index, key);
-            return index;
-        }
-
-        /// <summary>Replaces the key at index; returns its new index, or -1 if another key already sits at the new time.</summary>
-        public int MoveKey(int index, Keyframe key)
-        {
-            Keyframe old = m_Keys[index];
-            m_Keys.RemoveAt(index);
-            int newIndex = AddKey(key);
-            if (newIndex < 0)
-            {
-                m_Keys.Insert(index, old);
-            }
-            return newIndex;
-        }
-
-        public void RemoveKey(int index)
-        {
-            m_Keys.RemoveAt(index);
-        }
-
-        /// <summary>Sets the key's tangents to the slope between its neighbours (weight is ignored).</summary>
-        public void SmoothTangents(int index, float weight)
-        {
-            SmoothTangentsFromNeighbours(index);
-        }
-
-        private void SmoothTangentsFromNeighbours(int index)
-        {
-            Keyframe key = m_Keys[index];
-            float slope = 0f;
-            if (index > 0 && index < m_Keys.Count - 1)
-            {
-                Keyframe prev = m_Keys[index - 1];
-                Keyframe next = m_Keys[index + 1];
-                float dt = next.time - prev.time;
-                slope = dt > 0f ? (next.value - prev.value) / dt : 0f;
-            }
-            key.inTangent = slope;
-            key.outTangent = slope;
-            m_Keys[index] = key;
-        }
-
-        /// <summary>Straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, slope),
-                new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        /// <summary>S-shaped curve, flat at both ends.</summary>
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, 0f),
-                new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
 
         public bool Equals(AnimationCurve other)

@@ -71,18 +71,6 @@ namespace UnityEngine
             Encapsulate(bounds.m_Center + bounds.m_Extents);
         }
 
-        /// <summary>Adds amount to the size along every axis (half on each side).</summary>
-        public void Expand(float amount)
-        {
-            amount *= 0.5f;
-            m_Extents += new Vector3(amount, amount, amount);
-        }
-
-        public void Expand(Vector3 amount)
-        {
-            m_Extents += amount * 0.5f;
-        }
-
         public bool Intersects(Bounds bounds)
         {
             Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
@@ -107,67 +95,6 @@ namespace UnityEngine
                 Mathf.Clamp(point.x, lo.x, hi.x),
                 Mathf.Clamp(point.y, lo.y, hi.y),
                 Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        /// <summary>Squared distance from point to the box (0 when inside).</summary>
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        /// <summary>
-        /// Slab test along the ray. On a hit, distance is how far along the ray it enters the box;
-        /// it is negative when the ray starts inside.
-        /// </summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 lo = min, hi = max;
-            Vector3 o = ray.origin;
-            Vector3 d = ray.direction;
-            double tNear = double.NegativeInfinity;
-            double tFar = double.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                double origin = o[i];
-                double dir = d[i];
-                if (Math.Abs(dir) < 1e-12)
-                {
-                    if (origin < lo[i] || origin > hi[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                double t1 = (lo[i] - origin) / dir;
-                double t2 = (hi[i] - origin) / dir;
-                if (t1 > t2)
-                {
-                    double t = t1;
-                    t1 = t2;
-                    t2 = t;
-                }
-                tNear = Math.Max(tNear, t1);
-                tFar = Math.Min(tFar, t2);
-                if (tNear > tFar)
-                {
-                    distance = 0f;
-                    return false;
-                }
-            }
-            if (tFar < 0.0)
-            {
-                distance = 0f;
-                return false;
-            }
-            distance = double.IsNegativeInfinity(tNear) ? 0f : (float)tNear;
-            return true;
         }
 
         public static bool operator ==(Bounds lhs, Bounds rhs)
@@ -198,11 +125,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
         }
 
         /// <summary>Formats as "Center: (x, y, z), Extents: (x, y, z)".</summary>

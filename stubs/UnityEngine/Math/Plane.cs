@@ -35,61 +35,6 @@ namespace UnityEngine
             m_Distance = -Vector3.Dot(m_Normal, a);
         }
 
-        public Vector3 normal
-        {
-            get { return m_Normal; }
-            set { m_Normal = value; }
-        }
-
-        public float distance
-        {
-            get { return m_Distance; }
-            set { m_Distance = value; }
-        }
-
-        /// <summary>The same plane facing the other way.</summary>
-        public Plane flipped
-        {
-            get { return new Plane(-m_Normal, -m_Distance); }
-        }
-
-        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-        {
-            m_Normal = Vector3.Normalize(inNormal);
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
-        }
-
-        public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-        {
-            m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
-            m_Distance = -Vector3.Dot(m_Normal, a);
-        }
-
-        public void Flip()
-        {
-            m_Normal = -m_Normal;
-            m_Distance = -m_Distance;
-        }
-
-        /// <summary>Moves the plane by translation.</summary>
-        public void Translate(Vector3 translation)
-        {
-            m_Distance -= Vector3.Dot(m_Normal, translation);
-        }
-
-        public static Plane Translate(Plane plane, Vector3 translation)
-        {
-            plane.Translate(translation);
-            return plane;
-        }
-
-        /// <summary>The foot of the perpendicular from point onto the plane.</summary>
-        public Vector3 ClosestPointOnPlane(Vector3 point)
-        {
-            float d = Vector3.Dot(m_Normal, point) + m_Distance;
-            return point - m_Normal * d;
-        }
-
         /// <summary>Signed distance: positive on the normal's side, negative behind.</summary>
         public float GetDistanceToPoint(Vector3 point)
         {
@@ -100,14 +45,6 @@ namespace UnityEngine
         public bool GetSide(Vector3 point)
         {
             return Vector3.Dot(m_Normal, point) + m_Distance > 0f;
-        }
-
-        /// <summary>True when both points are on the positive side, or both are on the plane or behind it.</summary>
-        public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-        {
-            float d0 = GetDistanceToPoint(inPt0);
-            float d1 = GetDistanceToPoint(inPt1);
-            return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
         }
 
         /// <summary>
@@ -131,11 +68,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
         }
 
         /// <summary>Formats as "(normal:(x, y, z), distance:d)".</summary>

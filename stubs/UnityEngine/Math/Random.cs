@@ -13,15 +13,6 @@ namespace UnityEngine
         private static readonly object Gate = new object();
         private static System.Random generator = new System.Random();
 
-        /// <summary>Restarts the sequence from seed.</summary>
-        public static void InitState(int seed)
-        {
-            lock (Gate)
-            {
-                generator = new System.Random(seed);
-            }
-        }
-
         /// <summary>Random float in [0, 1], both ends included.</summary>
         public static float value
         {
@@ -90,67 +81,6 @@ namespace UnityEngine
                 double r = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
                 return new Vector3((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)), (float)z);
             }
-        }
-
-        /// <summary>Uniform point inside (or on) the unit sphere.</summary>
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 direction = onUnitSphere;
-                float radius = (float)Math.Pow(value, 1.0 / 3.0);
-                return direction * radius;
-            }
-        }
-
-        /// <summary>Uniformly distributed random rotation.</summary>
-        public static Quaternion rotation
-        {
-            get
-            {
-                double u1 = NextDouble();
-                double u2 = NextDouble() * 2.0 * Math.PI;
-                double u3 = NextDouble() * 2.0 * Math.PI;
-                double a = Math.Sqrt(1.0 - u1);
-                double b = Math.Sqrt(u1);
-                return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
-            }
-        }
-
-        public static Quaternion rotationUniform
-        {
-            get { return rotation; }
-        }
-
-        public static Color ColorHSV()
-        {
-            return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f);
-        }
-
-        public static Color ColorHSV(float hueMin, float hueMax)
-        {
-            return ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f);
-        }
-
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax)
-        {
-            return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, 0f, 1f, 1f, 1f);
-        }
-
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
-        {
-            return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, 1f, 1f);
-        }
-
-        /// <summary>Colour from a random hue, saturation, value and alpha, each drawn from its own range.</summary>
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-        {
-            float h = Mathf.Lerp(hueMin, hueMax, value);
-            float s = Mathf.Lerp(saturationMin, saturationMax, value);
-            float v = Mathf.Lerp(valueMin, valueMax, value);
-            Color result = Color.HSVToRGB(h, s, v, true);
-            result.a = Mathf.Lerp(alphaMin, alphaMax, value);
-            return result;
         }
     }
 }

@@ -71,12 +71,10 @@ namespace UnityEngine
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
+
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
-        public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
         public float magnitude
         {
@@ -93,26 +91,6 @@ namespace UnityEngine
             get { return Normalize(this); }
         }
 
-        public void Set(float newX, float newY, float newZ)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-        }
-
-        /// <summary>Makes this vector length 1, or zero when it is too short to have a direction.</summary>
-        public void Normalize()
-        {
-            this = Normalize(this);
-        }
-
-        public void Scale(Vector3 scale)
-        {
-            x *= scale.x;
-            y *= scale.y;
-            z *= scale.z;
-        }
-
         public static Vector3 Normalize(Vector3 value)
         {
             float mag = value.magnitude;
@@ -121,16 +99,6 @@ namespace UnityEngine
                 return value / mag;
             }
             return zero;
-        }
-
-        public static float Magnitude(Vector3 vector)
-        {
-            return vector.magnitude;
-        }
-
-        public static float SqrMagnitude(Vector3 vector)
-        {
-            return vector.sqrMagnitude;
         }
 
         public static float Dot(Vector3 lhs, Vector3 rhs)
@@ -176,27 +144,9 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        /// <summary>Moves current in a straight line toward target by at most maxDistanceDelta.</summary>
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 delta = target - current;
-            float sqrDistance = delta.sqrMagnitude;
-            if (sqrDistance == 0f || (maxDistanceDelta >= 0f && sqrDistance <= maxDistanceDelta * maxDistanceDelta))
-            {
-                return target;
-            }
-            float distance = (float)Math.Sqrt(sqrDistance);
-            return current + delta / distance * maxDistanceDelta;
-        }
-
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
         {
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         /// <summary>
@@ -264,11 +214,6 @@ namespace UnityEngine
             return vector - planeNormal * (Dot(vector, planeNormal) / sqr);
         }
 
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
-        }
-
         /// <summary>Unsigned angle in degrees between from and to (0..180); 0 if either is near zero length.</summary>
         public static float Angle(Vector3 from, Vector3 to)
         {
@@ -279,103 +224,6 @@ namespace UnityEngine
             }
             float cos = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
             return (float)Math.Acos(cos) * Mathf.Rad2Deg;
-        }
-
-        /// <summary>Angle from 'from' to 'to', negative when the turn is clockwise seen down axis.</summary>
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            float unsigned = Angle(from, to);
-            float sign = Dot(axis, Cross(from, to)) < 0f ? -1f : 1f;
-            return unsigned * sign;
-        }
-
-        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-        {
-            normal = Normalize(normal);
-            tangent = Normalize(ProjectOnPlane(tangent, normal));
-            if (tangent.sqrMagnitude == 0f)
-            {
-                tangent = AnyPerpendicular(normal);
-            }
-        }
-
-        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent, ref Vector3 binormal)
-        {
-            OrthoNormalize(ref normal, ref tangent);
-            binormal = binormal - Project(binormal, normal) - Project(binormal, tangent);
-            binormal = Normalize(binormal);
-            if (binormal.sqrMagnitude == 0f)
-            {
-                binormal = Cross(normal, tangent);
-            }
-        }
-
-        /// <summary>
-        /// Turns current toward target: the direction rotates by at most maxRadiansDelta and the
-        /// length changes by at most maxMagnitudeDelta.
-        /// </summary>
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float currentMag = current.magnitude;
-            float targetMag = target.magnitude;
-            if (currentMag <= kEpsilon || targetMag <= kEpsilon)
-            {
-                return MoveTowards(current, target, maxMagnitudeDelta);
-            }
-            Vector3 from = current / currentMag;
-            Vector3 to = target / targetMag;
-            float angle = (float)Math.Acos(Mathf.Clamp(Dot(from, to), -1f, 1f));
-            float newMag = Mathf.MoveTowards(currentMag, targetMag, maxMagnitudeDelta);
-            Vector3 direction;
-            if (angle <= maxRadiansDelta || angle <= 1e-6f)
-            {
-                direction = to;
-            }
-            else
-            {
-                direction = RotateUnit(from, to, maxRadiansDelta);
-            }
-            return direction * newMag;
-        }
-
-        /// <summary>Spherical interpolation: direction turns at a steady rate, length is lerped. t is clamped.</summary>
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
-            float aMag = a.magnitude;
-            float bMag = b.magnitude;
-            if (aMag <= kEpsilon || bMag <= kEpsilon)
-            {
-                return LerpUnclamped(a, b, t);
-            }
-            Vector3 from = a / aMag;
-            Vector3 to = b / bMag;
-            float angle = (float)Math.Acos(Mathf.Clamp(Dot(from, to), -1f, 1f));
-            float mag = aMag + (bMag - aMag) * t;
-            if (angle <= 1e-6f)
-            {
-                return Normalize(LerpUnclamped(from, to, t)) * mag;
-            }
-            return RotateUnit(from, to, angle * t) * mag;
-        }
-
-        /// <summary>Rotates unit vector from by radians toward unit vector to (any axis if they are opposite).</summary>
-        private static Vector3 RotateUnit(Vector3 from, Vector3 to, float radians)
-        {
-            Vector3 axis = Cross(from, to);
-            if (axis.sqrMagnitude < 1e-12f)
-            {
-                axis = AnyPerpendicular(from);
-            }
-            axis = Normalize(axis);
-            // Rodrigues' rotation; the axis is perpendicular to from, so the axis*(axis.from) term vanishes.
-            float c = (float)Math.Cos(radians);
-            float s = (float)Math.Sin(radians);
-            return from * c + Cross(axis, from) * s;
         }
 
         internal static Vector3 AnyPerpendicular(Vector3 v)
@@ -445,11 +293,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return ToString(null, null);
-        }
-
-        public string ToString(string format)
-        {
-            return ToString(format, null);
         }
 
         /// <summary>Formats as "(x, y, z)", one decimal place unless another format is given.</summary>

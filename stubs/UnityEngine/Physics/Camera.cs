@@ -4,8 +4,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     /// <summary>
     /// The camera looks along its transform's +Z with +Y up. Viewport (0,0) is the bottom left,
     /// (1,1) the top right; screen points are viewport points times the camera's pixel rect
@@ -16,27 +14,16 @@ namespace UnityEngine
     {
         float fieldOfViewValue = 60f;
         float nearClipPlaneValue = 0.3f;
-        float farClipPlaneValue = 1000f;
+
         bool orthographicValue;
         float orthographicSizeValue = 5f;
         float aspectOverride = -1f;
-        float depthValue;
-        int cullingMaskValue = -1;
-        CameraClearFlags clearFlagsValue = CameraClearFlags.Skybox;
-        Color backgroundColorValue = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+
         Rect rectValue = new Rect(0f, 0f, 1f, 1f);
 
         public Camera() { }
 
-        public float fieldOfView { get { return fieldOfViewValue; } set { fieldOfViewValue = value; } }
         public float nearClipPlane { get { return nearClipPlaneValue; } set { nearClipPlaneValue = value; } }
-        public float farClipPlane { get { return farClipPlaneValue; } set { farClipPlaneValue = value; } }
-        public bool orthographic { get { return orthographicValue; } set { orthographicValue = value; } }
-        public float orthographicSize { get { return orthographicSizeValue; } set { orthographicSizeValue = value; } }
-        public float depth { get { return depthValue; } set { depthValue = value; } }
-        public int cullingMask { get { return cullingMaskValue; } set { cullingMaskValue = value; } }
-        public CameraClearFlags clearFlags { get { return clearFlagsValue; } set { clearFlagsValue = value; } }
-        public Color backgroundColor { get { return backgroundColorValue; } set { backgroundColorValue = value; } }
 
         /// <summary>Width over height: the pixel rect's unless set (ResetAspect goes back to it).</summary>
         public float aspect
@@ -49,10 +36,7 @@ namespace UnityEngine
             }
             set { aspectOverride = value; }
         }
-        public void ResetAspect() { aspectOverride = -1f; }
 
-        /// <summary>The part of the screen drawn to, in viewport units.</summary>
-        public Rect rect { get { return rectValue; } set { rectValue = value; } }
         public Rect pixelRect
         {
             get
@@ -66,8 +50,6 @@ namespace UnityEngine
                 rectValue = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
             }
         }
-        public int pixelWidth { get { return Mathf.RoundToInt(pixelRect.width); } }
-        public int pixelHeight { get { return Mathf.RoundToInt(pixelRect.height); } }
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera"; failing that, the first enabled camera.</summary>
         public static Camera main
@@ -78,8 +60,6 @@ namespace UnityEngine
                 return all.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? all.FirstOrDefault();
             }
         }
-        public static Camera[] allCameras { get { return Live().ToArray(); } }
-        public static int allCamerasCount { get { return Live().Count; } }
 
         static List<Camera> Live()
         {

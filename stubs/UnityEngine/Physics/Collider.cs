@@ -1,5 +1,4 @@
 // Stand-in for Unity's colliders (Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider) and PhysicMaterial: shapes kept as fields, world bounds as axis-aligned boxes.
-using System;
 
 namespace UnityEngine
 {
@@ -13,14 +12,12 @@ namespace UnityEngine
         bool isTriggerValue;
         PhysicMaterial sharedMaterialValue;
         PhysicMaterial instanceMaterial;
-        float contactOffsetValue = 0.01f;
 
         public Collider() { }
 
         /// <summary>A disabled collider is left out of casts and gets no trigger or collision messages.</summary>
         public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
         public bool isTrigger { get { return isTriggerValue; } set { isTriggerValue = value; } }
-        public float contactOffset { get { return contactOffsetValue; } set { contactOffsetValue = value; } }
 
         /// <summary>The Rigidbody on this object or the nearest parent holding one.</summary>
         public Rigidbody attachedRigidbody
@@ -91,29 +88,10 @@ namespace UnityEngine
             return new Bounds(c, we * 2f);
         }
 
-        /// <summary>The point of the collider (its world box) nearest to position; position itself when inside.</summary>
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return WorldBounds().ClosestPoint(position);
-        }
-
         /// <summary>The point of the collider's bounds nearest to position.</summary>
         public Vector3 ClosestPointOnBounds(Vector3 position)
         {
             return bounds.ClosestPoint(position);
-        }
-
-        /// <summary>Casts a ray against this collider alone (ignoring layers and triggers).</summary>
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default(RaycastHit);
-            if (!IsLive) return false;
-            Vector3 dir = ray.direction.normalized;
-            float t;
-            Vector3 normal;
-            if (!Physics.RayBox(ray.origin, dir, WorldBounds(), out t, out normal) || t > maxDistance) return false;
-            hitInfo = new RaycastHit(this, ray.origin + dir * t, normal, t);
-            return true;
         }
     }
 
@@ -133,31 +111,6 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        Vector3 centerValue = Vector3.zero;
-        float radiusValue = 0.5f;
-
-        public SphereCollider() { }
-
-        public Vector3 center { get { return centerValue; } set { centerValue = value; } }
-        public float radius { get { return radiusValue; } set { radiusValue = value; } }
-
-        internal override Bounds LocalBounds()
-        {
-            return new Bounds(centerValue, Vector3.one * (2f * Mathf.Abs(radiusValue)));
-        }
-
-        /// <summary>Unity keeps a sphere round: the radius scales by the largest axis of the scale.</summary>
-        internal override Bounds WorldBounds()
-        {
-            Vector3 s = transform.lossyScale;
-            float scale = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            Vector3 c = transform.TransformPoint(centerValue);
-            return new Bounds(c, Vector3.one * (2f * Mathf.Abs(radiusValue) * scale));
-        }
-    }
-
     public class CapsuleCollider : Collider
     {
         Vector3 centerValue = Vector3.zero;
@@ -166,12 +119,6 @@ namespace UnityEngine
         int directionValue = 1;
 
         public CapsuleCollider() { }
-
-        public Vector3 center { get { return centerValue; } set { centerValue = value; } }
-        public float radius { get { return radiusValue; } set { radiusValue = value; } }
-        public float height { get { return heightValue; } set { heightValue = value; } }
-        /// <summary>The axis the capsule runs along: 0 = X, 1 = Y, 2 = Z.</summary>
-        public int direction { get { return directionValue; } set { directionValue = value; } }
 
         internal override Bounds LocalBounds()
         {
@@ -185,12 +132,10 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         Mesh sharedMeshValue;
-        bool convexValue;
 
         public MeshCollider() { }
 
         public Mesh sharedMesh { get { return sharedMeshValue; } set { sharedMeshValue = value; } }
-        public bool convex { get { return convexValue; } set { convexValue = value; } }
 
         /// <summary>The mesh's bounds (its own, else the MeshFilter's mesh); a unit box when there is no mesh.</summary>
         internal override Bounds LocalBounds()
@@ -205,7 +150,7 @@ namespace UnityEngine
         }
     }
 
-    public enum PhysicMaterialCombine { Average = 0, Multiply = 1, Minimum = 2, Maximum = 3 }
+    public enum PhysicMaterialCombine { Average = 0 }
 
     /// <summary>Friction and bounce settings, stored and read back.</summary>
     public class PhysicMaterial : Object

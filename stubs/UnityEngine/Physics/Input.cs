@@ -3,23 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-
-    public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
-
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
-        public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
-        public TouchType type { get; set; }
-        public float radius { get; set; }
     }
 
     /// <summary>
@@ -56,23 +41,14 @@ namespace UnityEngine
             System.Array.Clear(up, 0, up.Length);
         }
 
-        public static Vector3 mousePosition { get { return mousePositionValue; } }
-        public static bool mousePresent { get { return true; } }
-        public static bool touchSupported { get { return true; } }
         public static bool multiTouchEnabled { get; set; } = true;
 
-        public static bool GetMouseButton(int button) { return Valid(button) && held[button]; }
         public static bool GetMouseButtonDown(int button) { return Valid(button) && down[button]; }
         public static bool GetMouseButtonUp(int button) { return Valid(button) && up[button]; }
 
         public static int touchCount { get { return touchList.Count; } }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
-        public static Touch GetTouch(int index) { return touchList[index]; }
 
         static bool Valid(int button) { return button >= 0 && button < held.Length; }
-
-        /// <summary>Stand-in only: where the mouse is, in screen pixels.</summary>
-        public static void SetMousePosition(Vector3 position) { mousePositionValue = position; }
 
         /// <summary>Stand-in only: presses (true) or releases (false) a mouse button; a change shows as Down or Up until the end of the next frame.</summary>
         public static void SetMouseButton(int button, bool pressed)

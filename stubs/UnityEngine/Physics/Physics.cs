@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Collide = 2 }
 
     /// <summary>What a cast hit: point, surface normal, distance along the cast, and the collider with its transform and rigidbody.</summary>
     public struct RaycastHit
@@ -38,7 +38,6 @@ namespace UnityEngine
                 return colliderValue != null ? colliderValue.transform : null;
             }
         }
-        public int triangleIndex { get { return -1; } }
     }
 
     /// <summary>One contact of a collision: where, which way (away from the other collider), and which colliders.</summary>
@@ -48,13 +47,6 @@ namespace UnityEngine
         internal Vector3 normalValue;
         internal Collider thisColliderValue;
         internal Collider otherColliderValue;
-        internal float separationValue;
-
-        public Vector3 point { get { return pointValue; } }
-        public Vector3 normal { get { return normalValue; } }
-        public Collider thisCollider { get { return thisColliderValue; } }
-        public Collider otherCollider { get { return otherColliderValue; } }
-        public float separation { get { return separationValue; } }
     }
 
     /// <summary>A collision as one side sees it: collider is the other side's collider.</summary>
@@ -63,7 +55,7 @@ namespace UnityEngine
         Collider colliderValue;
         Rigidbody rigidbodyValue;
         Vector3 relativeVelocityValue;
-        Vector3 impulseValue;
+
         ContactPoint[] contactsValue = new ContactPoint[0];
 
         public Collision() { }
@@ -80,28 +72,9 @@ namespace UnityEngine
         }
 
         public Collider collider { get { return colliderValue; } }
-        public Rigidbody rigidbody { get { return rigidbodyValue; } }
+
         /// <summary>The other side's rigidbody's object when it has one, else its collider's.</summary>
         public GameObject gameObject { get { return rigidbodyValue != null ? rigidbodyValue.gameObject : colliderValue?.gameObject; } }
-        public Transform transform { get { return rigidbodyValue != null ? rigidbodyValue.transform : colliderValue?.transform; } }
-        /// <summary>This side's velocity minus the other side's (zero for a side without a rigidbody).</summary>
-        public Vector3 relativeVelocity { get { return relativeVelocityValue; } }
-        public Vector3 impulse { get { return impulseValue; } }
-        public ContactPoint[] contacts { get { return (ContactPoint[])contactsValue.Clone(); } }
-        public int contactCount { get { return contactsValue.Length; } }
-        public ContactPoint GetContact(int index) { return contactsValue[index]; }
-        public int GetContacts(ContactPoint[] contacts)
-        {
-            int n = Math.Min(contacts.Length, contactsValue.Length);
-            Array.Copy(contactsValue, contacts, n);
-            return n;
-        }
-        public int GetContacts(List<ContactPoint> contacts)
-        {
-            contacts.Clear();
-            contacts.AddRange(contactsValue);
-            return contactsValue.Length;
-        }
     }
 
     /// <summary>
@@ -114,9 +87,7 @@ namespace UnityEngine
     /// </summary>
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
         static Vector3 gravityValue = DefaultGravity;
@@ -138,8 +109,6 @@ namespace UnityEngine
         }
 
         public static Vector3 gravity { get { return gravityValue; } set { gravityValue = value; } }
-        public static bool queriesHitTriggers { get { return queriesHitTriggersValue; } set { queriesHitTriggersValue = value; } }
-        public static bool autoSimulation { get; set; } = true;
 
         // ---- ignore lists ----
 
@@ -253,27 +222,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray)
-        {
-            return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
-        {
-            return RaycastAll(ray, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
-        {
-            return RaycastAll(ray, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
-        }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
-        {
-            return RayHits(ray, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results)
         {
             return RaycastNonAlloc(ray, results, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
@@ -295,30 +243,6 @@ namespace UnityEngine
             return RaycastNonAlloc(new Ray(origin, direction), results, maxDistance, layerMask, queryTriggerInteraction);
         }
 
-        // ---- BoxCast ----
-
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction)
-        {
-            RaycastHit hit;
-            return BoxCast(center, halfExtents, direction, out hit, Quaternion.identity, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return BoxCast(center, halfExtents, direction, out hit, orientation, maxDistance, layerMask, queryTriggerInteraction);
-        }
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo)
-        {
-            return BoxCast(center, halfExtents, direction, out hitInfo, Quaternion.identity, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation)
-        {
-            return BoxCast(center, halfExtents, direction, out hitInfo, orientation, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance)
-        {
-            return BoxCast(center, halfExtents, direction, out hitInfo, orientation, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
         public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance, int layerMask)
         {
             return BoxCast(center, halfExtents, direction, out hitInfo, orientation, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
@@ -330,11 +254,6 @@ namespace UnityEngine
             if (hits.Count == 0) { hitInfo = default(RaycastHit); return false; }
             hitInfo = hits[0];
             return true;
-        }
-
-        public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default(Quaternion), float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return BoxHits(center, halfExtents, direction, orientation, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
         }
 
         public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results)
@@ -484,8 +403,7 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: a and b start touching as triggers; OnTriggerEnter(other) goes to both sides. False if not delivered (a collider dead or the pair ignored).</summary>
         public static bool SendTriggerEnter(Collider a, Collider b) { return SendTrigger("OnTriggerEnter", a, b, true); }
-        /// <summary>Stand-in only: OnTriggerStay(other) to both sides.</summary>
-        public static bool SendTriggerStay(Collider a, Collider b) { return SendTrigger("OnTriggerStay", a, b, true); }
+
         /// <summary>Stand-in only: OnTriggerExit(other) to both sides (also when a collider has just been disabled).</summary>
         public static bool SendTriggerExit(Collider a, Collider b) { return SendTrigger("OnTriggerExit", a, b, false); }
 
@@ -495,8 +413,6 @@ namespace UnityEngine
         /// <summary>Stand-in only: OnCollisionStay(collision) to both sides.</summary>
         public static bool SendCollisionStay(Collider a, Collider b) { return SendCollision("OnCollisionStay", a, b, null, null, true); }
         public static bool SendCollisionStay(Collider a, Collider b, Vector3 point, Vector3 normal) { return SendCollision("OnCollisionStay", a, b, point, normal, true); }
-        /// <summary>Stand-in only: OnCollisionExit(collision) to both sides.</summary>
-        public static bool SendCollisionExit(Collider a, Collider b) { return SendCollision("OnCollisionExit", a, b, null, null, false); }
 
         static bool SendTrigger(string message, Collider a, Collider b, bool needLive)
         {

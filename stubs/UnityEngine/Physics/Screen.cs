@@ -25,15 +25,7 @@ namespace UnityEngine
         /// <summary>In pixels; the host may set it (stand-in only), or call SetResolution.</summary>
         public static int width { get { return widthValue; } set { widthValue = value; } }
         public static int height { get { return heightValue; } set { heightValue = value; } }
-        /// <summary>Dots per inch; the host may set it (stand-in only).</summary>
-        public static float dpi { get { return dpiValue; } set { dpiValue = value; } }
-        public static bool fullScreen { get; set; } = true;
 
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            widthValue = width;
-            heightValue = height;
-            fullScreen = fullscreen;
-        }
+        public static bool fullScreen { get; set; } = true;
     }
 }

@@ -58,35 +58,10 @@ namespace UnityEngine
             set { controller = value; }
         }
 
-        public Avatar avatar { get; set; }
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
         public bool fireEvents { get; set; } = true;
         public bool logWarnings { get; set; } = true;
-        public bool stabilizeFeet { get; set; }
-        public bool layersAffectMassCenter { get; set; }
-        public bool writeDefaultValuesOnDisable { get; set; }
-        public float speed { get { return speedValue; } set { speedValue = value; } }
-        public float playbackTime { get; set; } = -1f;
-        public bool isHuman { get { return avatar != null && avatar.isHuman; } }
-        public bool isOptimizable { get { return false; } }
-        public bool hasRootMotion { get { return false; } }
-        public bool hasTransformHierarchy { get { return true; } }
-        public Vector3 deltaPosition { get { return Vector3.zero; } }
-        public Quaternion deltaRotation { get { return Quaternion.identity; } }
-        public Vector3 velocity { get { return Vector3.zero; } }
-        public Vector3 angularVelocity { get { return Vector3.zero; } }
-        public Vector3 rootPosition { get { return transform.position; } set { } }
-        public Quaternion rootRotation { get { return transform.rotation; } set { } }
-        public Vector3 bodyPosition { get { return transform.position; } set { } }
-        public Quaternion bodyRotation { get { return transform.rotation; } set { } }
-        public float humanScale { get { return 1f; } }
-
-        /// <summary>Whether the animator runs a controller (it has one and is active and enabled).</summary>
-        public bool isInitialized { get { return controller != null && isActiveAndEnabled; } }
-        public bool hasBoundPlayables { get { return controller != null; } }
 
         // ----- binding -----
 
@@ -398,20 +373,6 @@ namespace UnityEngine
             return layer == null ? default(AnimatorStateInfo) : Info(layer);
         }
 
-        /// <summary>Transitions are instant here, so there is never a next state.</summary>
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
-        public bool IsInTransition(int layerIndex) { return false; }
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return default(AnimatorTransitionInfo); }
-
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
-        {
-            var layer = Layer(layerIndex);
-            if (layer == null || layer.State == null) return new AnimatorClipInfo[0];
-            return new[] { new AnimatorClipInfo { m_Clip = layer.State.Clip, m_Weight = 1f } };
-        }
-        public int GetCurrentAnimatorClipInfoCount(int layerIndex) { return GetCurrentAnimatorClipInfo(layerIndex).Length; }
-        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
-
         public bool HasState(int layerIndex, int stateID)
         {
             var layer = Layer(layerIndex);
@@ -451,115 +412,12 @@ namespace UnityEngine
             GoTo(target, state, normalizedTime, isActiveAndEnabled);
         }
 
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) { PlayInFixedTime(StringToHash(stateName), layer, fixedTime); }
-        public void PlayInFixedTime(int stateNameHash, int layer = -1, float fixedTime = float.NegativeInfinity)
-        {
-            Play(stateNameHash, layer, float.IsNegativeInfinity(fixedTime) ? fixedTime : fixedTime / Mathf.Max(1e-4f, StateLength(stateNameHash, layer)));
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
-        {
-            CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, normalizedTimeOffset, normalizedTransitionTime);
-        }
-        /// <summary>Transitions are instant here: the same as Play.</summary>
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
-        {
-            Play(stateHashName, layer, normalizedTimeOffset);
-        }
-
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
-        {
-            CrossFadeInFixedTime(StringToHash(stateName), fixedTransitionDuration, layer, fixedTimeOffset, normalizedTransitionTime);
-        }
-        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
-        {
-            Play(stateHashName, layer, fixedTimeOffset / Mathf.Max(1e-4f, StateLength(stateHashName, layer)));
-        }
-
-        float StateLength(int hash, int layer)
-        {
-            foreach (var l in R.Layers)
-            {
-                if (layer >= 0 && l.Index != layer) continue;
-                var s = l.Def.FindState(hash);
-                if (s != null) return s.length;
-            }
-            return 1f;
-        }
-
-        // ----- layers -----
-
-        public int layerCount { get { return R.Layers.Length; } }
-
-        public string GetLayerName(int layerIndex)
-        {
-            var layer = Layer(layerIndex);
-            return layer == null ? null : layer.Def.name;
-        }
-
         public int GetLayerIndex(string layerName)
         {
             foreach (var l in R.Layers)
                 if (l.Def.name == layerName) return l.Index;
             return -1;
         }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            var layer = Layer(layerIndex);
-            return layer == null ? 0f : layer.Weight;
-        }
-
-        public void SetLayerWeight(int layerIndex, float weight)
-        {
-            var layer = Layer(layerIndex);
-            if (layer != null && layerIndex > 0) layer.Weight = weight;
-        }
-
-        // ----- behaviours -----
-
-        IEnumerable<StateMachineBehaviour> AllBehaviours()
-        {
-            foreach (var l in R.Layers)
-            {
-                foreach (var b in l.LayerBehaviours) yield return b;
-                foreach (var s in l.Def.states)
-                {
-                    StateMachineBehaviour[] own;
-                    if (l.StateBehaviours.TryGetValue(s, out own))
-                        foreach (var b in own) yield return b;
-                }
-            }
-        }
-
-        /// <summary>This animator's own copy of the first behaviour of that type in its controller.</summary>
-        public T GetBehaviour<T>() where T : StateMachineBehaviour { return AllBehaviours().OfType<T>().FirstOrDefault(); }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return AllBehaviours().OfType<T>().ToArray(); }
-        public StateMachineBehaviour[] GetBehaviours(int fullPathHash, int layerIndex)
-        {
-            var layer = Layer(layerIndex);
-            if (layer == null) return new StateMachineBehaviour[0];
-            var s = layer.Def.states.FirstOrDefault(x => x.fullPathHash == fullPathHash);
-            StateMachineBehaviour[] own;
-            return s != null && layer.StateBehaviours.TryGetValue(s, out own) ? own.ToArray() : new StateMachineBehaviour[0];
-        }
-
-        // ----- parameters -----
-
-        /// <summary>The parameters the controller declares (a new array of copies each call).</summary>
-        public AnimatorControllerParameter[] parameters
-        {
-            get { return controller == null ? new AnimatorControllerParameter[0] : controller.parameters.Select(p => p.Copy()).ToArray(); }
-        }
-        public int parameterCount { get { return controller == null ? 0 : controller.parameters.Count; } }
-        public AnimatorControllerParameter GetParameter(int index)
-        {
-            if (controller == null || index < 0 || index >= controller.parameters.Count) throw new IndexOutOfRangeException("Index must be between 0 and " + parameterCount);
-            return controller.parameters[index].Copy();
-        }
-
-        public bool IsParameterControlledByCurve(string name) { return false; }
-        public bool IsParameterControlledByCurve(int id) { return false; }
 
         /// <summary>The stored parameter of that hash. One the controller does not declare is kept all the same (typed by the first setter), so values always read back.</summary>
         Param Find(int id, AnimatorControllerParameterType setterType, bool create)
@@ -588,16 +446,7 @@ namespace UnityEngine
             var p = Find(id, AnimatorControllerParameterType.Float, true);
             if (!Mismatch(p, AnimatorControllerParameterType.Float)) { p.F = value; p.Velocity = 0f; }
         }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value, dampTime, deltaTime); }
-        /// <summary>Moves the value toward the target, smoothed over dampTime, by one step of deltaTime.</summary>
-        public void SetFloat(int id, float value, float dampTime, float deltaTime)
-        {
-            var p = Find(id, AnimatorControllerParameterType.Float, true);
-            if (Mismatch(p, AnimatorControllerParameterType.Float)) return;
-            if (dampTime <= 0f) { p.F = value; p.Velocity = 0f; return; }
-            if (deltaTime <= 0f) return;
-            p.F = Mathf.SmoothDamp(p.F, value, ref p.Velocity, dampTime, float.PositiveInfinity, deltaTime);
-        }
+
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id)
         {
@@ -611,7 +460,7 @@ namespace UnityEngine
             var p = Find(id, AnimatorControllerParameterType.Int, true);
             if (!Mismatch(p, AnimatorControllerParameterType.Int)) p.I = value;
         }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+
         public int GetInteger(int id)
         {
             var p = Find(id, AnimatorControllerParameterType.Int, false);
@@ -624,37 +473,11 @@ namespace UnityEngine
             var p = Find(id, AnimatorControllerParameterType.Bool, true);
             if (!Mismatch(p, AnimatorControllerParameterType.Bool)) p.B = value;
         }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+
         public bool GetBool(int id)
         {
             var p = Find(id, AnimatorControllerParameterType.Bool, false);
             return p != null && !Mismatch(p, AnimatorControllerParameterType.Bool) && p.B;
         }
-
-        /// <summary>Sets the trigger; a transition that tests it consumes it.</summary>
-        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-        public void SetTrigger(int id)
-        {
-            var p = Find(id, AnimatorControllerParameterType.Trigger, true);
-            if (!Mismatch(p, AnimatorControllerParameterType.Trigger)) p.B = true;
-        }
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-        public void ResetTrigger(int id)
-        {
-            var p = Find(id, AnimatorControllerParameterType.Trigger, true);
-            if (!Mismatch(p, AnimatorControllerParameterType.Trigger)) p.B = false;
-        }
-
-        public void StartPlayback() { }
-        public void StopPlayback() { }
-        public void StartRecording(int frameCount) { }
-        public void StopRecording() { }
-        public void WriteDefaultValues() { }
-        public void ApplyBuiltinRootMotion() { }
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return null; }
-        public void SetLookAtPosition(Vector3 lookAtPosition) { }
-        public void SetLookAtWeight(float weight) { }
     }
-
-    public enum HumanBodyBones { Hips = 0, LeftUpperLeg = 1, RightUpperLeg = 2, LeftLowerLeg = 3, RightLowerLeg = 4, LeftFoot = 5, RightFoot = 6, Spine = 7, Chest = 8, Neck = 9, Head = 10, LeftShoulder = 11, RightShoulder = 12, LeftUpperArm = 13, RightUpperArm = 14, LeftLowerArm = 15, RightLowerArm = 16, LeftHand = 17, RightHand = 18, LastBone = 55 }
 }

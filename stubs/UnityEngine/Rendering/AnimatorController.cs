@@ -1,12 +1,11 @@
 // Stand-in for Unity's animator controller assets (RuntimeAnimatorController, AnimatorControllerParameter) and the state types the Animator reports (AnimatorStateInfo, AnimationEvent, AnimationClip, Avatar, AvatarMask). There are no controller assets here: the host describes a controller in code (layers, states with a length, an optional next state, transitions, StateMachineBehaviours and animation events; declared parameters).
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     /// <summary>A parameter a controller declares, with its default value.</summary>
@@ -19,11 +18,6 @@ namespace UnityEngine
         public bool defaultBool;
 
         public int nameHash { get { return Animator.StringToHash(name); } }
-
-        internal AnimatorControllerParameter Copy()
-        {
-            return new AnimatorControllerParameter { name = name, type = type, defaultFloat = defaultFloat, defaultInt = defaultInt, defaultBool = defaultBool };
-        }
 
         public override bool Equals(object o)
         {
@@ -231,57 +225,18 @@ namespace UnityEngine
             return p;
         }
         public AnimatorControllerParameter AddTrigger(string parameterName) { return AddParameter(parameterName, AnimatorControllerParameterType.Trigger); }
-
-        public AnimationClip[] animationClips { get { return layers.SelectMany(l => l.states).Select(s => s.Clip).ToArray(); } }
     }
-
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 
     public sealed class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
+
         public bool isLooping { get; set; }
-        public bool legacy { get; set; }
-        public bool empty { get { return false; } }
-        public WrapMode wrapMode { get; set; }
-        public Bounds localBounds { get; set; }
-        readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
-        public AnimationEvent[] events { get { return eventList.ToArray(); } set { eventList.Clear(); if (value != null) eventList.AddRange(value); } }
-        public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
     }
-
-    public sealed class Avatar : Object
-    {
-        public bool isValid { get { return true; } }
-        public bool isHuman { get; set; }
-    }
-
-    public enum AvatarMaskBodyPart { Root = 0, Body = 1, Head = 2, LeftLeg = 3, RightLeg = 4, LeftArm = 5, RightArm = 6, LeftFingers = 7, RightFingers = 8, LeftFootIK = 9, RightFootIK = 10, LeftHandIK = 11, RightHandIK = 12, LastBodyPart = 13 }
 
     public sealed class AvatarMask : Object
     {
-        bool[] bodyParts = Enumerable.Repeat(true, (int)AvatarMaskBodyPart.LastBodyPart).ToArray();
-        List<string> paths = new List<string>();
-        List<bool> actives = new List<bool>();
-
-        public bool GetHumanoidBodyPartActive(AvatarMaskBodyPart index) { return bodyParts[(int)index]; }
-        public void SetHumanoidBodyPartActive(AvatarMaskBodyPart index, bool value) { bodyParts[(int)index] = value; }
-        public int transformCount
-        {
-            get { return paths.Count; }
-            set
-            {
-                while (paths.Count < value) { paths.Add(string.Empty); actives.Add(true); }
-                while (paths.Count > value) { paths.RemoveAt(paths.Count - 1); actives.RemoveAt(actives.Count - 1); }
-            }
-        }
-        public string GetTransformPath(int index) { return paths[index]; }
-        public void SetTransformPath(int index, string path) { paths[index] = path; }
-        public bool GetTransformActive(int index) { return actives[index]; }
-        public void SetTransformActive(int index, bool value) { actives[index] = value; }
     }
-
 
     /// <summary>An event in a clip: the animator calls functionName on its object's behaviours, passing the parameter the method takes.</summary>
     public sealed class AnimationEvent
@@ -293,7 +248,7 @@ namespace UnityEngine
         public string functionName = string.Empty;
         public float time;
         public SendMessageOptions messageOptions = SendMessageOptions.DontRequireReceiver;
-        public bool isFiredByLegacy { get { return false; } }
+
         public bool isFiredByAnimator { get; internal set; }
         public AnimatorStateInfo animatorStateInfo { get; internal set; }
         public AnimatorClipInfo animatorClipInfo { get; internal set; }
@@ -329,44 +284,12 @@ namespace UnityEngine
         internal bool m_Loop;
 
         public int fullPathHash { get { return m_FullPath; } }
-        public int shortNameHash { get { return m_ShortName; } }
-        /// <summary>The full path hash, as Unity's obsolete nameHash gives.</summary>
-        public int nameHash { get { return m_FullPath; } }
-        public int tagHash { get { return m_Tag; } }
-        /// <summary>Whole part: completed loops; fraction: progress in the current loop. It keeps growing past 1.</summary>
-        public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
-        public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return m_SpeedMultiplier; } }
-        public bool loop { get { return m_Loop; } }
-
-        /// <summary>Matches the short name ("Idle") or the full path ("Base Layer.Idle").</summary>
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return m_FullPath != 0 && (h == m_FullPath || h == m_ShortName);
-        }
-        public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_Tag; }
     }
 
     public struct AnimatorClipInfo
     {
         internal AnimationClip m_Clip;
         internal float m_Weight;
-        public AnimationClip clip { get { return m_Clip; } }
-        public float weight { get { return m_Weight; } }
-    }
-
-    public struct AnimatorTransitionInfo
-    {
-        public int fullPathHash { get { return 0; } }
-        public int nameHash { get { return 0; } }
-        public int userNameHash { get { return 0; } }
-        public float normalizedTime { get { return 0f; } }
-        public float duration { get { return 0f; } }
-        public bool anyState { get { return false; } }
-        public bool IsName(string name) { return false; }
-        public bool IsUserName(string name) { return false; }
     }
 }
 
@@ -376,6 +299,5 @@ namespace UnityEngine.Animations
     public struct AnimatorControllerPlayable
     {
         public static AnimatorControllerPlayable Null { get { return default(AnimatorControllerPlayable); } }
-        public bool IsValid() { return false; }
     }
 }

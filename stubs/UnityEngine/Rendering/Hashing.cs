@@ -68,14 +68,5 @@ namespace UnityEngine
                 return id;
             }
         }
-
-        internal static string PropertyName(int id)
-        {
-            lock (gate)
-            {
-                string name;
-                return propertyNames.TryGetValue(id, out name) ? name : null;
-            }
-        }
     }
 }

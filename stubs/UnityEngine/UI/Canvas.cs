@@ -11,24 +11,18 @@ namespace UnityEngine
         RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         Camera m_Camera;
         float m_PlaneDistance = 100f;
-        bool m_PixelPerfect;
-        bool m_OverrideSorting;
+
         int m_SortingOrder;
         int m_SortingLayerID;
         float m_ScaleFactor = 1f;
-        float m_ReferencePixelsPerUnit = 100f;
 
         public Canvas() { }
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; Resync(); } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; Resync(); } }
-        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; Resync(); } }
-        public bool pixelPerfect { get { return m_PixelPerfect; } set { m_PixelPerfect = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
+
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value <= 0f ? 1f : value; Resync(); } }
-        public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
 
         /// <summary>No Canvas above this one.</summary>
         public bool isRootCanvas
@@ -151,8 +145,6 @@ namespace UnityEngine
             foreach (var c in s_Enabled.ToArray())
                 if (c != null && c.isActiveAndEnabled) c.SyncPlacement();
         }
-
-        public static Material GetDefaultCanvasMaterial() { return UnityEngine.UI.Graphic.defaultGraphicMaterial; }
     }
 
     /// <summary>Fades and gates the UI below it: alpha, interactable and blocksRaycasts combine down the hierarchy unless ignoreParentGroups.</summary>
@@ -169,8 +161,6 @@ namespace UnityEngine
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
         public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
-
-        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) { return blocksRaycasts; }
 
         /// <summary>The active, enabled groups from go upward, stopping after one that ignores its parents.</summary>
         internal static List<CanvasGroup> GroupsAbove(GameObject go)
@@ -205,15 +195,6 @@ namespace UnityEngine
             foreach (var g in GroupsAbove(go))
                 if (!g.blocksRaycasts) return false;
             return true;
-        }
-
-        /// <summary>The alpha the groups above multiply into go's graphics.</summary>
-        internal static float CombinedAlpha(GameObject go)
-        {
-            float a = 1f;
-            foreach (var g in GroupsAbove(go))
-                a *= g.alpha;
-            return a;
         }
     }
 }

@@ -13,9 +13,6 @@ namespace UnityEngine
     /// </summary>
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
@@ -31,7 +28,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get { return m_AnchorMin; } set { ChangeRect(() => m_AnchorMin = value); } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { ChangeRect(() => m_AnchorMax = value); } }
         public Vector2 sizeDelta { get { SyncCanvas(); return m_SizeDelta; } set { ChangeRect(() => m_SizeDelta = value); } }
-        public Vector2 pivot { get { return m_Pivot; } set { ChangeRect(() => m_Pivot = value); } }
 
         public Vector2 anchoredPosition
         {
@@ -102,60 +98,6 @@ namespace UnityEngine
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
         }
-
-        /// <summary>Corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-                return;
-            var r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        /// <summary>Corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-                return;
-            GetLocalCorners(fourCornersArray);
-            var m = localToWorldMatrix;
-            for (int i = 0; i < 4; i++)
-                fourCornersArray[i] = m.MultiplyPoint3x4(fourCornersArray[i]);
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            int i = (int)axis;
-            var parentSize = ParentRect().size;
-            ChangeRect(() =>
-            {
-                var sd = m_SizeDelta;
-                sd[i] = size - parentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-                m_SizeDelta = sd;
-            });
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchorValue = end ? 1f : 0f;
-            ChangeRect(() =>
-            {
-                var min = m_AnchorMin; min[axis] = anchorValue; m_AnchorMin = min;
-                var max = m_AnchorMax; max[axis] = anchorValue; m_AnchorMax = max;
-                var sd = m_SizeDelta; sd[axis] = size; m_SizeDelta = sd;
-            });
-            var ap = anchoredPosition;
-            ap[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-            anchoredPosition = ap;
-        }
-
-        /// <summary>Layout is computed on read here, so there is nothing to flush.</summary>
-        public void ForceUpdateRectTransforms() { SyncCanvas(); }
 
         // ----- internals -----
 
@@ -290,27 +232,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = Vector2.zero;
-            Vector3 world;
-            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out world)) return false;
-            localPoint = rect.InverseTransformPoint(world);
-            return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
-        {
-            return RectangleContainsScreenPoint(rect, screenPoint, null);
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 local;
-            if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local)) return false;
-            return rect.rect.Contains(local);
-        }
-
         public static Ray ScreenPointToRay(Camera cam, Vector2 screenPos)
         {
             if (cam != null) return cam.ScreenPointToRay(screenPos);
@@ -323,8 +244,5 @@ namespace UnityEngine
             if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
             return cam.WorldToScreenPoint(worldPoint);
         }
-
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) { return rectTransform.rect; }
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) { return point; }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
 
         public virtual bool IsActive() { return isActiveAndEnabled; }
-        public bool IsDestroyed() { return this == null; }
 
         protected UIBehaviour() { }
     }
@@ -26,8 +25,7 @@ namespace UnityEngine.EventSystems
 
         [SerializeField]
         GameObject m_FirstSelected;
-        [SerializeField]
-        bool m_sendNavigationEvents = true;
+
         [SerializeField]
         int m_DragThreshold = 10;
 
@@ -49,12 +47,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents { get { return m_sendNavigationEvents; } set { m_sendNavigationEvents = value; } }
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
+
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-        public bool alreadySelecting { get { return m_SelectionGuard; } }
-        public BaseInputModule currentInputModule { get { return GetComponent<BaseInputModule>(); } }
 
         /// <summary>Deselects the old object and selects the new one, sending IDeselectHandler and ISelectHandler.</summary>
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
@@ -75,20 +70,6 @@ namespace UnityEngine.EventSystems
         }
 
         public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
-
-        /// <summary>Whether the mouse pointer (id -1, the id PointerInput uses by default) is over an object that a raycaster hit.</summary>
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-        public bool IsPointerOverGameObject(int pointerId) { return PointerInput.IsPointerOver(pointerId); }
-
-        /// <summary>Asks every active raycaster and sorts the hits, the nearest first.</summary>
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            foreach (var module in BaseRaycaster.ActiveRaycasters())
-                if (module != null && module.IsActive())
-                    module.Raycast(eventData, raycastResults);
-            raycastResults.Sort(RaycastComparer);
-        }
 
         internal static int RaycastComparer(RaycastResult lhs, RaycastResult rhs)
         {
@@ -134,13 +115,6 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    /// <summary>Base of the input modules. Input here comes from the host through PointerInput, so a module does nothing itself.</summary>
-    [RequireComponent(typeof(EventSystem))]
-    public abstract class BaseInputModule : UIBehaviour
-    {
-        public EventSystem eventSystem { get { return GetComponent<EventSystem>(); } }
-    }
-
     /// <summary>Base of the raycasters: each active one is asked by EventSystem.RaycastAll.</summary>
     public abstract class BaseRaycaster : UIBehaviour
     {
@@ -183,9 +157,6 @@ namespace UnityEngine.EventSystems
         [SerializeField]
         protected LayerMask m_EventMask = kNoEventMaskSet;
 
-        [SerializeField]
-        protected int m_MaxRayIntersections = 0;
-
         Camera m_EventCamera;
         RaycastHit[] m_Hits = new RaycastHit[64];
 
@@ -200,7 +171,6 @@ namespace UnityEngine.EventSystems
 
         public LayerMask eventMask { get { return m_EventMask; } set { m_EventMask = value; } }
         public int finalEventMask { get { return m_EventMask; } }
-        public int maxRayIntersections { get { return m_MaxRayIntersections; } set { m_MaxRayIntersections = value; } }
 
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {

@@ -34,14 +34,6 @@ namespace UnityEngine.EventSystems
             return pointers.TryGetValue(pointerId, out data) ? data : null;
         }
 
-        public static bool IsPressed(int pointerId = DefaultPointerId) { return pressed.Contains(pointerId); }
-
-        internal static bool IsPointerOver(int pointerId)
-        {
-            var data = GetPointer(pointerId);
-            return data != null && data.pointerEnter != null;
-        }
-
         // ----- whether a pointer can land on an object -----
 
         /// <summary>
@@ -101,9 +93,6 @@ namespace UnityEngine.EventSystems
             var all = RaycastAll(screenPosition);
             return all.Count > 0 ? all[0] : new RaycastResult { screenPosition = screenPosition };
         }
-
-        /// <summary>The object under the screen point, or null.</summary>
-        public static GameObject ObjectAt(Vector2 screenPosition) { return Raycast(screenPosition).gameObject; }
 
         /// <summary>The raycast for a target: a raycaster's hit on it (or a child of it) at the point when there is one, else one made up at its position.</summary>
         static RaycastResult ResultFor(GameObject target, Vector2 screenPosition)

@@ -16,8 +16,6 @@ namespace TMPro
         protected string m_text = string.Empty;
         [SerializeField]
         protected TMP_FontAsset m_fontAsset;
-        [SerializeField]
-        protected float m_fontSize = 36f;
 
         /// <summary>Never null: setting null stores an empty string.</summary>
         public virtual string text
@@ -34,9 +32,6 @@ namespace TMPro
         }
 
         public TMP_FontAsset font { get { return m_fontAsset; } set { if (m_fontAsset == value) return; m_fontAsset = value; SetAllDirty(); } }
-        public float fontSize { get { return m_fontSize; } set { m_fontSize = value; SetVerticesDirty(); } }
-
-        public void SetText(string sourceText) { text = sourceText; }
     }
 
     /// <summary>TextMesh Pro text in world space.</summary>

@@ -44,34 +44,7 @@ namespace UnityEngine.UI
             set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); }
         }
 
-        public virtual Material materialForRendering { get { return material; } }
-        public virtual Texture mainTexture { get { return null; } }
-
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-        /// <summary>The nearest enabled Canvas at or above this graphic.</summary>
-        public Canvas canvas
-        {
-            get
-            {
-                for (var t = transform; t != null; t = t.parent)
-                    foreach (var c in t.GetComponents<Canvas>())
-                        if (c.enabled) return c;
-                return null;
-            }
-        }
-
-        /// <summary>The order in which the graphic is drawn inside its canvas (later is on top), or -1 when not under a canvas.</summary>
-        public int depth
-        {
-            get
-            {
-                var c = canvas;
-                if (c == null || !IsActive()) return -1;
-                var all = c.GetComponentsInChildren<Graphic>();
-                return System.Array.IndexOf(all, this);
-            }
-        }
 
         /// <summary>Nothing is drawn: the dirty calls are counted so a test may see that a change asked for a redraw.</summary>
         public int dirtyCount { get; private set; }
@@ -80,8 +53,6 @@ namespace UnityEngine.UI
         public virtual void SetLayoutDirty() { dirtyCount++; }
         public virtual void SetVerticesDirty() { dirtyCount++; }
         public virtual void SetMaterialDirty() { dirtyCount++; }
-        public virtual void SetNativeSize() { }
-        public virtual void Rebuild(CanvasUpdate update) { }
 
         /// <summary>Whether a raycast at the point may hit this graphic: it is active and no CanvasGroup above blocks raycasts.</summary>
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
@@ -93,58 +64,24 @@ namespace UnityEngine.UI
         protected override void OnEnable() { base.OnEnable(); SetAllDirty(); }
     }
 
-    public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4, MaxUpdateValue = 5 }
-
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField]
-        bool m_Maskable = true;
-
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-
         [SerializeField]
         Sprite m_Sprite;
-        [SerializeField]
-        Type m_Type = Type.Simple;
-        [SerializeField]
-        bool m_PreserveAspect;
-        [SerializeField]
-        FillMethod m_FillMethod = FillMethod.Radial360;
-        [SerializeField]
-        float m_FillAmount = 1f;
-        [SerializeField]
-        bool m_FillClockwise = true;
-        [SerializeField]
-        int m_FillOrigin;
-
-        [System.NonSerialized]
-        Sprite m_OverrideSprite;
 
         public Image() { }
 
         public Sprite sprite { get { return m_Sprite; } set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); } }
-        /// <summary>The sprite shown: the override when set, else sprite.</summary>
-        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; SetAllDirty(); } }
-        public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; SetVerticesDirty(); } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; SetVerticesDirty(); } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-        public bool fillClockwise { get { return m_FillClockwise; } set { m_FillClockwise = value; SetVerticesDirty(); } }
-        public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; SetVerticesDirty(); } }
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField]
         protected string m_Text = string.Empty;
-        [SerializeField]
-        int m_FontSize = 14;
 
         public Text() { }
 
@@ -161,8 +98,6 @@ namespace UnityEngine.UI
                 SetLayoutDirty();
             }
         }
-
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetVerticesDirty(); } }
     }
 
     /// <summary>Picks the raycast-target graphics of its canvas under a screen point, topmost (last drawn) first.</summary>
@@ -171,8 +106,6 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         bool m_IgnoreReversedGraphics = true;
-
-        public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
 
         Canvas Canvas { get { return GetComponent<Canvas>(); } }
 

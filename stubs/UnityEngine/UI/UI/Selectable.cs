@@ -7,31 +7,13 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
-
-        [SerializeField]
-        Transition m_Transition = Transition.ColorTint;
         [SerializeField]
         Graphic m_TargetGraphic;
         [SerializeField]
         bool m_Interactable = true;
 
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
         /// <summary>The graphic the transition acts on; when left unset it is the Graphic on the same object (Unity's editor sets it so).</summary>
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set
-            {
-                if (m_Interactable == value) return;
-                m_Interactable = value;
-                if (!m_Interactable && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
-                    EventSystem.current.SetSelectedGameObject(null);
-            }
-        }
-
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         /// <summary>Stand-in only: whether the pointer is over it, held down on it, and whether it is selected.</summary>
         public bool isPointerInside { get; private set; }
@@ -56,12 +38,6 @@ namespace UnityEngine.UI
             isPointerDown = false;
             hasSelection = false;
             base.OnDisable();
-        }
-
-        public virtual void Select()
-        {
-            if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
-            EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)
@@ -121,7 +97,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, RightToLeft, TopToBottom }
 
         [Serializable]
         public class SliderEvent : UnityEvent<float>
@@ -148,15 +124,9 @@ namespace UnityEngine.UI
 
         public Slider() { }
 
-        public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; UpdateVisuals(); } }
-        public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; UpdateVisuals(); } }
-        public Direction direction { get { return m_Direction; } set { m_Direction = value; UpdateVisuals(); } }
         public SliderEvent onValueChanged { get { return m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); } set { m_OnValueChanged = value; } }
 
-        /// <summary>Changing a bound re-clamps the value (sending onValueChanged if it moves).</summary>
-        public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); UpdateVisuals(); } }
         public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); UpdateVisuals(); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); UpdateVisuals(); } }
 
         public virtual float value
         {
@@ -173,8 +143,6 @@ namespace UnityEngine.UI
             }
             set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         float ClampValue(float input)
         {
