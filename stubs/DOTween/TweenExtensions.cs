@@ -1,4 +1,4 @@
-// Replacement for DOTween's TweenExtensions (DOTween): controlling and querying a tween (Kill, Complete, Pause, Play, Restart, Rewind, Goto, IsActive, IsPlaying, Duration, Elapsed).
+// Replacement for DOTween's TweenExtensions (DOTween): controlling and querying a tween (Kill, IsPlaying).
 namespace DG.Tweening
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Replacement for UniRx's disposables (UniRx): CompositeDisposable, SerialDisposable, SingleAssignmentDisposable, BooleanDisposable, Disposable.Create/Empty and the AddTo extensions (to a collection, or to a GameObject's lifetime).
+// Replacement for UniRx's disposables (UniRx): CompositeDisposable, Disposable.Create/Empty and the AddTo extensions (to a collection, or to a GameObject's lifetime).
 using System;
 using System.Collections;
 using System.Collections.Generic;

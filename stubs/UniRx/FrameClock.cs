@@ -98,15 +98,16 @@ namespace UniRx
         }
     }
 
-    /// <summary>
-    /// UniRx's dispatcher, reduced to what runs without a scene object: application pause and focus notifications
-    /// (sent by the host through ApplicationPause/ApplicationFocus) and Post/Send of actions to the frame loop.
-    /// </summary>
+    /// <summary>UniRx's dispatcher, reduced to the application pause notifications the host sends through ApplicationPause.</summary>
     public static class MainThreadDispatcher
     {
         static Subject<bool> onApplicationPause = new Subject<bool>();
-        static Subject<bool> onApplicationFocus = new Subject<bool>();
-        static Subject<Unit> onApplicationQuit = new Subject<Unit>();
+
+        /// <summary>Stand-in entry: the application was paused (true) or resumed (false).</summary>
+        public static void ApplicationPause(bool pause)
+        {
+            onApplicationPause.OnNext(pause);
+        }
 
         public static IObservable<bool> OnApplicationPauseAsObservable()
         {
@@ -117,8 +118,6 @@ namespace UniRx
         internal static void Reset()
         {
             onApplicationPause = new Subject<bool>();
-            onApplicationFocus = new Subject<bool>();
-            onApplicationQuit = new Subject<Unit>();
         }
     }
 }

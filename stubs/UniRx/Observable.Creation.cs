@@ -1,4 +1,4 @@
-// Replacement for UniRx's static Observable factories (UniRx): Return, Empty, Never, Throw, Range, Create, Defer, Merge, CombineLatest, Zip, Concat, handed on to System.Reactive.
+// Replacement for UniRx's static Observable factories (UniRx): Return, Empty, Merge, CombineLatest, handed on to System.Reactive.
 using System;
 using System.Collections.Generic;
 using Rx = System.Reactive.Linq.Observable;

@@ -1,4 +1,4 @@
-// Replacement for UniRx's frame-based operators (UniRx): EveryUpdate..., NextFrame, TimerFrame, IntervalFrame, DelayFrame, ThrottleFrame, ThrottleFirstFrame, SampleFrame, BatchFrame, ObserveEveryValueChanged, TakeUntilDestroy/Disable, counted in the stand-in Host's frames.
+// Replacement for UniRx's frame-based operators (UniRx): EveryUpdate, EveryApplicationPause, NextFrame, TimerFrame, DelayFrame, ThrottleFrame, ThrottleFirstFrame, BatchFrame, ObserveEveryValueChanged, counted in the stand-in Host's frames.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

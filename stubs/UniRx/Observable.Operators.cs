@@ -1,4 +1,4 @@
-// Replacement for UniRx's extension operators (UniRx) that do not depend on time: Where, Select, SelectMany, DistinctUntilChanged, Skip, Take, StartWith, First..., Pairwise, Do, Publish..., handed on to System.Reactive where it matches.
+// Replacement for UniRx's extension operators (UniRx) that do not depend on time: Where, Select, SelectMany, DistinctUntilChanged, Skip, TakeWhile, StartWith, First, FirstOrDefault, Pairwise, DoOnCancel, AsUnitObservable, ObserveOnMainThread, handed on to System.Reactive where it matches.
 using System;
 using System.Collections.Generic;
 using Rx = System.Reactive.Linq.Observable;

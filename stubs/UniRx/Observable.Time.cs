@@ -1,4 +1,4 @@
-// Replacement for UniRx's time-based operators (UniRx): Timer, Interval, Delay, Throttle, ThrottleFirst, Buffer, Sample, Timeout, on Scheduler.MainThread (the stand-in's frame clock).
+// Replacement for UniRx's time-based operators (UniRx): Timer, Interval, Delay, Throttle, ThrottleFirst, Buffer, on Scheduler.MainThread (the stand-in's frame clock).
 using System;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;

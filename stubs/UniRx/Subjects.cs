@@ -1,4 +1,4 @@
-// Replacement for UniRx's subjects (UniRx): Subject<T>, BehaviorSubject<T>, ReplaySubject<T> and the observer list the reactive types share (one thread, no locking).
+// Replacement for UniRx's subjects (UniRx): Subject<T> and the observer list the reactive types share (one thread, no locking).
 using System;
 using System.Collections.Generic;
 

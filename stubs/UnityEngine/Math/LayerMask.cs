@@ -1,4 +1,4 @@
-// Stand-in for Unity's LayerMask (UnityEngine): 32-bit layer bit mask plus a settable layer-name table for NameToLayer/LayerToName/GetMask.
+// Stand-in for Unity's LayerMask (UnityEngine): 32-bit layer bit mask.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Ray and Ray2D (UnityEngine): half-lines given by an origin and a unit direction.
+// Stand-in for Unity's Ray (UnityEngine): a half-line given by an origin and a unit direction.
 using System;
 using System.Globalization;
 

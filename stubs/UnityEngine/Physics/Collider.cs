@@ -1,4 +1,4 @@
-// Stand-in for Unity's colliders (Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider) and PhysicMaterial: shapes kept as fields, world bounds as axis-aligned boxes.
+// Stand-in for Unity's colliders (Collider, BoxCollider, CapsuleCollider, MeshCollider) and PhysicMaterial: shapes kept as fields, world bounds as axis-aligned boxes.
 
 namespace UnityEngine
 {

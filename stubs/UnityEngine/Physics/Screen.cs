@@ -1,15 +1,13 @@
-// Stand-in for Unity's Screen: the size and dpi the host sets (1920x1080 by default), read by the camera and the UI.
+// Stand-in for Unity's Screen: the size the host sets (1920x1080 by default), read by the camera and the UI.
 namespace UnityEngine
 {
     public static class Screen
     {
         const int DefaultWidth = 1920;
         const int DefaultHeight = 1080;
-        const float DefaultDpi = 96f;
 
         static int widthValue = DefaultWidth;
         static int heightValue = DefaultHeight;
-        static float dpiValue = DefaultDpi;
 
         static Screen()
         {
@@ -17,12 +15,11 @@ namespace UnityEngine
             {
                 widthValue = DefaultWidth;
                 heightValue = DefaultHeight;
-                dpiValue = DefaultDpi;
                 fullScreen = true;
             };
         }
 
-        /// <summary>In pixels; the host may set it (stand-in only), or call SetResolution.</summary>
+        /// <summary>In pixels; the host may set it (stand-in only).</summary>
         public static int width { get { return widthValue; } set { widthValue = value; } }
         public static int height { get { return heightValue; } set { heightValue = value; } }
 

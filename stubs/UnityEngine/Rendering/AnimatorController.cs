@@ -1,4 +1,4 @@
-// Stand-in for Unity's animator controller assets (RuntimeAnimatorController, AnimatorControllerParameter) and the state types the Animator reports (AnimatorStateInfo, AnimationEvent, AnimationClip, Avatar, AvatarMask). There are no controller assets here: the host describes a controller in code (layers, states with a length, an optional next state, transitions, StateMachineBehaviours and animation events; declared parameters).
+// Stand-in for Unity's animator controller assets (RuntimeAnimatorController, AnimatorControllerParameter) and the state types the Animator reports (AnimatorStateInfo, AnimationEvent, AnimationClip, AvatarMask). There are no controller assets here: the host describes a controller in code (layers, states with a length, an optional next state, transitions, StateMachineBehaviours and animation events; declared parameters).
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Texture, Texture2D and Sprite: sizes and pixels are stored and read back; nothing is drawn.
+// Stand-in for Unity's Texture and Sprite: sizes and pixels are stored and read back; nothing is drawn.
 
 namespace UnityEngine
 {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems event data: BaseEventData, PointerEventData, AxisEventData and RaycastResult, plain state the input side fills in.
+// Stand-in for Unity's UnityEngine.EventSystems event data: BaseEventData, PointerEventData and RaycastResult, plain state the input side fills in.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems

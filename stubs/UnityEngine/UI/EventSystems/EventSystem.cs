@@ -1,4 +1,4 @@
-// Stand-in for Unity's EventSystem, UIBehaviour, BaseInputModule, BaseRaycaster and PhysicsRaycaster: selection, the raycasters, and the pointer state PointerInput keeps.
+// Stand-in for Unity's EventSystem, UIBehaviour, BaseRaycaster and PhysicsRaycaster: selection and the raycasters.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
