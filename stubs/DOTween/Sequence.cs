@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace DG.Tweening
 {
     /// <summary>
-    /// A timeline: nested tweens placed at positions (Append, Join, Insert, Prepend), intervals and callbacks.
+    /// A timeline: nested tweens placed at positions (Append, Join), intervals and callbacks.
     /// The nested tweens are driven only by the sequence; each captures its start value when the timeline first
     /// reaches it. The sequence's own ease (Linear by default) maps its time onto the timeline.
     /// </summary>
@@ -103,7 +103,7 @@ namespace DG.Tweening
                 }
                 return;
             }
-            // Going back across loops (Goto, Rewind): back to the start, then forward into the target loop.
+            // Going back across loops: back to the start, then forward into the target loop.
             MoveTimeline(0);
             MoveTimeline(TimelineAt(toLoop, toPos));
         }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    /// <summary>A callback with no arguments, run by a tween (OnStart, OnUpdate, OnComplete, ...).</summary>
+    /// <summary>A callback with no arguments, run by a tween (OnUpdate, OnComplete, ...).</summary>
     public delegate void TweenCallback();
 
     /// <summary>How a tween repeats: from the start each time, back and forth, or adding its change every loop.</summary>
@@ -37,7 +37,7 @@ namespace DG.Tweening
     {
         internal const double Epsilon = 1e-6;
 
-        /// <summary>The target given with SetTarget or by a shortcut (DOTween.Kill accepts it; a destroyed Unity target kills the tween).</summary>
+        /// <summary>The target given by a shortcut (DOTween.Kill accepts it; a destroyed Unity target kills the tween).</summary>
         public object target;
 
         internal Ease easeType;
@@ -136,7 +136,7 @@ namespace DG.Tweening
             MoveTo(inner);
         }
 
-        /// <summary>Goes to a full position (0..TotalDuration), firing OnStart, OnUpdate, OnStepComplete and OnComplete as crossed.</summary>
+        /// <summary>Goes to a full position (0..TotalDuration), firing OnUpdate and OnComplete as crossed.</summary>
         internal void MoveTo(double to)
         {
             if (!active) return;

@@ -56,7 +56,7 @@ namespace DG.Tweening
             return s;
         }
 
-        /// <summary>Adds t at the position of the last tween added (Append, Insert, Join or Prepend).</summary>
+        /// <summary>Adds t at the position of the last tween added (Append or Join).</summary>
         public static Sequence Join(this Sequence s, Tween t)
         {
             if (Usable(s)) s.JoinTween(t);

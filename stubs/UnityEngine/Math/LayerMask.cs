@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Bit mask over the 32 layers (bit n set = layer n included); converts implicitly to and
-    /// from int. Layer names come from a table that starts with Unity's built-in names
-    /// (Default 0, TransparentFX 1, Ignore Raycast 2, Water 4, UI 5); the host adds project
-    /// layers with SetLayerName.
+    /// from int.
     /// </summary>
     [Serializable]
     public struct LayerMask

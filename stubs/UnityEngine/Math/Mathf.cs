@@ -4,8 +4,7 @@ using System;
 namespace UnityEngine
 {
     /// <summary>
-    /// Float maths helpers with Unity's documented semantics. Trigonometry works in radians;
-    /// the angle helpers (DeltaAngle, LerpAngle, MoveTowardsAngle, SmoothDampAngle) work in degrees.
+    /// Float maths helpers with Unity's documented semantics. Trigonometry works in radians.
     /// </summary>
     public static class Mathf
     {

@@ -1,11 +1,10 @@
-// Stand-in for Unity's Random (UnityEngine): seedable random numbers, points and rotations backed by System.Random.
+// Stand-in for Unity's Random (UnityEngine): random numbers and points backed by System.Random.
 using System;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// Static random source shared by the whole game. InitState(seed) makes the sequence
-    /// repeatable. The numbers differ from Unity's own generator; only the ranges and
+    /// Static random source shared by the whole game. The numbers differ from Unity's own generator; only the ranges and
     /// distributions match. Calls are serialised with a lock, so any thread may use it.
     /// </summary>
     public static class Random

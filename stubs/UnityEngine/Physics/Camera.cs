@@ -25,7 +25,7 @@ namespace UnityEngine
 
         public float nearClipPlane { get { return nearClipPlaneValue; } set { nearClipPlaneValue = value; } }
 
-        /// <summary>Width over height: the pixel rect's unless set (ResetAspect goes back to it).</summary>
+        /// <summary>Width over height: the pixel rect's unless set.</summary>
         public float aspect
         {
             get

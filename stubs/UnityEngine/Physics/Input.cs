@@ -8,7 +8,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The host sets the mouse and touches between frames (SetMousePosition, SetMouseButton,
+    /// The host sets the mouse and touches between frames (SetMouseButton,
     /// SetTouches). A button pressed or released is reported by GetMouseButtonDown/Up until the end
     /// of the next frame that runs, then only its held state remains.
     /// </summary>

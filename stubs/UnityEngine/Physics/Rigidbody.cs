@@ -20,9 +20,8 @@ namespace UnityEngine
 
     /// <summary>
     /// A body's physical settings. Nothing moves it: AddForce and kin change velocity by the
-    /// ForceMode's rule (Force and Acceleration over one fixed step, Impulse and VelocityChange at
-    /// once; mass divides Force and Impulse), kinematic bodies ignore forces, forces leave frozen axes alone, spin is capped at maxAngularVelocity.
-    /// position and rotation read and write the transform.
+    /// ForceMode's rule (Force and Acceleration over one fixed step, Impulse at
+    /// once), kinematic bodies ignore forces, forces leave frozen axes alone, spin is capped at maxAngularVelocity.
     /// </summary>
     public class Rigidbody : Component
     {

@@ -398,7 +398,7 @@ namespace UnityEngine
         }
 
         public void Play() { Play(true); }
-        /// <summary>Starts (or resumes after Pause) emitting; playing again while playing does nothing.</summary>
+        /// <summary>Starts emitting; playing again while playing does nothing.</summary>
         public void Play(bool withChildren)
         {
             foreach (var ps in SelfAnd(withChildren).ToArray()) ps.PlaySelf();

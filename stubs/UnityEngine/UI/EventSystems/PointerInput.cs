@@ -9,8 +9,8 @@ namespace UnityEngine.EventSystems
     /// (they do not step frames; call Host.Frame() between them where the game waits for frames).
     /// Target calls (Click, Down, Move, Up, BeginDrag, Drag, EndDrag) act on the given object as if the pointer were over
     /// it; the *At calls find the object under a screen point through the active raycasters (GraphicRaycaster,
-    /// PhysicsRaycaster) as Unity does. The default pointer id is -1 (the mouse), so EventSystem.IsPointerOverGameObject()
-    /// sees it; it behaves as a touch: the pointer leaves its object when released.
+    /// PhysicsRaycaster) as Unity does. The default pointer id is -1 (the mouse);
+    /// it behaves as a touch: the pointer leaves its object when released.
     /// </summary>
     public static class PointerInput
     {
