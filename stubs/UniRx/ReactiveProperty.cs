@@ -1,4 +1,4 @@
-// Replacement for UniRx's ReactiveProperty (UniRx): a [Serializable] value (in a [SerializeField] field) whose changes are a stream; subscribing gives the current value first. Also ReadOnlyReactiveProperty and the inspector attributes.
+// Replacement for UniRx's ReactiveProperty (UniRx): a [Serializable] value (in a [SerializeField] field) whose changes are a stream; subscribing gives the current value first. Also the inspector attributes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -100,120 +100,14 @@ namespace UniRx
         }
     }
 
-    /// <summary>A read-only view of a source stream's latest value.</summary>
-    public class ReadOnlyReactiveProperty<T> : IReadOnlyReactiveProperty<T>, IDisposable
-    {
-        readonly ObserverList<T> observers = new ObserverList<T>();
-        readonly IDisposable sourceSubscription;
-        readonly bool distinctUntilChanged;
-        T latestValue;
-        bool hasValue;
-        bool isDisposed;
-        bool isSourceCompleted;
-        Exception lastError;
-
-        public ReadOnlyReactiveProperty(IObservable<T> source) : this(source, true) { }
-        public ReadOnlyReactiveProperty(IObservable<T> source, bool distinctUntilChanged)
-        {
-            this.distinctUntilChanged = distinctUntilChanged;
-            sourceSubscription = source.Subscribe(new SourceObserver(this));
-        }
-        public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue) : this(source, initialValue, true) { }
-        public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue, bool distinctUntilChanged)
-        {
-            this.distinctUntilChanged = distinctUntilChanged;
-            latestValue = initialValue;
-            hasValue = true;
-            sourceSubscription = source.Subscribe(new SourceObserver(this));
-        }
-
-        public T Value { get { return latestValue; } }
-        public bool HasValue { get { return hasValue; } }
-
-        public IDisposable Subscribe(IObserver<T> observer)
-        {
-            if (observer == null) throw new ArgumentNullException("observer");
-            if (lastError != null)
-            {
-                observer.OnError(lastError);
-                return Disposable.Empty;
-            }
-            if (isDisposed || isSourceCompleted)
-            {
-                if (hasValue) observer.OnNext(latestValue);
-                observer.OnCompleted();
-                return Disposable.Empty;
-            }
-            var subscription = observers.Add(observer);
-            if (hasValue) observer.OnNext(latestValue);
-            return subscription;
-        }
-
-        public void Dispose()
-        {
-            if (isDisposed) return;
-            isDisposed = true;
-            if (sourceSubscription != null) sourceSubscription.Dispose();
-            observers.OnCompleted();
-        }
-
-        public override string ToString()
-        {
-            return latestValue == null ? "(null)" : latestValue.ToString();
-        }
-
-        sealed class SourceObserver : IObserver<T>
-        {
-            readonly ReadOnlyReactiveProperty<T> parent;
-
-            public SourceObserver(ReadOnlyReactiveProperty<T> parent) { this.parent = parent; }
-
-            public void OnNext(T value)
-            {
-                if (parent.isDisposed) return;
-                if (parent.distinctUntilChanged && parent.hasValue && EqualityComparer<T>.Default.Equals(parent.latestValue, value)) return;
-                parent.latestValue = value;
-                parent.hasValue = true;
-                parent.observers.OnNext(value);
-            }
-
-            public void OnError(Exception error)
-            {
-                parent.lastError = error;
-                parent.observers.OnError(error);
-            }
-
-            public void OnCompleted()
-            {
-                parent.isSourceCompleted = true;
-                parent.observers.OnCompleted();
-            }
-        }
-    }
-
     public static class ReactivePropertyExtensions
     {
         /// <summary>A property that takes each value of the source (it starts at default until the source gives one).</summary>
         public static ReactiveProperty<T> ToReactiveProperty<T>(this IObservable<T> source)
         {
-            return ToReactiveProperty(source, default(T));
-        }
-
-        public static ReactiveProperty<T> ToReactiveProperty<T>(this IObservable<T> source, T initialValue)
-        {
-            var property = new ReactiveProperty<T>(initialValue);
+            var property = new ReactiveProperty<T>();
             source.Subscribe(new AnonymousObserver<T>(v => property.Value = v, e => { throw e; }, () => { }));
             return property;
-        }
-
-        public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source)
-        {
-            return new ReadOnlyReactiveProperty<T>(source);
-        }
-
-        public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source, T initialValue)
-        {
-            return new ReadOnlyReactiveProperty<T>(source, initialValue);
         }
     }
 
@@ -229,14 +123,5 @@ namespace UniRx
             Min = min;
             Max = max;
         }
-    }
-
-    /// <summary>Marks a string reactive property field to be edited on several lines in the inspector.</summary>
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-    public class MultilineReactivePropertyAttribute : Attribute
-    {
-        public int Lines { get; private set; }
-        public MultilineReactivePropertyAttribute() { Lines = 3; }
-        public MultilineReactivePropertyAttribute(int lines) { Lines = lines; }
     }
 }
