@@ -23,7 +23,7 @@ public class AudioListenerSystem : SystemBehaviour
         // The tag is read once when the entity is checked, so retagging a camera later does not
         // move it into or out of the group.
         System.Func<IEntity, ReactiveProperty<bool>> isMainCamera = (entity) => { var prop = new ReactiveProperty<bool>(); prop.Value = (entity.GetComponent<Camera>().tag == "MainCamera"); return prop; };
-        Cameras = GroupFactory.WithPredicates(isMainCamera).Create(new Type[] { typeof(Camera) });
+        Cameras = CreateGroup(new Type[] { typeof(Camera) }, isMainCamera);
         AudioListeners = GroupFactory.Create(new Type[] { typeof(AudioListener), typeof(ViewComponent) });
     }
 

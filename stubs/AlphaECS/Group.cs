@@ -257,42 +257,25 @@ namespace AlphaECS
         void IList<IEntity>.RemoveAt(int index) { throw new NotSupportedException("A group's entities follow the pool; they are not removed by hand."); }
     }
 
-    /// <summary>Makes groups attached to the pool manager: Create(types), or WithPredicates(...).Create(types).</summary>
+    /// <summary>Makes groups attached to the pool manager.</summary>
     public class GroupFactory
     {
-        readonly Func<IEntity, UniRx.ReactiveProperty<bool>>[] predicates;
-
         public GroupFactory(IPoolManager poolManager, IEventSystem eventSystem)
         {
             PoolManager = poolManager;
             EventSystem = eventSystem;
-            predicates = new Func<IEntity, UniRx.ReactiveProperty<bool>>[0];
         }
 
         public GroupFactory(IPoolManager poolManager) : this(poolManager, null) { }
 
-        GroupFactory(GroupFactory source, Func<IEntity, UniRx.ReactiveProperty<bool>>[] predicates)
-        {
-            PoolManager = source.PoolManager;
-            EventSystem = source.EventSystem;
-            this.predicates = source.predicates.Concat(predicates ?? new Func<IEntity, UniRx.ReactiveProperty<bool>>[0]).ToArray();
-        }
-
         public IPoolManager PoolManager { get; private set; }
         public IEventSystem EventSystem { get; private set; }
-
-        /// <summary>A factory whose groups also require these predicates (this factory is left as it is).</summary>
-        public GroupFactory WithPredicates(params Func<IEntity, UniRx.ReactiveProperty<bool>>[] predicates)
-        {
-            return new GroupFactory(this, predicates);
-        }
 
         public Group Create(params Type[] componentTypes) { return Create((IEnumerable<Type>)componentTypes); }
 
         public Group Create(IEnumerable<Type> componentTypes, params Func<IEntity, UniRx.ReactiveProperty<bool>>[] extraPredicates)
         {
-            var all = predicates.Concat(extraPredicates ?? new Func<IEntity, UniRx.ReactiveProperty<bool>>[0]).ToArray();
-            var group = new Group(componentTypes, all);
+            var group = new Group(componentTypes, extraPredicates);
             group.Setup(EventSystem, PoolManager);
             return group;
         }
