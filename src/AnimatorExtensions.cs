@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 public static class AnimatorExtensions
@@ -8,5 +9,13 @@ public static class AnimatorExtensions
     public static int State(this Animator animator, int layer)
     {
         return animator.GetCurrentAnimatorStateInfo(layer).fullPathHash;
+    }
+
+    /// <summary>
+    /// Whether the animator's controller declares a parameter with this hash.
+    /// </summary>
+    public static bool HasParameter(this Animator animator, int hash)
+    {
+        return animator.parameters.Any(p => p.nameHash == hash);
     }
 }

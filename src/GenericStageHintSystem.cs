@@ -1,5 +1,6 @@
 using AlphaECS;
 using AlphaECS.Unity;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;

@@ -1,0 +1,10 @@
+using UniRx;
+using AlphaECS.Unity;
+
+/// <summary>
+/// How far a food is cooked.
+/// </summary>
+public class HeatableComponent : ComponentBehaviour
+{
+	public FloatReactiveProperty CookedPercent;
+}
