@@ -44,6 +44,7 @@ public class SceneLoadingSystem : SystemBehaviour
         }
 
         FadingState.Value = FadeState.FadingOut;
+        EventSystem.Publish(new CameraVFXEvent { VFX = CameraVFX.FadeIn });
         Observable.Timer(TimeSpan.FromSeconds(FadeDuration)).Subscribe(_ =>
         {
             var loading = operation();
@@ -59,6 +60,7 @@ public class SceneLoadingSystem : SystemBehaviour
     void FadeIn()
     {
         FadingState.Value = FadeState.FadingIn;
+        EventSystem.Publish(new CameraVFXEvent { VFX = CameraVFX.FadeOut });
         Observable.Timer(TimeSpan.FromSeconds(FadeDuration)).Subscribe(_ => FadingState.Value = FadeState.None).AddTo(Disposer);
     }
 }
