@@ -34,7 +34,7 @@ public class CustomerOrderingSystem : SystemBehaviour
         this.customers = base.CreateGroup(new HashSet<Type>()
         {
             typeof (CharacterComponent),
-            typeof (Animator)
+            typeof (UnityEngine.Animator)
         });
         this.cameraTargets = base.CreateGroup(new HashSet<Type>()
         {

@@ -1,6 +1,3 @@
-/// <summary>
-/// What a movable target stands for.
-/// </summary>
 public enum MovableTargetTag
 {
     None,

@@ -491,10 +491,10 @@ namespace UniRx
 
         // Threads: everything runs on the frame loop's one thread, so these pass the values straight on.
 
-        /// <summary>Values are already on the main thread: passes them straight on.</summary>
+        /// <summary>As UniRx queues values to the main thread dispatcher, which runs them on its next Update: each value is passed on at the next frame's Update, in order.</summary>
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source)
         {
-            return source;
+            return source.SelectMany(x => NextFrame().Select(_ => x));
         }
 
         /// <summary>Subscriptions are already on the main thread: subscribes straight away.</summary>

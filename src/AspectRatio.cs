@@ -1,0 +1,8 @@
+/// <summary>
+/// The screen's shape class.
+/// </summary>
+public enum AspectRatio
+{
+    Phone,
+    Tablet
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Published when the food menu shows another page.
+/// </summary>
+public class FoodMenuPageTurnedEvent
+{
+}
