@@ -12,9 +12,7 @@ public class RecipeMenuTests
 {
     const string Kitchen = "Assets/Scenes/Kitchen.unity";
 
-    static IEventSystem Events { get { return ProjectInstaller.Container.Resolve<IEventSystem>(); } }
-
-    static Animator MakeAnimator(GameObject owner, params string[] states)
+    internal static Animator MakeAnimator(GameObject owner, params string[] states)
     {
         var controller = new RuntimeAnimatorController();
         controller.BaseLayer.AddState("Idle");
@@ -56,9 +54,9 @@ public class RecipeMenuTests
             bookmark.TargetRecipe = recipes[3];
         });
         var turned = 0;
-        Events.OnEvent<FoodMenuPageTurnedEvent>().Subscribe(_ => turned++);
+        StationPanelTests.Events.OnEvent<FoodMenuPageTurnedEvent>().Subscribe(_ => turned++);
 
-        Events.Publish(new AnimatorStateEvent(menu, AnimatorState.State, FoodMenuHashes.IdleOpen));
+        StationPanelTests.Events.Publish(new AnimatorStateEvent(menu, AnimatorState.State, FoodMenuHashes.IdleOpen));
         Host.Frame();
         Assert.True(menu.GetComponent<FoodMenuComponent>().IsOrdering.Value);
         Assert.Equal(new[] { 0f, 1f, 10f, 10f, 10f }, recipes.Select(r => r.transform.position.x));
@@ -151,8 +149,8 @@ public class RecipeMenuTests
         order.Customer.Value = customer;
         var selected = new List<Transform>();
         var ordered = new List<RecipeOrderedEvent>();
-        Events.OnEvent<RecipeSelectedEvent>().Subscribe(e => selected.Add(e.SelectedRecipe));
-        Events.OnEvent<RecipeOrderedEvent>().Subscribe(ordered.Add);
+        StationPanelTests.Events.OnEvent<RecipeSelectedEvent>().Subscribe(e => selected.Add(e.SelectedRecipe));
+        StationPanelTests.Events.OnEvent<RecipeOrderedEvent>().Subscribe(ordered.Add);
 
         Tap(pasta);
         Tap(salad);
@@ -202,7 +200,7 @@ public class RecipeMenuTests
         Assert.False(menu.IsClosed.Value);
         Host.Seconds(1.4f);
         Assert.Equal(new Vector3(0, 0, 6), menu.transform.position);
-        Events.Publish(new RecipeSelectedEvent(menu.transform));
+        StationPanelTests.Events.Publish(new RecipeSelectedEvent(menu.transform));
         Assert.True(customer.GetComponent<Animator>().GetBool(AnimatorParameters.Agree));
 
         customer.State.Value = CharacterState.Sitting;
@@ -273,7 +271,7 @@ public class RecipeMenuTests
         });
         var recipe = Recipe(RecipeType.Smoothie).GetComponent<EntityBehaviour>().Entity;
         ProjectInstaller.Container.Resolve<StageNavigationEntities>().CurrentStageEvent = new StageNavigationEvent(new StepStage(Step.Step1, Stage.Stage1), RecipeType.Smoothie, CameraState.Idle, null, CameraTargetTag.Table);
-        Events.Publish(new RecipeOrderedEvent { Recipe = recipe });
+        StationPanelTests.Events.Publish(new RecipeOrderedEvent { Recipe = recipe });
 
         streams.RecipeStartedAndFaded.Value = recipe;
         streams.RecipeStartedAndFaded.Value = null;
@@ -337,7 +335,7 @@ public class RecipeMenuTests
         pasta.CurrentStage.Value = new StepStage(Step.Step3, Stage.Stage1);
         var open = ScriptableObject.CreateInstance<EnablerPreference>();
         open.Enablables = new List<EnablableCommand> { new EnablableCommand(EnablableType.FoodMenu, AnimatorCommands.Maximizing, Vector2.zero) };
-        Events.Publish(new EnablerPreferenceChangedEvent(new EnablerPreferenceReactiveProperty(open)));
+        StationPanelTests.Events.Publish(new EnablerPreferenceChangedEvent(new EnablerPreferenceReactiveProperty(open)));
         Assert.Equal(Step.None, pasta.CurrentStage.Value.Step);
     }
 

@@ -7,7 +7,7 @@ using Xunit;
 
 public class StationPanelTests
 {
-    static IEventSystem Events { get { return ProjectInstaller.Container.Resolve<IEventSystem>(); } }
+    internal static IEventSystem Events { get { return ProjectInstaller.Container.Resolve<IEventSystem>(); } }
 
     static InteractivePanel Panel(params InteractiveOperation[] operations)
     {
@@ -118,16 +118,6 @@ public class StationPanelTests
         Assert.Equal(new Vector2(89f, 0), rect.anchoredPosition);
     }
 
-    static Animator CommandedAnimator(params string[] states)
-    {
-        var controller = new RuntimeAnimatorController();
-        controller.BaseLayer.AddState("Idle");
-        foreach (var state in states) controller.BaseLayer.AddState(state);
-        var animator = new GameObject("Menu").AddComponent<Animator>();
-        animator.runtimeAnimatorController = controller;
-        return animator;
-    }
-
     static EnablerPreferenceReactiveProperty Command(EnablableType type, AnimatorCommands command)
     {
         var preference = ScriptableObject.CreateInstance<EnablerPreference>();
@@ -159,8 +149,8 @@ public class StationPanelTests
             new GameObject("EnableDisableSystem").AddComponent<EnableDisableSystem>();
             enabler = new GameObject("MenuButton").AddComponent<EnablerComponent>();
             enabler.Preference = Command(EnablableType.FoodMenu, AnimatorCommands.Maximizing);
-            Enablable(menu = CommandedAnimator("Maximizing"), EnablableType.FoodMenu);
-            Enablable(shop = CommandedAnimator("Maximizing"), EnablableType.FridgeShop);
+            Enablable(menu = RecipeMenuTests.MakeAnimator(new GameObject("Menu"), "Maximizing"), EnablableType.FoodMenu);
+            Enablable(shop = RecipeMenuTests.MakeAnimator(new GameObject("Shop"), "Maximizing"), EnablableType.FridgeShop);
         });
         Host.Frame();
 

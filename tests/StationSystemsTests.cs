@@ -13,8 +13,6 @@ public class StationSystemsTests
 {
     const string Kitchen = "Assets/Scenes/Kitchen.unity";
 
-    static IEventSystem Events { get { return ProjectInstaller.Container.Resolve<IEventSystem>(); } }
-
     [Fact]
     public void TheLightMovesToTheLightTargetOfTheCamerasStation()
     {
@@ -62,7 +60,7 @@ public class StationSystemsTests
         Host.Seconds(0.6f);
         Assert.Equal(0f, vfx.CameraMask.color.a);
 
-        Events.Publish(new LoadSceneEvent("Assets/Scenes/Pasta.unity"));
+        StationPanelTests.Events.Publish(new LoadSceneEvent("Assets/Scenes/Pasta.unity"));
         Host.Seconds(0.45f);
         Assert.True(vfx.CameraMask.color.a > 0.9f);
         Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByPath("Assets/Scenes/Pasta.unity").isLoaded);
@@ -71,7 +69,7 @@ public class StationSystemsTests
         Assert.Equal(0f, vfx.CameraMask.color.a);
         Assert.Equal(CameraVFX.None, vfx.VFX.Value);
 
-        Events.Publish(new CameraVFXEvent { VFX = CameraVFX.Shake });
+        StationPanelTests.Events.Publish(new CameraVFXEvent { VFX = CameraVFX.Shake });
         Host.Frames(2);
         Assert.NotEqual(Vector3.zero, CameraTests.Rig.transform.position);
         Host.Seconds(0.3f);
