@@ -74,6 +74,7 @@ namespace UnityEngine
         }
 
         public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.Children.IndexOf(this); }
+        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetSiblingIndex(int index)
         {
             if (parentTransform == null) return;

@@ -466,6 +466,12 @@ namespace UnityEngine
             var p = Find(id, AnimatorControllerParameterType.Int, false);
             return p == null || Mismatch(p, AnimatorControllerParameterType.Int) ? 0 : p.I;
         }
+        /// <summary>The parameters the controller declares.</summary>
+        public AnimatorControllerParameter[] parameters
+        {
+            get { return controller == null ? new AnimatorControllerParameter[0] : controller.parameters.ToArray(); }
+        }
+
 
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value)
