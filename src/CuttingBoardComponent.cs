@@ -14,7 +14,8 @@ public enum KnifeType
 	/// knife saved data refers to.
 	/// </summary>
 	None,
-    ChefsKnife
+    ChefsKnife,
+    BreadKnife_Alt
 }
 
 public static class KnifeTypeUtilites

@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using System;
 using System.Linq;
 using NobleMuffins.TurboSlicer;
-using NobleMuffins.TurboSlicer.Demo;
 using AlphaECS;
 using UniRx.Triggers;
 using UniRx;

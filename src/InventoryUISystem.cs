@@ -233,11 +233,3 @@ public class InventoryUISystem : SystemBehaviour {
     }
 
 }
-
-public class FixedSliceCompleted {
-    public IEntity Entity;
-
-    public FixedSliceCompleted(IEntity entity) {
-        Entity = entity;
-    }
-}

@@ -5,6 +5,7 @@ using Zenject;
 using UnityEngine.EventSystems;
 using System;
 using UniRx;
+using UniRx.Triggers;
 using System.Linq;
 
 /// <summary>
