@@ -493,7 +493,10 @@ public class FixedSliceSystem : SystemBehaviour
                                          Vertices = new Vector3[] { cutWorldPoint, cutWorldPoint - localUp, cutWorldPoint + localUp }
                                      }));
 
-                                     TurboSlicerSingleton.Instance.Slice(sliceComponent.gameObject, planeInObjectSpace, false);
+                                     // The piece in front of the plane is the slice taken off; both pieces are handed on.
+                                     var pieces = TurboSlicerSingleton.Instance.Slice(sliceComponent.gameObject, planeInObjectSpace, false);
+                                     pieces[0].GetComponent<FixedSliceableComponent>().IsSlice = true;
+                                     EventSystem.Publish(new FixedSliceStart(pieces.Select(p => p.GetComponent<EntityBehaviour>().Entity).ToList()));
 
                                      // Stops after the first slice, so one touch never cuts two
                                      // pieces.

@@ -99,4 +99,146 @@ public class KnifeTests
         CameraTests.Streams.EventSystem.Publish(new DragOutsideEnd(emptyEntity));
         Assert.False(knifeToggle.IsOn);
     }
+
+    FixedSliceableComponent carrot;
+    KnifeComponent sliceKnife;
+    Transform touchArea;
+    Camera cam;
+    readonly List<AlphaECS.IEntity> completed = new List<AlphaECS.IEntity>();
+
+    static Mesh Quads(float from, float to, int count)
+    {
+        var mesh = new Mesh();
+        var vertices = new List<Vector3>();
+        var triangles = new List<int>();
+        for (int i = 0; i <= count; i++)
+        {
+            var x = from + (to - from) * i / count;
+            vertices.Add(new Vector3(x, 0.1f, -0.1f));
+            vertices.Add(new Vector3(x, 0.1f, 0.1f));
+            if (i > 0) triangles.AddRange(new[] { 2 * i - 2, 2 * i - 1, 2 * i, 2 * i - 1, 2 * i + 1, 2 * i });
+        }
+        mesh.vertices = vertices.ToArray();
+        mesh.colors = vertices.Select(v => new Color(1f, 0.5f, 0f)).ToArray();
+        mesh.triangles = triangles.ToArray();
+        return mesh;
+    }
+
+    /// <summary>A carrot 1 long along x (cut from its +x end) on the food layer in front of the camera, the knife, the board's touch area, and the slicing systems.</summary>
+    void LoadCarrot(KnifeType knifeType, DevicePerformance performance)
+    {
+        GameHost.Start();
+        LayerMask.SetLayerName(8, "Food");
+        GameHost.Load("Assets/Scenes/Kitchen.unity", () =>
+        {
+            new GameObject("Performance").AddComponent<DevicePerformanceComponent>().Performance = performance;
+            new GameObject("QualitySettingsSystem").AddComponent<QualitySettingsSystem>();
+            new GameObject("CachedIngredientsSystem").AddComponent<CachedIngredientsSystem>();
+            var system = new GameObject("FixedSliceSystem").AddComponent<FixedSliceSystem>();
+            cam = new GameObject("Camera").AddComponent<Camera>();
+            cam.gameObject.AddComponent<CameraComponent>();
+            sliceKnife = new GameObject("Knife").AddComponent<KnifeComponent>();
+            sliceKnife.gameObject.AddComponent<StageToggle>();
+            sliceKnife.Type.Value = knifeType;
+
+            carrot = new GameObject("Carrot").AddComponent<FixedSliceableComponent>();
+            carrot.gameObject.layer = 8;
+            carrot.transform.position = new Vector3(0, 0, 2);
+            carrot.gameObject.AddComponent<MeshFilter>().sharedMesh = Quads(-0.5f, 0.5f, 10);
+            carrot.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.2f, 0.2f);
+            carrot.gameObject.AddComponent<Rigidbody>();
+            carrot.gameObject.AddComponent<ShapeComponent>();
+            carrot.gameObject.AddComponent<TransformDataComponent>();
+            carrot.gameObject.AddComponent<SliceComponent>().StartingVolume = 100f;
+            carrot.DefaultCuts = 4;
+            carrot.DefaultThickness = 0.1f;
+            carrot.Direction = SliceDirection.Right;
+            carrot.SliceMesh = Quads(0f, 0.1f, 1);
+            carrot.GrateMesh = Quads(0f, 0.02f, 1);
+            GameHost.SetField(system, "FoodPrefabs", new List<FixedSliceableComponent> { carrot });
+
+            var board = new GameObject("Board").AddComponent<InteractableComponent>();
+            board.gameObject.AddComponent<LineComponent>();
+            touchArea = new GameObject("TouchArea").transform;
+            board.TouchAreas = new[] { touchArea };
+        });
+        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().OnEvent<FixedSliceCompleted>().Subscribe(e => completed.Add(e.Entity));
+    }
+
+    void Touch(float x)
+    {
+        PointerInput.Click(touchArea.gameObject, cam.WorldToScreenPoint(new Vector3(x, 0, 2)));
+        Host.Frame();
+    }
+
+    static FixedSliceableComponent[] Pieces()
+    {
+        return Object.FindObjectsOfType<FixedSliceableComponent>().Where(p => p.gameObject.activeSelf).ToArray();
+    }
+
+    [Fact]
+    public void TouchingTheCarrotWithTheSlicerCutsOffOneSliceAtItsEnd()
+    {
+        LoadCarrot(KnifeType.Slicer, DevicePerformance.High);
+
+        Touch(0.3f);
+
+        Assert.False(carrot.gameObject.activeSelf);
+        var slice = Pieces().Single(p => p.IsSlice);
+        var rest = Pieces().Single(p => !p.IsSlice);
+        Assert.Equal(1, rest.RemainingCut);
+        Assert.True(rest.GetComponent<MeshFilter>().sharedMesh.vertices.All(v => v.x <= 0.3f + 1e-4f));
+        Assert.Equal(0.4f, slice.transform.position.x, 3);
+        var shape = slice.GetComponent<ShapeComponent>().ShapeMesh;
+        Assert.Equal(carrot.SliceMesh.vertices, shape.vertices);
+        Assert.All(shape.colors, c => Assert.Equal(new Color(1f, 0.5f, 0f), c));
+        Assert.Null(slice.GetComponent<NobleMuffins.TurboSlicer.Guts.ForwardPassAgent>());
+        Assert.Equal(new[] { slice.GetComponent<EntityBehaviour>().Entity }, completed);
+    }
+
+    [Fact]
+    public void OnlyTheSlicerOrGraterCutsAPastTheMiddleTouchCutsFromTheFarEndAndCutsRunOut()
+    {
+        LoadCarrot(KnifeType.None, DevicePerformance.High);
+        Touch(0.3f);
+        Assert.True(carrot.gameObject.activeSelf);
+
+        sliceKnife.Type.Value = KnifeType.Slicer;
+        Touch(-0.3f);
+        Assert.Equal(-0.4f, Pieces().Single(p => p.IsSlice).transform.position.x, 3);
+        Touch(0.3f);
+        Touch(0.1f);
+
+        Assert.Equal(new[] { -0.4f, 0.4f }, Pieces().Where(p => p.IsSlice).Select(p => Mathf.Round(p.transform.position.x * 10f) / 10f).OrderBy(x => x));
+        Assert.Equal(0, Pieces().Single(p => !p.IsSlice).RemainingCut);
+    }
+
+    [Fact]
+    public void AWeakDeviceTakesThinnerCutsAndTheGraterMakesMoreShreds()
+    {
+        LoadCarrot(KnifeType.Grater, DevicePerformance.Low);
+        Assert.Equal(4, carrot.TotalCut);
+        Assert.Equal(0.1f, carrot.Thickness, 4);
+
+        Touch(0.3f);
+
+        var shreds = Pieces().Where(p => p.IsSlice).ToArray();
+        Assert.Equal(3, shreds.Length);
+        Assert.All(shreds, p => Assert.Equal(0.45f, p.transform.position.x, 3));
+        Assert.All(shreds, p => Assert.Equal(0, p.ShredNum));
+        Assert.Equal(carrot.GrateMesh.vertices, shreds[0].GetComponent<ShapeComponent>().ShapeMesh.vertices);
+    }
+
+    [Fact]
+    public void CuttingAwayTheVolumeSpendsTheCutsButGrowingBackDoesNotReturnThem()
+    {
+        LoadCarrot(KnifeType.None, DevicePerformance.High);
+        var volume = carrot.GetComponent<SliceComponent>().Volume;
+
+        volume.Value = 120f;
+        Assert.Equal(2, carrot.RemainingCut);
+        volume.Value = 50f;
+        Assert.Equal(1, carrot.RemainingCut);
+    }
 }
+

@@ -66,7 +66,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve : IEquatable<AnimationCurve>
     {
-        private readonly List<Keyframe> m_Keys = new List<Keyframe>();
+        [SerializeField] private List<Keyframe> m_Keys = new List<Keyframe>();
 
         public AnimationCurve()
         {
