@@ -240,5 +240,68 @@ public class KnifeTests
         volume.Value = 50f;
         Assert.Equal(1, carrot.RemainingCut);
     }
+
+    BreadComponent bread;
+    readonly List<string> breadEvents = new List<string>();
+
+    /// <summary>A loaf 1 wide, 0.4 high and 0.6 deep at (0, 0, 2) in front of the camera, with its halves, and CutBreadSystem.</summary>
+    void LoadBread()
+    {
+        GameHost.Start();
+        CameraTests.Load("Assets/Scenes/Kitchen.unity", () =>
+        {
+            new GameObject("CutBreadSystem").AddComponent<CutBreadSystem>();
+            bread = new GameObject("Bread").AddComponent<BreadComponent>();
+            bread.transform.position = new Vector3(0, 0, 2);
+            var mesh = new Mesh();
+            mesh.vertices = new[] { new Vector3(-0.5f, -0.2f, -0.3f), new Vector3(0.5f, 0.2f, 0.3f) };
+            mesh.RecalculateBounds();
+            bread.gameObject.AddComponent<MeshFilter>().sharedMesh = mesh;
+            foreach (var half in new[] { "FullBread", "UpperHalfBread", "LowerHalfBread" })
+            {
+                var go = new GameObject(half);
+                go.transform.SetParent(bread.transform, false);
+                go.SetActive(half == "FullBread");
+                GameHost.SetField(bread, half, go);
+            }
+        });
+        var events = CameraTests.Streams.EventSystem;
+        events.OnEvent<BreadSlicedEvent>().Subscribe(_ => breadEvents.Add("Sliced"));
+        events.OnEvent<LineEnterEvent>().Subscribe(e => breadEvents.Add("Enter " + e.CanSlice));
+        events.OnEvent<LineExitEvent>().Subscribe(_ => breadEvents.Add("Exit"));
+    }
+
+    void Stroke(float height, bool release, KnifeType knifeType = KnifeType.BreadKnife)
+    {
+        CameraTests.Streams.EventSystem.Publish(new SliceData { KnifeType = knifeType, Release = release, Plane = new Plane(Vector3.up, new Vector3(0, height, 2)) });
+    }
+
+    [Fact]
+    public void ReleasingTheBreadKnifeAcrossTheMiddleOfTheLoafCutsItInTwo()
+    {
+        LoadBread();
+
+        Stroke(0f, true);
+
+        Assert.False(bread.FullBread.activeSelf);
+        Assert.True(bread.UpperHalfBread.activeSelf && bread.LowerHalfBread.activeSelf);
+        Assert.Equal(new[] { "Sliced" }, breadEvents);
+    }
+
+    [Fact]
+    public void AStrokeOnlyCutsAcrossTheMiddleAndWithTheBreadKnife()
+    {
+        LoadBread();
+
+        Stroke(0f, false);
+        Stroke(0.15f, true);
+        Stroke(0.3f, true);
+        Stroke(0f, true, KnifeType.Slicer);
+        Assert.True(bread.FullBread.activeSelf);
+        Stroke(0f, true);
+        Stroke(0f, false);
+
+        Assert.Equal(new[] { "Enter True", "Enter False", "Exit", "Sliced", "Exit" }, breadEvents);
+    }
 }
 
