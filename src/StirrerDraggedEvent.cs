@@ -1,0 +1,4 @@
+/// <summary>
+/// Signal-only event.
+/// </summary>
+public class StirrerDraggedEvent { }
