@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Limits a RangedFloat's values to min..max in the inspector.
+/// The limits of a RangedFloat field, as its inspector slider shows them.
 /// </summary>
 public class MinMaxRangeAttribute : PropertyAttribute
 {

@@ -128,7 +128,6 @@ public class KnifeTests
     void LoadCarrot(KnifeType knifeType, DevicePerformance performance)
     {
         GameHost.Start();
-        LayerMask.SetLayerName(8, "Food");
         GameHost.Load("Assets/Scenes/Kitchen.unity", () =>
         {
             new GameObject("Performance").AddComponent<DevicePerformanceComponent>().Performance = performance;
@@ -142,7 +141,7 @@ public class KnifeTests
             sliceKnife.Type.Value = knifeType;
 
             carrot = new GameObject("Carrot").AddComponent<FixedSliceableComponent>();
-            carrot.gameObject.layer = 8;
+            carrot.gameObject.layer = LayerUtilities.FoodLayer;
             carrot.transform.position = new Vector3(0, 0, 2);
             carrot.gameObject.AddComponent<MeshFilter>().sharedMesh = Quads(-0.5f, 0.5f, 10);
             carrot.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.2f, 0.2f);
