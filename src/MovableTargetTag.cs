@@ -1,0 +1,8 @@
+/// <summary>
+/// Names the place a movable target stands for.
+/// </summary>
+public enum MovableTargetTag
+{
+    None,
+    Table
+}
