@@ -103,4 +103,109 @@ public class HeatTests
         TurnKnob();
         Assert.Equal(0f, stove.stoveHeat.Value);
     }
+
+    StoveUserComponent stoveUser;
+    HeaterComponent pan, pot;
+    SwitchPanComponent fryTool, boilTool, steamTool;
+    StageNavigationComponent navigation;
+    readonly List<HeatType> cookerUnits = new List<HeatType>();
+
+    static HeaterComponent Heater(string name, params HeatType[] supported)
+    {
+        var heater = new GameObject(name).AddComponent<HeaterComponent>();
+        heater.SupportedHeatTypes = supported;
+        heater.FirePlane = heater.transform;
+        heater.gameObject.AddComponent<MovableComponent>();
+        return heater;
+    }
+
+    static SwitchPanComponent Tool(HeatType heatType)
+    {
+        var tool = new GameObject(heatType + "Tool").AddComponent<SwitchPanComponent>();
+        tool.HeatType = heatType;
+        tool.gameObject.AddComponent<DragComponent>();
+        tool.gameObject.AddComponent<StageToggle>();
+        tool.gameObject.AddComponent<BoxCollider>();
+        return tool;
+    }
+
+    /// <summary>The stove with a pan (fry) and a pot (boil, steam), the tool buttons that pick them, and the stove user system.</summary>
+    void LoadStoveUser()
+    {
+        LoadStove(() =>
+        {
+            pan = Heater("Pan", HeatType.Fry);
+            pot = Heater("Pot", HeatType.Boil, HeatType.Steam);
+            fryTool = Tool(HeatType.Fry);
+            boilTool = Tool(HeatType.Boil);
+            steamTool = Tool(HeatType.Steam);
+            stoveUser = new GameObject("StoveUser").AddComponent<StoveUserComponent>();
+            stoveUser.Stove = stove.transform;
+            stoveUser.Heaters = new List<HeaterComponent> { pan, pot };
+            var system = new GameObject("StoveUserSystem").AddComponent<StoveUserSystem>();
+            system.StoveUser = stoveUser;
+            system.StoveOrigin = new GameObject("StoveOrigin").AddComponent<MovableTargetComponent>();
+            navigation = new GameObject("Pasta").AddComponent<StageNavigationComponent>();
+        });
+        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().OnEvent<CookerUnitChangedEvent>().Subscribe(e => cookerUnits.Add(e.HeatType));
+    }
+
+    void Pick(SwitchPanComponent tool)
+    {
+        PointerInput.Click(tool.gameObject);
+        Host.Frames(2);
+    }
+
+    [Fact]
+    public void PickingAToolPutsItsHeaterOnTheStove()
+    {
+        LoadStoveUser();
+
+        Pick(boilTool);
+
+        Assert.Same(pot, stoveUser.CurrentHeater.Value);
+        Assert.Equal(HeatType.Boil, pot.HeatType.Value);
+        Assert.Same(stove.transform, pot.HeatSource.Value);
+        Assert.Same(stove.CookerAnchor, pot.GetComponent<MovableComponent>().MovableTarget.Value);
+        Assert.Null(pan.HeatSource.Value);
+        Assert.Same(pot.FirePlane, stove.Fire.collision.GetPlane(0));
+        Assert.Equal(new[] { HeatType.Boil }, cookerUnits);
+    }
+
+    [Fact]
+    public void OneToolAtATimeAndTheHeaterIsKeptWhenItSupportsTheNewHeat()
+    {
+        LoadStoveUser();
+        Pick(boilTool);
+
+        Pick(steamTool);
+        Assert.False(boilTool.GetComponent<StageToggle>().IsOn);
+        Assert.Same(pot, stoveUser.CurrentHeater.Value);
+        Assert.Equal(HeatType.Steam, pot.HeatType.Value);
+
+        Pick(fryTool);
+        Assert.Same(pan, stoveUser.CurrentHeater.Value);
+        Assert.Null(pot.HeatSource.Value);
+        Assert.Same(stove.transform, pan.HeatSource.Value);
+        Assert.Equal(new[] { HeatType.Boil, HeatType.Steam, HeatType.Fry }, cookerUnits);
+    }
+
+    [Fact]
+    public void ArrivingAtTheStoveInStep2PicksThePanAndGoingHomeClearsIt()
+    {
+        LoadStoveUser();
+        CameraTests.Rig.CameraTarget.Value = table;
+        Host.Seconds(0.3f);
+        navigation.CurrentStage.Value = new StepStage(Step.Step2, global::Stage.Stage1);
+
+        CameraTests.Rig.CameraTarget.Value = stoveTarget;
+        Host.Frames(2);
+        Assert.Same(pan, stoveUser.CurrentHeater.Value);
+
+        CameraTests.Rig.CameraTarget.Value = CameraTests.Target(CameraTargetTag.Home, Vector3.zero);
+        Host.Frames(2);
+        Assert.Null(stoveUser.CurrentHeater.Value);
+        Assert.Null(pan.HeatSource.Value);
+        Assert.Equal(HeatType.None, cookerUnits[cookerUnits.Count - 1]);
+    }
 }
