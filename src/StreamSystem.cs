@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using AlphaECS;
 using AlphaECS.Unity;
+using DRATEREX.Base;
 using DRATEREX.Base.GameSettings;
 using UniRx;
 using Zenject;
@@ -79,6 +80,29 @@ public class StreamSystem : SystemBehaviour
                 .Where(evt => evt.Preference.Value != null && evt.Preference.Value.Enablables.Any(ec => ec.Type == EnablableType.FoodMenu && ec.Command == AnimatorCommands.Maximizing));
         }
     }
+
+    /// <summary>
+    /// DPBase now and each time it launches its utilities and modules.
+    /// </summary>
+    public IObservable<DPBase> UtilitiesAndModulesStream
+    {
+        get
+        {
+            return Observable.FromEvent(h => DPBase.Instance.UtilitiesAndModulesLaunched += h, h => DPBase.Instance.UtilitiesAndModulesLaunched -= h)
+                .Select(_ => DPBase.Instance).StartWith(() => DPBase.Instance);
+        }
+    }
+
+    /// <summary>
+    /// A data proxy each time its HasUnlocked changes.
+    /// </summary>
+    public IObservable<DataProxy> DataProxyStream
+    {
+        get { return IAPListener.DataProxies.Concat(IAPListener.CompositeDataProxies).Select(dp => dp.HasUnlocked.Skip(1).Select(_ => dp)).Merge(); }
+    }
+
+    public IObservable<IntroAudioEvent> IntroAudioStream { get { return EventSystem.OnEvent<IntroAudioEvent>(); } }
+    public IObservable<LoadSceneEvent> LoadSceneStream { get { return EventSystem.OnEvent<LoadSceneEvent>(); } }
 
     /// <summary>
     /// Each customer entity as it starts ordering.
