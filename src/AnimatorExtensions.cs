@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class AnimatorExtensions
@@ -8,5 +9,40 @@ public static class AnimatorExtensions
     public static int State(this Animator animator, int layer)
     {
         return animator.GetCurrentAnimatorStateInfo(layer).fullPathHash;
+    }
+
+    /// <summary>
+    /// Adds to parameters the current value of each parameter the animator's controller declares.
+    /// </summary>
+    public static void MapAnimatorToParameters(Animator animator, List<AnimatorParameter> parameters)
+    {
+        foreach (var parameter in animator.parameters)
+        {
+            parameters.Add(new AnimatorParameter(animator, parameter.nameHash, parameter.type));
+        }
+    }
+
+    /// <summary>
+    /// Writes the saved values back; triggers carry none and are left alone.
+    /// </summary>
+    public static void MapParametersToAnimator(Animator animator, List<AnimatorParameter> parameters)
+    {
+        foreach (var parameter in parameters)
+        {
+            switch (parameter.type)
+            {
+                case AnimatorControllerParameterType.Int:
+                    animator.SetInteger(parameter.parameterHash, (int)parameter.data);
+                    break;
+
+                case AnimatorControllerParameterType.Float:
+                    animator.SetFloat(parameter.parameterHash, (float)parameter.data);
+                    break;
+
+                case AnimatorControllerParameterType.Bool:
+                    animator.SetBool(parameter.parameterHash, (bool)parameter.data);
+                    break;
+            }
+        }
     }
 }

@@ -12,7 +12,7 @@ using Zenject;
 /// </summary>
 public class CharacterAnimatorOptimizationSystem : SystemBehaviour
 {
-    private AlphaECS.Group characters;
+    private IGroup characters;
 
     private const string pathPrefix = "RuntimeControllers/";
     private const string mainAnimatorPathSuffix = "MainAnimator";

@@ -1,0 +1,5 @@
+public enum MovableTargetTag
+{
+    None,
+    Table
+}
