@@ -27,6 +27,7 @@ public static class ProjectInstaller
         Container.Bind<StageToggleEntities>().AsSingle();
         Container.Bind<SeatedCustomers>().AsSingle();
         Container.Bind<StoveHeaters>().AsSingle();
+        Container.Bind<DishEntities>().AsSingle();
 
         SceneSystems.Clear();
         SceneManager.sceneBuilt += InjectScene;
