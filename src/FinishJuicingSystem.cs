@@ -19,8 +19,8 @@ public class FinishJuicingSystem : SystemBehaviour
     public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
     {
         base.Initialize(eventSystem, poolManager, groupFactory);
-        liquids = CreateGroup(new LiquidComponent(), new ColorComponent());
-        foodProcessors = CreateGroup(new FoodProcessorComponent(), new JuicerComponent(), new Animator(), new ProcessedLiquidComponent());
+        liquids = CreateGroup(typeof(LiquidComponent), typeof(ColorComponent));
+        foodProcessors = CreateGroup(typeof(FoodProcessorComponent), typeof(JuicerComponent), typeof(Animator), typeof(ProcessedLiquidComponent));
     }
 
     public override void OnEnable()

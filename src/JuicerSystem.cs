@@ -56,7 +56,7 @@ public class JuicerSystem : SystemBehaviour
         {
             ReactiveProperty<bool> rp = new ReactiveProperty<bool>();
 
-            rp.Value = entity.GetComponent<DishwareComponent>().DishwareType == DishwareType.Glass;
+            rp.Value = entity.GetComponent<DishwareComponent>().DishwareType == DishwareType.GlassPortion;
 
             return rp;
         };

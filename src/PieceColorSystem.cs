@@ -11,7 +11,7 @@ public class PieceColorSystem : SystemBehaviour
     public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
     {
         base.Initialize(eventSystem, poolManager, groupFactory);
-        PieceColorEntities = CreateGroup(new ColorComponent(), new FoodTypeComponent());
+        PieceColorEntities = CreateGroup(typeof(ColorComponent), typeof(FoodTypeComponent));
     }
 
     public override void OnEnable()

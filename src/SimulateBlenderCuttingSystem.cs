@@ -29,9 +29,9 @@ public class SimulateBlenderCuttingSystem : SystemBehaviour
     public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
     {
         base.Initialize(eventSystem, poolManager, groupFactory);
-        SimulateBlenderCuttingEntities = CreateGroup(new SimulateBlenderCuttingComponent(), new Rigidbody(), new ViewComponent(), new MeshRenderer());
-        ChoppedEntities = CreateGroup(new ChoppedComponent(), new ColorComponent());
-        BlenderEntities = CreateGroup(new BlenderComponent(), new Animator(), new ProcessedLiquidComponent());
+        SimulateBlenderCuttingEntities = CreateGroup(typeof(SimulateBlenderCuttingComponent), typeof(Rigidbody), typeof(ViewComponent), typeof(MeshRenderer));
+        ChoppedEntities = CreateGroup(typeof(ChoppedComponent), typeof(ColorComponent));
+        BlenderEntities = CreateGroup(typeof(BlenderComponent), typeof(Animator), typeof(ProcessedLiquidComponent));
     }
 
     public override void OnEnable()

@@ -1,3 +1,4 @@
+using System;
 using AlphaECS;
 using UniRx;
 
@@ -13,6 +14,12 @@ public class StageNavigationEntities : Group
     public StageNavigationComponent CurrentStageNavigationComponent;
 
     public StageNavigationEntities() : base(typeof(StageNavigationComponent)) { }
+
+    /// <summary>Every frame until the current step and stage next change.</summary>
+    public IObservable<long> EveryUpdateUntilStageChanged()
+    {
+        return Observable.EveryUpdate().TakeUntil(CurrentStepStage.Skip(1));
+    }
 
     protected override void OnSetup()
     {
