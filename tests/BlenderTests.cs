@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.Linq;
+using AlphaECS.Unity;
+using UniRx;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class BlenderTests
+{
+    BlenderComponent blender;
+    FoodProcessorComponent processor;
+    ProcessedLiquidComponent liquid;
+    PowerSelectorComponent low, high;
+    Transform lid;
+    Animator animator;
+    AbsorberComponent jar;
+    OutsideFoodComponent banana;
+    readonly List<GameObject> pieces = new List<GameObject>();
+    readonly List<string> events = new List<string>();
+
+    static Transform Child(string name, Transform parent, float y)
+    {
+        var t = new GameObject(name).transform;
+        t.SetParent(parent);
+        t.position = new Vector3(0, y, 0);
+        return t;
+    }
+
+    PowerSelectorComponent Button(string name, int power)
+    {
+        var button = new GameObject(name).AddComponent<PowerSelectorComponent>();
+        button.gameObject.AddComponent<StageToggle>();
+        button.Power = power;
+        return button;
+    }
+
+    /// <summary>The blender (jar, blades at y 0, clip plane at y 1, liquid, two power buttons, lid), a banana of two pieces held in an inventory, and the blender systems.</summary>
+    void LoadBlender(System.Action build = null)
+    {
+        GameHost.Start();
+        CameraTests.Load("Assets/Scenes/Smoothie.unity", () =>
+        {
+            new GameObject("BlenderSystem").AddComponent<BlenderSystem>();
+            new GameObject("FoodProcessingSystem").AddComponent<FoodProcessingSystem>();
+            var go = new GameObject("Blender");
+            animator = go.AddComponent<Animator>();
+            go.AddComponent<StageToggle>();
+            blender = go.AddComponent<BlenderComponent>();
+            processor = go.AddComponent<FoodProcessorComponent>();
+            liquid = go.AddComponent<ProcessedLiquidComponent>();
+            jar = new GameObject("Jar").AddComponent<AbsorberComponent>();
+            jar.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            blender.Absorber = processor.Absorber = liquid.Absorber = jar;
+            processor.ItemTarget = Child("Blades", go.transform, 0f);
+            processor.Center = processor.ItemTarget;
+            processor.ClipPlane = Child("ClipPlane", go.transform, 1f);
+            liquid.LiquidRenderers = new Renderer[] { Child("Liquid", go.transform, 0f).gameObject.AddComponent<MeshRenderer>() };
+            liquid.TargetColor = new ColorReactiveProperty(Color.yellow);
+            liquid.CurrentColor = new ColorReactiveProperty(Color.clear);
+            low = Button("Low", 1);
+            high = Button("High", 2);
+            blender.PowerButtons = new[] { low, high };
+            blender.InteractiveLid = new GameObject("Lid").AddComponent<InteractableComponent>();
+            lid = Child("LidTouch", blender.InteractiveLid.transform, 1.2f);
+            blender.InteractiveLid.TouchAreas = new[] { lid };
+
+            banana = new GameObject("Banana").AddComponent<OutsideFoodComponent>();
+            new GameObject("Inventory").AddComponent<InventoryComponent>().ItemContainer.Value = banana;
+            for (int i = 0; i < 2; i++)
+            {
+                var piece = Child("Piece" + i, null, 0.5f).gameObject;
+                piece.AddComponent<FoodTypeComponent>().Type = FoodType.Piece;
+                piece.AddComponent<Rigidbody>();
+                piece.AddComponent<BoxCollider>();
+                piece.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Food"));
+                pieces.Add(piece);
+            }
+            if (build != null) build();
+        });
+        foreach (var piece in pieces)
+            banana.Pieces.Add(piece.GetComponent<EntityBehaviour>().Entity);
+        var eventSystem = CameraTests.Streams.EventSystem;
+        eventSystem.OnEvent<BlenderSpeedChangedAboveZeroEvent>().Subscribe(e => events.Add("Started " + e.Ingredients.Length));
+        eventSystem.OnEvent<FoodProcessingCompleted>().Subscribe(e => events.Add("Completed " + e.Amount));
+    }
+
+    void Drop(int count)
+    {
+        for (int i = 0; i < count; i++)
+            Physics.SendTriggerEnter(jar.GetComponent<Collider>(), pieces[i].GetComponent<Collider>());
+    }
+
+    [Fact]
+    public void PressingPowerWithEveryPieceInTheJarBlendsThemIntoLiquidAndStops()
+    {
+        LoadBlender();
+        Drop(2);
+        Host.Frames(16);
+
+        PointerInput.Down(high.gameObject);
+        PointerInput.Up();
+        Host.Frames(2);
+        Assert.Equal(2f, blender.Power.Value);
+        Assert.Equal(0.2f, processor.CurrentProcessingSpeed.Value, 4);
+        Assert.False(blender.InteractiveLid.IsInteractable.Value);
+        Assert.True(pieces[0].GetComponent<Rigidbody>().isKinematic);
+
+        Host.Seconds(10f);
+
+        Assert.Equal(1f, processor.ProcessedAmount.Value, 4);
+        Assert.Equal(0f, blender.Power.Value);
+        Assert.All(pieces, p => Assert.False(p.activeSelf));
+        Assert.False(high.GetComponent<StageToggle>().IsOn);
+        Assert.True(blender.InteractiveLid.IsInteractable.Value);
+        Assert.Equal(Color.yellow, liquid.CurrentColor.Value);
+        Assert.Equal(new[] { "Started 2", "Completed 1" }, events);
+    }
+
+    [Fact]
+    public void PowerWaitsForEveryPieceAndForDropsToSettleAndTheLidMovesOnlyAtRest()
+    {
+        LoadBlender();
+        Drop(1);
+        Host.Frames(16);
+        PointerInput.Down(low.gameObject);
+        PointerInput.Up();
+        Host.Frames(2);
+        Assert.Equal(0f, blender.Power.Value);
+
+        Drop(2);
+        Host.Frames(5);
+        PointerInput.Down(low.gameObject);
+        PointerInput.Up();
+        Host.Frames(2);
+        Assert.Equal(0f, blender.Power.Value);
+
+        Assert.True(animator.GetBool(AnimatorParameters.IsOpen));
+        PointerInput.Click(lid.gameObject);
+        Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
+        PointerInput.Click(lid.gameObject);
+        Host.Frames(10);
+        PointerInput.Down(low.gameObject);
+        PointerInput.Up();
+        Host.Frames(2);
+        Assert.Equal(1f, blender.Power.Value);
+        Assert.Equal(0.1f, processor.CurrentProcessingSpeed.Value, 4);
+        Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
+        PointerInput.Click(lid.gameObject);
+        Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
+    }
+}
+
