@@ -149,5 +149,61 @@ public class BlenderTests
         PointerInput.Click(lid.gameObject);
         Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
     }
+
+    [Fact]
+    public void LeavingTheBlenderHandsItsPiecesToAnEmptyInventoryAndEmptiesIt()
+    {
+        InventoryComponent empty = null;
+        CameraTarget blenderTarget = null, table = null;
+        GameObject prefab = null;
+        LoadBlender(() =>
+        {
+            new GameObject("QualitySettingsSystem").AddComponent<QualitySettingsSystem>();
+            new GameObject("Performance").AddComponent<DevicePerformanceComponent>().Performance = DevicePerformance.High;
+            var system = new GameObject("DragBlenderPieceSystem").AddComponent<DragBlenderPieceSystem>();
+            prefab = new GameObject("BlenderPiece");
+            prefab.SetActive(false);
+            foreach (var type in new[] { typeof(SliceComponent), typeof(VolumeComponent), typeof(FoodTypeCollectionComponent), typeof(HeatableComponent), typeof(MeshFilter), typeof(MeshRenderer), typeof(ColorComponent) })
+                prefab.AddComponent(type);
+            system.BlenderPiecePrefab = prefab;
+            jar.Container.Value = jar.transform;
+            blender.PiecesTransform = Child("Chopped", blender.transform, 0f);
+            for (int i = 0; i < 2; i++)
+            {
+                var chopped = Child("Chopped" + i, blender.PiecesTransform, 0f).gameObject;
+                chopped.AddComponent<ColorComponent>().BlenderColor.Value = Color.yellow;
+                chopped.AddComponent<HeatableComponent>();
+                chopped.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+                chopped.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Food"));
+            }
+            var handle = new GameObject("Handle").AddComponent<PieceComponent>();
+            handle.gameObject.AddComponent<DragComponent>();
+            empty = new GameObject("EmptyInventory").AddComponent<InventoryComponent>();
+            blenderTarget = CameraTests.Target(CameraTargetTag.Blender, Vector3.zero, 0.1f);
+            table = CameraTests.Target(CameraTargetTag.Table, Vector3.one, 0.1f);
+            CameraTests.Rig.CameraTarget.Value = table;
+        });
+        ExitBlenderEvent exit = null;
+        CameraTests.Streams.EventSystem.OnEvent<ExitBlenderEvent>().Subscribe(e => exit = e);
+        CameraTests.Rig.CameraTarget.Value = blenderTarget;
+        Drop(2);
+        Host.Frames(16);
+        PointerInput.Down(high.gameObject);
+        PointerInput.Up();
+        Host.Seconds(10f);
+
+        CameraTests.Rig.CameraTarget.Value = table;
+
+        Assert.Same(empty.GetComponent<EntityBehaviour>().Entity, exit.Inventory);
+        Assert.Equal(2, exit.Entities.Length);
+        Assert.All(exit.Entities, e => Assert.Equal(Color.yellow, e.GetComponent<ColorComponent>().BlenderColor.Value));
+        Assert.Equal(0.5f, exit.Entities[0].GetComponent<VolumeComponent>().MaxVolume);
+        Assert.Same(prefab, exit.Piece);
+        Assert.True(empty.Intact.Value);
+        Assert.Empty(jar.Items);
+        Assert.Equal(0f, processor.CurrentAmount.Value);
+        Host.Frame();
+        Assert.All(pieces, p => Assert.False(p == null));
+    }
 }
 
