@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -17,5 +18,40 @@ public static class AnimatorExtensions
     public static bool HasParameter(this Animator animator, int hash)
     {
         return animator.parameters.Any(p => p.nameHash == hash);
+    }
+
+    /// <summary>
+    /// Adds to parameters the current value of each parameter the animator's controller declares.
+    /// </summary>
+    public static void MapAnimatorToParameters(Animator animator, List<AnimatorParameter> parameters)
+    {
+        foreach (var parameter in animator.parameters)
+        {
+            parameters.Add(new AnimatorParameter(animator, parameter.nameHash, parameter.type));
+        }
+    }
+
+    /// <summary>
+    /// Writes the saved values back; triggers carry none and are left alone.
+    /// </summary>
+    public static void MapParametersToAnimator(Animator animator, List<AnimatorParameter> parameters)
+    {
+        foreach (var parameter in parameters)
+        {
+            switch (parameter.type)
+            {
+                case AnimatorControllerParameterType.Int:
+                    animator.SetInteger(parameter.parameterHash, (int)parameter.data);
+                    break;
+
+                case AnimatorControllerParameterType.Float:
+                    animator.SetFloat(parameter.parameterHash, (float)parameter.data);
+                    break;
+
+                case AnimatorControllerParameterType.Bool:
+                    animator.SetBool(parameter.parameterHash, (bool)parameter.data);
+                    break;
+            }
+        }
     }
 }

@@ -26,6 +26,8 @@ public static class ProjectInstaller
         Container.Bind<StageNavigationEntities>().AsSingle();
         Container.Bind<StageToggleEntities>().AsSingle();
         Container.Bind<SeatedCustomers>().AsSingle();
+        Container.Bind<StoveHeaters>().AsSingle();
+        Container.Bind<DishEntities>().AsSingle();
 
         SceneSystems.Clear();
         SceneManager.sceneBuilt += InjectScene;

@@ -61,6 +61,11 @@ namespace UniRx
 
         // Skip and take
 
+        public static IObservable<T> TakeUntil<T, TOther>(this IObservable<T> source, IObservable<TOther> other)
+        {
+            return Rx.TakeUntil(source, other);
+        }
+
         public static IObservable<T> SkipWhile<T>(this IObservable<T> source, Func<T, bool> predicate)
         {
             return Rx.SkipWhile(source, predicate);

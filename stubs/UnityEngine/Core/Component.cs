@@ -183,6 +183,7 @@ namespace UnityEngine
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float Seconds;
+        public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
     /// <summary>A running coroutine: a stack of enumerators stepped once a frame in the phase its last yield asked for.</summary>

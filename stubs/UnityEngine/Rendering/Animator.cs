@@ -479,6 +479,7 @@ namespace UnityEngine
             var p = Find(id, AnimatorControllerParameterType.Bool, true);
             if (!Mismatch(p, AnimatorControllerParameterType.Bool)) p.B = value;
         }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
         public bool GetBool(int id)
         {

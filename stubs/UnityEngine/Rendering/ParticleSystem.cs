@@ -330,6 +330,7 @@ namespace UnityEngine
 
             /// <summary>Whether OnParticleCollision messages are sent (see ParticleSystem.SendCollision).</summary>
             public bool sendCollisionMessages { get { return D.sendCollisionMessages; } set { D.sendCollisionMessages = value; } }
+            public Transform GetPlane(int index) { return index >= 0 && index < D.planes.Length ? D.planes[index] : null; }
 
             public void SetPlane(int index, Transform transform)
             {
