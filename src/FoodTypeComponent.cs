@@ -17,7 +17,7 @@ public enum FoodType
     Bread4Piece, BreadHalf, BreadHalf_Base, Flour, Flour_Base, Egg, Lettuce, Cutlet, Tofu,
     Tomato, Cucumber, Peperoni, Pineapple, Cheese, Bacon, Beef, Sausage,
     Seaweed, Banana, HotDog, Doughnut, Milk, Carrot, Potato, Mushroom, Brocolli,
-    Ramen, ChaSiu, SoftBoiledEgg, HardBoiledEgg, Spaghetti, Penne, Rice,
+    Ramen, ChaSiu, SoftBoiledEgg, HardBoiledEgg, Spaghetti, Penne, Rice, Piece,
     MaxItem,
 }
 #endregion

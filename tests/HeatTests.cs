@@ -115,6 +115,7 @@ public class HeatTests
         var heater = new GameObject(name).AddComponent<HeaterComponent>();
         heater.SupportedHeatTypes = supported;
         heater.FirePlane = heater.transform;
+        heater.HeatOrigin = heater.transform;
         heater.gameObject.AddComponent<MovableComponent>();
         return heater;
     }
@@ -130,7 +131,7 @@ public class HeatTests
     }
 
     /// <summary>The stove with a pan (fry) and a pot (boil, steam), the tool buttons that pick them, and the stove user system.</summary>
-    void LoadStoveUser()
+    void LoadStoveUser(System.Action build = null)
     {
         LoadStove(() =>
         {
@@ -146,6 +147,7 @@ public class HeatTests
             system.StoveUser = stoveUser;
             system.StoveOrigin = new GameObject("StoveOrigin").AddComponent<MovableTargetComponent>();
             navigation = new GameObject("Pasta").AddComponent<StageNavigationComponent>();
+            if (build != null) build();
         });
         ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().OnEvent<CookerUnitChangedEvent>().Subscribe(e => cookerUnits.Add(e.HeatType));
     }
@@ -207,5 +209,151 @@ public class HeatTests
         Assert.Null(stoveUser.CurrentHeater.Value);
         Assert.Null(pan.HeatSource.Value);
         Assert.Equal(HeatType.None, cookerUnits[cookerUnits.Count - 1]);
+    }
+
+    HeatableComponent steak;
+    AbsorberComponent panContents;
+    TemperatureComponent panTemperature;
+
+    /// <summary>A steak whose mesh has one vertex on the pan's heat plane and one far above it.</summary>
+    static HeatableComponent Food(string name, FoodType type, Vector3 position)
+    {
+        var go = new GameObject(name);
+        go.transform.position = position;
+        go.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up } };
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Create("Food", "_Curing", "_Overlay"));
+        go.AddComponent<ColorComponent>();
+        go.AddComponent<FoodTypeComponent>().Type = type;
+        return go.AddComponent<HeatableComponent>();
+    }
+
+    /// <summary>The stove and its user, with the heating, temperature, heatable and colour systems; a steak in the pan.</summary>
+    void LoadCooking(System.Action build = null)
+    {
+        LoadStoveUser(() =>
+        {
+            new GameObject("HeatingSystem").AddComponent<HeatingSystem>();
+            new GameObject("TemperatureSystem").AddComponent<TemperatureSystem>();
+            new GameObject("HeatableSystem").AddComponent<HeatableSystem>();
+            new GameObject("ColorSystem").AddComponent<ColorSystem>();
+            pan.HeatDepth = 0.1f;
+            panTemperature = pan.gameObject.AddComponent<TemperatureComponent>();
+            panContents = new GameObject("Contents").AddComponent<AbsorberComponent>();
+            panContents.transform.SetParent(pan.transform);
+            steak = Food("Steak", FoodType.Steak, Vector3.zero);
+            panContents.Items.Add(steak.gameObject);
+            if (build != null) build();
+        });
+    }
+
+    [Fact]
+    public void APanOnALitStoveHeatsUpAndHeatsTheFoodInIt()
+    {
+        LoadCooking();
+        Pick(fryTool);
+        TurnKnob();
+        Host.Seconds(0.5f);
+
+        Assert.Equal(3f, pan.HeatIntensity.Value);
+        Assert.Same(pan, steak.Heater.Value);
+        Assert.Equal(1f, panTemperature.Temperature.Value, 3);
+    }
+
+    [Fact]
+    public void LiftedOrTurnedOffThePanStopsHeatingAndCools()
+    {
+        LoadCooking();
+        Pick(fryTool);
+        TurnKnob();
+        Host.Seconds(0.5f);
+
+        pan.transform.position = new Vector3(0, 1, 0);
+        Host.Frame();
+        Assert.Equal(0f, pan.HeatIntensity.Value);
+        var fried = steak.FriedPercent.Value;
+        Host.Seconds(0.5f);
+        Assert.Equal(fried, steak.FriedPercent.Value);
+        Assert.InRange(panTemperature.Temperature.Value, 0.1f, 0.9f);
+
+        Host.Seconds(4.5f);
+        Assert.Equal(0f, panTemperature.Temperature.Value);
+    }
+
+    static float Curing(Component food)
+    {
+        var block = new MaterialPropertyBlock();
+        food.GetComponent<MeshRenderer>().GetPropertyBlock(block);
+        return block.GetFloat("_Curing");
+    }
+
+    [Fact]
+    public void FryingBrownsTheVerticesNearTheHeatThenBurnsThemAndTintsTheFood()
+    {
+        LoadCooking();
+        Pick(fryTool);
+        TurnKnob();
+        Host.Seconds(0.5f);
+
+        var colors = steak.GetComponent<MeshFilter>().mesh.colors;
+        Assert.Equal(1f, colors[0].g);
+        Assert.Equal(0f, colors[1].g);
+        Assert.Equal(0.5f, steak.FriedPercent.Value, 4);
+        Assert.InRange(steak.BurntPercent.Value, 0.01f, 0.49f);
+        Assert.Equal(0f, steak.GrilledPercent.Value);
+        Assert.Equal(0.25f + 0.5f * steak.BurntPercent.Value, steak.CookedPercent.Value, 4);
+        Assert.Equal(Mathf.Clamp01(2 * steak.CookedPercent.Value), Curing(steak), 4);
+        var overlay = steak.GetComponent<MeshRenderer>().sharedMaterial.GetColor("_Overlay");
+        Assert.Equal(steak.GetComponent<ColorComponent>().BaseColor.Value, overlay);
+        Assert.NotEqual(Color.clear, overlay);
+    }
+
+    [Fact]
+    public void BoilingWaitsForTheWaterToWarm()
+    {
+        HeatableComponent pasta = null;
+        LoadCooking(() =>
+        {
+            var water = new GameObject("Water").AddComponent<PotWaterComponent>();
+            water.transform.SetParent(pot.transform);
+            water.Temperature = pot.gameObject.AddComponent<TemperatureComponent>();
+            water.Temperature.HeatingSpeed = 0.1f;
+            var contents = new GameObject("Contents").AddComponent<AbsorberComponent>();
+            contents.transform.SetParent(pot.transform);
+            pasta = Food("Penne", FoodType.Penne, Vector3.zero);
+            contents.Items.Add(pasta.gameObject);
+        });
+
+        Pick(boilTool);
+        TurnKnob();
+        Assert.Equal(0f, pasta.BoiledPercent.Value);
+        Host.Seconds(2f);
+        Assert.InRange(pasta.BoiledPercent.Value, 0.03f, 0.6f);
+        Assert.Equal(0.5f * pasta.BoiledPercent.Value, pasta.CookedPercent.Value, 4);
+    }
+
+    [Fact]
+    public void APieceGetsItsOwnTintedMaterialAndARecoveredOneIsTintedAgain()
+    {
+        HeatableComponent piece = null;
+        Material shared = null;
+        LoadCooking(() =>
+        {
+            piece = Food("Piece", FoodType.Piece, Vector3.zero);
+            shared = piece.GetComponent<MeshRenderer>().sharedMaterial;
+            panContents.Items.Add(piece.gameObject);
+        });
+        Pick(fryTool);
+        TurnKnob();
+        Host.Seconds(0.5f);
+
+        var renderer = piece.GetComponent<MeshRenderer>();
+        Assert.NotSame(shared, renderer.sharedMaterial);
+        Assert.Equal(Color.clear, shared.GetColor("_Overlay"));
+        renderer.sharedMaterial.SetColor("_Overlay", Color.clear);
+        renderer.SetPropertyBlock(new MaterialPropertyBlock());
+        var entity = piece.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity;
+        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().Publish(new RecoverIngredientEvent(entity));
+        Assert.Equal(piece.GetComponent<ColorComponent>().BaseColor.Value, renderer.sharedMaterial.GetColor("_Overlay"));
+        Assert.Equal(Mathf.Clamp01(2 * piece.CookedPercent.Value), Curing(piece), 4);
     }
 }
