@@ -42,10 +42,6 @@ public class BarbecueVFXSystem : SystemBehaviour
 
             var shapeModule = smokeParticle.shape;
 
-            // Local copy: assigning box later changes only this variable, not the particle shape's
-            // scale.
-            Vector3 box = shapeModule.scale;
-
             var plateBox = new Vector3(0.28f, 0.4f,0f);
             var otherBox = new Vector3(0.25f, 0.35f, 0.0f);
 
@@ -91,7 +87,7 @@ public class BarbecueVFXSystem : SystemBehaviour
             {
                 if (type == BarbecueToolType.Plate)
                 {
-                    box = plateBox;
+                    shapeModule.scale = plateBox;
                     shapeModule.shapeType = ParticleSystemShapeType.BoxEdge;
 
                     barbecue.FireParticlePrefab.transform.localPosition = new Vector3( barbecue.FireParticlePrefab.transform.localPosition.x,
@@ -100,7 +96,7 @@ public class BarbecueVFXSystem : SystemBehaviour
                 }
                 else
                 {
-                    box = otherBox;
+                    shapeModule.scale = otherBox;
                     shapeModule.shapeType = ParticleSystemShapeType.Box;
 
                     barbecue.FireParticlePrefab.transform.localPosition = new Vector3(barbecue.FireParticlePrefab.transform.localPosition.x,

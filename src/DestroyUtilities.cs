@@ -1,0 +1,28 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Coroutines that destroy objects a list at a time.
+/// </summary>
+public static class DestroyUtilities
+{
+    /// <summary>
+    /// Destroys every object still alive, waiting delay seconds (or a frame) after each list.
+    /// </summary>
+    public static IEnumerator Destroy(List<List<GameObject>> gameObjects, float delay)
+    {
+        foreach (var list in gameObjects)
+        {
+            foreach (var go in list)
+            {
+                if (go != null)
+                    Object.Destroy(go);
+            }
+            if (delay > 0)
+                yield return new WaitForSeconds(delay);
+            else
+                yield return null;
+        }
+    }
+}
