@@ -5,9 +5,9 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Pasta is Fresh until it is boiled.
+/// Where the pasta is in the recipe: Raw until it goes into the pot, then on to the plate.
 /// </summary>
-public enum PastaState { Fresh, Boiled }
+public enum PastaState { Raw, AddedPastas, GoToDrainer, MoveToPlate, WaitForSauces, AddedSauces, AddedCondiments }
 [Serializable]
 public class PastaStateReactiveProperty : ReactiveProperty<PastaState>
 {
