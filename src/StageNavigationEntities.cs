@@ -14,6 +14,14 @@ public class StageNavigationEntities : Group
 
     public StageNavigationEntities() : base(typeof(StageNavigationComponent)) { }
 
+    /// <summary>
+    /// Every frame until the current step or stage changes.
+    /// </summary>
+    public System.IObservable<long> EveryUpdateUntilStageChanged()
+    {
+        return Observable.EveryUpdate().TakeUntil(CurrentStepStage.Skip(1));
+    }
+
     protected override void OnSetup()
     {
         OnAdd().Subscribe(entity =>

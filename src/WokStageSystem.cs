@@ -31,9 +31,9 @@ public class WokStageSystem : SystemBehaviour
 
     public override void OnEnable() {
         base.OnEnable();
-        var c1 = StageToggleEntities.GetStageToggleAsync("StagePanel");
-        var c2 = StageToggleEntities.GetStageToggleAsync("OverviewPanel");
-        var c3 = StageToggleEntities.GetStageToggleAsync("RicePlate/MoveToOrigin");
+        var c1 = StageToggleEntities.GetStageToggleAsync("StagePanel", true);
+        var c2 = StageToggleEntities.GetStageToggleAsync("OverviewPanel", true);
+        var c3 = StageToggleEntities.GetStageToggleAsync("RicePlate/MoveToOrigin", true);
         c1.CombineLatest(c2, c3, (stagePanel, overviewPanel, ricePlate) => {
             this.stagePanel = stagePanel;
             this.overviewPanel = overviewPanel;
@@ -100,7 +100,7 @@ public class WokStageSystem : SystemBehaviour
                         condimentTarget.Condiment.DistinctUntilChanged().Where(go => go != null).Subscribe(_ => {
                             // Every drag aimed at rice is reset, so no drag stays attached to the
                             // filled target.
-                            DragEntities.Entities.Where(de => de.GetComponent<CondimentComponent>().ContainerType == ContainerType.Rice).Select(de => de.GetComponent<DragComponent>()).ForEach(cd => {
+                            DragEntities.Entities.Where(de => de.GetComponent<CondimentComponent>().ContainerType == ContainerType.Rice).Select(de => de.GetComponent<DragComponent>()).ForEachRun(cd => {
                                 cd.Release = false;
                                 cd.Dragging.Value = false;
                                 cd.Target.Value = null;

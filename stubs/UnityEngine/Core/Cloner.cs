@@ -198,8 +198,8 @@ namespace UnityEngine
                 }
         }
 
-        /// <summary>What loading a scene does to a behaviour built in code: every serialized field of a [Serializable] class type holds an instance.</summary>
-        internal static void FillSerializedNulls(object target)
+        /// <summary>What loading a scene does to a behaviour built in code: every serialized field of a [Serializable] class type holds an instance, filled the same way (to Unity's depth limit of 10).</summary>
+        internal static void FillSerializedNulls(object target, int depth = 0)
         {
             for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(Declared))
@@ -212,6 +212,7 @@ namespace UnityEngine
                     {
                         var v = CreateInstance(ft);
                         f.SetValue(target, v);
+                        if (depth < 10) FillSerializedNulls(v, depth + 1);
                     }
                 }
         }
