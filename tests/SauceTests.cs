@@ -114,4 +114,125 @@ public class SauceTests
         Assert.Equal(0.02f, sauce.GetComponent<MeshFilter>().mesh.vertices[4].y, 4);
         Assert.Equal(Color.red, sauce.GetComponent<MeshFilter>().mesh.colors[4]);
     }
+
+    static StageTagComponent Tag(GameObject go, Step step, Stage stage, RecipeType recipe)
+    {
+        go.AddComponent<RecipeTagComponent>().RecipeName = recipe;
+        var tag = go.AddComponent<StageTagComponent>();
+        tag.State = new StepStage((Step)(1 << (int)step), (Stage)(1 << (int)stage));
+        return tag;
+    }
+
+    static void Progress(Step step, Stage stage, RecipeType recipe, CameraState state = CameraState.Idle)
+    {
+        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().Publish(new StageNavigationEvent(new StepStage(step, stage), recipe, state, null, CameraTargetTag.Recipe));
+        Host.Frame();
+    }
+
+    [Fact]
+    public void AtItsStepTheSauceMovesOntoItsTargetClippedToIt()
+    {
+        DeformableSauceTarget target = null;
+        LoadSauce(() =>
+        {
+            new GameObject("DeformableSauceTransitionSystem").AddComponent<DeformableSauceTransitionSystem>();
+            var plate = new GameObject("Plate").transform;
+            plate.position = new Vector3(2, 0, 0);
+            target = new GameObject("SauceTarget").AddComponent<DeformableSauceTarget>();
+            target.Target = plate;
+            target.State = SauceState.Previous;
+            target.LocalPosition = new Vector3(0, 0.1f, 0);
+            target.LocalScale = Vector3.one * 0.5f;
+            target.Clip = true;
+            Tag(target.gameObject, Step.Step3, Stage.Stage1, RecipeType.Pizza);
+        });
+
+        Progress(Step.Step3, Stage.Stage1, RecipeType.Pizza, CameraState.Transitioning);
+        Progress(Step.Step3, Stage.Stage1, RecipeType.Salad);
+        Progress(Step.Step2, Stage.Stage1, RecipeType.Pizza);
+        Assert.Null(sauce.transform.parent);
+
+        Progress(Step.Step3, Stage.Stage1, RecipeType.Pizza);
+        Assert.Same(target.Target, sauce.transform.parent);
+        Assert.Equal(new Vector3(2, 0.1f, 0), sauce.transform.position);
+        Assert.Equal(Vector3.one * 0.5f, sauce.transform.localScale);
+        Assert.Equal(SauceState.Previous, sauce.State.Value);
+        var block = new MaterialPropertyBlock();
+        sauce.GetComponent<MeshRenderer>().GetPropertyBlock(block);
+        Assert.Equal(1f, block.GetFloat("_Clip2"));
+        Assert.Equal((Vector4)(new Vector3(2, 0.1f, 0) + target.Offset + 0.1f * Vector3.up), block.GetVector("_Position2"));
+    }
+
+    [Fact]
+    public void SelectingTheSaucePieceOfAReadyDishPartDentsTheSauceUnderIt()
+    {
+        DishPartComponent part = null;
+        SauceMushComponent mush = null;
+        LoadSauce(() =>
+        {
+            new GameObject("DragSauceSystem").AddComponent<DragSauceSystem>();
+            sauce.CurrentPercentage.Value = 1;
+            part = new GameObject("Slice").AddComponent<DishPartComponent>();
+            part.gameObject.AddComponent<InteractableComponent>();
+            mush = new GameObject("SauceMush").AddComponent<SauceMushComponent>();
+            mush.transform.SetParent(part.transform);
+            mush.transform.position = new Vector3(0.05f, 0, 0.05f);
+            mush.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.06f, 0.1f, 0.06f);
+            mush.gameObject.AddComponent<Animator>();
+        });
+        var interactable = part.GetComponent<InteractableComponent>();
+        var mesh = sauce.GetComponent<MeshFilter>().mesh;
+
+        interactable.IsSelected.Value = true;
+        Assert.False(mush.IsSelected.Value);
+        interactable.IsSelected.Value = false;
+        part.IsReady.Value = true;
+        interactable.IsSelected.Value = true;
+
+        Assert.True(mush.GetComponent<Animator>().GetBool(AnimatorParameters.IsSelected));
+        Assert.Equal(-0.05f, mesh.vertices[8].y, 4);
+        Assert.Equal(0f, mesh.vertices[4].y);
+        interactable.IsSelected.Value = false;
+        Assert.Equal(0f, mesh.vertices[8].y);
+    }
+
+    [Fact]
+    public void ASelectedSauceBlobStretchesAndMovesOntoItsTargetAtItsStep()
+    {
+        SauceMushComponent mush = null;
+        SauceMushTarget target = null;
+        Transform board = null;
+        LoadSauce(() =>
+        {
+            new GameObject("SauceMushFollowSystem").AddComponent<SauceMushFollowSystem>();
+            new GameObject("SauceMushTransitionSystem").AddComponent<SauceMushTransitionSystem>();
+            board = new GameObject("Board").transform;
+            var slot = new GameObject("Slot").transform;
+            slot.SetParent(board);
+            mush = new GameObject("SauceMush").AddComponent<SauceMushComponent>();
+            mush.Identity = 2;
+            mush.transform.SetParent(slot);
+            mush.gameObject.AddComponent<Animator>();
+            mush.TopJoint = new GameObject("Top").transform;
+            mush.TopJoint.SetParent(mush.transform);
+            mush.BottomJoint = new GameObject("Bottom").transform;
+            mush.BottomJoint.SetParent(mush.transform);
+            mush.BottomJoint.localPosition = new Vector3(0, -0.1f, 0);
+            target = new GameObject("MushTarget").AddComponent<SauceMushTarget>();
+            target.Identity = 2;
+            target.Target = new GameObject("Burger").transform;
+            target.LocalPosition = Vector3.up;
+            target.LocalScale = Vector3.one;
+            Tag(target.gameObject, Step.Step4, Stage.Stage2, RecipeType.Sandwich);
+        });
+
+        mush.IsSelected.Value = true;
+        Assert.Same(board, mush.BottomJoint.parent);
+        mush.IsSelected.Value = false;
+        Assert.Same(mush.transform, mush.BottomJoint.parent);
+
+        Progress(Step.Step4, Stage.Stage2, RecipeType.Sandwich);
+        Assert.Same(target.Target, mush.transform.parent);
+        Assert.Equal(Vector3.up, mush.transform.localPosition);
+    }
 }
