@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using UniRx;
+using UnityEngine;
+using Xunit;
+
+public class CondimentTests
+{
+    static void Load(System.Action build)
+    {
+        GameHost.Start();
+        CameraTests.Load("Assets/Scenes/Kitchen.unity", build);
+    }
+
+    static void Idle()
+    {
+        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().Publish(new StageNavigationEvent(new StepStage(Step.Step3, Stage.Stage1), RecipeType.Pizza, CameraState.Idle, null, CameraTargetTag.Recipe));
+    }
+
+    PourComponent bottle;
+    DragComponent drag;
+    Transform pourSystem;
+    readonly List<PourState> states = new List<PourState>();
+
+    /// <summary>A chili bottle whose pouring item plays Idle, then Start (0.2 s) and Loop (0.5 s) while IsPouring; the recipe started.</summary>
+    void LoadBottle()
+    {
+        GameObject recipe = null;
+        Load(() =>
+        {
+            pourSystem = new GameObject("PourSystem").AddComponent<PourSystem>().transform;
+            var controller = new RuntimeAnimatorController();
+            controller.AddParameter("IsPouring", AnimatorControllerParameterType.Bool);
+            var idle = controller.BaseLayer.AddState("Idle");
+            idle.AddBehaviour<AnimatorStateBehaviour>();
+            idle.AddTransition("Start", new AnimatorCondition("IsPouring", AnimatorConditionMode.If));
+            controller.BaseLayer.AddState("Start", 0.2f, "Loop").AddBehaviour<AnimatorStateBehaviour>();
+            var loop = controller.BaseLayer.AddState("Loop", 0.5f);
+            loop.loop = true;
+            loop.AddBehaviour<AnimatorStateBehaviour>();
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var item = new GameObject("ChiliBottle");
+            item.transform.SetParent(prefabs.transform);
+            item.AddComponent<PourItemComponent>();
+            item.AddComponent<Animator>().runtimeAnimatorController = controller;
+            bottle = new GameObject("Chili").AddComponent<PourComponent>();
+            bottle.ItemPrefab = item;
+            drag = bottle.gameObject.AddComponent<DragComponent>();
+            recipe = new GameObject("Pizza");
+            recipe.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pizza;
+        });
+        CameraTests.Streams.RecipeStartedAndFaded.Value = recipe.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity;
+        bottle.State.Subscribe(states.Add);
+    }
+
+    [Fact]
+    public void DraggingABottleOverTheDishPoursUntilReleased()
+    {
+        LoadBottle();
+        Assert.Equal(1, pourSystem.childCount);
+        Assert.False(pourSystem.GetChild(0).gameObject.activeSelf);
+
+        drag.Dragging.Value = true;
+        var item = bottle.Target.Value;
+        Assert.Same(pourSystem.GetChild(0).gameObject, item);
+        Assert.True(item.activeSelf);
+        Assert.Same(drag.Target.Value, item);
+        Host.Seconds(0.5f);
+        Assert.Equal(PourState.None, bottle.State.Value);
+
+        drag.Release = true;
+        Host.Seconds(0.5f);
+        Assert.Equal(PourState.Start, bottle.State.Value);
+        Host.Seconds(0.5f);
+        Assert.Equal(PourState.Completed, bottle.State.Value);
+        Assert.True(bottle.PourItem.GetComponent<Animator>().GetBool(AnimatorParameters.IsPouring));
+
+        drag.Dragging.Value = false;
+        Assert.False(bottle.PourItem.GetComponent<Animator>().GetBool(AnimatorParameters.IsPouring));
+        drag.Target.Value = null;
+        Assert.Null(bottle.Target.Value);
+        Assert.False(item.activeSelf);
+        Assert.Equal(new[] { PourState.None, PourState.Start, PourState.Completed, PourState.None }, states);
+    }
+
+    [Fact]
+    public void ABoxOpensWithItsToggleAndClosesWhenTheCameraSettles()
+    {
+        StageToggle box = null;
+        Load(() =>
+        {
+            new GameObject("CondimentsSystem").AddComponent<CondimentsSystem>();
+            box = new GameObject("SpiceBox").AddComponent<StageToggle>();
+            box.gameObject.AddComponent<CondimentBoxComponent>();
+            box.gameObject.AddComponent<Animator>();
+        });
+        var animator = box.GetComponent<Animator>();
+
+        box.IsOn = true;
+        Assert.True(animator.GetBool(AnimatorParameters.IsOpen));
+        Idle();
+        Assert.False(box.IsOn);
+        Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
+    }
+
+    [Fact]
+    public void ACondimentDroppedInItsHolderSnapsIntoItAndOthersStayLoose()
+    {
+        CondimentTarget holder = null;
+        CondimentComponent salt = null, pepper = null;
+        Load(() =>
+        {
+            new GameObject("CondimentTransitionSystem").AddComponent<CondimentTransitionSystem>();
+            holder = new GameObject("SaltHolder").AddComponent<CondimentTarget>();
+            holder.Type = ContainerType.Salt;
+            holder.Target = new GameObject("Slot").transform;
+            holder.Target.position = new Vector3(1, 2, 3);
+            holder.Target.localScale = Vector3.one * 2;
+            holder.gameObject.AddComponent<AbsorberComponent>();
+            salt = new GameObject("Salt").AddComponent<CondimentComponent>();
+            salt.ContainerType = ContainerType.Salt;
+            salt.gameObject.AddComponent<Rigidbody>();
+            pepper = new GameObject("Pepper").AddComponent<CondimentComponent>();
+            pepper.ContainerType = ContainerType.Pepper;
+        });
+        var absorber = holder.GetComponent<AbsorberComponent>();
+
+        absorber.Items.Add(pepper.gameObject);
+        absorber.Items.Add(salt.gameObject);
+
+        Assert.Equal(new[] { pepper.gameObject }, absorber.Items);
+        Assert.Same(salt.gameObject, holder.Condiment.Value);
+        Assert.Same(holder.Target, salt.transform.parent);
+        Assert.Equal(new Vector3(1, 2, 3), salt.transform.position);
+        Assert.Equal(Vector3.one * 2, salt.transform.localScale);
+        Assert.True(salt.GetComponent<Rigidbody>().isKinematic);
+    }
+
+    [Fact]
+    public void CerealRingsTakeTheColourOfTheBoxTheyAreDraggedFrom()
+    {
+        DragComponent box = null;
+        Load(() =>
+        {
+            new GameObject("FruitLoopsSystem").AddComponent<FruitLoopsSystem>();
+            box = new GameObject("FruitLoops").AddComponent<DragComponent>();
+            box.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Cereal")) { color = Color.magenta };
+            box.gameObject.AddComponent<CondimentComponent>().ContainerType = ContainerType.FruitLoops;
+        });
+        var ring = new GameObject("Ring");
+        var mesh = new GameObject("Mesh").AddComponent<MeshRenderer>();
+        mesh.transform.SetParent(ring.transform);
+        mesh.sharedMaterial = new Material(Shader.Find("Cereal"));
+
+        box.Target.Value = ring;
+        Assert.Equal(Color.magenta, mesh.sharedMaterial.color);
+    }
+}
