@@ -356,4 +356,80 @@ public class HeatTests
         Assert.Equal(piece.GetComponent<ColorComponent>().BaseColor.Value, renderer.sharedMaterial.GetColor("_Overlay"));
         Assert.Equal(Mathf.Clamp01(2 * piece.CookedPercent.Value), Curing(piece), 4);
     }
+
+    DeformableSauceComponent wokSauce;
+    StageToggle stagePanel, overviewPanel, ricePlate;
+    CondimentTarget rice;
+
+    static StageToggle Toggle(string path)
+    {
+        Transform parent = null;
+        foreach (var name in path.Split('/'))
+        {
+            var t = new GameObject(name).transform;
+            t.SetParent(parent);
+            parent = t;
+        }
+        return parent.gameObject.AddComponent<StageToggle>();
+    }
+
+    /// <summary>The stove with a wok sauce on it, the heat-sauce and wok stage systems, the wok's panels and the rice target.</summary>
+    void LoadWok()
+    {
+        LoadStove(() =>
+        {
+            new GameObject("HeatSauceSystem").AddComponent<HeatSauceSystem>();
+            new GameObject("WokStageSystem").AddComponent<WokStageSystem>();
+            wokSauce = new GameObject("WokSauce").AddComponent<DeformableSauceComponent>();
+            wokSauce.gameObject.AddComponent<HeatableComponent>();
+            stagePanel = Toggle("Canvas/StagePanel");
+            overviewPanel = Toggle("Canvas/OverviewPanel");
+            ricePlate = Toggle("RicePlate/MoveToOrigin");
+            rice = new GameObject("RiceTarget").AddComponent<CondimentTarget>();
+            rice.Type = ContainerType.Rice;
+        });
+    }
+
+    static void Progress(Step step, Stage stage)
+    {
+        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().Publish(new StageNavigationEvent(new StepStage(step, stage), RecipeType.Wok, CameraState.Idle, null, CameraTargetTag.Stove));
+        Host.Frame();
+    }
+
+    [Fact]
+    public void TheLitStoveCooksTheSauceByItsHeat()
+    {
+        LoadWok();
+        var heatable = wokSauce.GetComponent<HeatableComponent>();
+
+        TurnKnob();
+        TurnKnob();
+        Assert.Equal(0.09f, heatable.CookedPercent.Value, 4);
+        TurnKnob();
+        TurnKnob();
+        Assert.Equal(0.18f, heatable.CookedPercent.Value, 4);
+    }
+
+    [Fact]
+    public void TheWokStagePanelWaitsForTheSauceToCookThenForTheRice()
+    {
+        LoadWok();
+        Progress(Step.Step1, Stage.Stage1);
+        TurnKnob();
+        Assert.False(stagePanel.IsOn);
+        wokSauce.State.Value = SauceState.Completed;
+        TurnKnob();
+        Assert.True(stagePanel.IsOn);
+
+        Progress(Step.Step3, Stage.Stage1);
+        Assert.False(stagePanel.IsOn);
+        var bowl = new GameObject("RiceBowl");
+        rice.Condiment.Value = bowl;
+        Assert.True(stagePanel.IsOn);
+        Assert.True(ricePlate.IsOn);
+
+        CameraTests.Streams.RecipeRestartedAndFaded.Value = wokSauce.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity;
+        Host.Frame();
+        Assert.True(bowl == null);
+    }
 }
