@@ -11,11 +11,6 @@ public class CondimentTests
         CameraTests.Load("Assets/Scenes/Kitchen.unity", build);
     }
 
-    static void Idle()
-    {
-        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().Publish(new StageNavigationEvent(new StepStage(Step.Step3, Stage.Stage1), RecipeType.Pizza, CameraState.Idle, null, CameraTargetTag.Recipe));
-    }
-
     PourComponent bottle;
     DragComponent drag;
     Transform pourSystem;
@@ -98,7 +93,7 @@ public class CondimentTests
 
         box.IsOn = true;
         Assert.True(animator.GetBool(AnimatorParameters.IsOpen));
-        Idle();
+        SauceTests.Progress(Step.Step3, Stage.Stage1, RecipeType.Pizza);
         Assert.False(box.IsOn);
         Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
     }

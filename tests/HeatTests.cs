@@ -390,12 +390,6 @@ public class HeatTests
         });
     }
 
-    static void Progress(Step step, Stage stage)
-    {
-        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().Publish(new StageNavigationEvent(new StepStage(step, stage), RecipeType.Wok, CameraState.Idle, null, CameraTargetTag.Stove));
-        Host.Frame();
-    }
-
     [Fact]
     public void TheLitStoveCooksTheSauceByItsHeat()
     {
@@ -414,14 +408,14 @@ public class HeatTests
     public void TheWokStagePanelWaitsForTheSauceToCookThenForTheRice()
     {
         LoadWok();
-        Progress(Step.Step1, Stage.Stage1);
+        SauceTests.Progress(Step.Step1, Stage.Stage1, RecipeType.Wok);
         TurnKnob();
         Assert.False(stagePanel.IsOn);
         wokSauce.State.Value = SauceState.Completed;
         TurnKnob();
         Assert.True(stagePanel.IsOn);
 
-        Progress(Step.Step3, Stage.Stage1);
+        SauceTests.Progress(Step.Step3, Stage.Stage1, RecipeType.Wok);
         Assert.False(stagePanel.IsOn);
         var bowl = new GameObject("RiceBowl");
         rice.Condiment.Value = bowl;

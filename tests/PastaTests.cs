@@ -7,7 +7,6 @@ public class PastaTests
     PastaSystem pastaSystem;
     StoveUserComponent stoveUser;
     HeaterComponent pot;
-    AlphaECS.IEventSystem events;
 
     /// <summary>The pasta system with its pasta prefab, the stove user and a pot set to boil.</summary>
     void LoadPasta(System.Action build = null)
@@ -26,13 +25,11 @@ public class PastaTests
             pot.HeatType = new HeatTypeReactiveProperty(HeatType.Boil);
             if (build != null) build();
         });
-        events = ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>();
     }
 
-    void Progress(Step step, Stage stage, RecipeType recipe = RecipeType.Pasta)
+    static void Progress(Step step, Stage stage, RecipeType recipe = RecipeType.Pasta)
     {
-        events.Publish(new StageNavigationEvent(new StepStage(step, stage), recipe, CameraState.Idle, null, CameraTargetTag.Stove));
-        Host.Frame();
+        SauceTests.Progress(step, stage, recipe);
     }
 
     static PastaComponent Pasta()
@@ -50,18 +47,12 @@ public class PastaTests
         Assert.Equal(PastaState.Raw, pasta.State.Value);
         Assert.Same(pot, stoveUser.CurrentHeater.Value);
 
-        Progress(Step.Step1, Stage.Stage2);
-        Assert.Equal(PastaState.AddedPastas, pasta.State.Value);
-        Progress(Step.Step1, Stage.Stage3);
-        Assert.Equal(PastaState.GoToDrainer, pasta.State.Value);
-        Progress(Step.Step3, Stage.Stage1);
-        Assert.Equal(PastaState.MoveToPlate, pasta.State.Value);
-        Progress(Step.Step3, Stage.Stage2);
-        Assert.Equal(PastaState.WaitForSauces, pasta.State.Value);
-        Progress(Step.Step3, Stage.Stage3);
-        Assert.Equal(PastaState.AddedSauces, pasta.State.Value);
-        Progress(Step.Step4, Stage.Stage1);
-        Assert.Equal(PastaState.AddedCondiments, pasta.State.Value);
+        var steps = new[] { (Step.Step1, Stage.Stage2), (Step.Step1, Stage.Stage3), (Step.Step3, Stage.Stage1), (Step.Step3, Stage.Stage2), (Step.Step3, Stage.Stage3), (Step.Step4, Stage.Stage1) };
+        for (int i = 0; i < steps.Length; i++)
+        {
+            Progress(steps[i].Item1, steps[i].Item2);
+            Assert.Equal((PastaState)(i + 1), pasta.State.Value);
+        }
 
         pasta.gameObject.SetActive(false);
         Host.Frames(2);

@@ -123,7 +123,7 @@ public class SauceTests
         return tag;
     }
 
-    static void Progress(Step step, Stage stage, RecipeType recipe, CameraState state = CameraState.Idle)
+    internal static void Progress(Step step, Stage stage, RecipeType recipe, CameraState state = CameraState.Idle)
     {
         ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().Publish(new StageNavigationEvent(new StepStage(step, stage), recipe, state, null, CameraTargetTag.Recipe));
         Host.Frame();
