@@ -329,6 +329,7 @@ namespace UnityEngine
             CollisionData D { get { return ps.collisionData; } }
 
             /// <summary>Whether OnParticleCollision messages are sent (see ParticleSystem.SendCollision).</summary>
+            public bool enabled { get { return D.enabled; } set { D.enabled = value; } }
             public bool sendCollisionMessages { get { return D.sendCollisionMessages; } set { D.sendCollisionMessages = value; } }
             public Transform GetPlane(int index) { return index >= 0 && index < D.planes.Length ? D.planes[index] : null; }
 
