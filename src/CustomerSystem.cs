@@ -32,7 +32,8 @@ public class CustomerSystem : SystemBehaviour
     {
         base.OnEnable();
 
-        // Waits one frame after the event before setting every seated customer back to Sitting.
+        // Waits one frame after the event before setting every seated customer back to Sitting, then
+        // ends the meal.
         EventSystem.OnEvent<FinishedEatingDishEvent>().DelayFrame(1).Subscribe(_ =>
         {
             var customers = SeatedCustomers.Entities.ToArray();
@@ -42,6 +43,8 @@ public class CustomerSystem : SystemBehaviour
                 var characterComponent = e.GetComponent<CharacterComponent>();
 					 e.GetComponent<CharacterComponent> ().State.Value = CharacterState.Sitting;
             });
+
+            EventSystem.Publish(new FinishedEatingMealEvent());
         }).AddTo(Disposer);
 
         // Takes only the first moment the meal stops being blocked; repeated unblocked values are

@@ -23,7 +23,7 @@ public class DivideDishSystem : SystemBehaviour
     public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
     {
         base.Initialize(eventSystem, poolManager, groupFactory);
-        DivideDishEntities = CreateGroup(new HashSetBuilder<System.Type>
+        DivideDishEntities = CreateGroup(new System.Collections.Generic.HashSet<System.Type>
         {
             typeof (DivideDishComponent),
             typeof (StageToggle)

@@ -232,7 +232,7 @@ public class EatingSystem : SystemBehaviour
     {
         for (var index = 0; index < eaters.Entities.Count; index++)
         {
-            AnimatorStateInfo stateInfo = animators[index].GetCurrentAnimatorStateInfo(CharacterLayers.BaseLayer);
+            AnimatorStateInfo stateInfo = animators[index].GetCurrentAnimatorStateInfo(animators[index].GetLayerIndex(CharacterLayers.BaseLayer));
 
             // Head and mouth tracking run only while the base layer is in Follow or SitIdle; other
             // states keep their current neck and mouth values.
@@ -245,7 +245,7 @@ public class EatingSystem : SystemBehaviour
             Vector3 move = Vector3.zero;
             bool xInCenter = false, yInCenter = false;
 
-            AnimatorStateInfo currentBodyState = animators[index].GetCurrentAnimatorStateInfo(CharacterLayers.Body);
+            AnimatorStateInfo currentBodyState = animators[index].GetCurrentAnimatorStateInfo(animators[index].GetLayerIndex(CharacterLayers.Body));
             if (eaterComponents[index].SelectedFood.Value != null)
             {
                 // The mouth position is frozen while a catch animation plays, so the mouth moving

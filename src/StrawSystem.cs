@@ -77,10 +77,9 @@ using Zenject;
                 }
                 var closestCustomerMouth = viewComponent.Transforms[0].FindClosestTransform(customerMouths);
                 var customerIndex = customerMouths.IndexOf(closestCustomerMouth);
-                // Assumes the eaters group uses the same order as customerMouths.
-                var eaterComponent = eaters.Entities[customerIndex].GetComponent<EaterComponent>();
+                var eaterComponent = SeatedCustomers.Entities[customerIndex].GetComponent<EaterComponent>();
 
-                var animator = eaters.Entities[customerIndex].GetComponent<Animator>();
+                var animator = SeatedCustomers.Entities[customerIndex].GetComponent<Animator>();
                 var layerIndex = animator.GetLayerIndex(CharacterLayers.Body);
                 // Follows only when the straw belongs to the food this customer caught and the
                 // body layer is in the catch state.

@@ -163,7 +163,7 @@ public class CustomerTests
     T Has<T>() where T : class { return Entity(bip).HasComponent<T>() ? Entity(bip).GetComponent<T>() : null; }
 
     [Fact]
-    public void ACustomerSitsWaitsForTheOrderIsFedAndLeavesWhenTheMealIsOver()
+    public void ACustomerSitsWaitsForTheOrderIsFedAndLeavesOnceTheDishIsFinished()
     {
         LoadVisit();
         var animator = bip.GetComponent<Animator>();
@@ -189,11 +189,10 @@ public class CustomerTests
         var events = ProjectInstaller.Container.Resolve<IEventSystem>();
         events.Publish(new FinishedEatingDishEvent(null));
         Assert.Equal(CharacterState.Feeding, bip.State.Value);
+        var states = new List<CharacterState>();
+        bip.State.Subscribe(states.Add);
         Host.Frames(2);
-        Assert.Equal(CharacterState.Sitting, bip.State.Value);
-
-        events.Publish(new FinishedEatingMealEvent());
-        Assert.Equal(CharacterState.Leaving, bip.State.Value);
+        Assert.Equal(new[] { CharacterState.Feeding, CharacterState.Sitting, CharacterState.Leaving }, states);
         Assert.False(bip.GetComponent<StageToggle>().IsOn);
         Arrive(bip);
         Host.Frame();
