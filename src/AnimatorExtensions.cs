@@ -9,4 +9,14 @@ public static class AnimatorExtensions
     {
         return animator.GetCurrentAnimatorStateInfo(layer).fullPathHash;
     }
+
+    public static void Select(this Animator animator)
+    {
+        animator.SetBool(AnimatorParameters.IsSelected, true);
+    }
+
+    public static void Deselect(this Animator animator)
+    {
+        animator.SetBool(AnimatorParameters.IsSelected, false);
+    }
 }
