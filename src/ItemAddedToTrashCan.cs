@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Carries the ingredients just added to the trash can.
+/// Carries every item the trash can holds.
 /// </summary>
 public class ItemAddedToTrashCan
 {
     public Transform[] Ingredients;
 
-    public ItemAddedToTrashCan(Transform[] ingredients)
+    public ItemAddedToTrashCan(params Transform[] ingredients)
     {
         Ingredients = ingredients;
     }
