@@ -88,7 +88,7 @@ public class DishwareSystem : SystemBehaviour
 
                    // Skip(1) drops the initial zero vector so nothing is tinted before a real hit
                    // arrives.
-                   tintPosition.DistinctUntilChanged().Where(_ => toggle.IsOn && dishwareComponent.MeshRenderer != null && dishwareComponent.MeshFilter != null).Skip(1).Subscribe(delegate (Vector3 position)
+                   tintPosition.DistinctUntilChanged().Skip(1).Where(_ => toggle.IsOn && dishwareComponent.MeshRenderer != null && dishwareComponent.MeshFilter != null).Subscribe(delegate (Vector3 position)
                    {
                        Mesh mesh = dishwareComponent.MeshFilter.mesh;
                        Color[] colors = mesh.colors;
@@ -202,7 +202,7 @@ public class DishwareSystem : SystemBehaviour
                                   }).AddTo(Disposer)
                               .AddTo(components.Disposer);
 
-                   EventSystem.OnEvent<StepStageChangedEvent>().Where(e => e.State.Step == Steps.Stir && toggle.IsOn).Subscribe(delegate
+                   EventSystem.OnEvent<StepStageChangedEvent>().Where(e => e.State.Step == Step.None && toggle.IsOn).Subscribe(delegate
                    {
                        // Turning the toggle off hides the dish view through the isOn subscription
                        // below.

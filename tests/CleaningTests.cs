@@ -56,4 +56,80 @@ public class CleaningTests
         Assert.False(a.GetComponent<Animator>().GetBool(AnimatorParameters.IsSelected));
         Assert.False(b.gameObject.activeSelf);
     }
+
+    static Mesh Mesh(params Vector3[] vertices)
+    {
+        return new Mesh { vertices = vertices };
+    }
+
+    static GameObject Plate(string name, Transform parent)
+    {
+        var plate = new GameObject(name);
+        plate.transform.SetParent(parent);
+        var simple = plate.AddComponent<SimpleDishwareComponent>();
+        simple.MeshFilter = plate.AddComponent<MeshFilter>();
+        simple.MeshFilter.sharedMesh = Mesh(Vector3.zero, Vector3.zero, Vector3.right);
+        simple.MeshRenderer = plate.AddComponent<MeshRenderer>();
+        simple.MeshRenderer.sharedMaterial = new Material(Shader.Create("Plate", "_Color"));
+        plate.AddComponent<DirtComponent>();
+        return plate;
+    }
+
+    DishwareComponent dish;
+    DishPartComponent food;
+    StageToggle dishToggle;
+    DishwareSystem dishwareSystem;
+
+    /// <summary>A served dish on a seat's plate anchor, holding a food part, and the dishware system with an inactive plate prefab.</summary>
+    void LoadTable()
+    {
+        GameHost.Start();
+        GameHost.Load("Assets/Scenes/Table.unity", () =>
+        {
+            dishwareSystem = new GameObject("DishwareSystem").AddComponent<DishwareSystem>();
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var seat = new GameObject("Seat").AddComponent<SeatComponent>();
+            var anchor = new GameObject("PlateAnchor").AddComponent<MovableTargetComponent>();
+            anchor.transform.SetParent(seat.transform);
+            anchor.TargetTransform = anchor.transform;
+
+            dish = new GameObject("Dish").AddComponent<DishwareComponent>();
+            dish.transform.position = new Vector3(2, 1, 0);
+            dish.gameObject.AddComponent<MovableComponent>().MovableTarget.Value = anchor;
+            dishToggle = dish.gameObject.AddComponent<StageToggle>();
+            dish.MeshFilter = dish.gameObject.AddComponent<MeshFilter>();
+            dish.MeshFilter.sharedMesh = Mesh(Vector3.up, Vector3.up, Vector3.up);
+            dish.MeshRenderer = dish.gameObject.AddComponent<MeshRenderer>();
+            dish.MeshRenderer.sharedMaterial = new Material(Shader.Create("Plate", "_Color")) { color = Color.blue };
+            dish.SimpleDishwarePrefab.Value = Plate("Plate", prefabs.transform);
+            food = new GameObject("Food").AddComponent<DishPartComponent>();
+            food.transform.SetParent(dish.transform);
+            food.Color = Color.red;
+        });
+        dishToggle.IsOn = true;
+    }
+
+    [Fact]
+    public void FoodEatenStainsTheDishAndTheRecipesEndSetsOutADirtyCopyAtTheSeat()
+    {
+        LoadTable();
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        Assert.All(dish.MeshFilter.mesh.colors, c => Assert.Equal(Color.gray, c));
+
+        events.Publish(new FoodEatenEvent(null, food));
+        Assert.All(dish.MeshFilter.mesh.colors, c => Assert.Equal(new Color(1, 0, 0, 0), c));
+
+        events.Publish(new StepStageChangedEvent(new StepStage(Step.None, Stage.Stage1)));
+        Assert.False(dish.gameObject.activeSelf);
+        Assert.Equal(2, dish.SimpleDishwares.Count);
+        var copy = dish.SimpleDishwares[0];
+        Assert.True(copy.gameObject.activeSelf);
+        Assert.False(dish.SimpleDishwares[1].gameObject.activeSelf);
+        Assert.Same(dishwareSystem.transform, copy.transform.parent);
+        Assert.Equal(new Vector3(2, 1, 0), copy.transform.position);
+        Assert.Equal(dish.MeshFilter.mesh.colors, copy.MeshFilter.mesh.colors);
+        Assert.Equal(Color.blue, copy.MeshRenderer.material.color);
+        Assert.Equal(new[] { copy.GetComponent<EntityBehaviour>().Entity }, ProjectInstaller.Container.Resolve<DirtyDishware>().Entities);
+    }
 }

@@ -1,0 +1,8 @@
+/// <summary>
+/// What a movable target stands for.
+/// </summary>
+public enum MovableTargetTag
+{
+    None,
+    Table
+}
