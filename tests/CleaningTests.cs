@@ -132,4 +132,46 @@ public class CleaningTests
         Assert.Equal(Color.blue, copy.MeshRenderer.material.color);
         Assert.Equal(new[] { copy.GetComponent<EntityBehaviour>().Entity }, ProjectInstaller.Container.Resolve<DirtyDishware>().Entities);
     }
+
+    SimpleDishwareComponent plate;
+    BucketComponent bucket;
+
+    /// <summary>The washing station: the camera, a dirty plate and the wash bucket (kitchenware) below and beside it.</summary>
+    void LoadWashing(System.Action build = null)
+    {
+        GameHost.Start();
+        CameraTests.Load("Assets/Scenes/Washing.unity", () =>
+        {
+            new GameObject("SimpleDishwareSystem").AddComponent<SimpleDishwareSystem>();
+            plate = Plate("Plate", null).GetComponent<SimpleDishwareComponent>();
+            plate.transform.position = new Vector3(0, -2, 5);
+            bucket = new GameObject("Bucket").AddComponent<BucketComponent>();
+            bucket.transform.position = new Vector3(2, -3, 5);
+            bucket.gameObject.AddComponent<BoxCollider>();
+            bucket.gameObject.layer = 11;
+            bucket.InputAnchor = new GameObject("Input").transform;
+            bucket.InputAnchor.position = new Vector3(2, -2.5f, 5);
+            if (build != null) build();
+        });
+        bucket.IsActive.Value = true;
+        plate.GetComponent<DirtComponent>().IsDirty.Value = true;
+    }
+
+    static Vector2 Screen(Vector3 world)
+    {
+        return CameraTests.Rig.GetComponent<Camera>().WorldToScreenPoint(world);
+    }
+
+    [Fact]
+    public void ADirtyPlateDraggedOverTheBucketSettlesInItAndIsHandedOver()
+    {
+        LoadWashing();
+        PointerInput.DragObject(plate.gameObject, Screen(plate.transform.position), Screen(new Vector3(2, -2, 5)));
+        Assert.True(plate.transform.position == new Vector3(2, -1.7f, 5));
+        Assert.Empty(bucket.Dishware);
+
+        Host.Seconds(0.5f);
+        Assert.True(plate.transform.position == new Vector3(2, -2.5f, 5));
+        Assert.Equal(new[] { plate.transform }, bucket.Dishware);
+    }
 }
