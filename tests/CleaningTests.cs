@@ -174,4 +174,72 @@ public class CleaningTests
         Assert.True(plate.transform.position == new Vector3(2, -2.5f, 5));
         Assert.Equal(new[] { plate.transform }, bucket.Dishware);
     }
+
+    TableclothComponent cloth;
+    SpongeComponent sponge;
+    IEntity customer;
+    TableclothSystem tableclothSystem;
+
+    /// <summary>The table seen by the camera: a cloth (layer 14) with a dirt spot prefab (sprite layer 15), a customer, and the sponge on the cloth.</summary>
+    void LoadTablecloth()
+    {
+        GameHost.Start();
+        CameraTests.Load("Assets/Scenes/Tablecloth.unity", () =>
+        {
+            tableclothSystem = new GameObject("TableclothSystem").AddComponent<TableclothSystem>();
+            new GameObject("SpongeSystem").AddComponent<SpongeSystem>();
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var spot = new GameObject("Spot", typeof(SpriteRenderer), typeof(DirtSpotComponent));
+            spot.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.1f, 0.5f);
+            spot.layer = LayerUtilities.SpriteLayer;
+            spot.transform.SetParent(prefabs.transform);
+
+            cloth = new GameObject("Tablecloth", typeof(DirtComponent)).AddComponent<TableclothComponent>();
+            cloth.transform.position = new Vector3(0, -2.5f, 5);
+            cloth.gameObject.layer = 14;
+            cloth.ConstrainArea = cloth.gameObject.AddComponent<BoxCollider>();
+            cloth.ConstrainArea.size = new Vector3(4, 1, 4);
+            cloth.CleanUpParticle = new GameObject("Puff").AddComponent<ParticleSystem>();
+            cloth.DirtySpotPrefabs = new[] { spot };
+            cloth.RaycastNum = 2;
+
+            sponge = new GameObject("Sponge").AddComponent<SpongeComponent>();
+            sponge.transform.position = new Vector3(0, -2, 4);
+            sponge.IsActive = true;
+            var guest = new GameObject("Customer").AddComponent<EntityBehaviour>();
+            guest.transform.position = new Vector3(0, -2, 9);
+            customer = guest.Entity;
+            food = new GameObject("Food").AddComponent<DishPartComponent>();
+            food.transform.position = new Vector3(0, -2, 6);
+            food.Color = new Color(1, 0, 0, 0.1f);
+        });
+    }
+
+    [Fact]
+    public void EatingStainsTheClothAndTheSpongeWipesItClean()
+    {
+        LoadTablecloth();
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        var sounds = new List<string>();
+        events.OnEvent<AudioEvent>().Subscribe(e => sounds.Add(e.EventName));
+        events.Publish(new StageNavigationEvent(new StepStage(Step.Step4, Stage.Stage1), RecipeType.Pasta, CameraState.Idle, null, CameraTargetTag.Table));
+        Assert.Equal(2, cloth.DirtySpotsPool.Count);
+        Assert.All(cloth.DirtySpotsPool, g => Assert.False(g.activeSelf));
+
+        events.Publish(new FoodEatenEvent(customer, food));
+        var stain = Assert.Single(cloth.DirtySpotsPool, g => g.activeSelf);
+        Assert.True(stain.transform.position == new Vector3(0, -1.985f, 6));
+        Assert.Equal(new Color(1, 0, 0, 0.3f), stain.GetComponent<SpriteRenderer>().color);
+        Assert.True(cloth.GetComponent<DirtComponent>().IsDirty.Value);
+
+        PointerInput.DragObject(sponge.gameObject, Screen(sponge.transform.position), Screen(new Vector3(0, -2, 6)));
+        Assert.False(stain.activeSelf);
+        Assert.False(cloth.GetComponent<DirtComponent>().IsDirty.Value);
+        Assert.True(cloth.CleanUpParticle.isPlaying);
+        Assert.Equal(new[] { "cleaning/success" }, sounds);
+        Host.Frame();
+        Assert.Empty(cloth.DirtySpotsPool.FindAll(g => g != null));
+        Assert.Equal(0, tableclothSystem.transform.childCount);
+    }
 }
