@@ -242,4 +242,30 @@ public class CleaningTests
         Assert.Empty(cloth.DirtySpotsPool.FindAll(g => g != null));
         Assert.Equal(0, tableclothSystem.transform.childCount);
     }
+
+    [Fact]
+    public void CleaningPlaysThePickApplyAndSpongeSounds()
+    {
+        GameObject sponge = null;
+        LoadWashing(() =>
+        {
+            new GameObject("CleaningAudioSystem").AddComponent<CleaningAudioSystem>();
+            sponge = new GameObject("Sponge", typeof(SpongeComponent));
+        });
+        var sounds = new List<string>();
+        ProjectInstaller.Container.Resolve<IEventSystem>().OnEvent<AudioEvent>().Subscribe(e => sounds.Add(e.EventName + " " + e.Options.PlayType));
+
+        PointerInput.BeginDrag(plate.gameObject, Vector2.zero);
+        PointerInput.Up();
+        plate.GetComponent<DirtComponent>().IsDirty.Value = false;
+        for (var i = 0; i < 30; i++)
+        {
+            PointerInput.Drag(sponge, new Vector2(i, 0));
+            Host.Frame();
+        }
+        PointerInput.Up();
+        Assert.Equal(new[] { "cleaning/pick/plate Play", "cleaning/apply/plate Play", "cleaning/apply/sponge Play" }, sounds);
+        Host.Seconds(0.6f);
+        Assert.Equal("cleaning/apply/sponge Stop", sounds[3]);
+    }
 }
