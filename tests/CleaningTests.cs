@@ -81,7 +81,7 @@ public class CleaningTests
     DishwareSystem dishwareSystem;
 
     /// <summary>A served dish on a seat's plate anchor, holding a food part, and the dishware system with an inactive plate prefab.</summary>
-    void LoadTable()
+    void LoadTable(System.Action build = null)
     {
         GameHost.Start();
         GameHost.Load("Assets/Scenes/Table.unity", () =>
@@ -106,6 +106,7 @@ public class CleaningTests
             food = new GameObject("Food").AddComponent<DishPartComponent>();
             food.transform.SetParent(dish.transform);
             food.Color = Color.red;
+            if (build != null) build();
         });
         dishToggle.IsOn = true;
     }
@@ -267,5 +268,98 @@ public class CleaningTests
         Assert.Equal(new[] { "cleaning/pick/plate Play", "cleaning/apply/plate Play", "cleaning/apply/sponge Play" }, sounds);
         Host.Seconds(0.6f);
         Assert.Equal("cleaning/apply/sponge Stop", sounds[3]);
+    }
+
+    [Fact]
+    public void AGlassLetGoWithinThreeSecondsOrNotInteractableIsNotChosen()
+    {
+        GameHost.Start();
+        DishwareProxyComponent a = null, b = null;
+        GameHost.Load("Assets/Scenes/Glasses.unity", () =>
+        {
+            new GameObject("DishwareSelectionSystem").AddComponent<DishwareSelectionSystem>();
+            a = Glass("A", null);
+            b = Glass("B", null);
+        });
+        var chosen = 0;
+        ProjectInstaller.Container.Resolve<IEventSystem>().OnEvent<SelectedGlassesEvent>().Subscribe(_ => chosen++);
+        b.GetComponent<InteractableComponent>().IsInteractable.Value = false;
+
+        PointerInput.Click(b);
+        Assert.False(b.IsSelected.Value);
+        PointerInput.Click(a);
+        Host.Seconds(2);
+        a.IsSelected.Value = false;
+        Host.Seconds(2);
+        Assert.Equal(0, chosen);
+        Assert.True(b.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ADishThatNeverReachedASeatIsPutAwayWithoutADirtyCopyAndPouringTintsIt()
+    {
+        LiquidComponent liquid = null;
+        LoadTable(() =>
+        {
+            liquid = new GameObject("Juice", typeof(ColorComponent)).AddComponent<LiquidComponent>();
+            liquid.Percent = new FloatReactiveProperty(0.5f);
+            liquid.GetComponent<ColorComponent>().BlenderColor.Value = Color.green;
+        });
+        dish.GetComponent<MovableComponent>().MovableTarget.Value = null;
+        liquid.Percent.Value = 0.2f;
+        Assert.All(dish.MeshFilter.mesh.colors, c => Assert.Equal(Color.gray, c));
+        liquid.Percent.Value = 0.8f;
+        Assert.All(dish.MeshFilter.mesh.colors, c => Assert.Equal(new Color(0, 1, 0, 0), c));
+
+        ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new StepStageChangedEvent(new StepStage(Step.None, Stage.Stage1)));
+        Assert.False(dish.gameObject.activeSelf);
+        Assert.All(dish.SimpleDishwares, p => Assert.False(p.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void APlateDroppedAwayFromTheBucketSlidesBackAndOneWithTheBucketOffDoesNotMove()
+    {
+        LoadWashing();
+        var start = plate.transform.position;
+        PointerInput.DragObject(plate.gameObject, Screen(start), Screen(new Vector3(-1, -2, 5)));
+        Host.Seconds(1);
+        Assert.True(plate.transform.position == start);
+        Assert.Empty(bucket.Dishware);
+
+        bucket.IsActive.Value = false;
+        PointerInput.DragObject(plate.gameObject, Screen(start), Screen(new Vector3(2, -2, 5)));
+        Assert.True(plate.transform.position == start);
+
+        plate.MeshFilter.mesh.colors = new[] { Color.red, Color.red, Color.red };
+        plate.GetComponent<DirtComponent>().IsDirty.Value = false;
+        Assert.All(plate.MeshFilter.mesh.colors, c => Assert.Equal(Color.gray, c));
+    }
+
+    [Fact]
+    public void TheClothStaysDirtyWhileSpotsShowAndAnIdleSpongeOrAMostlyEatenDishDoNothing()
+    {
+        LoadTablecloth();
+        cloth.RaycastNum = 6;
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        events.Publish(new StageNavigationEvent(new StepStage(Step.Step4, Stage.Stage1), RecipeType.Pasta, CameraState.Idle, null, CameraTargetTag.Table));
+        events.Publish(new FoodEatenEvent(customer, food));
+        var stains = cloth.DirtySpotsPool.FindAll(g => g.activeSelf);
+        Assert.Equal(3, stains.Count);
+        stains[1].transform.position = new Vector3(1, -2, 7);
+        stains[2].transform.position = new Vector3(-1, -2, 3);
+
+        sponge.IsActive = false;
+        var start = sponge.transform.position;
+        PointerInput.DragObject(sponge.gameObject, Screen(start), Screen(new Vector3(0, -2, 6)));
+        Assert.True(sponge.transform.position == start);
+        sponge.IsActive = true;
+        PointerInput.DragObject(sponge.gameObject, Screen(start), Screen(new Vector3(0, -2, 6)));
+        Assert.Equal(new[] { stains[1], stains[2] }, cloth.DirtySpotsPool.FindAll(g => g.activeSelf));
+        Assert.True(cloth.GetComponent<DirtComponent>().IsDirty.Value);
+
+        for (var i = 0; i < 3; i++)
+            new GameObject("Part").AddComponent<DishPartComponent>().gameObject.SetActive(false);
+        events.Publish(new FoodEatenEvent(customer, food));
+        Assert.Equal(2, cloth.DirtySpotsPool.FindAll(g => g.activeSelf).Count);
     }
 }
