@@ -17,8 +17,13 @@ public class DecorationTests
     /// <summary>A shop entry prefab: icon, price text, three stars, a drag handle with an animator, greyed by its shader.</summary>
     static GameObject EntryPrefab(Transform prefabs)
     {
-        var entry = new GameObject("Entry", typeof(Animator), typeof(DragComponent), typeof(DesaturatedShaderComponent));
+        var entry = new GameObject("Entry", typeof(DragComponent), typeof(DesaturatedShaderComponent));
         entry.transform.SetParent(prefabs);
+        var controller = new RuntimeAnimatorController();
+        controller.BaseLayer.AddState("Idle");
+        controller.AddLayer("Feedback").AddState("Idle");
+        controller.layers[1].AddState("Confirming");
+        entry.AddComponent<Animator>().runtimeAnimatorController = controller;
         var item = entry.AddComponent<DecorationItemComponent>();
         item.ItemIcon = new GameObject("Icon").AddComponent<Image>();
         item.ItemIcon.transform.SetParent(entry.transform);
@@ -91,5 +96,61 @@ public class DecorationTests
         gameData.PlayerLevel.Value = 2;
         Assert.All(items[1].Stars, s => Assert.False(s.activeSelf));
         Assert.All(items[2].Stars, s => Assert.True(s.activeSelf));
+    }
+
+    DecorationItemComponent[] items;
+    GameObject vase;
+
+    /// <summary>The shop with three entries for the player at level 1 with 50 coins: a vase (level 1, 30 coins), a lamp (level 3, 20) and a cloth (level 1, 80); the drag and decoration systems.</summary>
+    void LoadShop(System.Action<Transform> build = null)
+    {
+        InstallDecorationItemComponent[] installs = null;
+        LoadRestaurant(50, 1, prefabs =>
+        {
+            new GameObject("DragSystem").AddComponent<DragSystem>();
+            new GameObject("DragDecorationSystem").AddComponent<DragDecorationSystem>();
+            var entry = EntryPrefab(prefabs);
+            vase = new GameObject("Vase", typeof(DecorationObjectComponent));
+            vase.transform.SetParent(prefabs);
+            installs = new[] { Install(shop, entry, vase, 1, 30), Install(shop, entry, new GameObject("Lamp"), 3, 20), Install(shop, entry, new GameObject("Cloth"), 1, 80) };
+            if (build != null) build(prefabs);
+        });
+        Host.Frames(2);
+        items = installs.Select(i => i.GetComponentInChildren<DecorationItemComponent>()).ToArray();
+    }
+
+    static void Pull(DecorationItemComponent item, Vector2 to)
+    {
+        PointerInput.Down(item.gameObject, new Vector2(900, 100));
+        PointerInput.BeginDrag(item.gameObject, to);
+    }
+
+    [Fact]
+    public void DraggingAnAffordableEntryHandsOutAPooledDecorationAndTheOthersAreRefused()
+    {
+        LoadShop();
+        var drag = items[0].GetComponent<DragComponent>();
+        Pull(items[0], new Vector2(1100, 300));
+        var target = drag.Target.Value;
+        Assert.Equal("Vase(Clone)", target.name);
+        Assert.Equal("DragDecorationSystem", target.transform.parent.name);
+        Assert.True(target.activeSelf);
+        Assert.Equal(1.25f, target.transform.localScale.x);
+        PointerInput.Up();
+        Host.Seconds(1);
+        Assert.Null(drag.Target.Value);
+        Assert.False(target.activeSelf);
+
+        Pull(items[0], new Vector2(1100, 300));
+        Assert.Same(target, drag.Target.Value);
+        PointerInput.Up();
+
+        foreach (var refused in items.Skip(1))
+        {
+            Pull(refused, new Vector2(1100, 300));
+            PointerInput.Up();
+            Assert.Null(refused.GetComponent<DragComponent>().Target.Value);
+            Assert.Equal(Animator.StringToHash("Confirming"), refused.GetComponent<Animator>().GetCurrentAnimatorStateInfo(1).shortNameHash);
+        }
     }
 }
