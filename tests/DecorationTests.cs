@@ -153,4 +153,56 @@ public class DecorationTests
             Assert.Equal(Animator.StringToHash("Confirming"), refused.GetComponent<Animator>().GetCurrentAnimatorStateInfo(1).shortNameHash);
         }
     }
+
+    DecorationGroupComponent leftGroup;
+    SeatComponent leftSeat, rightSeat;
+
+    static SeatComponent Seat(int index)
+    {
+        var seat = new GameObject("Seat" + index).AddComponent<SeatComponent>();
+        seat.Index = index;
+        return seat;
+    }
+
+    /// <summary>The shop, the seats (a customer on the left one) and a left-side group that takes the vase; the placing systems.</summary>
+    void LoadTable(params System.Type[] systems)
+    {
+        LoadShop(prefabs =>
+        {
+            new GameObject("PlaceDecorationSystem").AddComponent<PlaceDecorationSystem>();
+            foreach (var system in systems)
+                new GameObject(system.Name, system);
+            leftSeat = Seat(0);
+            rightSeat = Seat(1);
+            leftGroup = new GameObject("LeftVase").AddComponent<DecorationGroupComponent>();
+            leftGroup.Point = DecorationPoint.Left;
+            leftGroup.ItemPrefabs = new[] { vase };
+        });
+        leftSeat.CustomerTransform.Value = new GameObject("Customer").transform;
+    }
+
+    static void Drop(DecorationItemComponent item, Vector2 at)
+    {
+        Pull(item, at);
+        PointerInput.Up();
+        Host.Seconds(1);
+    }
+
+    [Fact]
+    public void ADecorationDroppedOnTheSeatedCustomersSideIsPlacedInItsGroup()
+    {
+        LoadTable();
+        var placed = leftGroup.GetComponentInChildren<DecorationObjectComponent>(true);
+        Assert.Equal("Vase", placed.name);
+        Assert.False(placed.gameObject.activeSelf);
+        Assert.Equal(DecorationState.NormalHint, placed.State.Value);
+        Assert.Same(leftGroup, placed.Group);
+        Assert.Equal(DecorationPoint.Left, placed.Point);
+
+        Drop(items[0], new Vector2(400, 500));
+        Assert.True(placed.gameObject.activeSelf);
+        Assert.Equal(DecorationState.Released, placed.State.Value);
+        Assert.Same(placed, leftGroup.ReleasedObject.Value);
+        Assert.Equal(30, placed.Price);
+    }
 }
