@@ -81,6 +81,8 @@ public class CustomerPaymentSystem : SystemBehaviour
                     coinGo.transform.DOJump(coinTargetPosition, 0, 1, 0.2f, false).
                         OnComplete(() => { coinRigidbody.isKinematic = false; });
                 }
+
+                EventSystem.Publish(new CoinsCollectedEvent(coins, 0.2f, 0f));
             }).AddTo(viewComponent.Disposer);
         }).AddTo(Disposer);
     }

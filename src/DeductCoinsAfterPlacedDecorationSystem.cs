@@ -50,6 +50,12 @@ public class DeductCoinsAfterPlacedDecorationSystem : SystemBehaviour
                         // and refreshes act on this one coin entity.
                         var coinComponent = coinEntity.GetComponent <CoinComponent>();
 
+                        // The coins the customers pay are added to the player's.
+                        EventSystem.OnEvent<CoinsCollectedEvent>()
+                                   .Subscribe(e => coinComponent.Amount.Value += e.Amount)
+                                   .AddTo(Disposer)
+                                   .AddTo(coinComponent.Disposer);
+
                         decorationGroups.OnAdd()
                                         .Subscribe(entity =>
                                          {

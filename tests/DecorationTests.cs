@@ -24,9 +24,16 @@ public class DecorationTests
         controller.AddLayer("Feedback").AddState("Idle");
         controller.layers[1].AddState("Confirming");
         entry.AddComponent<Animator>().runtimeAnimatorController = controller;
+        var frame = new GameObject("Frame").AddComponent<MeshRenderer>();
+        frame.transform.SetParent(entry.transform);
+        frame.sharedMaterial = new Material(Shader.Create("Default"));
         var item = entry.AddComponent<DecorationItemComponent>();
         item.ItemIcon = new GameObject("Icon").AddComponent<Image>();
         item.ItemIcon.transform.SetParent(entry.transform);
+        var shader = entry.GetComponent<DesaturatedShaderComponent>();
+        shader.Graphics.Add(item.ItemIcon);
+        shader.DefaultShader = Shader.Create("Default");
+        shader.DesaturatedShader = Shader.Create("Desaturated");
         item.CoinPrice = new GameObject("Price").AddComponent<Text>();
         item.CoinPrice.transform.SetParent(entry.transform);
         item.Stars = new GameObject[3];
@@ -165,13 +172,12 @@ public class DecorationTests
     }
 
     /// <summary>The shop, the seats (a customer on the left one) and a left-side group that takes the vase; the placing systems.</summary>
-    void LoadTable(params System.Type[] systems)
+    void LoadTable(System.Action build = null)
     {
         LoadShop(prefabs =>
         {
             new GameObject("PlaceDecorationSystem").AddComponent<PlaceDecorationSystem>();
-            foreach (var system in systems)
-                new GameObject(system.Name, system);
+            if (build != null) build();
             leftSeat = Seat(0);
             rightSeat = Seat(1);
             leftGroup = new GameObject("LeftVase").AddComponent<DecorationGroupComponent>();
@@ -204,5 +210,50 @@ public class DecorationTests
         Assert.Equal(DecorationState.Released, placed.State.Value);
         Assert.Same(placed, leftGroup.ReleasedObject.Value);
         Assert.Equal(30, placed.Price);
+    }
+
+    static bool Grey(DecorationItemComponent item)
+    {
+        var shader = item.GetComponent<DesaturatedShaderComponent>();
+        var grey = shader.DesaturationLevel.Value > 0;
+        Assert.Equal(grey ? "Desaturated" : "Default", item.GetComponentInChildren<MeshRenderer>().sharedMaterial.shader.name);
+        Assert.Equal(grey ? "Grey" : "Colour", item.ItemIcon.material.name);
+        return grey;
+    }
+
+    [Fact]
+    public void PlacingPaysTheDecorationsPricePuffsAndGreysWhatCanNoLongerBeBoughtUntilCustomersPay()
+    {
+        DecorationParticleComponent puff = null;
+        LoadTable(() =>
+        {
+            new GameObject("DeductCoinsAfterPlacedDecorationSystem").AddComponent<DeductCoinsAfterPlacedDecorationSystem>();
+            var desaturation = new GameObject("DesaturatedShaderSystem").AddComponent<DesaturatedShaderSystem>();
+            desaturation.DefaultUIMaterial = new Material(Shader.Create("UI")) { name = "Colour" };
+            desaturation.DesaturatedUIMaterial = new Material(Shader.Create("UI")) { name = "Grey" };
+            new GameObject("DecorationPanel").AddComponent<StageToggle>();
+            puff = new GameObject("Puff").AddComponent<DecorationParticleComponent>();
+            puff.puffParticles = new[] { new GameObject("Smoke") };
+            puff.puffParticles[0].SetActive(false);
+        });
+        var sounds = new List<string>();
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        events.OnEvent<AudioEvent>().Subscribe(e => sounds.Add(e.EventName));
+        Host.Seconds(1.1f);
+        Assert.Equal(new[] { false, true, true }, items.Select(Grey));
+
+        leftGroup.transform.position = new Vector3(1, 2, 3);
+        Drop(items[0], new Vector2(400, 500));
+        Assert.Equal(20, coins.Amount.Value);
+        Assert.Equal(new[] { "decorationBar/Positive" }, sounds);
+        Assert.True(puff.puffParticles[0].activeSelf);
+        Assert.Equal(new Vector3(1, 2, 3), puff.transform.position);
+        Assert.Equal(new[] { true, true, true }, items.Select(Grey));
+        Host.Seconds(2);
+        Assert.False(puff.puffParticles[0].activeSelf);
+
+        events.Publish(new CoinsCollectedEvent(10, 0.2f, 0f));
+        Assert.Equal(30, coins.Amount.Value);
+        Assert.Equal(new[] { false, true, true }, items.Select(Grey));
     }
 }
