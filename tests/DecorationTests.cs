@@ -256,4 +256,66 @@ public class DecorationTests
         Assert.Equal(30, coins.Amount.Value);
         Assert.Equal(new[] { false, true, true }, items.Select(Grey));
     }
+
+    ShowDecorationPanelSystem panelSystem;
+    StageToggle panel, tray;
+
+    void LoadPanel()
+    {
+        GameHost.Start();
+        GameHost.Load("Assets/Scenes/Restaurant.unity", () =>
+        {
+            gameData = new GameObject("GameDataSystem").AddComponent<GameDataSystem>();
+            GameHost.SetField(gameData, "inventoryPath", "Inventories");
+            panelSystem = new GameObject("ShowDecorationPanelSystem").AddComponent<ShowDecorationPanelSystem>();
+            panelSystem.RayWall = new GameObject("RayWall");
+            panelSystem.UISmokeParticle = new GameObject("Smoke");
+            panel = new GameObject("DecorationPanel", typeof(Animator)).AddComponent<StageToggle>();
+            tray = new GameObject("Tray").AddComponent<StageToggle>();
+            tray.transform.SetParent(panel.transform);
+        });
+    }
+
+    bool Hinting { get { return panel.GetComponent<Animator>().GetBool(AnimatorParameters.IsHinting); } }
+
+    [Fact]
+    public void ThePanelPopsUpFromTheSecondMealWithOneTrayDemoAndClosesWhenARecipeIsOrdered()
+    {
+        LoadPanel();
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        Assert.False(panelSystem.RayWall.activeSelf);
+        Assert.True(Hinting);
+        events.Publish(new ReadyToOrderEvent());
+        Assert.False(panel.IsOn);
+
+        var meal = new FinishedEatingMealEvent();
+        meal.IsBlocked.Value = true;
+        events.Publish(meal);
+        Assert.True(gameData.IsFirstMeal.Value);
+        meal.IsBlocked.Value = false;
+        Assert.False(gameData.IsFirstMeal.Value);
+
+        events.Publish(new ReadyToOrderEvent());
+        Assert.True(panel.IsOn);
+        Assert.True(panelSystem.RayWall.activeSelf);
+        Assert.True(panelSystem.UISmokeParticle.activeSelf);
+        Host.Seconds(2.05f);
+        Assert.True(tray.IsOn);
+        Assert.False(Hinting);
+        Host.Seconds(1.5f);
+        Assert.False(tray.IsOn);
+        Assert.True(Hinting);
+
+        events.Publish(new RecipeOrderedEvent());
+        Assert.False(panelSystem.RayWall.activeSelf);
+        Assert.False(panelSystem.UISmokeParticle.activeSelf);
+        Assert.True(panel.IsOn);
+        Host.Seconds(0.55f);
+        Assert.False(panel.IsOn);
+
+        events.Publish(new ReadyToOrderEvent());
+        Assert.False(panelSystem.UISmokeParticle.activeSelf);
+        Host.Seconds(2.05f);
+        Assert.False(tray.IsOn);
+    }
 }
