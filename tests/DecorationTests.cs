@@ -106,7 +106,7 @@ public class DecorationTests
     }
 
     DecorationItemComponent[] items;
-    GameObject vase;
+    GameObject vase, bowl;
 
     /// <summary>The shop with three entries for the player at level 1 with 50 coins: a vase (level 1, 30 coins), a lamp (level 3, 20) and a cloth (level 1, 80); the drag and decoration systems.</summary>
     void LoadShop(System.Action<Transform> build = null)
@@ -119,7 +119,9 @@ public class DecorationTests
             var entry = EntryPrefab(prefabs);
             vase = new GameObject("Vase", typeof(DecorationObjectComponent));
             vase.transform.SetParent(prefabs);
-            installs = new[] { Install(shop, entry, vase, 1, 30), Install(shop, entry, new GameObject("Lamp"), 3, 20), Install(shop, entry, new GameObject("Cloth"), 1, 80) };
+            bowl = new GameObject("Bowl", typeof(DecorationObjectComponent));
+            bowl.transform.SetParent(prefabs);
+            installs = new[] { Install(shop, entry, vase, 1, 30), Install(shop, entry, new GameObject("Lamp"), 3, 20), Install(shop, entry, new GameObject("Cloth"), 1, 80), Install(shop, entry, bowl, 1, 10) };
             if (build != null) build(prefabs);
         });
         Host.Frames(2);
@@ -152,7 +154,7 @@ public class DecorationTests
         Assert.Same(target, drag.Target.Value);
         PointerInput.Up();
 
-        foreach (var refused in items.Skip(1))
+        foreach (var refused in items.Skip(1).Take(2))
         {
             Pull(refused, new Vector2(1100, 300));
             PointerInput.Up();
@@ -182,7 +184,7 @@ public class DecorationTests
             rightSeat = Seat(1);
             leftGroup = new GameObject("LeftVase").AddComponent<DecorationGroupComponent>();
             leftGroup.Point = DecorationPoint.Left;
-            leftGroup.ItemPrefabs = new[] { vase };
+            leftGroup.ItemPrefabs = new[] { vase, bowl };
         });
         leftSeat.CustomerTransform.Value = new GameObject("Customer").transform;
     }
@@ -198,7 +200,7 @@ public class DecorationTests
     public void ADecorationDroppedOnTheSeatedCustomersSideIsPlacedInItsGroup()
     {
         LoadTable();
-        var placed = leftGroup.GetComponentInChildren<DecorationObjectComponent>(true);
+        var placed = leftGroup.transform.GetChild(0).GetComponent<DecorationObjectComponent>();
         Assert.Equal("Vase", placed.name);
         Assert.False(placed.gameObject.activeSelf);
         Assert.Equal(DecorationState.NormalHint, placed.State.Value);
@@ -240,7 +242,7 @@ public class DecorationTests
         var events = ProjectInstaller.Container.Resolve<IEventSystem>();
         events.OnEvent<AudioEvent>().Subscribe(e => sounds.Add(e.EventName));
         Host.Seconds(1.1f);
-        Assert.Equal(new[] { false, true, true }, items.Select(Grey));
+        Assert.Equal(new[] { false, true, true }, items.Take(3).Select(Grey));
 
         leftGroup.transform.position = new Vector3(1, 2, 3);
         Drop(items[0], new Vector2(400, 500));
@@ -248,13 +250,13 @@ public class DecorationTests
         Assert.Equal(new[] { "decorationBar/Positive" }, sounds);
         Assert.True(puff.puffParticles[0].activeSelf);
         Assert.Equal(new Vector3(1, 2, 3), puff.transform.position);
-        Assert.Equal(new[] { true, true, true }, items.Select(Grey));
+        Assert.Equal(new[] { true, true, true }, items.Take(3).Select(Grey));
         Host.Seconds(2);
         Assert.False(puff.puffParticles[0].activeSelf);
 
         events.Publish(new CoinsCollectedEvent(10, 0.2f, 0f));
         Assert.Equal(30, coins.Amount.Value);
-        Assert.Equal(new[] { false, true, true }, items.Select(Grey));
+        Assert.Equal(new[] { false, true, true }, items.Take(3).Select(Grey));
     }
 
     ShowDecorationPanelSystem panelSystem;
@@ -317,5 +319,64 @@ public class DecorationTests
         Assert.False(panelSystem.UISmokeParticle.activeSelf);
         Host.Seconds(2.05f);
         Assert.False(tray.IsOn);
+    }
+
+    [Fact]
+    public void ADropTooLowOrOnAnEmptySeatsSideIsIgnoredAndAReplacementRefundsThePreviousPrice()
+    {
+        LoadTable(() =>
+        {
+            new GameObject("DeductCoinsAfterPlacedDecorationSystem").AddComponent<DeductCoinsAfterPlacedDecorationSystem>();
+            new GameObject("DecorationPanel").AddComponent<StageToggle>();
+        });
+        var vaseObject = leftGroup.transform.GetChild(0).GetComponent<DecorationObjectComponent>();
+        var bowlObject = leftGroup.transform.GetChild(1).GetComponent<DecorationObjectComponent>();
+        Drop(items[0], new Vector2(400, 150));
+        Drop(items[0], new Vector2(1500, 500));
+        Assert.Null(leftGroup.ReleasedObject.Value);
+        Assert.Equal(50, coins.Amount.Value);
+
+        Drop(items[0], new Vector2(400, 500));
+        Drop(items[3], new Vector2(400, 500));
+        Assert.Same(bowlObject, leftGroup.ReleasedObject.Value);
+        Assert.False(vaseObject.gameObject.activeSelf);
+        Assert.Equal(DecorationState.NormalHint, vaseObject.State.Value);
+        Assert.Equal(40, coins.Amount.Value);
+    }
+
+    [Fact]
+    public void TheCameraRestingOnTheCleaningStationDismissesPlacedDecorations()
+    {
+        CameraTarget cleaning = null;
+        LoadTable(() => cleaning = CameraTests.Target(CameraTargetTag.Cleaning, Vector3.zero, 0.1f));
+        var dismissed = new List<DecorationObjectComponent>();
+        ProjectInstaller.Container.Resolve<IEventSystem>().OnEvent<DismissDecorationEvent>().Subscribe(e => dismissed.Add(e.Target));
+        Drop(items[0], new Vector2(400, 500));
+        var placed = leftGroup.ReleasedObject.Value;
+
+        CameraTests.Rig.CameraTarget.Value = cleaning;
+        Host.Seconds(0.2f);
+        Assert.Equal(new[] { placed }, dismissed);
+        Assert.False(placed.gameObject.activeSelf);
+        Assert.Equal(DecorationState.NormalHint, placed.State.Value);
+        Assert.Null(leftGroup.ReleasedObject.Value);
+    }
+
+    [Fact]
+    public void OpeningTheFoodMenuClosesThePanelAndClosingItReopensIt()
+    {
+        LoadPanel();
+        gameData.IsFirstMeal.Value = false;
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        var preference = ScriptableObject.CreateInstance<EnablerPreference>();
+        preference.Enablables = new List<EnablableCommand> { new EnablableCommand(EnablableType.FoodMenu, AnimatorCommands.Minimizing, Vector2.zero) };
+        events.Publish(new EnablerPreferenceChangedEvent(new EnablerPreferenceReactiveProperty(preference)));
+        Assert.True(panel.IsOn);
+        Assert.True(panelSystem.UISmokeParticle.activeSelf);
+
+        preference.Enablables[0].Command = AnimatorCommands.Maximizing;
+        events.Publish(new EnablerPreferenceChangedEvent(new EnablerPreferenceReactiveProperty(preference)));
+        Host.Seconds(0.55f);
+        Assert.False(panel.IsOn);
     }
 }
