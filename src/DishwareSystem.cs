@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Colours a dish's mesh vertices where sauce particles, poured liquid or eaten food touch it, and
-/// when stirring starts copies the tint onto a pooled simple dish that is then marked dirty.
+/// when the recipe goes back to Step.None copies the tint onto a pooled simple dish that is then marked dirty.
 /// </summary>
 public class DishwareSystem : SystemBehaviour
 {
