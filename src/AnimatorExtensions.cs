@@ -54,4 +54,14 @@ public static class AnimatorExtensions
             }
         }
     }
+
+    public static void Select(this Animator animator)
+    {
+        animator.SetBool(AnimatorParameters.IsSelected, true);
+    }
+
+    public static void Deselect(this Animator animator)
+    {
+        animator.SetBool(AnimatorParameters.IsSelected, false);
+    }
 }

@@ -28,6 +28,7 @@ public static class ProjectInstaller
         Container.Bind<SeatedCustomers>().AsSingle();
         Container.Bind<StoveHeaters>().AsSingle();
         Container.Bind<DishEntities>().AsSingle();
+        Container.Bind<DirtyDishware>().AsSingle();
 
         SceneSystems.Clear();
         SceneManager.sceneBuilt += InjectScene;

@@ -284,6 +284,7 @@ namespace UnityEngine
         internal bool m_Loop;
 
         public int fullPathHash { get { return m_FullPath; } }
+        public int shortNameHash { get { return m_ShortName; } }
         /// <summary>Whole part: completed loops; fraction: progress in the current loop. It keeps growing past 1.</summary>
         public float normalizedTime { get { return m_NormalizedTime; } }
         public bool IsName(string name)

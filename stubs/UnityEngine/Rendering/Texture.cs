@@ -6,6 +6,11 @@ namespace UnityEngine
     {
     }
 
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { }
+    }
+
     public sealed class Sprite : Object
     {
         Rect rectValue;
@@ -13,6 +18,11 @@ namespace UnityEngine
         float pixelsPerUnitValue = 100f;
 
         Sprite() { }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { rectValue = rect, pivotPixels = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnitValue = pixelsPerUnit <= 0 ? 100f : pixelsPerUnit };
+        }
 
         /// <summary>Local bounds in world units around the pivot.</summary>
         public Bounds bounds
