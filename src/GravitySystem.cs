@@ -9,7 +9,7 @@ using UniRx;
 /// </summary>
 public class GravitySystem : SystemBehaviour
 {
-    private Group ScaledBodies;
+    private IGroup ScaledBodies;
 
     /// <summary>
     /// These lists are kept index-aligned with ScaledBodies.Entities; add and remove must keep that

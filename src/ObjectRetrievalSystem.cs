@@ -16,7 +16,7 @@ public class ObjectRetrievalSystem : SystemBehaviour
   IGroup ObjectRetrievers;
   IGroup PhysicalFood;
 
-  Group InputAnchors;
+  IGroup InputAnchors;
 
   CameraComponent Camera;
 
