@@ -266,7 +266,7 @@ public class DragItemSystem : SystemBehaviour
             }).AddTo(Disposer).AddTo(c.Disposer);
 
             // Release dragging when a release has been done
-            touchItem.OnPointerUp.DelayFrame(1).Where(eventData => dragItem.DragItemTable.Count > 0 && dragItem.DragItemTable.ContainsKey(eventData.pointerId)).Subscribe(eventData =>
+            touchItem.OnPointerUp.Where(eventData => dragItem.DragItemTable.Count > 0 && dragItem.DragItemTable.ContainsKey(eventData.pointerId)).DelayFrame(1).Subscribe(eventData =>
             {
 				dragItem.DragItemTable.Remove(eventData.pointerId);
                 // Dragging goes false even if another pointer still holds an entry.

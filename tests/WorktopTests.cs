@@ -124,4 +124,90 @@ public class WorktopTests
         slot.Activate.Value = false;
         Assert.Null(slot.Target.Value);
     }
+
+    DragItemComponent pan;
+    Rigidbody steak;
+
+    /// <summary>A pan whose touch item is routed by TouchItemSystem, with a draggable steak on it.</summary>
+    void LoadPan(System.Action build = null)
+    {
+        Load(() =>
+        {
+            pan = new GameObject("Pan").AddComponent<DragItemComponent>();
+            pan.gameObject.AddComponent<TouchItemComponent>();
+            pan.gameObject.AddComponent<FlipItemComponent>();
+            pan.gameObject.AddComponent<StageToggle>().IsOn = true;
+            steak = Box<Rigidbody>("Steak", new Vector3(0, -1, 5), LayerUtilities.FoodLayer);
+            steak.gameObject.AddComponent<DraggableComponent>();
+            steak.gameObject.AddComponent<MeshRenderer>();
+            if (build != null) build();
+        }, typeof(TouchItemSystem), typeof(DragItemSystem), typeof(FlipItemSystem), typeof(ThrowItemSystem));
+    }
+
+    [Fact]
+    public void DraggingASteakMovesItOnTheWorktopAndReleasingThrowsIt()
+    {
+        LoadPan();
+        var dragged = 0;
+        ProjectInstaller.Container.Resolve<IEventSystem>().OnEvent<DraggedIngredientEvent>().Subscribe(_ => dragged++);
+        var from = Screen(steak.position);
+
+        PointerInput.Down(steak.gameObject, from);
+        for (var i = 1; i <= 4; i++)
+        {
+            Host.Frame();
+            PointerInput.Move(steak.gameObject, from + new Vector2(30 * i, 0));
+        }
+        Assert.True(pan.Dragging.Value);
+        Assert.True(steak.isKinematic);
+        Assert.True(steak.position.x > 0.3f);
+        Assert.Equal(-1f, steak.position.y, 3);
+        Assert.True(dragged > 0);
+
+        PointerInput.Up(steak.gameObject, from + new Vector2(120, 0));
+        Host.Frames(2);
+        Assert.False(steak.isKinematic);
+        Assert.True(steak.velocity.x > 0);
+        Assert.Empty(pan.DragItemTable);
+        Assert.False(pan.Dragging.Value);
+    }
+
+    [Fact]
+    public void TappingASteakFlipsItAndDoesNotThrowIt()
+    {
+        LoadPan();
+
+        PointerInput.Click(steak.gameObject);
+        Assert.True(steak.isKinematic);
+        Host.Seconds(0.2f);
+        Assert.True(steak.position.y > -1f);
+        Host.Seconds(0.3f);
+        Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, steak.rotation), 0);
+        Assert.False(steak.isKinematic);
+        Assert.Equal(Vector3.zero, steak.velocity);
+        Assert.Empty(pan.DragItemTable);
+    }
+
+    [Fact]
+    public void ADraggedSteakStaysInsideTheConstrainAreaAndAnItemWhoseToggleIsOffIgnoresPresses()
+    {
+        LoadPan(() =>
+        {
+            pan.LayerMask = 1 << LayerUtilities.FoodLayer;
+            pan.ConstrainArea = Box<BoxCollider>("Area", new Vector3(0, -1, 5));
+            pan.ConstrainArea.size = new Vector3(2, 1, 2);
+        });
+        var from = Screen(steak.position);
+
+        PointerInput.Down(steak.gameObject, from);
+        PointerInput.Move(steak.gameObject, from + new Vector2(400, 0));
+        PointerInput.Move(steak.gameObject, from + new Vector2(800, 0));
+        Assert.Equal(1f, steak.position.x, 3);
+        PointerInput.Up(steak.gameObject, from);
+        Host.Frames(2);
+
+        pan.GetComponent<StageToggle>().IsOn = false;
+        PointerInput.Down(steak.gameObject, from);
+        Assert.Empty(pan.DragItemTable);
+    }
 }
