@@ -210,4 +210,112 @@ public class WorktopTests
         PointerInput.Down(steak.gameObject, from);
         Assert.Empty(pan.DragItemTable);
     }
+
+    internal static List<T> Record<T>()
+    {
+        var seen = new List<T>();
+        ProjectInstaller.Container.Resolve<IEventSystem>().OnEvent<T>().Subscribe(seen.Add);
+        return seen;
+    }
+
+    [Fact]
+    public void DraggingTheStirrerOverThePotMovesItsColliderAndWakesTheFoodItHits()
+    {
+        StirrerComponent stirrer = null;
+        Transform handle = null;
+        Load(() =>
+        {
+            Box<BoxCollider>("Pot", new Vector3(0, 0, 0.9f), 11).size = new Vector3(1, 1, 0.2f);
+            handle = Box<BoxCollider>("Handle", new Vector3(0.5f, -0.5f, 3)).transform;
+            stirrer = new GameObject("Stirrer").AddComponent<StirrerComponent>();
+            stirrer.Collider = new GameObject("Spoon").AddComponent<SphereCollider>();
+            stirrer.gameObject.AddComponent<InteractableComponent>().TouchAreas = new[] { handle };
+            stirrer.gameObject.AddComponent<StageToggle>().IsOn = true;
+        }, typeof(DryStirringSystem));
+        var stirred = Record<StirrerDraggedEvent>();
+        var food = Box<Rigidbody>("Rice", new Vector3(0, -1, 5));
+        food.isKinematic = true;
+
+        PointerInput.Down(handle.gameObject, Screen(handle.position));
+        PointerInput.Drag(handle.gameObject, Screen(Vector3.forward));
+        PointerInput.Drag(handle.gameObject, Screen(Vector3.forward) + Vector2.one);
+        Assert.True(stirrer.Collider.enabled);
+        Assert.Equal(0.8f, stirrer.Collider.transform.position.z, 3);
+        Assert.Single(stirred);
+        Physics.SendCollisionEnter(stirrer.Collider, food.GetComponent<Collider>());
+        Assert.False(food.isKinematic);
+
+        PointerInput.Up(handle.gameObject, Screen(handle.position));
+        Assert.False(stirrer.Collider.enabled);
+        Assert.False(stirrer.GetComponent<InteractableComponent>().IsSelected.Value);
+    }
+
+    [Fact]
+    public void AnAreaCalmsAndParksTheBodiesInsideUntilThePanIsPickedUp()
+    {
+        AreaEffectorComponent area = null;
+        InteractableComponent panArea = null;
+        Load(() =>
+        {
+            area = Box<AreaEffectorComponent>("Area", new Vector3(0, -1, 5));
+            area.TriggerArea = area.GetComponent<Collider>();
+            area.Layers = 1 << LayerUtilities.FoodLayer;
+            area.Drag = area.AngularDrag = 5;
+            area.gameObject.AddComponent<StageToggle>().IsOn = true;
+            area.InteractableArea = panArea = new GameObject("Pan").AddComponent<InteractableComponent>();
+        }, typeof(AreaEffectorSystem));
+        var steak = Box<Rigidbody>("Steak", new Vector3(0, -1, 5), LayerUtilities.FoodLayer);
+        var plate = Box<Rigidbody>("Plate", new Vector3(0, -1, 5));
+
+        Physics.SendTriggerEnter(area.TriggerArea, steak.GetComponent<Collider>());
+        Physics.SendTriggerEnter(area.TriggerArea, plate.GetComponent<Collider>());
+        Assert.Equal(5f, steak.drag);
+        Assert.Equal(0f, plate.drag);
+        Host.Seconds(1.1f);
+        Assert.True(steak.isKinematic);
+        Assert.False(plate.isKinematic);
+
+        panArea.IsSelected.Value = true;
+        Assert.False(steak.isKinematic);
+        Assert.Equal(0f, steak.drag);
+        panArea.IsSelected.Value = false;
+        Assert.Equal(5f, steak.drag);
+        Physics.SendTriggerExit(area.TriggerArea, steak.GetComponent<Collider>());
+        Assert.Equal(0f, steak.drag);
+        area.GetComponent<StageToggle>().IsOn = false;
+        Assert.False(area.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ContactsKickABodyOncePerStepGravityIsScaledAndZonesSwapTheMaterial()
+    {
+        PhysicsMaterialEffectorComponent zone = null;
+        var ice = new PhysicMaterial("Ice");
+        Load(() =>
+        {
+            zone = Box<PhysicsMaterialEffectorComponent>("Zone", Vector3.zero);
+            zone.TriggerArea = zone.GetComponent<Collider>();
+            zone.Layers = 1 << LayerUtilities.FoodLayer;
+            zone.PhysicMaterial = ice;
+        }, typeof(GravitySystem), typeof(PhysicsMaterialSystem));
+        var wall = Box<AddCollisionForce>("Wall", Vector3.zero);
+        wall.XForce = new RangedFloat(10, 10);
+        var egg = Box<Rigidbody>("Egg", Vector3.zero, LayerUtilities.FoodLayer);
+        var eggCollider = egg.GetComponent<Collider>();
+
+        Physics.SendCollisionEnter(wall.GetComponent<Collider>(), eggCollider);
+        Physics.SendCollisionStay(wall.GetComponent<Collider>(), eggCollider);
+        Assert.Equal(10f * Time.fixedDeltaTime, egg.velocity.x, 4);
+
+        egg.velocity = Vector3.zero;
+        egg.gameObject.AddComponent<GravityScaleComponent>().Scale.Value = 0.5f;
+        Host.Frame();
+        Assert.False(egg.useGravity);
+        Assert.Equal(0.5f * Physics.gravity.y * Time.fixedDeltaTime, egg.velocity.y, 4);
+
+        Physics.SendTriggerEnter(zone.TriggerArea, eggCollider);
+        Assert.Same(ice, eggCollider.sharedMaterial);
+        Physics.SendTriggerExit(zone.TriggerArea, eggCollider);
+        Assert.NotSame(ice, eggCollider.sharedMaterial);
+    }
 }
