@@ -318,4 +318,101 @@ public class WorktopTests
         Physics.SendTriggerExit(zone.TriggerArea, eggCollider);
         Assert.NotSame(ice, eggCollider.sharedMaterial);
     }
+
+    ObjectRetrieverComponent retriever;
+    Rigidbody dropped;
+
+    /// <summary>A retriever under the table that puts food back at the board's anchor, the camera on the given station.</summary>
+    void LoadRetriever(CameraTargetTag station)
+    {
+        CameraTarget target = null;
+        Load(() =>
+        {
+            target = CameraTests.Target(station, Vector3.zero, 0.1f);
+            retriever = Box<ObjectRetrieverComponent>("Retriever", new Vector3(0, -3, 5));
+            retriever.TriggerArea = retriever.GetComponent<Collider>();
+            retriever.gameObject.AddComponent<CameraTagComponent>().Tag = CameraTargetTag.Table;
+            retriever.InputAnchor = new GameObject("Board").AddComponent<InputAnchorComponent>();
+            retriever.InputAnchor.InputAnchor = retriever.InputAnchor.transform;
+            retriever.InputAnchor.transform.position = new Vector3(0, 0, 5);
+        }, typeof(ObjectRetrievalSystem));
+        CameraTests.Rig.CameraTarget.Value = target;
+        Host.Seconds(0.2f);
+        dropped = Box<Rigidbody>("Tomato", new Vector3(0, -3, 5));
+        dropped.gameObject.AddComponent<FoodTypeComponent>();
+    }
+
+    [Fact]
+    public void FoodFallingIntoTheRetrieverGoesBackToTheAnchor()
+    {
+        LoadRetriever(CameraTargetTag.Table);
+        var started = Record<ObjectRetrievalStarted>();
+        var completed = Record<ObjectRetrievalCompleted>();
+
+        Physics.SendTriggerEnter(retriever.TriggerArea, dropped.GetComponent<Collider>());
+        Assert.True(dropped.isKinematic);
+        Assert.Single(started);
+        Host.Seconds(0.15f);
+        Assert.True(dropped.transform.localScale.x < 1f);
+        Host.Seconds(0.15f);
+        Assert.Equal(new Vector3(0, 0, 5), dropped.position);
+        Assert.Equal(Vector3.one, dropped.transform.localScale);
+        Assert.False(dropped.isKinematic);
+        Assert.Same(dropped.GetComponent<Collider>(), completed[0].Collider);
+    }
+
+    [Fact]
+    public void ARetrieverIsOffAwayFromItsStationButARetrievalEventForItsStationIsServed()
+    {
+        LoadRetriever(CameraTargetTag.Stove);
+        Assert.False(retriever.gameObject.activeSelf);
+        retriever.gameObject.SetActive(true);
+
+        Physics.SendTriggerEnter(retriever.TriggerArea, dropped.GetComponent<Collider>());
+        Assert.False(dropped.isKinematic);
+        ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new ObjectRetrievalEvent(dropped.GetComponent<Collider>(), CameraTargetTag.Stove));
+        Assert.False(dropped.isKinematic);
+        ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new ObjectRetrievalEvent(dropped.GetComponent<Collider>(), CameraTargetTag.Table));
+        Assert.True(dropped.isKinematic);
+    }
+
+    [Fact]
+    public void FoodDroppedInTheOpenBinIsSentToBeDestroyedWithASmokePuff()
+    {
+        CameraTarget bin = null;
+        TrashCanSystem trash = null;
+        AbsorberComponent absorber = null;
+        Load(() =>
+        {
+            bin = CameraTests.Target(CameraTargetTag.TrashBin, Vector3.zero, 0.1f);
+            trash = new GameObject("TrashCanSystem").AddComponent<TrashCanSystem>();
+            trash.SmokePrefab = new GameObject("Smoke");
+            var main = trash.SmokePrefab.AddComponent<ParticleSystem>().main;
+            main.loop = false;
+            trash.ParticleParent = new GameObject("Lid").transform;
+            var can = new GameObject("TrashCan").AddComponent<TrashCanComponent>();
+            can.gameObject.AddComponent<Animator>();
+            can.Absorber = absorber = Box<AbsorberComponent>("Bin", new Vector3(0, -1, 5));
+            absorber.GetComponent<Collider>().isTrigger = true;
+        });
+        var destroyed = Record<DestroyIngredientEvent>();
+        var trashed = Record<ItemAddedToTrashCan>();
+        CameraTests.Streams.RecipeStartedAndFaded.Value = Entity(absorber);
+        CameraTests.Rig.CameraTarget.Value = bin;
+        Host.Seconds(0.2f);
+        Assert.True(Object.FindObjectOfType<TrashCanComponent>().GetComponent<Animator>().GetBool(AnimatorParameters.IsOpen));
+
+        var bun = Box<Rigidbody>("Bun", new Vector3(0, -1, 5));
+        Physics.SendTriggerEnter(absorber.GetComponent<Collider>(), bun.GetComponent<Collider>());
+        Assert.Same(bun.gameObject, destroyed[0].Ingredient);
+        Assert.Equal(new[] { bun.transform }, trashed[0].Ingredients);
+        var smoke = trash.ParticleParent.GetComponentInChildren<ParticleSystem>();
+        Assert.True(smoke.isPlaying);
+        Host.Seconds(11f);
+        Assert.False(smoke.gameObject.activeSelf);
+
+        Object.Destroy(bun.gameObject);
+        Host.Frame();
+        Assert.Empty(absorber.Items);
+    }
 }
