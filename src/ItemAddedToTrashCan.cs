@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Carries every item the trash can holds.
+/// Carries the ingredients just added to the trash can.
 /// </summary>
 public class ItemAddedToTrashCan
 {
     public Transform[] Ingredients;
 
-    public ItemAddedToTrashCan(params Transform[] ingredients)
+    public ItemAddedToTrashCan(Transform[] ingredients)
     {
         Ingredients = ingredients;
     }

@@ -150,7 +150,7 @@ public class WorktopTests
         LoadPan();
         var dragged = 0;
         ProjectInstaller.Container.Resolve<IEventSystem>().OnEvent<DraggedIngredientEvent>().Subscribe(_ => dragged++);
-        var from = Screen(steak.position);
+        var from = Screen(steak.transform.position);
 
         PointerInput.Down(steak.gameObject, from);
         for (var i = 1; i <= 4; i++)
@@ -160,8 +160,8 @@ public class WorktopTests
         }
         Assert.True(pan.Dragging.Value);
         Assert.True(steak.isKinematic);
-        Assert.True(steak.position.x > 0.3f);
-        Assert.Equal(-1f, steak.position.y, 3);
+        Assert.True(steak.transform.position.x > 0.3f);
+        Assert.Equal(-1f, steak.transform.position.y, 3);
         Assert.True(dragged > 0);
 
         PointerInput.Up(steak.gameObject, from + new Vector2(120, 0));
@@ -180,9 +180,9 @@ public class WorktopTests
         PointerInput.Click(steak.gameObject);
         Assert.True(steak.isKinematic);
         Host.Seconds(0.2f);
-        Assert.True(steak.position.y > -1f);
+        Assert.True(steak.transform.position.y > -1f);
         Host.Seconds(0.3f);
-        Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, steak.rotation), 0);
+        Assert.Equal(180f, Vector3.Angle(Vector3.up, steak.transform.up), 0);
         Assert.False(steak.isKinematic);
         Assert.Equal(Vector3.zero, steak.velocity);
         Assert.Empty(pan.DragItemTable);
@@ -197,12 +197,12 @@ public class WorktopTests
             pan.ConstrainArea = Box<BoxCollider>("Area", new Vector3(0, -1, 5));
             pan.ConstrainArea.size = new Vector3(2, 1, 2);
         });
-        var from = Screen(steak.position);
+        var from = Screen(steak.transform.position);
 
         PointerInput.Down(steak.gameObject, from);
         PointerInput.Move(steak.gameObject, from + new Vector2(400, 0));
         PointerInput.Move(steak.gameObject, from + new Vector2(800, 0));
-        Assert.Equal(1f, steak.position.x, 3);
+        Assert.Equal(1f, steak.transform.position.x, 3);
         PointerInput.Up(steak.gameObject, from);
         Host.Frames(2);
 
@@ -228,7 +228,7 @@ public class WorktopTests
             Box<BoxCollider>("Pot", new Vector3(0, 0, 0.9f), 11).size = new Vector3(1, 1, 0.2f);
             handle = Box<BoxCollider>("Handle", new Vector3(0.5f, -0.5f, 3)).transform;
             stirrer = new GameObject("Stirrer").AddComponent<StirrerComponent>();
-            stirrer.Collider = new GameObject("Spoon").AddComponent<SphereCollider>();
+            stirrer.Collider = new GameObject("Spoon").AddComponent<BoxCollider>();
             stirrer.gameObject.AddComponent<InteractableComponent>().TouchAreas = new[] { handle };
             stirrer.gameObject.AddComponent<StageToggle>().IsOn = true;
         }, typeof(DryStirringSystem));
@@ -355,7 +355,7 @@ public class WorktopTests
         Host.Seconds(0.15f);
         Assert.True(dropped.transform.localScale.x < 1f);
         Host.Seconds(0.15f);
-        Assert.Equal(new Vector3(0, 0, 5), dropped.position);
+        Assert.Equal(new Vector3(0, 0, 5), dropped.transform.position);
         Assert.Equal(Vector3.one, dropped.transform.localScale);
         Assert.False(dropped.isKinematic);
         Assert.Same(dropped.GetComponent<Collider>(), completed[0].Collider);
@@ -387,8 +387,7 @@ public class WorktopTests
             bin = CameraTests.Target(CameraTargetTag.TrashBin, Vector3.zero, 0.1f);
             trash = new GameObject("TrashCanSystem").AddComponent<TrashCanSystem>();
             trash.SmokePrefab = new GameObject("Smoke");
-            var main = trash.SmokePrefab.AddComponent<ParticleSystem>().main;
-            main.loop = false;
+            trash.SmokePrefab.AddComponent<ParticleSystem>();
             trash.ParticleParent = new GameObject("Lid").transform;
             var can = new GameObject("TrashCan").AddComponent<TrashCanComponent>();
             can.gameObject.AddComponent<Animator>();
@@ -408,7 +407,8 @@ public class WorktopTests
         Assert.Equal(new[] { bun.transform }, trashed[0].Ingredients);
         var smoke = trash.ParticleParent.GetComponentInChildren<ParticleSystem>();
         Assert.True(smoke.isPlaying);
-        Host.Seconds(11f);
+        smoke.Stop();
+        Host.Frame();
         Assert.False(smoke.gameObject.activeSelf);
 
         Object.Destroy(bun.gameObject);

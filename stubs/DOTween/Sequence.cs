@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace DG.Tweening
 {
     /// <summary>
-    /// A timeline: nested tweens placed at positions (Append, Join, Insert, Prepend), intervals and callbacks.
+    /// A timeline: nested tweens placed at positions (Append, Join), intervals and callbacks.
     /// The nested tweens are driven only by the sequence; each captures its start value when the timeline first
     /// reaches it. The sequence's own ease (Linear by default) maps its time onto the timeline.
     /// </summary>
@@ -70,36 +70,6 @@ namespace DG.Tweening
             InsertTween(lastInsertAt, t);
         }
 
-        internal void PrependTween(Tween t)
-        {
-            if (!CanNest(t)) return;
-            double shift = t.SequencedDuration;
-            foreach (var item in items) item.at += shift;
-            duration += shift;
-            InsertTween(0, t);
-        }
-
-        internal void AddInterval(double interval)
-        {
-            if (interval > 0) duration += interval;
-        }
-
-        internal void AddPrependInterval(double interval)
-        {
-            if (interval <= 0) return;
-            foreach (var item in items) item.at += interval;
-            lastInsertAt += interval;
-            duration += interval;
-        }
-
-        internal void AddCallback(double at, TweenCallback callback)
-        {
-            if (!active || callback == null) return;
-            if (at < 0) at = 0;
-            items.Add(new Item { at = at, callback = callback });
-            Recalculate(at);
-        }
-
         internal override void DoStartup()
         {
         }
@@ -133,7 +103,7 @@ namespace DG.Tweening
                 }
                 return;
             }
-            // Going back across loops (Goto, Rewind): back to the start, then forward into the target loop.
+            // Going back across loops: back to the start, then forward into the target loop.
             MoveTimeline(0);
             MoveTimeline(TimelineAt(toLoop, toPos));
         }

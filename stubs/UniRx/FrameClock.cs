@@ -98,35 +98,15 @@ namespace UniRx
         }
     }
 
-    /// <summary>
-    /// UniRx's dispatcher, reduced to what runs without a scene object: application pause and focus notifications
-    /// (sent by the host through ApplicationPause/ApplicationFocus) and Post/Send of actions to the frame loop.
-    /// </summary>
+    /// <summary>UniRx's dispatcher, reduced to the application pause notifications the host sends through ApplicationPause.</summary>
     public static class MainThreadDispatcher
     {
         static Subject<bool> onApplicationPause = new Subject<bool>();
-        static Subject<bool> onApplicationFocus = new Subject<bool>();
-        static Subject<Unit> onApplicationQuit = new Subject<Unit>();
-
-        public static bool IsInMainThread { get { return true; } }
 
         /// <summary>Stand-in entry: the application was paused (true) or resumed (false).</summary>
         public static void ApplicationPause(bool pause)
         {
             onApplicationPause.OnNext(pause);
-        }
-
-        /// <summary>Stand-in entry: the application gained (true) or lost (false) focus.</summary>
-        public static void ApplicationFocus(bool focus)
-        {
-            onApplicationFocus.OnNext(focus);
-        }
-
-        /// <summary>Stand-in entry: the application is quitting.</summary>
-        public static void ApplicationQuit()
-        {
-            onApplicationQuit.OnNext(Unit.Default);
-            onApplicationQuit.OnCompleted();
         }
 
         public static IObservable<bool> OnApplicationPauseAsObservable()
@@ -135,41 +115,9 @@ namespace UniRx
             return onApplicationPause;
         }
 
-        public static IObservable<bool> OnApplicationFocusAsObservable()
-        {
-            FrameTicker.EnsureHooked();
-            return onApplicationFocus;
-        }
-
-        public static IObservable<Unit> OnApplicationQuitAsObservable()
-        {
-            FrameTicker.EnsureHooked();
-            return onApplicationQuit;
-        }
-
-        /// <summary>Runs the action in the next Update phase of the frame loop.</summary>
-        public static void Post(Action<object> action, object state)
-        {
-            FrameTicker.EnsureHooked();
-            IDisposable registration = null;
-            registration = FrameTicker.Register(FramePhase.Update, () =>
-            {
-                registration.Dispose();
-                action(state);
-            });
-        }
-
-        /// <summary>Runs the action now: everything is on the main thread.</summary>
-        public static void Send(Action<object> action, object state)
-        {
-            action(state);
-        }
-
         internal static void Reset()
         {
             onApplicationPause = new Subject<bool>();
-            onApplicationFocus = new Subject<bool>();
-            onApplicationQuit = new Subject<Unit>();
         }
     }
 }

@@ -9,8 +9,8 @@ namespace UnityEngine.EventSystems
     /// (they do not step frames; call Host.Frame() between them where the game waits for frames).
     /// Target calls (Click, Down, Move, Up, BeginDrag, Drag, EndDrag) act on the given object as if the pointer were over
     /// it; the *At calls find the object under a screen point through the active raycasters (GraphicRaycaster,
-    /// PhysicsRaycaster) as Unity does. The default pointer id is -1 (the mouse), so EventSystem.IsPointerOverGameObject()
-    /// sees it; it behaves as a touch: the pointer leaves its object when released.
+    /// PhysicsRaycaster) as Unity does. The default pointer id is -1 (the mouse);
+    /// it behaves as a touch: the pointer leaves its object when released.
     /// </summary>
     public static class PointerInput
     {
@@ -32,14 +32,6 @@ namespace UnityEngine.EventSystems
         {
             PointerEventData data;
             return pointers.TryGetValue(pointerId, out data) ? data : null;
-        }
-
-        public static bool IsPressed(int pointerId = DefaultPointerId) { return pressed.Contains(pointerId); }
-
-        internal static bool IsPointerOver(int pointerId)
-        {
-            var data = GetPointer(pointerId);
-            return data != null && data.pointerEnter != null;
         }
 
         // ----- whether a pointer can land on an object -----
@@ -101,9 +93,6 @@ namespace UnityEngine.EventSystems
             var all = RaycastAll(screenPosition);
             return all.Count > 0 ? all[0] : new RaycastResult { screenPosition = screenPosition };
         }
-
-        /// <summary>The object under the screen point, or null.</summary>
-        public static GameObject ObjectAt(Vector2 screenPosition) { return Raycast(screenPosition).gameObject; }
 
         /// <summary>The raycast for a target: a raycaster's hit on it (or a child of it) at the point when there is one, else one made up at its position.</summary>
         static RaycastResult ResultFor(GameObject target, Vector2 screenPosition)
