@@ -8,6 +8,7 @@ using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using SubjectNerd.Utilities;
 using Zenject;
 
 /// <summary>

@@ -26,6 +26,7 @@ public static class ProjectInstaller
         Container.Bind<StageNavigationEntities>().AsSingle();
         Container.Bind<StageToggleEntities>().AsSingle();
         Container.Bind<SeatedCustomers>().AsSingle();
+        Container.Bind<DishEntities>().AsSingle();
 
         SceneSystems.Clear();
         SceneManager.sceneBuilt += InjectScene;

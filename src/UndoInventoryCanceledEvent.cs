@@ -1,0 +1,4 @@
+/// <summary>
+/// Signal-only event with no payload.
+/// </summary>
+public class UndoInventoryCanceledEvent {}

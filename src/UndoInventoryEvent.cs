@@ -1,0 +1,12 @@
+/// <summary>
+/// Carries the inventory whose last action is undone.
+/// </summary>
+public class UndoInventoryEvent
+{
+    public InventoryComponent inventoryComponent;
+
+    public UndoInventoryEvent(InventoryComponent inventoryComponent)
+    {
+        this.inventoryComponent = inventoryComponent;
+    }
+}
