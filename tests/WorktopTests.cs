@@ -9,6 +9,7 @@ using Xunit;
 public class WorktopTests
 {
     internal static Camera Camera;
+    internal static List<Component> Systems = new List<Component>();
 
     /// <summary>The kitchen with its camera (seen through a physics raycaster), the given systems and what else builds.</summary>
     internal static void Load(System.Action build, params System.Type[] systems)
@@ -19,8 +20,9 @@ public class WorktopTests
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             Camera = CameraTests.Rig.GetComponent<Camera>();
             Camera.gameObject.AddComponent<PhysicsRaycaster>();
+            Systems.Clear();
             foreach (var system in systems)
-                new GameObject(system.Name).AddComponent(system);
+                Systems.Add(new GameObject(system.Name).AddComponent(system));
             build();
         });
         Host.Frame();

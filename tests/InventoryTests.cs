@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using AlphaECS;
+using UniRx;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class InventoryTests
+{
+    InventoryComponent slot;
+    DragOutsideComponent dragOutside;
+    InputAnchorComponent board;
+    GameObject tomato;
+
+    static T Prefab<T>(string name, Transform prefabs) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(prefabs);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>A fridge slot holding tomatoes with its icon, a board with an input anchor, the camera on the table.</summary>
+    void LoadFridge(System.Action build = null)
+    {
+        CameraTarget table = null;
+        WorktopTests.Load(() =>
+        {
+            var prefabs = new GameObject("Prefabs").transform;
+            prefabs.gameObject.SetActive(false);
+            tomato = WorktopTests.Box<Rigidbody>("Tomato", Vector3.zero, LayerUtilities.FoodLayer).gameObject;
+            tomato.transform.SetParent(prefabs);
+            tomato.AddComponent<FoodTypeComponent>().Type = FoodType.Tomato;
+            var icon = Prefab<FoodTypeComponent>("TomatoIcon", prefabs);
+            icon.Type = FoodType.Tomato;
+            new GameObject("Whole", typeof(Image)).transform.SetParent(icon.transform);
+            var pieces = new GameObject("Pieces").transform;
+            pieces.SetParent(icon.transform);
+            new GameObject("Piece", typeof(Image)).transform.SetParent(pieces);
+            GameHost.SetField(WorktopTests.Systems[1], "ingredientPrefab", Prefab<OutsideFoodComponent>("Ingredient", prefabs).gameObject);
+            GameHost.SetField(WorktopTests.Systems[2], "UIPrefabs", new List<GameObject> { icon.gameObject });
+
+            table = CameraTests.Target(CameraTargetTag.Table, Vector3.zero, 0.1f);
+            slot = WorktopTests.Box<InventoryComponent>("Fridge1", new Vector3(0, -1, 5));
+            slot.gameObject.AddComponent<Animator>();
+            slot.gameObject.AddComponent<DragComponent>().releaseMask = 1 << LayerUtilities.InputAnchorLayer;
+            dragOutside = slot.gameObject.AddComponent<DragOutsideComponent>();
+            dragOutside.GroupsSize = new List<int>();
+            dragOutside.IconParent = new GameObject("Icon").transform;
+            dragOutside.IconParent.SetParent(slot.transform);
+            var amount = new GameObject("Amount", typeof(RectTransform)).transform;
+            amount.SetParent(slot.transform);
+            new GameObject("Text", typeof(Text)).transform.SetParent(amount);
+            board = WorktopTests.Box<InputAnchorComponent>("Board", new Vector3(1.5f, -1, 5), LayerUtilities.InputAnchorLayer);
+            board.InputAnchor = board.transform;
+            board.InputAction = ScriptableObject.CreateInstance<InputAnchorAction>();
+            GameHost.SetField(board.InputAction, "config", new InputAnchorConfig());
+            if (build != null) build();
+        }, typeof(AlphaECS.Unity.DragSystem), typeof(DragOutsideSystem), typeof(InventoryUISystem),
+           typeof(Systems.Unity.ClearInventorySystem), typeof(RemovedFromInventorySystem));
+        CameraTests.Rig.CameraTarget.Value = table;
+        Host.Seconds(0.2f);
+    }
+
+    /// <summary>Drags from the slot to the board and lets go.</summary>
+    void DragToBoard()
+    {
+        var from = WorktopTests.Screen(slot.transform.position);
+        PointerInput.Down(slot.gameObject, from);
+        for (var i = 1; i <= 4; i++)
+        {
+            Host.Frame();
+            PointerInput.MoveAt(Vector2.Lerp(from, WorktopTests.Screen(board.transform.position), i / 4f));
+        }
+        PointerInput.UpAt(WorktopTests.Screen(board.transform.position));
+        Host.Seconds(0.5f);
+    }
+
+    [Fact]
+    public void DraggingATomatoOutOfTheFridgeLaysItOnTheBoardAndTheCleaningClearsIt()
+    {
+        LoadFridge();
+        var started = WorktopTests.Record<DragOutsideStart>();
+        var added = WorktopTests.Record<OutsideFoodComponentAdded>();
+        var ended = WorktopTests.Record<DragOutsideEnd>();
+        slot.ItemPrefab.Value = tomato;
+
+        DragToBoard();
+        Assert.Single(started);
+        var piece = started[0].Entity.GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0];
+        Assert.Null(piece.parent);
+        Assert.Equal(board.InputAnchor.position, piece.position);
+        Assert.Equal(LayerUtilities.FoodLayer, piece.gameObject.layer);
+        var food = added[0].OutsideFoodComponent;
+        Assert.Equal("Fridge1Ingredient", food.name);
+        Assert.Equal(new[] { started[0].Entity }, food.Pieces);
+        Assert.Same(WorktopTests.Entity(slot), ended[0].Inventory);
+
+        CameraTests.Rig.CameraTarget.Value = CameraTests.Target(CameraTargetTag.Cleaning, Vector3.zero, 0.1f);
+        Host.Seconds(0.3f);
+        Assert.True(food == null);
+    }
+
+    [Fact]
+    public void ADragNotReleasedOnTheBoardReturnsThePiecesToTheInventory()
+    {
+        LoadFridge();
+        var returned = WorktopTests.Record<ItemReturnedToInventoryEvent>();
+        slot.ItemPrefab.Value = tomato;
+        board.gameObject.layer = 0;
+
+        DragToBoard();
+        Assert.Single(returned);
+        Assert.Single(returned[0].OutsideFoodComponent.Pieces);
+    }
+
+    [Fact]
+    public void TheSlotIconFollowsTheHeldFoodAndASlicedOneShowsHowManyGroupsItFills()
+    {
+        LoadFridge();
+        slot.ItemPrefab.Value = tomato;
+        Host.Frames(2);
+        var icon = dragOutside.IconParent.GetChild(0);
+        Assert.Equal("TomatoIcon(Clone)", icon.name);
+        Assert.True(icon.Find("Whole").gameObject.activeSelf);
+
+        slot.Intact.Value = false;
+        dragOutside.GroupsSize.AddRange(new[] { 2, 2, 2 });
+        slot.SerializedItems.AddRange(new[] { "a", "b", "c", "d" });
+        Host.Frames(3);
+        Assert.Equal(4, dragOutside.Count.Value);
+        Assert.False(icon.Find("Whole").gameObject.activeSelf);
+        Assert.True(icon.Find("Pieces").gameObject.activeSelf);
+        Assert.Equal("2", slot.transform.Find("Amount").GetComponentInChildren<Text>().text);
+
+        slot.ItemPrefab.Value = null;
+        Host.Frames(2);
+        Assert.Equal(0, dragOutside.IconParent.childCount);
+    }
+
+    [Fact]
+    public void UsingAStoredPieceEmptiesItsSlotAndTheEndOfTheRecipeEmptiesEverySlot()
+    {
+        LoadFridge();
+        slot.ItemPrefab.Value = tomato;
+        DragToBoard();
+        var container = Object.FindObjectOfType<OutsideFoodComponent>();
+        var piece = container.Pieces[0].GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0];
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+
+        slot.ItemContainer.Value = container;
+        events.Publish(new ItemAddedToTrashCan(new[] { piece }));
+        Assert.Null(slot.ItemContainer.Value);
+        Assert.False(container.gameObject.activeSelf);
+
+        slot.SerializedItems.Add("a");
+        container.gameObject.SetActive(true);
+        container.Prefab = tomato;
+        slot.ItemContainer.Value = container;
+        events.Publish(new StepStageChangedEvent(new StepStage(Step.None, Stage.Stage1)));
+        Host.Frames(2);
+        Assert.Null(slot.ItemPrefab.Value);
+        Assert.Empty(slot.SerializedItems);
+        Assert.True(container == null && piece == null);
+    }
+}
