@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AlphaECS;
 using UniRx;
 using UnityEngine;
@@ -162,5 +163,48 @@ public class InventoryTests
         Assert.Null(slot.ItemPrefab.Value);
         Assert.Empty(slot.SerializedItems);
         Assert.True(container == null && piece == null);
+    }
+
+    [Fact]
+    public void TheFridgeShowsTheContentsOfThePurchasedPacksAndTheVeggieMode()
+    {
+        FridgeInventorySystem fridge = null;
+        var sets = new Dictionary<string, GlobalInventoryPreference>();
+        var bundles = IAPListener.CompositeDataProxies.Where(dp => dp.Id == Id.ingredients_bundle01 || dp.Id == Id.ingredients_bundle02).ToList();
+        WorktopTests.Load(() =>
+        {
+            fridge = (FridgeInventorySystem)WorktopTests.Systems[0];
+            fridge.IngredientsBundle = bundles[0];
+            fridge.SmoothieBundle = bundles[1];
+            fridge.VegetarianMode = ScriptableObject.CreateInstance<DataProxy>();
+            fridge.VegetarianMode.HasUnlocked = new BoolReactiveProperty();
+            fridge.FoodInventoryLayout = new GameObject("Fridge").AddComponent<InventoryLayoutComponent>();
+            fridge.ShelvesInventoryLayout = new GameObject("Shelves").AddComponent<InventoryLayoutComponent>();
+            foreach (var field in typeof(FridgeInventorySystem).GetFields())
+                if (field.FieldType == typeof(GlobalInventoryReactiveProperty))
+                    field.SetValue(fridge, new GlobalInventoryReactiveProperty(sets[field.Name] = ScriptableObject.CreateInstance<GlobalInventoryPreference>()));
+            fridge.FoodInventoryLayout.Inventory = new GlobalInventoryReactiveProperty();
+            fridge.ShelvesInventoryLayout.Inventory = new GlobalInventoryReactiveProperty();
+        }, typeof(FridgeInventorySystem));
+        var food = fridge.FoodInventoryLayout.Inventory;
+        var shelves = fridge.ShelvesInventoryLayout.Inventory;
+        try
+        {
+            Assert.Same(sets["AllFoodLockedOmnivorous"], food.Value);
+            Assert.Same(sets["ShelvesFoodLocked"], shelves.Value);
+
+            ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new SettingsDataChangedEvent(DRATEREX.Base.GameSettings.DPGameSettingsModuleType.VeggieMode, true));
+            Assert.Same(sets["AllFoodLockedVegetarian"], food.Value);
+            new IAPListener().DoItemBought(IAPListener.DPIAPItemIDPrefix + "ingredients_bundle01");
+            Assert.Same(sets["IngredientsUnlockedVegetarian"], food.Value);
+            Assert.Same(sets["ShelvesFoodLocked"], shelves.Value);
+            new IAPListener().DoItemBought(IAPListener.DPIAPItemIDPrefix + "ingredients_bundle02");
+            Assert.Same(sets["AllFoodUnlockedVegetarian"], food.Value);
+            Assert.Same(sets["ShelvesAllFoodUnlocked"], shelves.Value);
+        }
+        finally
+        {
+            bundles.ForEach(dp => dp.HasUnlocked.Value = false);
+        }
     }
 }

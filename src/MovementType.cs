@@ -1,0 +1,6 @@
+/// <summary>
+/// How an inventory layout moves; the scripts only carry it.
+/// </summary>
+public enum MovementType
+{
+}
