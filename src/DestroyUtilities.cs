@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Coroutines that destroy objects after a delay.
+/// Coroutines that destroy objects after a delay, or a list at a time.
 /// </summary>
 public static class DestroyUtilities
 {
@@ -17,13 +17,22 @@ public static class DestroyUtilities
         }
     }
 
-    public static IEnumerator Destroy(List<List<GameObject>> lists, float delay)
+    /// <summary>
+    /// Destroys every object still alive, waiting delay seconds (or a frame) after each list.
+    /// </summary>
+    public static IEnumerator Destroy(List<List<GameObject>> gameObjects, float delay)
     {
-        if (delay > 0f) yield return new WaitForSeconds(delay);
-
-        foreach (var objects in lists)
+        foreach (var list in gameObjects)
         {
-            yield return Destroy(objects);
+            foreach (var go in list)
+            {
+                if (go != null)
+                    Object.Destroy(go);
+            }
+            if (delay > 0)
+                yield return new WaitForSeconds(delay);
+            else
+                yield return null;
         }
     }
 }

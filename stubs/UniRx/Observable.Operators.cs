@@ -61,6 +61,11 @@ namespace UniRx
 
         // Skip and take
 
+        public static IObservable<T> TakeUntil<T, TOther>(this IObservable<T> source, IObservable<TOther> other)
+        {
+            return Rx.TakeUntil(source, other);
+        }
+
         public static IObservable<T> SkipWhile<T>(this IObservable<T> source, Func<T, bool> predicate)
         {
             return Rx.SkipWhile(source, predicate);
@@ -178,10 +183,10 @@ namespace UniRx
 
         // Threads: everything runs on the frame loop's one thread, so these pass the values straight on.
 
-        /// <summary>Values are already on the main thread: passes them straight on.</summary>
+        /// <summary>As UniRx queues values to the main thread dispatcher, which runs them on its next Update: each value is passed on at the next frame's Update, in order.</summary>
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source)
         {
-            return source;
+            return source.SelectMany(x => NextFrame().Select(_ => x));
         }
     }
 }

@@ -146,6 +146,21 @@ namespace UnityEngine
             return (int)Math.Ceiling(f);
         }
 
+        public static float Repeat(float t, float length)
+        {
+            return Clamp(t - Floor(t / length) * length, 0f, length);
+        }
+
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            if (delta > 180f)
+            {
+                delta -= 360f;
+            }
+            return delta;
+        }
+
         public static float Floor(float f)
         {
             return (float)Math.Floor(f);

@@ -466,6 +466,12 @@ namespace UnityEngine
             var p = Find(id, AnimatorControllerParameterType.Int, false);
             return p == null || Mismatch(p, AnimatorControllerParameterType.Int) ? 0 : p.I;
         }
+        /// <summary>The parameters the controller declares.</summary>
+        public AnimatorControllerParameter[] parameters
+        {
+            get { return controller == null ? new AnimatorControllerParameter[0] : controller.parameters.ToArray(); }
+        }
+
 
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value)
@@ -473,6 +479,7 @@ namespace UnityEngine
             var p = Find(id, AnimatorControllerParameterType.Bool, true);
             if (!Mismatch(p, AnimatorControllerParameterType.Bool)) p.B = value;
         }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 
         public bool GetBool(int id)
         {

@@ -139,6 +139,7 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int nameID, Color value) { properties.Set(nameID, (Vector4)value); }
 
+        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
         public Color GetColor(int nameID) { return properties.GetVector(nameID, nameID == ColorId ? (Vector4)Color.white : Vector4.zero); }
 
         public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
@@ -171,5 +172,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { Store.Set(nameID, value); }
+        public float GetFloat(string name) { return Store.GetVector(Shader.PropertyToID(name), Vector4.zero).x; }
+        public Vector4 GetVector(string name) { return Store.GetVector(Shader.PropertyToID(name), Vector4.zero); }
     }
 }
