@@ -205,5 +205,52 @@ public class BlenderTests
         Host.Frame();
         Assert.All(pieces, p => Assert.False(p == null));
     }
-}
 
+    [Fact]
+    public void WhileBlendingTheSprayGlassAndChoppedPiecesTakeTheLookOfWhatIsInTheJar()
+    {
+        ParticleSystem spray = null;
+        BlenderGlassComponent glass = null;
+        GameObject chopped = null;
+        LoadBlender(() =>
+        {
+            foreach (var type in new[] { typeof(BlenderGlassSystem), typeof(BlenderParticlesSystem), typeof(BlenderPiecesSystem) })
+                new GameObject(type.Name).AddComponent(type);
+            blender.Particles = Child("Particles", blender.transform, 0f);
+            spray = Child("Spray", blender.Particles, 0f).gameObject.AddComponent<ParticleSystem>();
+            spray.gameObject.SetActive(false);
+            glass = Child("Glass", blender.transform, 0f).gameObject.AddComponent<BlenderGlassComponent>();
+            glass.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Glass")) { color = new Color(1, 1, 1, 0.5f) };
+            chopped = Child("Chopped", blender.transform, 0f).gameObject;
+            foreach (var type in new[] { typeof(ChoppedComponent), typeof(MeshRenderer), typeof(ColorComponent), typeof(HeatableComponent) })
+                chopped.AddComponent(type);
+            chopped.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            foreach (var piece in pieces)
+            {
+                piece.AddComponent<ColorComponent>().BlenderColor.Value = Color.red;
+                piece.AddComponent<HeatableComponent>().GrilledPercent = new FloatReactiveProperty(0.5f);
+                piece.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            }
+        });
+        Assert.False(chopped.activeSelf);
+        Assert.Equal(0.5f, glass.Alpha);
+        Drop(2);
+        Host.Frames(16);
+        PointerInput.Down(high.gameObject);
+        PointerInput.Up();
+        Host.Seconds(2f);
+
+        Assert.Equal(Color.red, spray.main.startColor.Evaluate(0f, 0f));
+        Assert.Equal(Color.red, spray.colorOverLifetime.color.Evaluate(0f, 0f));
+        chopped.SetActive(true);
+        Assert.Contains(chopped.GetComponent<MeshRenderer>().sharedMaterial, pieces.Select(p => p.GetComponent<MeshRenderer>().sharedMaterial));
+        Assert.Equal(Color.red, chopped.GetComponent<ColorComponent>().BlenderColor.Value);
+        Assert.Equal(0.5f, chopped.GetComponent<HeatableComponent>().GrilledPercent.Value);
+        glass.Offset = new Vector2(0.3f, 0f);
+        glass.Alpha = 0.2f;
+        Host.Frame();
+        var material = glass.GetComponent<MeshRenderer>().sharedMaterial;
+        Assert.Equal(new Vector2(0.3f, 0f), material.mainTextureOffset);
+        Assert.Equal(0.2f, material.color.a);
+    }
+}
