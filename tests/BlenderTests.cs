@@ -150,15 +150,18 @@ public class BlenderTests
         Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
     }
 
-    [Fact]
-    public void LeavingTheBlenderHandsItsPiecesToAnEmptyInventoryAndEmptiesIt()
+    InventoryComponent empty;
+    CameraTarget blenderTarget, table;
+    GameObject prefab;
+    PieceComponent handle;
+
+    /// <summary>The blender with two chopped pieces, the drag systems, a handle to drag them by, an empty inventory, and the camera at the table.</summary>
+    void LoadChopped()
     {
-        InventoryComponent empty = null;
-        CameraTarget blenderTarget = null, table = null;
-        GameObject prefab = null;
         LoadBlender(() =>
         {
             new GameObject("QualitySettingsSystem").AddComponent<QualitySettingsSystem>();
+            new GameObject("DragSystem").AddComponent<DragSystem>();
             new GameObject("Performance").AddComponent<DevicePerformanceComponent>().Performance = DevicePerformance.High;
             var system = new GameObject("DragBlenderPieceSystem").AddComponent<DragBlenderPieceSystem>();
             prefab = new GameObject("BlenderPiece");
@@ -176,21 +179,57 @@ public class BlenderTests
                 chopped.AddComponent<MeshFilter>().sharedMesh = new Mesh();
                 chopped.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Food"));
             }
-            var handle = new GameObject("Handle").AddComponent<PieceComponent>();
+            handle = Child("Handle", null, 0.5f).gameObject.AddComponent<PieceComponent>();
             handle.gameObject.AddComponent<DragComponent>();
+            handle.gameObject.AddComponent<BoxCollider>();
             empty = new GameObject("EmptyInventory").AddComponent<InventoryComponent>();
             blenderTarget = CameraTests.Target(CameraTargetTag.Blender, Vector3.zero, 0.1f);
             table = CameraTests.Target(CameraTargetTag.Table, Vector3.one, 0.1f);
             CameraTests.Rig.CameraTarget.Value = table;
         });
-        ExitBlenderEvent exit = null;
-        CameraTests.Streams.EventSystem.OnEvent<ExitBlenderEvent>().Subscribe(e => exit = e);
         CameraTests.Rig.CameraTarget.Value = blenderTarget;
         Drop(2);
         Host.Frames(16);
         PointerInput.Down(high.gameObject);
         PointerInput.Up();
         Host.Seconds(10f);
+    }
+
+    [Fact]
+    public void DraggingTheBlendedPiecesOntoAnEmptyInventoryAddsThemThereAndEmptiesTheJar()
+    {
+        LoadChopped();
+        AddPieceToInventory added = null;
+        CameraTests.Streams.EventSystem.OnEvent<AddPieceToInventory>().Subscribe(e => added = e);
+        var from = PointerInput.ScreenPointOf(handle.gameObject);
+        PointerInput.Drag(handle.gameObject, from + new Vector2(100, 0));
+        PointerInput.Up();
+        Assert.Null(added);
+        Assert.Equal(1f, processor.ProcessedAmount.Value);
+        Assert.Equal(2f, processor.CurrentAmount.Value);
+
+        PointerInput.Drag(handle.gameObject, from + new Vector2(100, 0));
+        var dragged = handle.GetComponent<DragComponent>().Target.Value;
+        Assert.Equal(2, dragged.transform.childCount);
+        Assert.Equal(0f, processor.ProcessedAmount.Value);
+
+        PointerInput.Move(empty.gameObject, from + new Vector2(200, 0));
+        PointerInput.Up();
+
+        Assert.Same(empty.GetComponent<EntityBehaviour>().Entity, added.Inventory);
+        Assert.Equal(2, added.Entities.Length);
+        Assert.Same(prefab, added.Piece);
+        Host.Seconds(0.2f);
+        Assert.True(dragged == null);
+        Assert.All(pieces, p => Assert.False(p == null));
+    }
+
+    [Fact]
+    public void LeavingTheBlenderHandsItsPiecesToAnEmptyInventoryAndEmptiesIt()
+    {
+        LoadChopped();
+        ExitBlenderEvent exit = null;
+        CameraTests.Streams.EventSystem.OnEvent<ExitBlenderEvent>().Subscribe(e => exit = e);
 
         CameraTests.Rig.CameraTarget.Value = table;
 
