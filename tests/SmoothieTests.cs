@@ -1,0 +1,74 @@
+using UniRx;
+using UnityEngine;
+using Xunit;
+
+public class SmoothieTests
+{
+    LiquidComponent drink;
+    CreamComponent cream;
+    PourComponent pourer;
+    StageToggle stagePanel, overviewPanel;
+
+    /// <summary>A drink (its top at y 0.5) with cream on it, a cream pourer, the two panels, the liquid, cream and smoothie stage systems, and what else builds.</summary>
+    void Load(System.Action build = null)
+    {
+        GameHost.Start();
+        CameraTests.Load("Assets/Scenes/Smoothie.unity", () =>
+        {
+            foreach (var type in new[] { typeof(LiquidSystem), typeof(CreamSystem), typeof(PourCreamSystem), typeof(SmoothieStageSystem) })
+                new GameObject(type.Name).AddComponent(type);
+            drink = new GameObject("Drink").AddComponent<LiquidComponent>();
+            drink.gameObject.AddComponent<Animator>();
+            drink.gameObject.AddComponent<ColorComponent>();
+            drink.Percent = new FloatReactiveProperty();
+            drink.Renderer = drink.gameObject.AddComponent<SkinnedMeshRenderer>();
+            drink.Top = new GameObject("Top").transform;
+            drink.Top.position = new Vector3(0, 0.5f, 0);
+            cream = new GameObject("Cream").AddComponent<CreamComponent>();
+            cream.gameObject.AddComponent<Animator>();
+            cream.gameObject.AddComponent<BoxCollider>();
+            cream.Liquid = drink;
+            cream.Percent = new FloatReactiveProperty();
+            pourer = new GameObject("CreamBottle").AddComponent<PourComponent>();
+            pourer.gameObject.AddComponent<PourCreamComponent>().Speed = 0.25f;
+            stagePanel = new GameObject("StagePanel").AddComponent<StageToggle>();
+            overviewPanel = new GameObject("OverviewPanel").AddComponent<StageToggle>();
+            if (build != null) build();
+        });
+    }
+
+    [Fact]
+    public void TheDrinkRisesInItsColourAndEachPourOfCreamToppingItRisesTooOnceSettled()
+    {
+        Load();
+        Host.Frame();
+        Assert.False(drink.gameObject.activeSelf);
+        Assert.False(cream.gameObject.activeSelf);
+
+        drink.Percent.Value = 0.8f;
+        drink.GetComponent<ColorComponent>().BaseColor.Value = Color.red;
+        Host.Seconds(3.1f);
+        var animator = drink.GetComponent<Animator>();
+        Assert.True(drink.gameObject.activeSelf);
+        Assert.Equal(0.8f, animator.GetFloat("Percent"), 4);
+        var block = new MaterialPropertyBlock();
+        drink.Renderer.GetPropertyBlock(block);
+        Assert.Equal(Color.red, block.GetColor(Shader.PropertyToID("_MainColor")));
+
+        pourer.State.Value = PourState.Start;
+        Host.Seconds(0.4f);
+        Assert.Equal(0f, cream.Percent.Value);
+        Host.Seconds(0.2f);
+        Assert.Equal(0.25f, cream.Percent.Value);
+        Assert.True(cream.gameObject.activeSelf);
+        Assert.False(cream.GetComponent<BoxCollider>().enabled);
+        Assert.Equal(0.5f, cream.transform.position.y);
+        Host.Seconds(1.6f);
+        Assert.Equal(0.25f, cream.GetComponent<Animator>().GetFloat("Percent"), 4);
+        Assert.True(cream.GetComponent<BoxCollider>().enabled);
+
+        drink.Percent.Value = 0f;
+        Assert.False(drink.gameObject.activeSelf);
+        Assert.Equal(0f, animator.GetFloat("Percent"));
+    }
+}
