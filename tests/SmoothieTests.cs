@@ -71,4 +71,38 @@ public class SmoothieTests
         Assert.False(drink.gameObject.activeSelf);
         Assert.Equal(0f, animator.GetFloat("Percent"));
     }
+
+    void Publish(Step step, Stage stage, CameraState state, CameraTargetTag target)
+    {
+        CameraTests.Streams.EventSystem.Publish(new StageNavigationEvent(new StepStage(step, stage), RecipeType.Smoothie, state, null, target));
+        Host.Frame();
+    }
+
+    [Fact]
+    public void TheSmoothieStagesEmptyTheDrinkOpenThePanelOnceItIsFilledAndStartTheStraws()
+    {
+        Animator strawAnimator = null;
+        Load(() => strawAnimator = new GameObject("Straw").AddComponent<StrawComponent>().gameObject.AddComponent<Animator>());
+        drink.Percent.Value = 1f;
+        cream.Percent.Value = 0.5f;
+
+        Publish(Step.Step3, Stage.Stage1, CameraState.Transitioning, CameraTargetTag.Recipe);
+        Assert.Equal(0f, drink.Percent.Value);
+        Assert.Equal(0f, cream.Percent.Value);
+        Publish(Step.Step3, Stage.Stage1, CameraState.Idle, CameraTargetTag.Recipe);
+        Host.Frames(3);
+        Assert.False(stagePanel.IsOn);
+        drink.Percent.Value = 1f;
+        Host.Frame();
+        Assert.True(stagePanel.IsOn);
+
+        stagePanel.IsOn = false;
+        cream.Percent.Value = 0.5f;
+        Publish(Step.Step3, Stage.Stage2, CameraState.Idle, CameraTargetTag.Recipe);
+        Assert.True(stagePanel.IsOn);
+        Assert.Equal(0f, cream.Percent.Value);
+
+        Publish(Step.Step4, Stage.Stage1, CameraState.Transitioning, CameraTargetTag.Recipe);
+        Assert.True(strawAnimator.GetBool(AnimatorParameters.IsOn));
+    }
 }
