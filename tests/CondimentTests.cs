@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class CondimentTests
@@ -17,10 +18,10 @@ public class CondimentTests
     readonly List<PourState> states = new List<PourState>();
 
     /// <summary>A chili bottle whose pouring item plays Idle, then Start (0.2 s) and Loop (0.5 s) while IsPouring; the recipe started.</summary>
-    void LoadBottle()
+    void LoadBottle(System.Action build = null, params System.Type[] systems)
     {
         GameObject recipe = null;
-        Load(() =>
+        WorktopTests.Load(() =>
         {
             pourSystem = new GameObject("PourSystem").AddComponent<PourSystem>().transform;
             var controller = new RuntimeAnimatorController();
@@ -43,7 +44,8 @@ public class CondimentTests
             drag = bottle.gameObject.AddComponent<DragComponent>();
             recipe = new GameObject("Pizza");
             recipe.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pizza;
-        });
+            if (build != null) build();
+        }, systems);
         CameraTests.Streams.RecipeStartedAndFaded.Value = recipe.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity;
         bottle.State.Subscribe(states.Add);
     }
@@ -76,6 +78,44 @@ public class CondimentTests
         Assert.Null(bottle.Target.Value);
         Assert.False(item.activeSelf);
         Assert.Equal(new[] { PourState.None, PourState.Start, PourState.Completed, PourState.None }, states);
+    }
+
+    [Fact]
+    public void PouringOverAPlateAddsTheCondimentToTheDishOnIt()
+    {
+        DishComponent dish = null, other = null;
+        GameObject plate = null;
+        LoadBottle(() =>
+        {
+            bottle.transform.position = new Vector3(0, -1, 5);
+            bottle.gameObject.AddComponent<SpicyComponent>().Level = 2;
+            drag.draggerMask = 0;
+            drag.releaseMask = 1 << LayerUtilities.InputAnchorLayer;
+            plate = WorktopTests.Box<Transform>("Plate", new Vector3(1.5f, -1, 5), LayerUtilities.InputAnchorLayer).gameObject;
+            dish = new GameObject("Dish").AddComponent<DishComponent>();
+            dish.transform.SetParent(plate.transform);
+            other = new GameObject("Other").AddComponent<DishComponent>();
+            var prefab = new GameObject("Chili Sauce", typeof(SpicyComponent));
+            prefab.transform.SetParent(bottle.ItemPrefab.transform.parent);
+            ((PourableCondimentSystem)WorktopTests.Systems[0]).PourableCondimentPrefab = prefab;
+        }, typeof(PourableCondimentSystem), typeof(AlphaECS.Unity.DragSystem));
+        var added = new List<GameObject>();
+        ProjectInstaller.Container.Resolve<AlphaECS.IEventSystem>().OnEvent<CondimentAddedRecord>().Subscribe(e => added.Add(e.Target));
+
+        PointerInput.Down(bottle.gameObject);
+        for (var i = 1; i <= 4; i++)
+        {
+            Host.Frame();
+            PointerInput.MoveAt(Vector2.Lerp(WorktopTests.Screen(bottle.transform.position), WorktopTests.Screen(plate.transform.position), i / 4f));
+        }
+        Assert.Same(plate, drag.HitObject.Value);
+        Host.Seconds(1f);
+
+        Assert.Equal(PourState.Completed, bottle.State.Value);
+        var condiment = Assert.Single(added);
+        Assert.Same(dish.transform, condiment.transform.parent);
+        Assert.Equal(2, condiment.GetComponent<SpicyComponent>().Level);
+        Assert.Equal(0, other.transform.childCount);
     }
 
     [Fact]
