@@ -1,15 +1,23 @@
 using System.Collections.Generic;
 using AlphaECS;
 using AlphaECS.Unity;
+using UniRx;
 using UnityEngine;
 
 /// <summary>
 /// Holds ready-made inactive copies of ingredients, so a new piece can be taken from them instead of being
-/// instantiated in the middle of a cut.
+/// instantiated in the middle of a cut; destroys the ingredients sent to be destroyed.
 /// </summary>
 public class CachedIngredientsSystem : SystemBehaviour
 {
     public List<GameObject> CachedIngredients = new List<GameObject>();
+
+    public override void OnEnable()
+    {
+        base.OnEnable();
+
+        EventSystem.OnEvent<DestroyIngredientEvent>().Subscribe(e => Destroy(e.Ingredient)).AddTo(Disposer);
+    }
 
     /// <summary>
     /// Takes the first cached copy named like the original, puts it under parent and wakes it; null when none is left.

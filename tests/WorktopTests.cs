@@ -395,7 +395,7 @@ public class WorktopTests
             can.gameObject.AddComponent<Animator>();
             can.Absorber = absorber = Box<AbsorberComponent>("Bin", new Vector3(0, -1, 5));
             absorber.GetComponent<Collider>().isTrigger = true;
-        });
+        }, typeof(CachedIngredientsSystem));
         var destroyed = Record<DestroyIngredientEvent>();
         var trashed = Record<ItemAddedToTrashCan>();
         CameraTests.Streams.RecipeStartedAndFaded.Value = Entity(absorber);
@@ -412,9 +412,7 @@ public class WorktopTests
         smoke.Stop();
         Host.Frame();
         Assert.False(smoke.gameObject.activeSelf);
-
-        Object.Destroy(bun.gameObject);
-        Host.Frame();
+        Assert.True(bun == null);
         Assert.Empty(absorber.Items);
     }
 }
