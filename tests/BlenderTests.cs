@@ -292,4 +292,27 @@ public class BlenderTests
         Assert.Equal(new Vector2(0.3f, 0f), material.mainTextureOffset);
         Assert.Equal(0.2f, material.color.a);
     }
+
+    [Fact]
+    public void TheBlenderTakesItsSmoothieBodyOnlyWhenTheCameraMovesOffAtTheSmoothiesThirdStep()
+    {
+        StageNavigationComponent navigation = null;
+        CameraTarget table = null, other = null;
+        LoadBlender(() =>
+        {
+            new GameObject("ChangeBlenderBodySystem").AddComponent<ChangeBlenderBodySystem>();
+            navigation = new GameObject("Smoothie").AddComponent<StageNavigationComponent>();
+            table = CameraTests.Target(CameraTargetTag.Table, Vector3.zero, 0.1f);
+            other = CameraTests.Target(CameraTargetTag.Blender, Vector3.one, 0.1f);
+        });
+        var stages = ProjectInstaller.Container.Resolve<StageNavigationEntities>();
+        foreach (var (recipe, step, target, smoothie) in new[] { (RecipeType.Smoothie, Step.Step3, table, true), (RecipeType.Smoothie, Step.Step4, other, false), (RecipeType.Smoothie, Step.Step3, table, true), (RecipeType.Pasta, Step.Step3, other, false) })
+        {
+            navigation.CurrentStage.Value = new StepStage(step, Stage.Stage1);
+            stages.CurrentStageEvent = new StageNavigationEvent(navigation.CurrentStage.Value, recipe, CameraState.Idle, target, target.Type);
+            CameraTests.Rig.CameraTarget.Value = target;
+            Host.Seconds(0.2f);
+            Assert.Equal(smoothie, animator.GetBool(AnimatorParameters.IsSmoothie));
+        }
+    }
 }
