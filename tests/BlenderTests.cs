@@ -315,4 +315,49 @@ public class BlenderTests
             Assert.Equal(smoothie, animator.GetBool(AnimatorParameters.IsSmoothie));
         }
     }
+
+    [Fact]
+    public void ThreePiecesSpinningInTheRunningBlenderFillItInTheirColourUntilItStops()
+    {
+        ParticleSystem spray = null;
+        var spinning = new List<GameObject>();
+        LoadBlender(() =>
+        {
+            var system = new GameObject("SimulateBlenderCuttingSystem").AddComponent<SimulateBlenderCuttingSystem>();
+            system.Center = processor.Center;
+            system.ClipPlane = processor.ClipPlane;
+            system.TargetColor = Color.blue;
+            system.ItemColors = new[] { Color.green };
+            blender.Particles = Child("Particles", blender.transform, 0f);
+            spray = Child("Spray", blender.Particles, 0f).gameObject.AddComponent<ParticleSystem>();
+            for (int i = 0; i < 3; i++)
+            {
+                var piece = Child("Spinning" + i, blender.transform, 0.5f).gameObject;
+                piece.AddComponent<SimulateBlenderCuttingComponent>();
+                piece.AddComponent<Rigidbody>();
+                piece.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Food"));
+                piece.AddComponent<ColorComponent>().BlenderColor.Value = Color.green;
+                spinning.Add(piece);
+            }
+        });
+        animator.SetBool(AnimatorParameters.IsOn, true);
+        foreach (var piece in spinning)
+        {
+            piece.SetActive(false);
+            piece.SetActive(true);
+        }
+        Assert.Equal(Vector3.zero, spinning[0].transform.localPosition);
+        Assert.Equal(Color.blue, liquid.TargetColor.Value);
+        Assert.Equal(new[] { Color.green }, liquid.ItemColors);
+        Host.Seconds(3.6f);
+        Assert.Equal(Color.blue, liquid.CurrentColor.Value);
+        Assert.Equal(1f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
+        Assert.Equal(Color.green, spray.main.startColor.Evaluate(0f, 0f));
+
+        animator.SetBool(AnimatorParameters.IsOn, false);
+        Host.Seconds(1.1f);
+        Assert.Equal(Color.clear, liquid.CurrentColor.Value);
+        Assert.Equal(0f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
+        Assert.Empty(liquid.ItemColors);
+    }
 }
