@@ -105,4 +105,59 @@ public class SmoothieTests
         Publish(Step.Step4, Stage.Stage1, CameraState.Transitioning, CameraTargetTag.Recipe);
         Assert.True(strawAnimator.GetBool(AnimatorParameters.IsOn));
     }
+
+    DragComponent Stick(ContainerType type)
+    {
+        var stick = new GameObject(type + "Stick").AddComponent<DragComponent>();
+        stick.gameObject.AddComponent<StickDecorationComponent>();
+        stick.gameObject.AddComponent<CondimentComponent>().ContainerType = type;
+        stick.gameObject.AddComponent<BoxCollider>();
+        stick.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find(type.ToString()));
+        return stick;
+    }
+
+    GameObject Drop(DragComponent stick)
+    {
+        var copy = new GameObject("Copy");
+        new GameObject("Mesh").AddComponent<MeshRenderer>().transform.SetParent(copy.transform);
+        copy.transform.rotation = Quaternion.Euler(0, 90, 0);
+        stick.Target.Value = copy;
+        stick.Release = true;
+        Host.Frame();
+        return copy;
+    }
+
+    [Fact]
+    public void AStickDroppedSnapsToItsPointAndAnotherStickInTheGroupGivesTheFirstBack()
+    {
+        DragComponent cheese = null, flag = null;
+        StickPointComponent cheesePoint = null, flagPoint = null;
+        Load(() =>
+        {
+            new GameObject("SmoothieDecorationsSystem").AddComponent<SmoothieDecorationsSystem>();
+            cheese = Stick(ContainerType.CheeseStick);
+            flag = Stick(ContainerType.FlagStick);
+            cheesePoint = new GameObject("CheesePoint").AddComponent<StickPointComponent>();
+            flagPoint = new GameObject("FlagPoint").AddComponent<StickPointComponent>();
+            cheesePoint.Type = ContainerType.CheeseStick;
+            flagPoint.Type = ContainerType.FlagStick;
+            cheesePoint.Target = new TransformReactiveProperty();
+            flagPoint.Target = new TransformReactiveProperty();
+            new GameObject("Sticks").AddComponent<StickGroupComponent>().Points = new[] { cheesePoint, flagPoint };
+        });
+        var first = Drop(cheese);
+        Assert.Same(cheesePoint.transform, first.transform.parent);
+        Assert.Equal(Vector3.zero, first.transform.localPosition);
+        Assert.Equal(Quaternion.identity, first.transform.localRotation);
+        Assert.Equal(cheese.GetComponent<MeshRenderer>().sharedMaterial, first.GetComponentInChildren<MeshRenderer>().sharedMaterial);
+        cheese.Activate.Value = false;
+        cheese.GetComponent<BoxCollider>().enabled = false;
+
+        var second = Drop(flag);
+        Assert.Same(flagPoint.transform, second.transform.parent);
+        Host.Frame();
+        Assert.True(first == null);
+        Assert.True(cheese.Activate.Value && cheese.GetComponent<BoxCollider>().enabled);
+        Assert.Null(cheesePoint.PreviousEntity);
+    }
 }
