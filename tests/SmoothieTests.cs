@@ -160,4 +160,33 @@ public class SmoothieTests
         Assert.True(cheese.Activate.Value && cheese.GetComponent<BoxCollider>().enabled);
         Assert.Null(cheesePoint.PreviousEntity);
     }
+
+    [Fact]
+    public void AToppingLetGoOverTheFullDrinkSettlesOnItsSurfaceAndFollowsItsLevel()
+    {
+        DragComponent sprinkles = null;
+        Load(() =>
+        {
+            new GameObject("SmoothieDecorationPlacementSystem").AddComponent<SmoothieDecorationPlacementSystem>();
+            cream.gameObject.AddComponent<SkinnedMeshRenderer>();
+            GameHost.SetField(drink.Renderer, "meshValue", new Mesh { vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 0.5f, 0), new Vector3(1, 0.5f, 0) } });
+            sprinkles = new GameObject("Sprinkles").AddComponent<DragComponent>();
+            sprinkles.gameObject.AddComponent<DragCondimentComponent>();
+        });
+        drink.Percent.Value = 0.5f;
+        Host.Seconds(3.1f);
+        drink.Percent.Value = 1f;
+        var topping = new GameObject("Topping").AddComponent<Rigidbody>();
+        topping.transform.SetParent(new GameObject("Glass").transform);
+        topping.transform.position = new Vector3(0.9f, 2f, 0);
+        sprinkles.Target.Value = topping.gameObject;
+        sprinkles.Target.Value = null;
+
+        Assert.True(topping.isKinematic);
+        Host.Seconds(0.2f);
+        Assert.Equal(new Vector3(0.9f, 0.5f, 0), topping.transform.position);
+        drink.Percent.Value = 0.5f;
+        Assert.Equal(new Vector3(0.9f, 0.25f, 0), topping.transform.position);
+        Assert.Equal(0.5f * Vector3.one, topping.transform.localScale);
+    }
 }
