@@ -292,4 +292,72 @@ public class BlenderTests
         Assert.Equal(new Vector2(0.3f, 0f), material.mainTextureOffset);
         Assert.Equal(0.2f, material.color.a);
     }
+
+    [Fact]
+    public void TheBlenderTakesItsSmoothieBodyOnlyWhenTheCameraMovesOffAtTheSmoothiesThirdStep()
+    {
+        StageNavigationComponent navigation = null;
+        CameraTarget table = null, other = null;
+        LoadBlender(() =>
+        {
+            new GameObject("ChangeBlenderBodySystem").AddComponent<ChangeBlenderBodySystem>();
+            navigation = new GameObject("Smoothie").AddComponent<StageNavigationComponent>();
+            table = CameraTests.Target(CameraTargetTag.Table, Vector3.zero, 0.1f);
+            other = CameraTests.Target(CameraTargetTag.Blender, Vector3.one, 0.1f);
+        });
+        var stages = ProjectInstaller.Container.Resolve<StageNavigationEntities>();
+        foreach (var (recipe, step, target, smoothie) in new[] { (RecipeType.Smoothie, Step.Step3, table, true), (RecipeType.Smoothie, Step.Step4, other, false), (RecipeType.Smoothie, Step.Step3, table, true), (RecipeType.Pasta, Step.Step3, other, false) })
+        {
+            navigation.CurrentStage.Value = new StepStage(step, Stage.Stage1);
+            stages.CurrentStageEvent = new StageNavigationEvent(navigation.CurrentStage.Value, recipe, CameraState.Idle, target, target.Type);
+            CameraTests.Rig.CameraTarget.Value = target;
+            Host.Seconds(0.2f);
+            Assert.Equal(smoothie, animator.GetBool(AnimatorParameters.IsSmoothie));
+        }
+    }
+
+    [Fact]
+    public void ThreePiecesSpinningInTheRunningBlenderFillItInTheirColourUntilItStops()
+    {
+        ParticleSystem spray = null;
+        var spinning = new List<GameObject>();
+        LoadBlender(() =>
+        {
+            var system = new GameObject("SimulateBlenderCuttingSystem").AddComponent<SimulateBlenderCuttingSystem>();
+            system.Center = processor.Center;
+            system.ClipPlane = processor.ClipPlane;
+            system.TargetColor = Color.blue;
+            system.ItemColors = new[] { Color.green };
+            blender.Particles = Child("Particles", blender.transform, 0f);
+            spray = Child("Spray", blender.Particles, 0f).gameObject.AddComponent<ParticleSystem>();
+            for (int i = 0; i < 3; i++)
+            {
+                var piece = Child("Spinning" + i, blender.transform, 0.5f).gameObject;
+                piece.AddComponent<SimulateBlenderCuttingComponent>();
+                piece.AddComponent<Rigidbody>();
+                piece.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Food"));
+                piece.AddComponent<ColorComponent>().BlenderColor.Value = Color.green;
+                spinning.Add(piece);
+            }
+        });
+        animator.SetBool(AnimatorParameters.IsOn, true);
+        foreach (var piece in spinning)
+        {
+            piece.SetActive(false);
+            piece.SetActive(true);
+        }
+        Assert.Equal(Vector3.zero, spinning[0].transform.localPosition);
+        Assert.Equal(Color.blue, liquid.TargetColor.Value);
+        Assert.Equal(new[] { Color.green }, liquid.ItemColors);
+        Host.Seconds(3.6f);
+        Assert.Equal(Color.blue, liquid.CurrentColor.Value);
+        Assert.Equal(1f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
+        Assert.Equal(Color.green, spray.main.startColor.Evaluate(0f, 0f));
+
+        animator.SetBool(AnimatorParameters.IsOn, false);
+        Host.Seconds(1.1f);
+        Assert.Equal(Color.clear, liquid.CurrentColor.Value);
+        Assert.Equal(0f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
+        Assert.Empty(liquid.ItemColors);
+    }
 }
