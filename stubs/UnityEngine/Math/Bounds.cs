@@ -1,6 +1,5 @@
 // Stand-in for Unity's Bounds (UnityEngine): axis-aligned box (center + extents) with growth, containment, intersection and ray tests.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -9,7 +8,7 @@ namespace UnityEngine
     /// Intersects count touching faces as inside.
     /// </summary>
     [Serializable]
-    public struct Bounds : IEquatable<Bounds>, IFormattable
+    public struct Bounds : IEquatable<Bounds>
     {
         private Vector3 m_Center;
         private Vector3 m_Extents;
@@ -122,23 +121,10 @@ namespace UnityEngine
             return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
         }
 
+        /// <summary>Formats as "Center: (x, y, z), Extents: (x, y, z)".</summary>
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        /// <summary>Formats as "Center: (x, y, z), Extents: (x, y, z)".</summary>
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F2";
-            }
-            if (formatProvider == null)
-            {
-                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
-            }
-            return "Center: " + m_Center.ToString(format, formatProvider) + ", Extents: " + m_Extents.ToString(format, formatProvider);
+            return "Center: " + MathFormat.Tuple("F2", m_Center.x, m_Center.y, m_Center.z) + ", Extents: " + MathFormat.Tuple("F2", m_Extents.x, m_Extents.y, m_Extents.z);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace UnityEngine
     /// distances to points are signed, positive on the side the normal points to.
     /// </summary>
     [Serializable]
-    public struct Plane : IFormattable
+    public struct Plane
     {
         private Vector3 m_Normal;
         private float m_Distance;
@@ -65,23 +65,10 @@ namespace UnityEngine
             return enter > 0f;
         }
 
+        /// <summary>Formats as "(normal:(x, y, z), distance:d)".</summary>
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        /// <summary>Formats as "(normal:(x, y, z), distance:d)".</summary>
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F2";
-            }
-            if (formatProvider == null)
-            {
-                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
-            }
-            return "(normal:" + m_Normal.ToString(format, formatProvider) + ", distance:" + m_Distance.ToString(format, formatProvider) + ")";
+            return "(normal:" + MathFormat.Tuple("F2", m_Normal.x, m_Normal.y, m_Normal.z) + ", distance:" + m_Distance.ToString("F2", CultureInfo.InvariantCulture) + ")";
         }
     }
 }

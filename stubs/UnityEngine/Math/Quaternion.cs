@@ -1,6 +1,5 @@
 // Stand-in for Unity's Quaternion (UnityEngine): unit-quaternion rotations with Unity's ZXY Euler convention, look/from-to builders and interpolation.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -11,7 +10,7 @@ namespace UnityEngine
     /// == is true when the rotations are the same within about 1e-3 degrees (dot above 1 - 1e-6).
     /// </summary>
     [Serializable]
-    public struct Quaternion : IEquatable<Quaternion>, IFormattable
+    public struct Quaternion : IEquatable<Quaternion>
     {
         public const float kEpsilon = 0.000001f;
 
@@ -336,24 +335,10 @@ namespace UnityEngine
             return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
         }
 
+        /// <summary>Formats as "(x, y, z, w)", one decimal place.</summary>
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        /// <summary>Formats as "(x, y, z, w)", one decimal place unless another format is given.</summary>
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F1";
-            }
-            if (formatProvider == null)
-            {
-                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
-            }
-            return "(" + x.ToString(format, formatProvider) + ", " + y.ToString(format, formatProvider) + ", "
-                + z.ToString(format, formatProvider) + ", " + w.ToString(format, formatProvider) + ")";
+            return MathFormat.Tuple(x, y, z, w);
         }
     }
 }

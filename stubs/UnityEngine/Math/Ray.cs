@@ -1,12 +1,11 @@
 // Stand-in for Unity's Ray (UnityEngine): a half-line given by an origin and a unit direction.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
     /// <summary>3D half-line; the direction is normalised whenever it is set.</summary>
     [Serializable]
-    public struct Ray : IFormattable
+    public struct Ray
     {
         private Vector3 m_Origin;
         private Vector3 m_Direction;
@@ -35,23 +34,10 @@ namespace UnityEngine
             return m_Origin + m_Direction * distance;
         }
 
+        /// <summary>Formats as "Origin: (..), Dir: (..)".</summary>
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        /// <summary>Formats as "Origin: (..), Dir: (..)".</summary>
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F2";
-            }
-            if (formatProvider == null)
-            {
-                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
-            }
-            return "Origin: " + m_Origin.ToString(format, formatProvider) + ", Dir: " + m_Direction.ToString(format, formatProvider);
+            return "Origin: " + MathFormat.Tuple("F2", m_Origin.x, m_Origin.y, m_Origin.z) + ", Dir: " + MathFormat.Tuple("F2", m_Direction.x, m_Direction.y, m_Direction.z);
         }
     }
 }

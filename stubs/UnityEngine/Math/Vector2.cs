@@ -1,6 +1,5 @@
 // Stand-in for Unity's Vector2 (UnityEngine): 2D vector with Unity's operators, approximate ==, and Vector3 conversions.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -9,7 +8,7 @@ namespace UnityEngine
     /// approximately (difference shorter than 1e-5); Equals is exact.
     /// </summary>
     [Serializable]
-    public struct Vector2 : IEquatable<Vector2>, IFormattable
+    public struct Vector2 : IEquatable<Vector2>
     {
         public const float kEpsilon = 0.00001f;
 
@@ -177,23 +176,10 @@ namespace UnityEngine
             return x.GetHashCode() ^ (y.GetHashCode() << 2);
         }
 
+        /// <summary>Formats as "(x, y)", one decimal place.</summary>
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        /// <summary>Formats as "(x, y)", one decimal place unless another format is given.</summary>
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F1";
-            }
-            if (formatProvider == null)
-            {
-                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
-            }
-            return "(" + x.ToString(format, formatProvider) + ", " + y.ToString(format, formatProvider) + ")";
+            return MathFormat.Tuple(x, y);
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Vector4 (UnityEngine): 4D vector with Unity's operators, approximate ==, and Vector2/Vector3 conversions.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -9,7 +8,7 @@ namespace UnityEngine
     /// or set to 0). == and != compare approximately; Equals is exact.
     /// </summary>
     [Serializable]
-    public struct Vector4 : IEquatable<Vector4>, IFormattable
+    public struct Vector4 : IEquatable<Vector4>
     {
         public const float kEpsilon = 0.00001f;
 
@@ -62,24 +61,10 @@ namespace UnityEngine
             return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
         }
 
+        /// <summary>Formats as "(x, y, z, w)", one decimal place.</summary>
         public override string ToString()
         {
-            return ToString(null, null);
-        }
-
-        /// <summary>Formats as "(x, y, z, w)", one decimal place unless another format is given.</summary>
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F1";
-            }
-            if (formatProvider == null)
-            {
-                formatProvider = CultureInfo.InvariantCulture.NumberFormat;
-            }
-            return "(" + x.ToString(format, formatProvider) + ", " + y.ToString(format, formatProvider) + ", "
-                + z.ToString(format, formatProvider) + ", " + w.ToString(format, formatProvider) + ")";
+            return MathFormat.Tuple(x, y, z, w);
         }
     }
 }
