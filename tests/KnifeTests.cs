@@ -243,13 +243,17 @@ public class KnifeTests
     BreadComponent bread;
     readonly List<string> breadEvents = new List<string>();
 
-    /// <summary>A loaf 1 wide, 0.4 high and 0.6 deep at (0, 0, 2) in front of the camera, with its halves, and CutBreadSystem.</summary>
+    /// <summary>The slicing station with a loaf 1 wide, 0.4 high and 0.6 deep at (0, 0, 2) in front of the camera, with its halves, CutBreadSystem, SliceSystem and the board's touch area.</summary>
     void LoadBread()
     {
-        GameHost.Start();
-        CameraTests.Load("Assets/Scenes/Kitchen.unity", () =>
+        LoadBoard(() =>
         {
             new GameObject("CutBreadSystem").AddComponent<CutBreadSystem>();
+            new GameObject("SliceSystem").AddComponent<SliceSystem>();
+            var board = new GameObject("Board").AddComponent<InteractableComponent>();
+            board.gameObject.AddComponent<LineComponent>();
+            touchArea = new GameObject("TouchArea").transform;
+            board.TouchAreas = new[] { touchArea };
             bread = new GameObject("Bread").AddComponent<BreadComponent>();
             bread.transform.position = new Vector3(0, 0, 2);
             var mesh = new Mesh();
@@ -301,6 +305,21 @@ public class KnifeTests
         Stroke(0f, false);
 
         Assert.Equal(new[] { "Enter True", "Enter False", "Exit", "Sliced", "Exit" }, breadEvents);
+    }
+
+    [Fact]
+    public void WithTheBreadKnifeOutAStrokeAcrossTheMiddleOfTheLoafCutsItAndOneAboveMisses()
+    {
+        LoadBread();
+        var camera = CameraTests.Rig.GetComponent<Camera>();
+        PointerInput.Click(boards[KnifeType.BreadKnife]);
+
+        PointerInput.DragObject(touchArea.gameObject, camera.WorldToScreenPoint(new Vector3(-1, 0.3f, 2)), camera.WorldToScreenPoint(new Vector3(1, 0.3f, 2)));
+        Assert.True(bread.FullBread.activeSelf);
+        PointerInput.DragObject(touchArea.gameObject, camera.WorldToScreenPoint(new Vector3(-1, 0, 2)), camera.WorldToScreenPoint(new Vector3(1, 0, 2)));
+
+        Assert.True(bread.UpperHalfBread.activeSelf && bread.LowerHalfBread.activeSelf && !bread.FullBread.activeSelf);
+        Assert.Equal("Sliced", breadEvents.Last());
     }
 }
 
