@@ -72,7 +72,9 @@ public class ScoringSystem : SystemBehaviour
 			{
 				var michelin = entity.GetComponent<MichelinStarComponent>();
 				michelin.Amount.Value = value;
+				if (!GameData.AwardsSeen.Contains(value)) EventSystem.Publish(new MichelinStarAwardEvent(michelin.FXTrigger));
 			}
+			if (!GameData.AwardsSeen.Contains(value)) GameData.AwardsSeen.Add(value);
 		}).AddTo(Disposer);
 
 		GameData.Score.DistinctUntilChanged().StartWith(GameData.Score.Value).Subscribe(value =>

@@ -244,6 +244,7 @@ public class ServingTests
             dish.SaltyLevel.Value = 8;
             stars = new GameObject("Stars").AddComponent<MichelinStarComponent>();
             stars.Amount = new IntReactiveProperty();
+            stars.FXTrigger = AwardProgress.UIExplosion;
             affection = new GameObject("Affection").AddComponent<AffectionSystem>();
             affection.AffectionSlider = new GameObject("Slider").AddComponent<Slider>();
             affection.AffectionBarTransform = new GameObject("Bar").AddComponent<RectTransform>();
@@ -264,7 +265,6 @@ public class ServingTests
         Assert.Equal(151, gameData.Score.Value);
         Assert.Equal(3, stars.Amount.Value);
 
-        Events.Publish(new MichelinStarAwardEvent(AwardProgress.UIExplosion));
         Assert.Equal(151f, affection.AffectionSlider.maxValue);
         Host.Seconds(8f);
         Assert.Equal("151", affection.ScoreText.text);
@@ -329,6 +329,31 @@ public class ServingTests
         Assert.Equal(2, animator.GetInteger(AnimatorParameters.Stars));
         Host.Seconds(0.6f);
         Assert.Equal(new[] { false, false, true }, uniform.Hats.Select(h => h.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void AMealThatRaisesTheLevelUpgradesTheChefAndSavesTheAwardWhileASeenCountSetsNothingOff()
+    {
+        UniformComponent uniform = null;
+        LoadTable(null, () =>
+        {
+            PlayerPrefs.SetInt(PlayerKeys.Level, 1);
+            PlayerPrefs.SetInt(PlayerKeys.Score, 48);
+            PlayerPrefs.SetString(PlayerKeys.Awards, JsonHelper.ToJson(new[] { 1 }));
+            new GameObject("Uniform").AddComponent<MichelinStarUniformSystem>();
+            uniform = new GameObject("Panda", typeof(Animator)).AddComponent<UniformComponent>();
+            uniform.gameObject.AddComponent<MichelinStarComponent>().Amount = new IntReactiveProperty(1);
+        });
+        var animator = uniform.GetComponent<Animator>();
+        Assert.False(animator.GetBool(ZenleTixParameters.IsUpgrading));
+
+        part.GetComponent<InteractableComponent>().IsSelected.Value = true;
+        Host.Seconds(0.5f);
+        Host.Frames(3);
+        Assert.Equal(2, gameData.PlayerLevel.Value);
+        Assert.True(animator.GetBool(ZenleTixParameters.IsUpgrading));
+        Assert.Equal(2, animator.GetInteger(AnimatorParameters.Stars));
+        Assert.Equal(JsonHelper.ToJson(new[] { 1, 2 }), PlayerPrefs.GetString(PlayerKeys.Awards));
     }
 
     [Fact]
