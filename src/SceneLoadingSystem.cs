@@ -21,7 +21,8 @@ public class SceneLoadingSystem : SystemBehaviour
 
         EventSystem.OnEvent<LoadSceneEvent>().Subscribe(evt =>
         {
-            Fade(evt.ShouldFade, () => SceneManager.LoadSceneAsync(evt.SceneName, LoadSceneMode.Additive));
+            // A scene that is already loaded is not loaded again.
+            Fade(evt.ShouldFade, () => SceneManager.GetSceneByPath(evt.SceneName).isLoaded ? null : SceneManager.LoadSceneAsync(evt.SceneName, LoadSceneMode.Additive));
         }).AddTo(Disposer);
 
         EventSystem.OnEvent<UnloadSceneEvent>().Subscribe(evt =>

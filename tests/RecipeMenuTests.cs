@@ -222,7 +222,7 @@ public class RecipeMenuTests
     static bool Loaded(string path) { return SceneManager.GetSceneByPath(path).isLoaded; }
 
     [Fact]
-    public void AStartedRecipeLoadsItsStationScenesAndARestartUnloadsAllButTheFirstCoreScene()
+    public void AStartedRecipeLoadsItsStationScenesAndARestartUnloadsAllButTheFirstCoreSceneWhichTheNextKeeps()
     {
         GameHost.Start();
         StreamSystem streams = null;
@@ -247,6 +247,12 @@ public class RecipeMenuTests
         Host.Seconds(1.1f);
         Assert.True(Loaded("Debug"));
         Assert.False(Loaded("Core") || Loaded("Fridge"));
+
+        // The next recipe does not load the kept scene again.
+        streams.RecipeStartedAndFaded.SetValueAndForceNotify(recipe);
+        Host.Seconds(1.1f);
+        Assert.True(Loaded("Core") && Loaded("Fridge"));
+        Assert.Single(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).path == "Debug");
     }
 
     [Fact]
