@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using AlphaECS;
 using AlphaECS.Unity;
-using DG.Tweening;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -77,23 +75,13 @@ public class StationSystemsTests
         Assert.Equal(CameraVFX.None, vfx.VFX.Value);
     }
 
-    /// <summary>The scene's tween asset for a movable: moves it to the target's transform over the options' duration.</summary>
-    class MoveSequence : SequenceDelegate
-    {
-        public override Sequence GetSequence(ISystem system, Sequence sequencer, IEntity sequenceTarget, IEntity sequenceData, SequenceOptions options)
-        {
-            var target = sequenceData.GetComponent<MovableTargetComponent>().TargetTransform.position;
-            return DOTween.Sequence().Append(sequenceTarget.GetComponent<ViewComponent>().Transforms[0].DOMove(target, options.Duration));
-        }
-    }
-
     static StageToggle MovableTarget(MovableComponent movable, Vector3 position, bool completeOnKill)
     {
         var target = new GameObject("Target").AddComponent<MovableTargetComponent>();
         target.transform.position = position;
         target.TargetTransform = target.transform;
         target.movableComponent = movable;
-        target.SequenceDelegate = ScriptableObject.CreateInstance<MoveSequence>();
+        target.SequenceDelegate = ScriptableObject.CreateInstance<MovableTweenSequence>();
         target.SequenceOptions = new SequenceOptions { Duration = 1f, CompleteOnKill = completeOnKill };
         return target.gameObject.AddComponent<StageToggle>();
     }
