@@ -9,7 +9,7 @@ using EventSystem = AlphaECS.EventSystem;
 
 /// <summary>
 /// Spawns a pool of hidden dirt spots, shows some near eaten food, and plays the cleanup effect
-/// when the cloth turns clean.
+/// when the cloth turns clean, reporting cleaning under way and finished as a CleaningEvent.
 /// </summary>
 public class TableclothSystem : SystemBehaviour
 {
@@ -67,6 +67,7 @@ public class TableclothSystem : SystemBehaviour
 
                     StartCoroutine(DestroyUtilities.Destroy(tableclothSpriteTransforms, 0));
                     StartCoroutine(DestroyUtilities.Destroy(tablecloth.DirtySpotsPool, 0));
+                    EventSystem.Publish(new CleaningEvent(true));
                 })
                 .AddTo(Disposer)
                 .AddTo(view.Disposer);
@@ -129,8 +130,9 @@ public class TableclothSystem : SystemBehaviour
                    dir.y = 0;
                    dir = dir.normalized;
                    // Setting dirty is what later lets a switch to clean trigger the cleanup
-                   // effect.
+                   // effect; cleaning is then under way.
                    dirt.IsDirty.Value = true;
+                   EventSystem.Publish(new CleaningEvent(false));
 
                    var p = tablecloth.ConstrainArea.ClosestPointOnBounds(entityTransform.position);
                    var v = Vector3.zero;

@@ -182,7 +182,7 @@ public class CleaningTests
     TableclothSystem tableclothSystem;
 
     /// <summary>The table seen by the camera: a cloth (layer 14) with a dirt spot prefab (sprite layer 15), a customer, and the sponge on the cloth.</summary>
-    void LoadTablecloth()
+    void LoadTablecloth(System.Action build = null)
     {
         GameHost.Start();
         CameraTests.Load("Assets/Scenes/Tablecloth.unity", () =>
@@ -214,6 +214,7 @@ public class CleaningTests
             food = new GameObject("Food").AddComponent<DishPartComponent>();
             food.transform.position = new Vector3(0, -2, 6);
             food.Color = new Color(1, 0, 0, 0.1f);
+            if (build != null) build();
         });
     }
 
@@ -242,6 +243,34 @@ public class CleaningTests
         Host.Frame();
         Assert.Empty(cloth.DirtySpotsPool.FindAll(g => g != null));
         Assert.Equal(0, tableclothSystem.transform.childCount);
+    }
+
+    [Fact]
+    public void WipingTheClothCleanAfterAMealUnloadsTheRecipesScenesOnceTheCameraIsBackAtTheTable()
+    {
+        LoadTablecloth(() =>
+        {
+            new GameObject("SceneLoadingSystem").AddComponent<SceneLoadingSystem>();
+            new GameObject("QualitySettingsSystem").AddComponent<QualitySettingsSystem>();
+            var loading = new GameObject("Loading").AddComponent<RecipeSceneDependencyLoadingSystem>();
+            loading.RecipeCoreSetup = RecipeMenuTests.Setup("Core");
+            loading.FridgeSetup = loading.StoveSetup = loading.OvenSetup = loading.BBQSetup = loading.CuttingBoardSetup = RecipeMenuTests.Setup();
+        });
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Core", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        var cleaning = new List<bool>();
+        events.OnEvent<CleaningEvent>().Subscribe(e => cleaning.Add(e.IsFinished));
+        events.Publish(new StageNavigationEvent(new StepStage(Step.Step4, Stage.Stage1), RecipeType.Pasta, CameraState.Idle, null, CameraTargetTag.Table));
+        events.Publish(new FoodEatenEvent(customer, food));
+        events.Publish(new FinishedEatingMealEvent());
+
+        PointerInput.DragObject(sponge.gameObject, Screen(sponge.transform.position), Screen(new Vector3(0, -2, 6)));
+        Assert.Equal(new[] { false, true }, cleaning);
+        Host.Seconds(1.1f);
+        Assert.True(RecipeMenuTests.Loaded("Core"));
+        CustomerTests.LookAt(CameraTests.Target(CameraTargetTag.Table, Vector3.zero, 0.1f));
+        Host.Seconds(1.1f);
+        Assert.False(RecipeMenuTests.Loaded("Core"));
     }
 
     [Fact]

@@ -211,7 +211,7 @@ public class RecipeMenuTests
         Assert.True(menu.IsClosed.Value);
     }
 
-    static MultiSceneSetup Setup(params string[] paths)
+    internal static MultiSceneSetup Setup(params string[] paths)
     {
         foreach (var path in paths) SceneManager.RegisterScene(path, () => { });
         var setup = ScriptableObject.CreateInstance<MultiSceneSetup>();
@@ -219,7 +219,7 @@ public class RecipeMenuTests
         return setup;
     }
 
-    static bool Loaded(string path) { return SceneManager.GetSceneByPath(path).isLoaded; }
+    internal static bool Loaded(string path) { return SceneManager.GetSceneByPath(path).isLoaded; }
 
     [Fact]
     public void AStartedRecipeLoadsItsStationScenesAndARestartUnloadsAllButTheFirstCoreSceneWhichTheNextKeeps()
