@@ -129,7 +129,7 @@ public class DragBlenderPieceSystem : SystemBehaviour {
                             .Subscribe(_ =>
                             {
                                 // Destroy pieces
-                                if (pieces == null || inventoryEntity.Value == null || foodProcessor.Absorber == null || (inventoryEntity.Value != null && inventoryEntity.Value.GetComponent<InventoryComponent>().ItemContainer.Value != null))
+                                if (pieces == null || inventoryEntity.Value == null || foodProcessor.Absorber == null || (inventoryEntity.Value != null && (inventoryEntity.Value.GetComponent<InventoryComponent>().ItemContainer.Value != null || inventoryEntity.Value.GetComponent<InventoryComponent>().ItemPrefab.Value != null)))
                                 {
                                     if(pieces != null)
                                     {

@@ -360,13 +360,16 @@ public class DragOutsideSystem : SystemBehaviour
                                                               var serializedItem = inventoryComponent.SerializedItems[i];
 
                                                               // A serialized item that already has a live entity
-                                                              // reuses that object; otherwise a fresh one is
+                                                              // reuses that object, whose entry is then dropped so an
+                                                              // equal item finds the next one; otherwise a fresh one is
                                                               // instantiated and deserialized below.
                                                               if (inventoryComponent.ItemData.Contains(inventoryComponent.SerializedItems[i]))
                                                               {
                                                                   var index = inventoryComponent.ItemData.IndexOf(serializedItem);
 
                                                                   var itemView = inventoryComponent.ItemEntities[index].GetComponent<ViewComponent>();
+                                                                  inventoryComponent.ItemData.RemoveAt(index);
+                                                                  inventoryComponent.ItemEntities.RemoveAt(index);
 
                                                                   if (itemView != null && itemView.Transforms[0] != null)
                                                                   {

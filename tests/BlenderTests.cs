@@ -16,6 +16,7 @@ public class BlenderTests
     Animator animator;
     AbsorberComponent jar;
     OutsideFoodComponent banana;
+    InventoryComponent held;
     readonly List<GameObject> pieces = new List<GameObject>();
     readonly List<string> events = new List<string>();
 
@@ -66,7 +67,7 @@ public class BlenderTests
             blender.InteractiveLid.TouchAreas = new[] { lid };
 
             banana = new GameObject("Banana").AddComponent<OutsideFoodComponent>();
-            new GameObject("Inventory").AddComponent<InventoryComponent>().ItemContainer.Value = banana;
+            (held = new GameObject("Inventory").AddComponent<InventoryComponent>()).ItemContainer.Value = banana;
             for (int i = 0; i < 2; i++)
             {
                 var piece = Child("Piece" + i, null, 0.5f).gameObject;
@@ -156,17 +157,18 @@ public class BlenderTests
     PieceComponent handle;
 
     /// <summary>The blender with two chopped pieces, the drag systems, a handle to drag them by, an empty inventory, and the camera at the table.</summary>
-    void LoadChopped()
+    void LoadChopped(System.Action build = null)
     {
         LoadBlender(() =>
         {
             new GameObject("QualitySettingsSystem").AddComponent<QualitySettingsSystem>();
             new GameObject("DragSystem").AddComponent<DragSystem>();
             new GameObject("Performance").AddComponent<DevicePerformanceComponent>().Performance = DevicePerformance.High;
+            new GameObject("AddPieceToInventorySystem").AddComponent<AddPieceToInventorySystem>();
             var system = new GameObject("DragBlenderPieceSystem").AddComponent<DragBlenderPieceSystem>();
             prefab = new GameObject("BlenderPiece");
             prefab.SetActive(false);
-            foreach (var type in new[] { typeof(SliceComponent), typeof(VolumeComponent), typeof(FoodTypeCollectionComponent), typeof(HeatableComponent), typeof(MeshFilter), typeof(MeshRenderer), typeof(ColorComponent) })
+            foreach (var type in new[] { typeof(SliceComponent), typeof(VolumeComponent), typeof(FoodTypeComponent), typeof(FoodTypeCollectionComponent), typeof(HeatableComponent), typeof(MeshFilter), typeof(MeshRenderer), typeof(ColorComponent) })
                 prefab.AddComponent(type);
             system.BlenderPiecePrefab = prefab;
             jar.Container.Value = jar.transform;
@@ -186,6 +188,7 @@ public class BlenderTests
             blenderTarget = CameraTests.Target(CameraTargetTag.Blender, Vector3.zero, 0.1f);
             table = CameraTests.Target(CameraTargetTag.Table, Vector3.one, 0.1f);
             CameraTests.Rig.CameraTarget.Value = table;
+            if (build != null) build();
         });
         CameraTests.Rig.CameraTarget.Value = blenderTarget;
         Drop(2);
@@ -225,6 +228,50 @@ public class BlenderTests
     }
 
     [Fact]
+    public void BlendedPiecesDroppedOnAnEmptySlotAreKeptThereAndTakenOutOntoTheWorktopAgain()
+    {
+        InventoryComponent full = null;
+        InputAnchorComponent board = null;
+        LoadChopped(() =>
+        {
+            var ingredient = new GameObject("Ingredient");
+            ingredient.SetActive(false);
+            GameHost.SetField(new GameObject("DragOutsideSystem").AddComponent<DragOutsideSystem>(), "ingredientPrefab", ingredient.AddComponent<OutsideFoodComponent>().gameObject);
+            full = new GameObject("FullInventory").AddComponent<InventoryComponent>();
+            full.ItemPrefab.Value = new GameObject("Tomato");
+            foreach (var inventory in new[] { held, full, empty })
+            {
+                inventory.gameObject.AddComponent<Animator>();
+                inventory.gameObject.AddComponent<DragOutsideComponent>().GroupsSize = new List<int>();
+                inventory.gameObject.AddComponent<DragComponent>().releaseMask = 1 << LayerUtilities.InputAnchorLayer;
+            }
+            board = WorktopTests.Box<InputAnchorComponent>("Board", new Vector3(3, -1, 5), LayerUtilities.InputAnchorLayer);
+            board.InputAnchor = board.transform;
+            board.InputAction = ScriptableObject.CreateInstance<InputAnchorAction>();
+            GameHost.SetField(board.InputAction, "config", new InputAnchorConfig());
+        });
+        var from = PointerInput.ScreenPointOf(handle.gameObject);
+        foreach (var slot in new[] { full, empty })
+        {
+            PointerInput.Drag(handle.gameObject, from + new Vector2(100, 0));
+            PointerInput.Move(slot.gameObject, from + new Vector2(200, 0));
+            PointerInput.Up();
+            Host.Seconds(0.2f);
+        }
+        Assert.Equal("Tomato", full.ItemPrefab.Value.name);
+        Assert.Empty(full.SerializedItems);
+        Assert.Same(prefab, empty.ItemPrefab.Value);
+        Assert.Equal(2, empty.SerializedItems.Count);
+
+        var added = WorktopTests.Record<OutsideFoodComponentAdded>();
+        InventoryTests.DragToBoard(empty.gameObject, board.gameObject);
+        var laid = added[0].OutsideFoodComponent.Pieces.Select(p => p.GetComponent<ViewComponent>().Transforms[0].gameObject).ToList();
+        Assert.Equal(2, laid.Distinct().Count());
+        Assert.All(laid, p => Assert.True(p.activeInHierarchy && p.transform.position == board.InputAnchor.position && p.GetComponent<ColorComponent>().BlenderColor.Value == Color.yellow));
+        Assert.Null(empty.ItemPrefab.Value);
+    }
+
+    [Fact]
     public void LeavingTheBlenderHandsItsPiecesToAnEmptyInventoryAndEmptiesIt()
     {
         LoadChopped();
@@ -239,6 +286,7 @@ public class BlenderTests
         Assert.Equal(0.5f, exit.Entities[0].GetComponent<VolumeComponent>().MaxVolume);
         Assert.Same(prefab, exit.Piece);
         Assert.True(empty.Intact.Value);
+        Assert.Equal(exit.Entities, empty.ItemEntities);
         Assert.Empty(jar.Items);
         Assert.Equal(0f, processor.CurrentAmount.Value);
         Host.Frame();

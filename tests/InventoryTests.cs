@@ -64,16 +64,16 @@ public class InventoryTests
     }
 
     /// <summary>Drags from the slot to the board and lets go.</summary>
-    void DragToBoard()
+    internal static void DragToBoard(GameObject slot, GameObject board)
     {
-        var from = WorktopTests.Screen(slot.transform.position);
-        PointerInput.Down(slot.gameObject, from);
+        var from = PointerInput.ScreenPointOf(slot);
+        PointerInput.Down(slot, from);
         for (var i = 1; i <= 4; i++)
         {
             Host.Frame();
-            PointerInput.MoveAt(Vector2.Lerp(from, WorktopTests.Screen(board.transform.position), i / 4f));
+            PointerInput.MoveAt(Vector2.Lerp(from, PointerInput.ScreenPointOf(board), i / 4f));
         }
-        PointerInput.UpAt(WorktopTests.Screen(board.transform.position));
+        PointerInput.UpAt(PointerInput.ScreenPointOf(board));
         Host.Seconds(0.5f);
     }
 
@@ -86,7 +86,7 @@ public class InventoryTests
         var ended = WorktopTests.Record<DragOutsideEnd>();
         slot.ItemPrefab.Value = tomato;
 
-        DragToBoard();
+        DragToBoard(slot.gameObject, board.gameObject);
         Assert.Single(started);
         var piece = started[0].Entity.GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0];
         Assert.Null(piece.parent);
@@ -110,7 +110,7 @@ public class InventoryTests
         slot.ItemPrefab.Value = tomato;
         board.gameObject.layer = 0;
 
-        DragToBoard();
+        DragToBoard(slot.gameObject, board.gameObject);
         Assert.Single(returned);
         Assert.Single(returned[0].OutsideFoodComponent.Pieces);
     }
@@ -144,7 +144,7 @@ public class InventoryTests
     {
         LoadFridge();
         slot.ItemPrefab.Value = tomato;
-        DragToBoard();
+        DragToBoard(slot.gameObject, board.gameObject);
         var container = Object.FindObjectOfType<OutsideFoodComponent>();
         var piece = container.Pieces[0].GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0];
         var events = ProjectInstaller.Container.Resolve<IEventSystem>();
