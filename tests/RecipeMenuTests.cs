@@ -117,10 +117,23 @@ public class RecipeMenuTests
         return navigation;
     }
 
-    static void Tap(Component target)
+    internal static void Tap(Component target)
     {
         PointerInput.Click(target);
         Host.Frames(4);
+    }
+
+    /// <summary>The recipe selection system and the order it makes each ordered dish for.</summary>
+    internal static FoodOrderComponent Ordering()
+    {
+        var selection = new GameObject("RecipeSelectionSystem").AddComponent<RecipeSelectionSystem>();
+        var order = new GameObject("Order").AddComponent<FoodOrderComponent>();
+        var dish = new GameObject("Dish");
+        dish.AddComponent<DishComponent>();
+        dish.SetActive(false);
+        order.DishPrefab = dish;
+        GameHost.SetField(selection, "FoodOrderComponent", order);
+        return order;
     }
 
     [Fact]
@@ -133,15 +146,9 @@ public class RecipeMenuTests
         GameHost.Load(Kitchen, () =>
         {
             new GameObject("StreamSystem").AddComponent<StreamSystem>();
-            var selection = new GameObject("RecipeSelectionSystem").AddComponent<RecipeSelectionSystem>();
+            order = Ordering();
             pasta = Recipe(RecipeType.Pasta);
             salad = Recipe(RecipeType.Salad);
-            order = new GameObject("Order").AddComponent<FoodOrderComponent>();
-            var dish = new GameObject("Dish");
-            dish.AddComponent<DishComponent>();
-            dish.SetActive(false);
-            order.DishPrefab = dish;
-            GameHost.SetField(selection, "FoodOrderComponent", order);
             menu = MakeAnimator(new GameObject("FoodMenu"), "Closing");
             menu.gameObject.AddComponent<FoodMenuComponent>();
         });

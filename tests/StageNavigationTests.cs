@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class StageNavigationTests
@@ -9,6 +10,7 @@ public class StageNavigationTests
     StageNavigationComponent navigation;
     CameraTarget fridge, fridgeForStep2;
     StageToggle stagePanel, fridgePanel;
+    StagePanelComponent panel;
 
     static StagePreference.StageStep Stage(Step step, CameraTargetTag camera, params StagePreference.StageBehaviour[] behaviours)
     {
@@ -30,7 +32,7 @@ public class StageNavigationTests
         return toggle;
     }
 
-    /// <summary>The kitchen: a pasta recipe whose Step1 goes to the fridge and opens the fridge panel on arrival, the stage systems, panels and targets.</summary>
+    /// <summary>The kitchen: a pasta recipe whose Step1 goes to the fridge and opens the fridge panel on arrival (Step1 and Step2 open the stage panel there; Step4 serves at the table), the stage systems, panels and targets.</summary>
     void LoadKitchen(System.Action build = null)
     {
         GameHost.Start();
@@ -40,8 +42,13 @@ public class StageNavigationTests
             new GameObject("StepActiveSystem").AddComponent<StepActiveSystem>();
             new GameObject("EventMaskSystem").AddComponent<EventMaskSystem>();
             new GameObject("ToggleActivationSystem").AddComponent<ToggleActivationSystem>();
+            new GameObject("StagePanelSystem").AddComponent<StagePanelSystem>();
             var canvas = new GameObject("Canvas").transform;
             stagePanel = Toggle("StagePanel", canvas);
+            panel = stagePanel.gameObject.AddComponent<StagePanelComponent>();
+            panel.Next = Toggle("Next", stagePanel.transform);
+            panel.Serving = Toggle("Serving", stagePanel.transform);
+            panel.InputBlocker = new GameObject("InputBlocker").AddComponent<Image>();
             fridgePanel = Toggle("FridgePanel", canvas);
 
             CameraTests.Target(CameraTargetTag.Table, Vector3.zero);
@@ -55,7 +62,8 @@ public class StageNavigationTests
                 When(CameraState.Transitioning, new StagePreference.StageElement { Name = PanelTag.Custom, customName = "FridgePanel" }),
                 When(CameraState.Idle, new StagePreference.StageElement { Name = PanelTag.Custom, customName = "FridgePanel", isOn = true },
                                        new StagePreference.StageElement { Name = PanelTag.StagePanel, isOn = true })));
-            preference.Stages.Add(Stage(Step.Step2, CameraTargetTag.Fridge));
+            preference.Stages.Add(Stage(Step.Step2, CameraTargetTag.Fridge, When(CameraState.Idle, new StagePreference.StageElement { Name = PanelTag.StagePanel, isOn = true })));
+            preference.Stages.Add(Stage(Step.Step4, CameraTargetTag.Table));
             var recipe = new GameObject("Pasta");
             recipe.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pasta;
             navigation = recipe.AddComponent<StageNavigationComponent>();
@@ -90,6 +98,36 @@ public class StageNavigationTests
         Assert.Equal(CameraState.Idle, events[events.Count - 1].CameraState);
         Assert.True(fridgePanel.IsOn);
         Assert.True(stagePanel.IsOn);
+    }
+
+    [Fact]
+    public void AnOrderedRecipeGoesOnAStageWithEachNextOnceTheCameraHasArrived_ServingOnToTheServingStep()
+    {
+        LoadKitchen(() => RecipeMenuTests.Ordering());
+        RecipeMenuTests.Tap(navigation);
+        RecipeMenuTests.Tap(navigation);
+        Assert.Same(fridge, CameraTests.Rig.CameraTarget.Value);
+
+        // Shut while the camera moves: the press does nothing and the blocker is up.
+        PointerInput.Click(panel.Next);
+        Assert.Equal(Step.Step1, navigation.CurrentStage.Value.Step);
+        Assert.True(panel.InputBlocker.raycastTarget);
+        Host.Seconds(1.1f);
+        Assert.True(panel.Next.IsOn);
+        Assert.False(panel.Serving.IsOn || panel.InputBlocker.raycastTarget);
+
+        PointerInput.Click(panel.Next);
+        Assert.Same(fridgeForStep2, CameraTests.Rig.CameraTarget.Value);
+        Assert.False(stagePanel.IsOn || panel.Next.IsOn);
+        Host.Seconds(1.1f);
+        Assert.True(panel.Serving.IsOn);
+        Assert.False(panel.Next.IsOn);
+
+        PointerInput.Click(panel.Serving);
+        Host.Seconds(1.1f);
+        Assert.Equal(new StepStage(Step.Step4, global::Stage.Stage1), navigation.CurrentStage.Value);
+        Assert.Same(navigation.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity, CameraTests.Streams.RecipeCompletedAndFaded.Value);
+        Assert.False(panel.Next.IsOn || panel.Serving.IsOn);
     }
 
     [Fact]
