@@ -9,10 +9,10 @@ using Xunit;
 
 public class InventoryTests
 {
-    InventoryComponent slot;
+    internal InventoryComponent slot;
     DragOutsideComponent dragOutside;
     InputAnchorComponent board;
-    GameObject tomato;
+    internal GameObject tomato;
 
     static T Prefab<T>(string name, Transform prefabs) where T : Component
     {
@@ -22,7 +22,7 @@ public class InventoryTests
     }
 
     /// <summary>A fridge slot holding tomatoes with its icon, a board with an input anchor, the camera on the table.</summary>
-    void LoadFridge(System.Action build = null)
+    internal void LoadFridge(System.Action build = null)
     {
         CameraTarget table = null;
         WorktopTests.Load(() =>
@@ -64,7 +64,7 @@ public class InventoryTests
     }
 
     /// <summary>Drags from the slot to the board and lets go.</summary>
-    void DragToBoard()
+    internal void DragToBoard()
     {
         var from = WorktopTests.Screen(slot.transform.position);
         PointerInput.Down(slot.gameObject, from);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -36,7 +37,12 @@ public class StageNavigationTests
     void LoadKitchen(System.Action build = null)
     {
         GameHost.Start();
-        CameraTests.Load("Assets/Scenes/Kitchen.unity", () =>
+        CameraTests.Load("Assets/Scenes/Kitchen.unity", Kitchen(build));
+    }
+
+    System.Action Kitchen(System.Action build)
+    {
+        return () =>
         {
             new GameObject("StageNavigationSystem").AddComponent<StageNavigationSystem>();
             new GameObject("StepActiveSystem").AddComponent<StepActiveSystem>();
@@ -69,7 +75,7 @@ public class StageNavigationTests
             navigation = recipe.AddComponent<StageNavigationComponent>();
             navigation.Preference = preference;
             if (build != null) build();
-        });
+        };
     }
 
     void GoTo(Step step)
@@ -128,6 +134,50 @@ public class StageNavigationTests
         Assert.Equal(new StepStage(Step.Step4, global::Stage.Stage1), navigation.CurrentStage.Value);
         Assert.Same(navigation.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity, CameraTests.Streams.RecipeCompletedAndFaded.Value);
         Assert.False(panel.Next.IsOn || panel.Serving.IsOn);
+    }
+
+    [Fact]
+    public void BackReturnsTheRecipeAStageAndPutsWhatWasPutDownThereBackInItsInventory()
+    {
+        var fridgeSlot = new InventoryTests();
+        BackComponent back = null;
+        fridgeSlot.LoadFridge(Kitchen(() =>
+        {
+            RecipeMenuTests.Ordering();
+            back = new GameObject("Back").AddComponent<BackComponent>();
+            back.Toggle = back.gameObject.AddComponent<StageToggle>();
+            back.IsUndoing = new BoolReactiveProperty();
+        }));
+        var slot = fridgeSlot.slot;
+        slot.ItemPrefab.Value = fridgeSlot.tomato;
+        var undoing = new List<bool>();
+        back.IsUndoing.Subscribe(undoing.Add);
+        var undone = WorktopTests.Record<UndoIngredientEvent>();
+        var taken = WorktopTests.Record<DragOutsideStartNonInstantiate>();
+        RecipeMenuTests.Tap(navigation);
+        RecipeMenuTests.Tap(navigation);
+        Host.Seconds(1.1f);
+        fridgeSlot.DragToBoard();
+        var piece = Object.FindObjectOfType<OutsideFoodComponent>().Pieces[0];
+        PointerInput.Click(panel.Next);
+        Host.Seconds(1.1f);
+
+        PointerInput.Click(back);
+        Assert.Equal(Step.Step1, navigation.CurrentStage.Value.Step);
+        Assert.Same(fridge, CameraTests.Rig.CameraTarget.Value);
+        Assert.Equal(new[] { false, true, false }, undoing);
+        Assert.Same(piece, undone.Single().Entity);
+        Assert.False(piece.GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0].gameObject.activeSelf);
+        Assert.Same(fridgeSlot.tomato, slot.ItemPrefab.Value);
+        Assert.Single(slot.SerializedItems);
+
+        // The piece comes out of the slot again; the first stage has nothing to go back to.
+        fridgeSlot.DragToBoard();
+        Assert.Same(piece, taken.Single().Entity);
+        PointerInput.Click(back);
+        Assert.Equal(Step.Step1, navigation.CurrentStage.Value.Step);
+        Assert.Single(undone);
+        Assert.Empty(slot.SerializedItems);
     }
 
     [Fact]
