@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class StageNavigationTests
@@ -9,6 +11,7 @@ public class StageNavigationTests
     StageNavigationComponent navigation;
     CameraTarget fridge, fridgeForStep2;
     StageToggle stagePanel, fridgePanel;
+    StagePanelComponent panel;
 
     static StagePreference.StageStep Stage(Step step, CameraTargetTag camera, params StagePreference.StageBehaviour[] behaviours)
     {
@@ -30,18 +33,28 @@ public class StageNavigationTests
         return toggle;
     }
 
-    /// <summary>The kitchen: a pasta recipe whose Step1 goes to the fridge and opens the fridge panel on arrival, the stage systems, panels and targets.</summary>
+    /// <summary>The kitchen: a pasta recipe whose Step1 goes to the fridge and opens the fridge panel on arrival (Step1 and Step2 open the stage panel there; Step4 serves at the table), the stage systems, panels and targets.</summary>
     void LoadKitchen(System.Action build = null)
     {
         GameHost.Start();
-        CameraTests.Load("Assets/Scenes/Kitchen.unity", () =>
+        CameraTests.Load("Assets/Scenes/Kitchen.unity", Kitchen(build));
+    }
+
+    System.Action Kitchen(System.Action build)
+    {
+        return () =>
         {
             new GameObject("StageNavigationSystem").AddComponent<StageNavigationSystem>();
             new GameObject("StepActiveSystem").AddComponent<StepActiveSystem>();
             new GameObject("EventMaskSystem").AddComponent<EventMaskSystem>();
             new GameObject("ToggleActivationSystem").AddComponent<ToggleActivationSystem>();
+            new GameObject("StagePanelSystem").AddComponent<StagePanelSystem>();
             var canvas = new GameObject("Canvas").transform;
             stagePanel = Toggle("StagePanel", canvas);
+            panel = stagePanel.gameObject.AddComponent<StagePanelComponent>();
+            panel.Next = Toggle("Next", stagePanel.transform);
+            panel.Serving = Toggle("Serving", stagePanel.transform);
+            panel.InputBlocker = new GameObject("InputBlocker").AddComponent<Image>();
             fridgePanel = Toggle("FridgePanel", canvas);
 
             CameraTests.Target(CameraTargetTag.Table, Vector3.zero);
@@ -55,13 +68,14 @@ public class StageNavigationTests
                 When(CameraState.Transitioning, new StagePreference.StageElement { Name = PanelTag.Custom, customName = "FridgePanel" }),
                 When(CameraState.Idle, new StagePreference.StageElement { Name = PanelTag.Custom, customName = "FridgePanel", isOn = true },
                                        new StagePreference.StageElement { Name = PanelTag.StagePanel, isOn = true })));
-            preference.Stages.Add(Stage(Step.Step2, CameraTargetTag.Fridge));
+            preference.Stages.Add(Stage(Step.Step2, CameraTargetTag.Fridge, When(CameraState.Idle, new StagePreference.StageElement { Name = PanelTag.StagePanel, isOn = true })));
+            preference.Stages.Add(Stage(Step.Step4, CameraTargetTag.Table));
             var recipe = new GameObject("Pasta");
             recipe.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pasta;
             navigation = recipe.AddComponent<StageNavigationComponent>();
             navigation.Preference = preference;
             if (build != null) build();
-        });
+        };
     }
 
     void GoTo(Step step)
@@ -90,6 +104,80 @@ public class StageNavigationTests
         Assert.Equal(CameraState.Idle, events[events.Count - 1].CameraState);
         Assert.True(fridgePanel.IsOn);
         Assert.True(stagePanel.IsOn);
+    }
+
+    [Fact]
+    public void AnOrderedRecipeGoesOnAStageWithEachNextOnceTheCameraHasArrived_ServingOnToTheServingStep()
+    {
+        LoadKitchen(() => RecipeMenuTests.Ordering());
+        RecipeMenuTests.Tap(navigation);
+        RecipeMenuTests.Tap(navigation);
+        Assert.Same(fridge, CameraTests.Rig.CameraTarget.Value);
+
+        // Shut while the camera moves: the press does nothing and the blocker is up.
+        PointerInput.Click(panel.Next);
+        Assert.Equal(Step.Step1, navigation.CurrentStage.Value.Step);
+        Assert.True(panel.InputBlocker.raycastTarget);
+        Host.Seconds(1.1f);
+        Assert.True(panel.Next.IsOn);
+        Assert.False(panel.Serving.IsOn || panel.InputBlocker.raycastTarget);
+
+        PointerInput.Click(panel.Next);
+        Assert.Same(fridgeForStep2, CameraTests.Rig.CameraTarget.Value);
+        Assert.False(stagePanel.IsOn || panel.Next.IsOn);
+        Host.Seconds(1.1f);
+        Assert.True(panel.Serving.IsOn);
+        Assert.False(panel.Next.IsOn);
+
+        PointerInput.Click(panel.Serving);
+        Host.Seconds(1.1f);
+        Assert.Equal(new StepStage(Step.Step4, global::Stage.Stage1), navigation.CurrentStage.Value);
+        Assert.Same(navigation.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity, CameraTests.Streams.RecipeCompletedAndFaded.Value);
+        Assert.False(panel.Next.IsOn || panel.Serving.IsOn);
+    }
+
+    [Fact]
+    public void BackReturnsTheRecipeAStageAndPutsWhatWasPutDownThereBackInItsInventory()
+    {
+        var fridgeSlot = new InventoryTests();
+        BackComponent back = null;
+        fridgeSlot.LoadFridge(Kitchen(() =>
+        {
+            RecipeMenuTests.Ordering();
+            back = new GameObject("Back").AddComponent<BackComponent>();
+            back.Toggle = back.gameObject.AddComponent<StageToggle>();
+            back.IsUndoing = new BoolReactiveProperty();
+        }));
+        var slot = fridgeSlot.slot;
+        slot.ItemPrefab.Value = fridgeSlot.tomato;
+        var undoing = new List<bool>();
+        back.IsUndoing.Subscribe(undoing.Add);
+        var undone = WorktopTests.Record<UndoIngredientEvent>();
+        var taken = WorktopTests.Record<DragOutsideStartNonInstantiate>();
+        RecipeMenuTests.Tap(navigation);
+        RecipeMenuTests.Tap(navigation);
+        Host.Seconds(1.1f);
+        InventoryTests.DragToBoard(slot.gameObject, fridgeSlot.board.gameObject);
+        var piece = Object.FindObjectOfType<OutsideFoodComponent>().Pieces[0];
+        PointerInput.Click(panel.Next);
+        Host.Seconds(1.1f);
+
+        PointerInput.Click(back);
+        Assert.Equal(Step.Step1, navigation.CurrentStage.Value.Step);
+        Assert.Same(fridge, CameraTests.Rig.CameraTarget.Value);
+        Assert.Equal(new[] { false, true, false }, undoing);
+        Assert.Same(piece, undone.Single().Entity);
+        Assert.False(piece.GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0].gameObject.activeSelf);
+        Assert.Same(fridgeSlot.tomato, slot.ItemPrefab.Value);
+        Assert.Single(slot.SerializedItems);
+
+        // The piece comes out of the slot again; the first stage has nothing to go back to.
+        InventoryTests.DragToBoard(slot.gameObject, fridgeSlot.board.gameObject);
+        Assert.Same(piece, taken.Single().Entity);
+        PointerInput.Click(back);
+        Assert.Equal(Step.Step1, navigation.CurrentStage.Value.Step);
+        Assert.Single(undone);
+        Assert.Empty(slot.SerializedItems);
     }
 
     [Fact]
