@@ -89,6 +89,7 @@ public class CharacterSystem : SystemBehaviour
                     if (walker.Target.Value.GetComponent<SeatComponent>() == null) return;
 
                     character.State.Value = CharacterState.Sitting;
+                    base.EventSystem.Publish(new ReadyToOrderEvent());
                 }
                 else if (character.State.Value == CharacterState.Leaving)
                 {

@@ -176,6 +176,9 @@ public class CustomerSystem : SystemBehaviour
                 if (character.State.Value == CharacterState.Leaving)
                 {
                     character.GetComponent<StageToggle>().IsOn = false;
+                    // Giving the entry path up sends the customer to the matching exit path.
+                    if (walker.Path.Value != null)
+                        walker.Path.Value.CurrentOccupant.Value = null;
                 }
             }).AddTo(Disposer).AddTo(viewComponent.Disposer);
         

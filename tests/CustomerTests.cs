@@ -50,13 +50,20 @@ public class CustomerTests
         return seat;
     }
 
-    static PathComponent Path(string name, Vector3 start)
+    /// <summary>A path from a new waypoint at start through waypoints on the given objects, each walked to.</summary>
+    static PathComponent Path(string name, Vector3 start, params GameObject[] more)
     {
         var path = new GameObject(name).AddComponent<PathComponent>();
         path.CurrentOccupant = new TransformReactiveProperty();
-        var waypoint = new GameObject(name + "0").AddComponent<WaypointComponent>();
-        waypoint.transform.position = start;
-        path.Waypoints.Add(waypoint);
+        var first = new GameObject(name + "0");
+        first.transform.position = start;
+        var walk = ScriptableObject.CreateInstance<WalkWaypointSequence>();
+        foreach (var point in new[] { first }.Concat(more))
+        {
+            var waypoint = point.AddComponent<WaypointComponent>();
+            waypoint.Sequences.Add(walk);
+            path.Waypoints.Add(waypoint);
+        }
         return path;
     }
 
@@ -287,6 +294,51 @@ public class CustomerTests
         Host.Seconds(0.2f);
         Assert.False(near.GetComponent<CustomerComponent>().HasPaid);
         Assert.NotNull(entry.CurrentOccupant.Value);
+    }
+
+    [Fact]
+    public void AQueuedCustomerWalksToItsSeatAndSitsAndAfterTheMealWalksOutAndPatrolsAgain()
+    {
+        PathComponent entry = null, exit = null, patrol = null;
+        Load(() =>
+        {
+            new GameObject("Customers", typeof(CharacterSystem), typeof(WalkerSystem)).AddComponent<CustomerSystem>();
+            seat = Seat(new Vector3(1, 0, 0));
+            entry = Path("Entry", new Vector3(0, 0, 5), seat.gameObject);
+            exit = Path("Exit", new Vector3(0, 0, 9));
+            patrol = Path("Patrol", new Vector3(3, 0, 3));
+            var queue = new GameObject("Queue").AddComponent<QueueingSystem>();
+            GameHost.SetField(queue, "entryPaths", new List<PathComponent> { entry });
+            GameHost.SetField(queue, "exitPaths", new List<PathComponent> { exit });
+            new GameObject("Patrolling").AddComponent<PatrollingSystem>().Paths.Add(patrol);
+            bip = Customer("Bip", new Vector3(0, 0, 4));
+            bip.GetComponent<WalkerComponent>().MovementSpeed = 5;
+        });
+        var events = ProjectInstaller.Container.Resolve<IEventSystem>();
+        var ready = 0;
+        events.OnEvent<ReadyToOrderEvent>().Subscribe(_ => ready++);
+        var walker = bip.GetComponent<WalkerComponent>();
+        var paths = new List<PathComponent>();
+        walker.Path.Subscribe(paths.Add);
+        var arrivals = new List<Vector3>();
+        walker.HasArrived.Where(arrived => arrived).Subscribe(_ => arrivals.Add(bip.transform.position));
+
+        Host.Seconds(1.5f);
+        Assert.Equal(CharacterState.Entering, bip.State.Value);
+        Host.Seconds(1f);
+        Assert.Equal(CharacterState.Sitting, bip.State.Value);
+        Assert.Same(bip.transform, seat.CustomerTransform.Value);
+        Assert.Equal(1, ready);
+
+        events.Publish(new FinishedEatingDishEvent(null));
+        Host.Seconds(2.5f);
+        Assert.Equal(CharacterState.Patrolling, bip.State.Value);
+        Assert.Null(entry.CurrentOccupant.Value);
+        Assert.Null(exit.CurrentOccupant.Value);
+
+        Host.Seconds(7.5f);
+        Assert.Equal(new[] { null, entry, exit, null, patrol, null }, paths.Take(6));
+        Assert.True(arrivals[0] == seat.transform.position && arrivals[1] == new Vector3(0, 0, 9) && arrivals[2] == new Vector3(3, 0, 3));
     }
 
     [Fact]
