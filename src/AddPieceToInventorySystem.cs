@@ -3,14 +3,16 @@ using AlphaECS;
 using AlphaECS.Unity;
 using UniRx;
 
+/// <summary>
+/// Blended pieces dropped on a slot, or left in the blender on leaving it, are kept hidden under
+/// this system and listed in the slot as DragOutsideSystem takes them out again.
+/// </summary>
 public class AddPieceToInventorySystem : SystemBehaviour
 {
     public override void OnEnable()
     {
         base.OnEnable();
 
-        // Blended pieces dropped on a slot, or left in the blender on leaving it, are kept hidden
-        // under this system and listed in the slot as DragOutsideSystem takes them out again.
         EventSystem
             .OnEvent<AddPieceToInventory>()
             .Select(x => new { x.Inventory, x.Entities, x.Piece })
