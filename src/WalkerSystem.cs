@@ -66,8 +66,9 @@ public class WalkerSystem : SystemBehaviour
       if (waypoint.GetComponent<SeatComponent>() != null)
         return;
 
-      path.CurrentOccupant.Value = null;
+      // Given up before it is freed, so the exit path handed on as an entry path is freed stands.
       walker.Path.Value = null;
+      path.CurrentOccupant.Value = null;
     });
     walker.CurrentWaypointSequence = sequence;
   }

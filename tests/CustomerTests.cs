@@ -342,6 +342,35 @@ public class CustomerTests
     }
 
     [Fact]
+    public void ACustomerWhoseEntryPathEndsOffASeatWalksOutAlongTheExitPathWhichIsFreedAtItsEnd()
+    {
+        PathComponent entry = null, exit = null;
+        Load(() =>
+        {
+            new GameObject("Customers", typeof(CharacterSystem), typeof(WalkerSystem)).AddComponent<CustomerSystem>();
+            var corner = new GameObject("Corner");
+            corner.transform.position = new Vector3(1, 0, 0);
+            entry = Path("Entry", new Vector3(0, 0, 5), corner);
+            exit = Path("Exit", new Vector3(0, 0, 9));
+            var queue = new GameObject("Queue").AddComponent<QueueingSystem>();
+            GameHost.SetField(queue, "entryPaths", new List<PathComponent> { entry });
+            GameHost.SetField(queue, "exitPaths", new List<PathComponent> { exit });
+            bip = Customer("Bip", new Vector3(0, 0, 4));
+            bip.GetComponent<WalkerComponent>().MovementSpeed = 5;
+        });
+        var paths = new List<PathComponent>();
+        bip.GetComponent<WalkerComponent>().Path.Subscribe(paths.Add);
+
+        Host.Seconds(2.5f);
+        Assert.Same(exit, paths.Last());
+        Assert.Same(bip.transform, exit.CurrentOccupant.Value);
+        Host.Seconds(2f);
+        Assert.Equal(new[] { null, entry, null, exit, null }, paths);
+        Assert.Equal(new Vector3(0, 0, 9), bip.transform.position);
+        Assert.Null(exit.CurrentOccupant.Value);
+    }
+
+    [Fact]
     public void AWalkerWithoutAPathIsGivenAFreeOneButNotWhileARecipeIsUnderWay()
     {
         PathComponent path = null;
