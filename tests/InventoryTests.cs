@@ -103,16 +103,28 @@ public class InventoryTests
     }
 
     [Fact]
-    public void ADragNotReleasedOnTheBoardReturnsThePiecesToTheInventory()
+    public void FoodLetGoAwayFromABoardGoesBackToItsSlotAndTheNextDragBringsTheSamePieceOut()
     {
-        LoadFridge();
-        var returned = WorktopTests.Record<ItemReturnedToInventoryEvent>();
+        LoadFridge(() => new GameObject("AddPieceToInventorySystem").AddComponent<AddPieceToInventorySystem>());
+        var started = WorktopTests.Record<DragOutsideStart>();
         slot.ItemPrefab.Value = tomato;
-        board.gameObject.layer = 0;
+        slot.GetComponent<DragComponent>().DestroyTargetAfterReleaseFalse = false;
+        var nowhere = new GameObject("Nowhere");
+        nowhere.transform.position = new Vector3(-1.5f, -1, 5);
 
+        DragToBoard(slot.gameObject, nowhere);
+        var piece = started.Single().Entity;
+        Assert.Same(tomato, slot.ItemPrefab.Value);
+        Assert.Equal(1, dragOutside.Count.Value);
+        Assert.Equal("TomatoIcon(Clone)", dragOutside.IconParent.GetChild(0).name);
+        Assert.False(piece.GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0].gameObject.activeInHierarchy);
+
+        var reused = WorktopTests.Record<DragOutsideStartNonInstantiate>();
         DragToBoard(slot.gameObject, board.gameObject);
-        Assert.Single(returned);
-        Assert.Single(returned[0].OutsideFoodComponent.Pieces);
+        Assert.Same(piece, reused.Single().Entity);
+        Assert.Single(started);
+        Assert.Equal(board.InputAnchor.position, piece.GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0].position);
+        Assert.Null(slot.ItemPrefab.Value);
     }
 
     [Fact]
