@@ -21,6 +21,7 @@ public class CharacterSystem : SystemBehaviour
 
     private IGroup doors;
     private IGroup seats;
+    private IGroup foodOrders;
 
     public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
     {
@@ -46,6 +47,10 @@ public class CharacterSystem : SystemBehaviour
         this.seats = base.CreateGroup(new HashSet<Type>()
         {
             typeof (SeatComponent)
+        });
+        this.foodOrders = base.CreateGroup(new HashSet<Type>()
+        {
+            typeof (FoodOrderComponent)
         });
     }
 
@@ -89,6 +94,8 @@ public class CharacterSystem : SystemBehaviour
                     if (walker.Target.Value.GetComponent<SeatComponent>() == null) return;
 
                     character.State.Value = CharacterState.Sitting;
+                    // The customer who has just sat down is the one who orders.
+                    this.foodOrders.Entities.ForEachRun(e => e.GetComponent<FoodOrderComponent>().Customer.Value = entity);
                     base.EventSystem.Publish(new ReadyToOrderEvent());
                 }
                 else if (character.State.Value == CharacterState.Leaving)

@@ -51,7 +51,7 @@ public class CustomerTests
     }
 
     /// <summary>A path from a new waypoint at start through waypoints on the given objects, each walked to.</summary>
-    static PathComponent Path(string name, Vector3 start, params GameObject[] more)
+    internal static PathComponent Path(string name, Vector3 start, params GameObject[] more)
     {
         var path = new GameObject(name).AddComponent<PathComponent>();
         path.CurrentOccupant = new TransformReactiveProperty();

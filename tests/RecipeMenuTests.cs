@@ -107,7 +107,7 @@ public class RecipeMenuTests
         Assert.False(interactable.Value);
     }
 
-    static StageNavigationComponent Recipe(RecipeType type)
+    internal static StageNavigationComponent Recipe(RecipeType type)
     {
         var navigation = new GameObject(type.ToString()).AddComponent<StageNavigationComponent>();
         navigation.gameObject.AddComponent<RecipeTagComponent>().RecipeName = type;
@@ -128,9 +128,11 @@ public class RecipeMenuTests
     {
         var selection = new GameObject("RecipeSelectionSystem").AddComponent<RecipeSelectionSystem>();
         var order = new GameObject("Order").AddComponent<FoodOrderComponent>();
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
         var dish = new GameObject("Dish");
+        dish.transform.SetParent(prefabs.transform);
         dish.AddComponent<DishComponent>();
-        dish.SetActive(false);
         order.DishPrefab = dish;
         GameHost.SetField(selection, "FoodOrderComponent", order);
         return order;

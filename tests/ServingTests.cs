@@ -165,6 +165,23 @@ public class ServingTests
         return controller;
     }
 
+    /// <summary>A seat with its hearts and Bip, who likes egg, eats with the eater's animator and bites.</summary>
+    void Diner(Vector3 seatPosition, Vector3 position, CharacterState state)
+    {
+        seat = CustomerTests.Seat(seatPosition);
+        seat.HeartParticles = new GameObject("Hearts").AddComponent<ParticleSystem>();
+        bip = CustomerTests.Customer("Bip", position, state);
+        bip.FoodLikes.Add(FoodType.Egg);
+        bip.GetComponent<Animator>().runtimeAnimatorController = EaterController();
+        var eater = bip.GetComponent<EaterComponent>();
+        eater.Mouth = eater.Lips = bip.transform;
+        eater.XEatRange = eater.YEatRange = new RangedFloat(0.5f, 2f);
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        eater.BiteParticle = new GameObject("Bite", typeof(ParticleColorComponent));
+        eater.BiteParticle.transform.SetParent(prefabs.transform);
+    }
+
     void LoadTable(System.Action build = null, System.Action first = null)
     {
         CustomerTests.Load(() =>
@@ -173,18 +190,7 @@ public class ServingTests
             gameData = new GameObject("GameData").AddComponent<GameDataSystem>();
             GameHost.SetField(gameData, "inventoryPath", "Inventories");
             new GameObject("Serving", typeof(CustomerSystem), typeof(FeedingSystem), typeof(EatingSystem)).AddComponent<ScoringSystem>();
-            seat = CustomerTests.Seat(new Vector3(0, 0, 3));
-            seat.HeartParticles = new GameObject("Hearts").AddComponent<ParticleSystem>();
-            bip = CustomerTests.Customer("Bip", new Vector3(0, 0, 3), CharacterState.Feeding);
-            bip.FoodLikes.Add(FoodType.Egg);
-            bip.GetComponent<Animator>().runtimeAnimatorController = EaterController();
-            var eater = bip.GetComponent<EaterComponent>();
-            eater.Mouth = eater.Lips = bip.transform;
-            eater.XEatRange = eater.YEatRange = new RangedFloat(0.5f, 2f);
-            var prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            eater.BiteParticle = new GameObject("Bite", typeof(ParticleColorComponent));
-            eater.BiteParticle.transform.SetParent(prefabs.transform);
+            Diner(new Vector3(0, 0, 3), new Vector3(0, 0, 3), CharacterState.Feeding);
             dish = Dish(Piece("Egg", Vector3.zero, FoodType.Egg));
             part = Part("Part", new Vector3(0, 0, 3));
             part.ParentDish = dish;
@@ -226,6 +232,59 @@ public class ServingTests
         Assert.Equal(8, gameData.Score.Value);
         Assert.Equal(1, gameData.PlayerLevel.Value);
         Assert.Equal(8, PlayerPrefs.GetInt(PlayerKeys.Score));
+        Assert.Equal(CharacterState.Leaving, bip.State.Value);
+    }
+
+    [Fact]
+    public void TheCustomerWhoSitsDownOrdersFromTheMenuAndTheirEatenMealIsScored()
+    {
+        EnablerComponent menuButton = null;
+        StageNavigationComponent recipe = null;
+        FoodOrderComponent order = null;
+        CustomerTests.Load(() =>
+        {
+            gameData = new GameObject("GameData").AddComponent<GameDataSystem>();
+            GameHost.SetField(gameData, "inventoryPath", "Inventories");
+            new GameObject("Customers", typeof(CharacterSystem), typeof(WalkerSystem), typeof(CustomerSystem), typeof(FeedingSystem), typeof(EatingSystem)).AddComponent<ScoringSystem>();
+            new GameObject("Kitchen", typeof(EnableDisableSystem), typeof(StageNavigationSystem), typeof(DivideDishSystem)).AddComponent<DishPartSelectionSystem>();
+            Diner(new Vector3(1, 0, 0), new Vector3(0, 0, 4), CharacterState.Patrolling);
+            bip.GetComponent<WalkerComponent>().MovementSpeed = 5;
+            var queue = new GameObject("Queue").AddComponent<QueueingSystem>();
+            GameHost.SetField(queue, "entryPaths", new List<PathComponent> { CustomerTests.Path("Entry", new Vector3(0, 0, 5), seat.gameObject) });
+            GameHost.SetField(queue, "exitPaths", new List<PathComponent> { CustomerTests.Path("Exit", new Vector3(0, 0, 9)) });
+
+            menuButton = new GameObject("MenuButton").AddComponent<EnablerComponent>();
+            menuButton.Preference = StationPanelTests.Command(EnablableType.FoodMenu, AnimatorCommands.Maximizing);
+            order = RecipeMenuTests.Ordering();
+            var egg = Piece("Egg", new Vector3(1, 0, 0.5f), FoodType.Egg);
+            egg.SetParent(order.DishPrefab.transform);
+            order.DishPrefab.GetComponent<DishComponent>().Ingredients = new List<Transform> { egg };
+            recipe = RecipeMenuTests.Recipe(RecipeType.Pasta);
+            recipe.Preference.Stages[1] = StageNavigationTests.Stage(Step.Step4, CameraTargetTag.Table, StageNavigationTests.When(CameraState.Idle,
+                new StagePreference.StageElement { Name = PanelTag.Custom, customName = "Divider", isOn = true }));
+            new GameObject("StagePanel").AddComponent<StageToggle>();
+            var divider = new GameObject("Divider", typeof(StageToggle)).AddComponent<DivideDishComponent>();
+            divider.DishPartPrefab = Part("DishPart", Vector3.zero, order.DishPrefab.transform.parent).gameObject;
+            divider.Center = divider.Container = divider.transform;
+            divider.Count = 1;
+        });
+        Host.Seconds(2.5f);
+        Assert.Equal(CharacterState.Sitting, bip.State.Value);
+
+        PointerInput.Click(menuButton);
+        Assert.Equal(CharacterState.Ordering, bip.State.Value);
+        RecipeMenuTests.Tap(recipe);
+        RecipeMenuTests.Tap(recipe);
+        var dish = order.transform.GetChild(0).GetComponent<DishComponent>();
+        Assert.Same(Entity(bip), dish.Customer);
+
+        Host.Seconds(1.1f);
+        Assert.Equal(CharacterState.Feeding, bip.State.Value);
+        PointerInput.Down(dish.DishParts.Single().gameObject);
+        Host.Seconds(0.5f);
+        Host.Frames(3);
+        Assert.Equal(3, seat.HeartParticles.emission.burstCount);
+        Assert.Equal(8, gameData.Score.Value);
         Assert.Equal(CharacterState.Leaving, bip.State.Value);
     }
 

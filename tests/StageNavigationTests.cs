@@ -13,7 +13,7 @@ public class StageNavigationTests
     StageToggle stagePanel, fridgePanel;
     StagePanelComponent panel;
 
-    static StagePreference.StageStep Stage(Step step, CameraTargetTag camera, params StagePreference.StageBehaviour[] behaviours)
+    internal static StagePreference.StageStep Stage(Step step, CameraTargetTag camera, params StagePreference.StageBehaviour[] behaviours)
     {
         var stage = new StagePreference.StageStep(step, global::Stage.Stage1);
         stage.Camera.Name = camera;
@@ -21,7 +21,7 @@ public class StageNavigationTests
         return stage;
     }
 
-    static StagePreference.StageBehaviour When(CameraState state, params StagePreference.StageElement[] operations)
+    internal static StagePreference.StageBehaviour When(CameraState state, params StagePreference.StageElement[] operations)
     {
         return new StagePreference.StageBehaviour { State = state, Operations = new List<StagePreference.StageElement>(operations) };
     }

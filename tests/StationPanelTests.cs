@@ -118,7 +118,7 @@ public class StationPanelTests
         Assert.Equal(new Vector2(89f, 0), rect.anchoredPosition);
     }
 
-    static EnablerPreferenceReactiveProperty Command(EnablableType type, AnimatorCommands command)
+    internal static EnablerPreferenceReactiveProperty Command(EnablableType type, AnimatorCommands command)
     {
         var preference = ScriptableObject.CreateInstance<EnablerPreference>();
         preference.Enablables = new List<EnablableCommand> { new EnablableCommand(type, command, Vector2.zero) };
