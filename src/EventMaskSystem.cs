@@ -76,8 +76,9 @@ public class EventMaskSystem : SystemBehaviour {
 
                 }).AddTo(Disposer).AddTo(cameraComponent.Disposer);
 
-                // Delay to the frame when stage nav event triggers
-                EventSystem.OnEvent<StageNavigationEvent>().Where((e) => GeneralEventMasks.Count > 0 || RecipesEventMasks.Count > 0)
+                // Delay to the frame when stage nav event triggers; with no mask matching, the
+                // default mask comes back.
+                EventSystem.OnEvent<StageNavigationEvent>()
                     .DelayFrame(1).Subscribe((e) => {
 
                         var recipeMasks = RecipesEventMasks.SelectMany((rem) => rem.Masks).Where(mask => mask.TargetName.Equals(e.CameraTargetTag)).ToArray();

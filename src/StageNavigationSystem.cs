@@ -104,10 +104,11 @@ public class StageNavigationSystem : SystemBehaviour
                                                                     cameraState.Select(a => stageNavigation.CurrentStage.Value).Skip(1))
                                                             .Subscribe(state =>
                                                             {
-                                                                // This dereferences CameraTarget.Value, so a camera
-                                                                // whose target is null throws here.
+                                                                // A stage with no matching target leaves CameraTarget.Value
+                                                                // null; its tag then counts as None.
+                                                                var targetTag = cameraComponent.CameraTarget.Value != null ? cameraComponent.CameraTarget.Value.Type : CameraTargetTag.None;
                                                                 StageNavigationEntities.CurrentStageEvent = new StageNavigationEvent(state, recipeType.RecipeName, cameraComponent.State.Value, cameraComponent.CameraTarget.Value,
-                                                                                                            cameraComponent.CameraTarget.Value.Type);
+                                                                                                            targetTag);
                                                                 EventSystem.Publish(StageNavigationEntities.CurrentStageEvent);
 
                                                                 // A new step or stage, step None, or a new target
@@ -116,7 +117,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                 // subscriptions still pending from the last cycle
                                                                 // are dropped.
                                                                 if (state.Step != previousStepStage2.Step || state.Stage != previousStepStage2.Stage || state.Step == Step.None ||
-                                                                    previousCameraTargetTag != cameraComponent.CameraTarget.Value.Type)
+                                                                    previousCameraTargetTag != targetTag)
                                                                 {
                                                                     transitioningActionsFired = false;
                                                                     idleActionsFired = false;
@@ -129,7 +130,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                 // trackers below are left unchanged.
                                                                 if (stageStep.Targets == null) return;
 
-                                                                var stageBehaviours = stageStep.Targets.Where(x => x.Camera.Name.Equals(cameraComponent.CameraTarget.Value.Type)).Select(x => x.Behaviours).ToArray();
+                                                                var stageBehaviours = stageStep.Targets.Where(x => x.Camera.Name.Equals(targetTag)).Select(x => x.Behaviours).ToArray();
                                                                 if (stageBehaviours != null)
                                                                 {
                                                                     for (var i = 0; i < stageBehaviours.Length; i++)
@@ -175,7 +176,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                 }
 
                                                                 previousStepStage2 = state;
-                                                                previousCameraTargetTag = cameraComponent.CameraTarget.Value.Type;
+                                                                previousCameraTargetTag = targetTag;
                                                             })
                                                             .AddTo(Disposer).AddTo(cameraComponent.Disposer).AddTo(stageNavigation.Disposer).AddTo(stagePanel.Disposer);
                                             })

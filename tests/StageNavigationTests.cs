@@ -255,6 +255,45 @@ public class StageNavigationTests
     }
 
     [Fact]
+    public void WithOnlyRecipeMasksAStageNoneMatchesGetsTheDefaultMaskBack()
+    {
+        PhysicsRaycaster raycaster = null;
+        LoadKitchen(() =>
+        {
+            raycaster = CameraTests.Rig.gameObject.AddComponent<PhysicsRaycaster>();
+            raycaster.eventMask = 1;
+            var pastaMasks = new GameObject("PastaStep2Masks");
+            pastaMasks.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pasta;
+            pastaMasks.AddComponent<StageTagComponent>().State = fridgeForStep2.GetComponent<StageTagComponent>().State;
+            pastaMasks.AddComponent<EventMaskComponent>().Masks.Add(new EventMask { TargetName = CameraTargetTag.Fridge, LayerMask = 1 << 6 });
+        });
+
+        GoTo(Step.Step2);
+        Host.Frame();
+        Assert.Equal(1 << 6, (int)raycaster.eventMask);
+        GoTo(Step.Step1);
+        Host.Frame();
+        Assert.Equal(1, (int)raycaster.eventMask);
+    }
+
+    [Fact]
+    public void AStageWithNoTargetIsPublishedWithNoTag_AndLaterStagesStillRunTheirPanels()
+    {
+        LoadKitchen();
+        var events = new List<StageNavigationEvent>();
+        CameraTests.Streams.ProgressionStream.Subscribe(events.Add);
+
+        GoTo(Step.Step3);
+        Assert.Null(CameraTests.Rig.CameraTarget.Value);
+        Assert.Equal(CameraTargetTag.None, events.Last().CameraTargetTag);
+        GoTo(Step.Step4);
+        GoTo(Step.Step1);
+        Host.Seconds(1.1f);
+        Assert.Equal(CameraTargetTag.Fridge, events.Last().CameraTargetTag);
+        Assert.True(fridgePanel.IsOn && stagePanel.IsOn);
+    }
+
+    [Fact]
     public void AToggleShowsItsTargetAfterItsDelay()
     {
         StageToggle toggle = null;
