@@ -41,7 +41,8 @@ public class LightTransitionSystem : SystemBehaviour
 
                 CameraComponent.CameraTarget.DistinctUntilChanged().Subscribe(target => 
                 {
-                    if (target == previousCameraTarget )
+                    // A stage with no matching camera target sets none; the light stays.
+                    if (target == previousCameraTarget || target == null)
                     {
                         return;
                     }
@@ -57,12 +58,13 @@ public class LightTransitionSystem : SystemBehaviour
 
                     var lightTarget = lightTargetEntity.GetComponent<LightTarget>();
                     // Adds the camera target's delay and duration onto the light target's own
-                    // options; these accumulate each time that target is chosen again.
-                    lightTarget.SequenceOptions.Delay += target.SequenceOptions.Delay;
-                    lightTarget.SequenceOptions.Duration += target.SequenceOptions.Duration;
+                    // options, leaving both targets' settings as they are.
+                    var options = new SequenceOptions { Delay = lightTarget.SequenceOptions.Delay + target.SequenceOptions.Delay,
+                                                        Duration = lightTarget.SequenceOptions.Duration + target.SequenceOptions.Duration,
+                                                        EaseType = target.SequenceOptions.EaseType };
                     // The running sequence is passed in and the returned one is kept for the next
                     // transition.
-                    Sequence = lightTarget.SequenceDelegate.GetSequence(this, Sequence, DirectionalLight.Entity, lightTargetEntity, target.SequenceOptions);
+                    Sequence = lightTarget.SequenceDelegate.GetSequence(this, Sequence, DirectionalLight.Entity, lightTargetEntity, options);
                     previousCameraTarget = target;
 
                 }).AddTo(Disposer).AddTo(CameraComponent.Disposer);

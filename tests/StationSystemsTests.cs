@@ -45,6 +45,40 @@ public class StationSystemsTests
     }
 
     [Fact]
+    public void TheLightWaitsItsTargetsOwnDelayOnTopOfTheCamerasEachTime_AndItsSettingsStay()
+    {
+        GameHost.Start();
+        CameraTarget fridge = null, table = null;
+        LightTarget target = null;
+        Light light = null;
+        CameraTests.Load(Kitchen, () =>
+        {
+            light = new GameObject("Sun", typeof(EntityBehaviour)).AddComponent<Light>();
+            new GameObject("LightTransitionSystem").AddComponent<LightTransitionSystem>().DirectionalLight = light.GetComponent<EntityBehaviour>();
+            target = new GameObject("KitchenLight").AddComponent<LightTarget>();
+            target.transform.position = new Vector3(0, 5, 0);
+            target.CameraTargetTag = (CameraTargetTag)(1 << (int)CameraTargetTag.Fridge | 1 << (int)CameraTargetTag.Table);
+            target.SequenceDelegate = ScriptableObject.CreateInstance<LightTweenSequence>();
+            target.SequenceOptions = new SequenceOptions { Delay = 0.5f };
+            fridge = CameraTests.Target(CameraTargetTag.Fridge, Vector3.zero);
+            table = CameraTests.Target(CameraTargetTag.Table, Vector3.one);
+        });
+        Host.Frames(2);
+
+        foreach (var camera in new[] { fridge, table, fridge })
+        {
+            light.transform.position = Vector3.zero;
+            CameraTests.Rig.CameraTarget.Value = camera;
+            Host.Seconds(0.4f);
+            Assert.Equal(Vector3.zero, light.transform.position);
+            Host.Seconds(1.2f);
+            Assert.Equal(new Vector3(0, 5, 0), light.transform.position);
+        }
+        Assert.Equal(0.5f, target.SequenceOptions.Delay);
+        Assert.Equal(0f, target.SequenceOptions.Duration);
+    }
+
+    [Fact]
     public void ASceneLoadFadesTheCameraMaskOutAndInAndAShakeEndsBackAtRest()
     {
         GameHost.Start();
