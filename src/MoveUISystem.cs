@@ -122,13 +122,13 @@ public class MoveUISystem : SystemBehaviour {
                 // Duration is scaled by the share of the full range left to travel: with range
                 // 0..400 and 100 units to go, it is a quarter. A range of zero width divides by
                 // zero.
-                duration *= Vector2.Distance(rect.anchoredPosition, endValue) / Mathf.Abs(uiMove.Range.MaxValue - uiMove.Range.MinValue);
+                var time = duration * Vector2.Distance(rect.anchoredPosition, endValue) / Mathf.Abs(uiMove.Range.MaxValue - uiMove.Range.MinValue);
                 
-                // Kill(true) completes the running tween, running its OnComplete, which resets
-                // duration before the new tween is built.
+                // Kill() stops the running tween where it is, without its OnComplete, so the new
+                // tween goes on from there in the time just scaled.
                 if (tweener != null && tweener.IsPlaying())
-                    tweener.Kill(true);
-                tweener = DOTween.To(() => rect.anchoredPosition, setter => rect.anchoredPosition = setter, endValue, duration);
+                    tweener.Kill();
+                tweener = DOTween.To(() => rect.anchoredPosition, setter => rect.anchoredPosition = setter, endValue, time);
                 tweener.SetEase(Ease.OutQuad);
                 tweener.OnComplete(() => {
                     rect.anchoredPosition = endValue;

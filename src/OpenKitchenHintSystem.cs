@@ -81,13 +81,11 @@ public class OpenKitchenHintSystem : SystemBehaviour
         openKitchenHints.OnPreRemove()
             .Subscribe(entity =>
             {
-                // Relies on both dictionaries listing entries in the same order as the group's
-                // entity list; entity order and insertion order must match for the right pair to
-                // be removed.
-                var entityIndex = openKitchenHints.Entities.IndexOf(entity);
-                var key = hintsTable.ElementAt(entityIndex).Key;
+                // Removes the entity's own tag and animator, whatever order the dictionaries list
+                // them in.
+                var key = entity.GetComponent<OpenKitchenHintComponent>().Tag;
                 hintsTable.Remove(key);
-                var value = layerTable.ElementAt(entityIndex).Key;
+                var value = entity.GetComponent<Animator>();
                 layerTable.Remove(value);
             })
             .AddTo(Disposer);
@@ -95,19 +93,20 @@ public class OpenKitchenHintSystem : SystemBehaviour
         StreamSystem.ProgressionStream
             .Subscribe(evt =>
             {
-                var cameraTarget = evt.CameraTarget;
+                // The tag, not the target, which is null where no camera target matched the stage.
+                var cameraTargetTag = evt.CameraTargetTag;
 
                 // Returning to the table resets which stations count as visited.
-                if (cameraTarget.Type == CameraTargetTag.Table)
+                if (cameraTargetTag == CameraTargetTag.Table)
                 {
                     clearedHints.Clear();
                 }
 
                 // A station counts as visited once the camera reaches it after Step1; the fridge
                 // is never marked, so its hint is not removed by visit history.
-                if (!clearedHints.Contains(cameraTarget.Type) && cameraTarget.Type != CameraTargetTag.Fridge && evt.State.Step != Step.Step1)
+                if (!clearedHints.Contains(cameraTargetTag) && cameraTargetTag != CameraTargetTag.Fridge && evt.State.Step != Step.Step1)
                 {
-                    clearedHints.Add(cameraTarget.Type);
+                    clearedHints.Add(cameraTargetTag);
                 }
 
                 // Any running cycle is stopped on every progression event and only restarted in
@@ -131,7 +130,7 @@ public class OpenKitchenHintSystem : SystemBehaviour
 
                 if (evt.State.Step == Step.Step2 && evt.State.Stage == Stage.Stage1)
                 {
-                    if (cameraTarget.Type == CameraTargetTag.Fridge)
+                    if (cameraTargetTag == CameraTargetTag.Fridge)
                     {
                         // Inventory slots with no item prefab; all empty means nothing has been
                         // taken yet, so only the fridge hint is offered.
@@ -140,7 +139,8 @@ public class OpenKitchenHintSystem : SystemBehaviour
 
                         if (fridges.Count() == inventoryEntities.Entities.Count)
                         {
-                            hintsToPlay.Add(CameraTargetTag.Fridge);
+                            if (hintsTable.ContainsKey(CameraTargetTag.Fridge))
+                                hintsToPlay.Add(CameraTargetTag.Fridge);
                         }
                         else if (fridges.Count() > 0)
                         {

@@ -118,6 +118,41 @@ public class StationPanelTests
         Assert.Equal(new Vector2(89f, 0), rect.anchoredPosition);
     }
 
+    [Fact]
+    public void AFlipMidSlideTurnsBackFromWhereThePanelIs_AndAParentClosingMidSlideSnapsItHome()
+    {
+        GameHost.Start();
+        StageToggle parent = null, toggle = null;
+        RectTransform rect = null;
+        GameHost.Load("Assets/Scenes/Kitchen.unity", () =>
+        {
+            new GameObject("MoveUISystem").AddComponent<MoveUISystem>();
+            parent = new GameObject("Drawer").AddComponent<StageToggle>();
+            var move = new GameObject("Slide", typeof(RectTransform)).AddComponent<UIMoveComponent>();
+            move.transform.SetParent(parent.transform);
+            move.DismissOnClick = true;
+            rect = (RectTransform)move.transform;
+            rect.anchoredPosition = new Vector2(89f, 0);
+            toggle = move.gameObject.AddComponent<StageToggle>();
+        });
+        parent.IsOn = true;
+
+        PointerInput.Click(toggle.gameObject);
+        Host.Seconds(0.5f);
+        var x = rect.anchoredPosition.x;
+        PointerInput.Click(toggle.gameObject);
+        Host.Frame();
+        Assert.InRange(rect.anchoredPosition.x, x, 89f);
+        Host.Seconds(0.8f);
+        Assert.Equal(new Vector2(89f, 0), rect.anchoredPosition);
+
+        PointerInput.Click(toggle.gameObject);
+        Host.Seconds(0.5f);
+        parent.IsOn = false;
+        Host.Frames(2);
+        Assert.Equal(new Vector2(89f, 0), rect.anchoredPosition);
+    }
+
     internal static EnablerPreferenceReactiveProperty Command(EnablableType type, AnimatorCommands command)
     {
         var preference = ScriptableObject.CreateInstance<EnablerPreference>();
@@ -271,5 +306,40 @@ public class StationPanelTests
         var hinting = fridge.IsHinting.Value;
         Host.Seconds(10f);
         Assert.Equal(hinting, fridge.IsHinting.Value);
+    }
+
+    [Fact]
+    public void KitchenHintsRemovedAndAddedInAnyOrderKeepTheirOwnTagsAndAnimators()
+    {
+        GameHost.Start();
+        OpenKitchenHintComponent stove = null, oven = null;
+        InventoryComponent full = null;
+        GameHost.Load("Assets/Scenes/Kitchen.unity", () =>
+        {
+            new GameObject("StreamSystem").AddComponent<StreamSystem>();
+            new GameObject("OpenKitchenHintSystem").AddComponent<OpenKitchenHintSystem>();
+            KitchenHint(CameraTargetTag.Fridge);
+            stove = KitchenHint(CameraTargetTag.Stove);
+            oven = KitchenHint(CameraTargetTag.Oven);
+            full = new GameObject("Slot1").AddComponent<InventoryComponent>();
+            new GameObject("Slot2").AddComponent<InventoryComponent>();
+        });
+        full.ItemPrefab.Value = new GameObject("Tomato");
+        Object.Destroy(stove.gameObject);
+        Host.Frame();
+        OpenKitchenHintComponent slice = null;
+        GameHost.Load("Assets/Scenes/CuttingBoard.unity", () => slice = KitchenHint(CameraTargetTag.Slice));
+        Object.Destroy(oven.gameObject);
+        Host.Frame();
+        var shown = new List<bool>();
+        slice.IsHinting.Subscribe(shown.Add);
+
+        // A stage with no camera target (none, tagged None), then the fridge in Step2.
+        Events.Publish(new StageNavigationEvent(new StepStage(Step.Step2, Stage.Stage1), RecipeType.Pasta, CameraState.Idle, null, CameraTargetTag.None));
+        var fridge = new GameObject("Target").AddComponent<CameraTarget>();
+        fridge.Type = CameraTargetTag.Fridge;
+        Events.Publish(new StageNavigationEvent(new StepStage(Step.Step2, Stage.Stage1), RecipeType.Pasta, CameraState.Idle, fridge, CameraTargetTag.Fridge));
+        Host.Seconds(10.1f);
+        Assert.Contains(true, shown);
     }
 }
