@@ -56,8 +56,8 @@ public class ResetRecipeSystem : SystemBehaviour
                         ResetRecipeButtonPanelToggle.isOn.Value = false;
                         return;
                     }
-                    ResetRecipeButtonPanelToggle.isOn.Value = target.Type.Equals(CameraTargetTag.Overview);
-                });
+                    ResetRecipeButtonPanelToggle.isOn.Value = target != null && target.Type.Equals(CameraTargetTag.Overview);
+                }).AddTo(Disposer);
             })
             .AddTo(Disposer);
 

@@ -355,6 +355,38 @@ public class RecipeMenuTests
     }
 
     [Fact]
+    public void ADisabledResetSystemLeavesThePanelAlone_ReenabledItFollowsTheCameraAgain()
+    {
+        GameHost.Start();
+        CameraTarget overview = null;
+        StageToggle panel = null;
+        ResetRecipeSystem reset = null;
+        StageNavigationComponent pasta = null;
+        CameraTests.Load(Kitchen, () =>
+        {
+            reset = new GameObject("ResetRecipeSystem").AddComponent<ResetRecipeSystem>();
+            reset.ResetRecipeButtonPanelToggle = panel = new GameObject("Panel").AddComponent<StageToggle>();
+            reset.ResetRecipeButton = ConfirmButton("Reset");
+            overview = CameraTests.Target(CameraTargetTag.Overview, Vector3.zero);
+            pasta = Recipe(RecipeType.Pasta);
+        });
+        pasta.CurrentStage.Value = new StepStage(Step.Step2, Stage.Stage1);
+
+        reset.enabled = false;
+        CameraTests.Rig.CameraTarget.Value = overview;
+        Host.Frame();
+        Assert.False(panel.IsOn);
+        reset.enabled = true;
+        Host.Frame();
+        Assert.True(panel.IsOn);
+
+        // A stage with no camera target hides it.
+        CameraTests.Rig.CameraTarget.Value = null;
+        Host.Frame();
+        Assert.False(panel.IsOn);
+    }
+
+    [Fact]
     public void LeavingFromTheTableTakesTwoPressesAndSwapsTheRestaurantScenesForTheIntro()
     {
         GameHost.Start();
