@@ -20,7 +20,7 @@ public class GenericStageHintSystem : SystemBehaviour
     [Reorderable] public List<HintPreference> Hints = new List<HintPreference>();
 
     private HintPreference hintPreference;
-    private System.IDisposable pointerDisposer;
+    private System.IDisposable pointerDisposer, sliceDisposer;
     private bool hintsDisabled, busy;
 
     private IGroup stagePanels, OpenKitchenHints;
@@ -78,6 +78,11 @@ public class GenericStageHintSystem : SystemBehaviour
                     pointerDisposer.Dispose();
                 }
 
+                if (sliceDisposer != null)
+                {
+                    sliceDisposer.Dispose();
+                }
+
                 // Hides the previous step's hints before the lookup, so a step with no matching
                 // hint leaves nothing on screen.
                 EventSystem.Publish(new EnablerPreferenceChangedEvent(RequiredHintDisablerPreference.Hint.EnablerPreference));
@@ -120,9 +125,8 @@ public class GenericStageHintSystem : SystemBehaviour
                         })
                         .AddTo(Disposer);
 
-                    // Each matching progression event adds another subscription to Disposer; this
-                    // one is not tied to pointerDisposer and lives until the system is disabled.
-                    EventSystem.OnEvent<SliceProgressEvent>()
+                    // Not tied to pointerDisposer: it lives until the next idle progression event.
+                    sliceDisposer = EventSystem.OnEvent<SliceProgressEvent>()
                         .Where(_ => hintPreference != null)
                         .Subscribe(e =>
                         {

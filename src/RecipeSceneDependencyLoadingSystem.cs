@@ -158,8 +158,7 @@ public class RecipeSceneDependencyLoadingSystem : SystemBehaviour
    {
       base.OnDisable();
 
-      // Unloads core, stove and fridge scenes; oven, BBQ and cutting board setups are not included
-      // here.
+      // Unloads every scene a recipe start loads.
       UnloadScenes();
    }
 
@@ -172,6 +171,15 @@ public class RecipeSceneDependencyLoadingSystem : SystemBehaviour
          EventSystem.Publish(new UnloadSceneEvent(setup.path, true));
 
       foreach (var setup in FridgeSetup.Setups)
+         EventSystem.Publish(new UnloadSceneEvent(setup.path, true));
+
+      foreach (var setup in OvenSetup.Setups)
+         EventSystem.Publish(new UnloadSceneEvent(setup.path, true));
+
+      foreach (var setup in BBQSetup.Setups)
+         EventSystem.Publish(new UnloadSceneEvent(setup.path, true));
+
+      foreach (var setup in CuttingBoardSetup.Setups)
          EventSystem.Publish(new UnloadSceneEvent(setup.path, true));
    }
 }
