@@ -143,6 +143,9 @@ public class DeformableSauceSystem : SystemBehaviour
                             }
                         }).AddTo(Disposer);
 
+                        // Set while the particle's return timer runs, so the further collisions of
+                        // one pour start no timer of their own.
+                        var returning = false;
                         particle.OnParticleCollisionAsObservable().TakeWhile(_ => particle != null).Where(_ => particle.isPlaying).Subscribe(useless =>
                        {
                            DeformableSauceComponent ds = null;
@@ -172,10 +175,14 @@ public class DeformableSauceSystem : SystemBehaviour
                                }
                            }
                            // The particle returns to the pool after the surface's Duration, or
-                           // after its own duration if it did not hit a deformable surface.
+                           // after its own duration if it did not hit a deformable surface, counted
+                           // from its first collision.
                            var duration = ds != null ? ds.Duration : particle.main.duration;
+                           if (returning) return;
+                           returning = true;
                            Observable.Timer(TimeSpan.FromSeconds(duration)).TakeWhile(_ => particle != null).Subscribe(_ =>
                             {
+                                returning = false;
                                 particle.Clear(true);
                                 particle.Stop();
                                 // The pool entry may have been cleared by a recipe start, so it is
@@ -308,8 +315,9 @@ public class DeformableSauceSystem : SystemBehaviour
                 mesh.vertices = deformableSauce.CurrentMesh.vertices;
                 mesh.colors = deformableSauce.CurrentMesh.colors;
                 // This assigns the same array rather than a copy, so later writes to heighMap also
-                // show in previewHeighMap until heighMap is replaced.
-                previewHeighMap = heighMap;
+                // show in previewHeighMap until heighMap is replaced. Only spreading does it, so the
+                // zeroed map of a reset to Origin does not become the heights Previous restores.
+                if (op == DeformableSauceOption.OnlyUpdateMesh) previewHeighMap = heighMap;
                 if (op == DeformableSauceOption.UpdateAll)
                 {
                     if (entity.HasComponent<BoxCollider>())

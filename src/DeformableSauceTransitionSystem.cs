@@ -17,6 +17,8 @@ public class DeformableSauceTransitionSystem : SystemBehaviour
 	private const string Clip = "_Clip2";
 	private const string Position = "_Position2";
 	private const string RadiusStr = "_Radius2";
+	// The clip watcher of each sauce, ended when a later target takes the sauce.
+	private Dictionary<DeformableSauceComponent, IDisposable> ClipWatchers = new Dictionary<DeformableSauceComponent, IDisposable>();
 	[Inject] StreamSystem StreamSystem { get; set; }
 
 	public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
@@ -69,10 +71,10 @@ public class DeformableSauceTransitionSystem : SystemBehaviour
 
 							MaterialPropertyBlock propertyBlock = new MaterialPropertyBlock();
 							Vector3 position = Vector3.zero;
-							// This is local to each loop pass, so in the else branch it is always
-							// null and disposing it does nothing. Earlier clip subscriptions are
-							// only ended through their disposers.
+							// The sauce's earlier clip watcher, if any, is ended before the new
+							// target sets the clip.
 							IDisposable subAffectCenter = null;
+							if (ClipWatchers.TryGetValue(deformableSauceComponent, out subAffectCenter)) subAffectCenter.Dispose();
 
 							// The false argument keeps the local transform, so the local position
 							// and scale set next are measured from the target.
@@ -83,7 +85,7 @@ public class DeformableSauceTransitionSystem : SystemBehaviour
 
 							if (target.Clip)
 							{
-								subAffectCenter = viewComponent.Transforms[0]
+								ClipWatchers[deformableSauceComponent] = subAffectCenter = viewComponent.Transforms[0]
 									.ObserveEveryValueChanged(t => t.position)
 									.Subscribe(pos =>
 									{

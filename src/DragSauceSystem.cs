@@ -95,6 +95,9 @@ public class DragSauceSystem : SystemBehaviour
             var deformableSauceComponent = entity.GetComponent<DeformableSauceComponent>();
             var meshRenderer = entity.GetComponent<MeshRenderer>();
             var mesh = entity.GetComponent<MeshFilter>().mesh;
+            // The rest snapshot and the pieces already wired, kept across runs.
+            Vector3[] completedVertices = null;
+            var wiredPieces = new HashSet<SauceMushComponent>();
 
             // Runs when the sauce reaches 100%, and again one frame after a sauce piece is added
             // while the sauce is already complete, so late pieces are wired up too.
@@ -105,12 +108,13 @@ public class DragSauceSystem : SystemBehaviour
                 .Merge(SauceMushEntities.OnAdd()
                     .Where(a => deformableSauceComponent.CurrentPercentage.Value >= 1)
                     .ThrottleFrame(1)
-                    .Select(_ => true))
-                .Subscribe(unused =>
+                    .Select(_ => false))
+                .Subscribe(completed =>
                 {
-                    // Snapshot of the completed surface; every dent is measured from these rest
-                    // positions, so repeated selections do not sink the mesh further.
-                    var completedVertices = mesh.vertices;
+                    // Snapshot of the completed surface, taken only when the sauce completes, as a
+                    // late piece may come while another dents the mesh; every dent is measured from
+                    // these rest positions, so repeated selections do not sink the mesh further.
+                    if (completed) completedVertices = mesh.vertices;
                     foreach (var sauceMushEntity in SauceMushEntities.Entities)
                     {
                         var sauceViewComponent = sauceMushEntity.GetComponent<ViewComponent>();
@@ -118,6 +122,8 @@ public class DragSauceSystem : SystemBehaviour
                         var sauceMushComponent = sauceMushEntity.GetComponent<SauceMushComponent>();
                         var propertyBlock = new MaterialPropertyBlock();
                         var animator = sauceMushEntity.GetComponent<Animator>();
+                        // Each piece is wired once; a later run only wires the new ones.
+                        if (!wiredPieces.Add(sauceMushComponent)) continue;
                         
                         var position = Vector3.zero;
                         // Starts as an empty box at the origin and is filled on the first
@@ -185,13 +191,16 @@ public class DragSauceSystem : SystemBehaviour
                             
                         }).AddTo(this.Disposer).AddTo(deformableSauceComponent.Disposer).AddTo(sauceMushComponent.Disposer);
                         
-                        // When the sauce piece's view is disabled, clears its selected animation
-                        // and stops its selection stream; the null check makes this run only once.
+                        // When the sauce piece's view is disabled, clears its selected animation,
+                        // lifts its dent and stops its selection stream, so a later run wires it
+                        // again; the null check makes this run only once.
                         sauceViewComponent.Transforms[0].OnDisableAsObservable().Where(a => disposable != null).Subscribe( a =>
                         {
                             animator.SetBool(AnimatorParameters.IsSelected, false);
+                            if (sauceMushComponent.IsSelected.Value) mesh.vertices = completedVertices;
                             disposable.Dispose();
                             disposable = null;
+                            wiredPieces.Remove(sauceMushComponent);
                         }).AddTo(this.Disposer).AddTo(deformableSauceComponent.Disposer).AddTo(sauceMushComponent.Disposer);
                     }
                 }).AddTo(this.Disposer).AddTo(deformableSauceComponent.Disposer);

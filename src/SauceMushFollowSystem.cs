@@ -31,7 +31,7 @@ public class SauceMushFollowSystem : AlphaECS.Unity.SystemBehaviour
     {
       var sauceMushComponent = entity.GetComponent<SauceMushComponent>();
       // The bottom joint's starting local position is captured once here and reused on every
-      // selection change.
+      // deselection.
       var bottomPosition = sauceMushComponent.BottomJoint.localPosition;
 
       sauceMushComponent.IsSelected
@@ -49,9 +49,9 @@ public class SauceMushFollowSystem : AlphaECS.Unity.SystemBehaviour
             sauceMushComponent.BottomJoint.SetParent(sauceMushComponent.transform);
           }
 
-          // The top joint is put back at the captured bottom position on every change, whichever
-          // way the selection went.
-          sauceMushComponent.TopJoint.localPosition = bottomPosition;
+          // On deselection the bottom joint, back under this object, returns to its captured
+          // position.
+          if (!b) sauceMushComponent.BottomJoint.localPosition = bottomPosition;
         })
         .AddTo(this.Disposer)
         .AddTo(sauceMushComponent.Disposer);

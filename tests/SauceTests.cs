@@ -234,4 +234,119 @@ public class SauceTests
         Assert.Same(target.Target, mush.transform.parent);
         Assert.Equal(Vector3.up, mush.transform.localPosition);
     }
+
+    [Fact]
+    public void FurtherHitsOfADropDoNotStopItOnceItPoursAgain()
+    {
+        LoadSauce(() => bottle.Interval = 0.25f);
+        PourADrop();
+        var drop = sauceSystem.GetComponentsInChildren<ParticleSystem>().Single();
+        Host.Seconds(0.4f);
+        ParticleSystem.SendCollision(drop, sauce.gameObject);
+
+        // Back in the pool 1 s after its first hit, the drop pours again at the next tick.
+        Host.Seconds(0.9f);
+        for (var i = 0; i < 20; i++)
+        {
+            Host.Frame();
+            Assert.True(drop.isPlaying);
+        }
+    }
+
+    [Fact]
+    public void SauceBroughtBackByPreviousIsNotRaisedAgainByTheNextDrop()
+    {
+        LoadSauce();
+        PourADrop();
+        bottle.State.Value = PourState.None;
+        Host.Seconds(1.1f);
+        sauce.State.Value = SauceState.Origin;
+        sauce.State.Value = SauceState.Previous;
+
+        pourItem.transform.position = new Vector3(0.01f, 1, 0);
+        PourADrop();
+        Host.Seconds(0.5f);
+        var mesh = sauce.GetComponent<MeshFilter>().mesh;
+        Assert.Equal(0.02f, mesh.vertices[4].y, 4);
+        Assert.Equal(mesh.vertices.Sum(v => v.y) / (0.02f * 9), sauce.CurrentPercentage.Value, 4);
+    }
+
+    [Fact]
+    public void ASauceMovedOnFromAClippingTargetIsNoLongerClipped()
+    {
+        LoadSauce(() =>
+        {
+            new GameObject("DeformableSauceTransitionSystem").AddComponent<DeformableSauceTransitionSystem>();
+            foreach (var step in new[] { Step.Step3, Step.Step4 })
+            {
+                var target = new GameObject("SauceTarget").AddComponent<DeformableSauceTarget>();
+                target.Target = new GameObject("Plate").transform;
+                target.Target.position = new Vector3((int)step, 0, 0);
+                target.Clip = step == Step.Step3;
+                Tag(target.gameObject, step, Stage.Stage1, RecipeType.Pizza);
+            }
+        });
+
+        Progress(Step.Step3, Stage.Stage1, RecipeType.Pizza);
+        Progress(Step.Step3, Stage.Stage1, RecipeType.Pizza);
+        Progress(Step.Step4, Stage.Stage1, RecipeType.Pizza);
+        Host.Frame();
+        var block = new MaterialPropertyBlock();
+        sauce.GetComponent<MeshRenderer>().GetPropertyBlock(block);
+        Assert.Equal(0f, block.GetFloat("_Clip2"));
+    }
+
+    static SauceMushComponent Mush(Vector3 position)
+    {
+        var mush = new GameObject("SauceMush").AddComponent<SauceMushComponent>();
+        mush.transform.position = position;
+        mush.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.06f, 0.1f, 0.06f);
+        mush.gameObject.AddComponent<Animator>();
+        return mush;
+    }
+
+    [Fact]
+    public void APieceAddedWhileAnotherIsSelectedLeavesTheSauceToComeBackWhole()
+    {
+        SauceMushComponent mush = null;
+        LoadSauce(() =>
+        {
+            new GameObject("DragSauceSystem").AddComponent<DragSauceSystem>();
+            sauce.CurrentPercentage.Value = 1;
+            mush = Mush(new Vector3(0.05f, 0, 0.05f));
+        });
+        var mesh = sauce.GetComponent<MeshFilter>().mesh;
+        mush.IsSelected.Value = true;
+        Assert.Equal(-0.05f, mesh.vertices[8].y, 4);
+
+        Mush(new Vector3(-0.05f, 0, -0.05f));
+        Host.Frames(2);
+        mush.IsSelected.Value = false;
+        Assert.All(mesh.vertices, v => Assert.Equal(0f, v.y));
+    }
+
+    [Fact]
+    public void ADeselectedBlobPutsItsBottomJointBackAndLeavesItsTopOne()
+    {
+        SauceMushComponent mush = null;
+        LoadSauce(() =>
+        {
+            new GameObject("SauceMushFollowSystem").AddComponent<SauceMushFollowSystem>();
+            var slot = new GameObject("Slot").transform;
+            slot.SetParent(new GameObject("Board").transform);
+            mush = Mush(Vector3.zero);
+            mush.transform.SetParent(slot);
+            mush.TopJoint = new GameObject("Top").transform;
+            mush.TopJoint.SetParent(mush.transform);
+            mush.BottomJoint = new GameObject("Bottom").transform;
+            mush.BottomJoint.SetParent(mush.transform);
+            mush.BottomJoint.localPosition = new Vector3(0, -0.1f, 0);
+        });
+
+        mush.IsSelected.Value = true;
+        mush.transform.position = new Vector3(0, 0.5f, 0);
+        mush.IsSelected.Value = false;
+        Assert.Equal(new Vector3(0, -0.1f, 0), mush.BottomJoint.localPosition);
+        Assert.Equal(Vector3.zero, mush.TopJoint.localPosition);
+    }
 }
