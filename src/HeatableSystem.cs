@@ -69,6 +69,8 @@ public class HeatableSystem : SystemBehaviour
                 float steamedPercent = heatable.SteamedPercent.Value;
                 float burntPercent = heatable.BurntPercent.Value;
                 var heater = heatable.Heater.Value;
+                // The plane is taken again on each tick, as the heater may have moved or tilted.
+                heatable.HeatPlane = new Plane(heater.HeatOrigin.up, heater.HeatOrigin.transform.position);
                 previewHeatType = heater.HeatType.Value;
                 previewHeatInterval = heater.HeatInterval;
                 // A depth of zero or less skips the vertex pass entirely, which also keeps the

@@ -91,8 +91,11 @@ public class StoveUserSystem : AlphaECS.Unity.SystemBehaviour
 				}
 
 				// Force-notify so listeners re-run even when the same heater or heat type is
-				// chosen again.
-				heater.HeatType.SetValueAndForceNotify(cookerType.HeatType);
+				// chosen again; with no heater for the tool, none stays on the stove.
+				if (heater != null)
+				{
+					heater.HeatType.SetValueAndForceNotify(cookerType.HeatType);
+				}
 				StoveUser.CurrentHeater.SetValueAndForceNotify(heater);
 
 				this.EventSystem.Publish(new CookerUnitChangedEvent(cookerType.HeatType));

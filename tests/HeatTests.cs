@@ -426,4 +426,29 @@ public class HeatTests
         Host.Frame();
         Assert.True(bowl == null);
     }
+
+    [Fact]
+    public void AToolNoHeaterTakesLeavesTheStoveEmptyAndTheOthersStillWork()
+    {
+        SwitchPanComponent grillTool = null;
+        LoadStoveUser(() => grillTool = Tool(HeatType.Grill));
+
+        Pick(grillTool);
+        Assert.Null(stoveUser.CurrentHeater.Value);
+        Pick(fryTool);
+        Assert.Same(pan, stoveUser.CurrentHeater.Value);
+    }
+
+    [Fact]
+    public void ATiltedPanHeatsAlongItsTiltedPlane()
+    {
+        LoadCooking();
+        Pick(fryTool);
+        TurnKnob();
+        Host.Seconds(0.5f);
+
+        pan.transform.rotation = Quaternion.Euler(0, 0, 90);
+        Host.Seconds(0.5f);
+        Assert.InRange(steak.GetComponent<MeshFilter>().mesh.colors[1].g, 0.1f, 1f);
+    }
 }
