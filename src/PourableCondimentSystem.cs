@@ -46,13 +46,12 @@ public class PourableCondimentSystem : SystemBehaviour
                 .Subscribe(_ =>
                 {
                     // A dish matches if the hit object is one of its ingredients or its parent, or
-                    // if the hit object's layer is in the drag mask; the last test ignores the
-                    // dish, so it matches every dish.
+                    // if the hit object is the dish or inside it and its layer is in the drag mask.
                     Dishes.Entities.Select(e => e.GetComponent<DishComponent>()).Where(dc =>
                     {
                         return dc.Ingredients.Contains(drag.HitObject.Value.transform) ||
                                 dc.transform.parent == drag.HitObject.Value.transform ||
-                                drag.draggerMask.Contains(drag.HitObject.Value.layer);
+                                (drag.HitObject.Value.transform.IsChildOf(dc.transform) && drag.draggerMask.Contains(drag.HitObject.Value.layer));
                     })
                     .ForEachRun(dc =>
                     {

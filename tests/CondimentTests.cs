@@ -80,8 +80,10 @@ public class CondimentTests
         Assert.Equal(new[] { PourState.None, PourState.Start, PourState.Completed, PourState.None }, states);
     }
 
-    [Fact]
-    public void PouringOverAPlateAddsTheCondimentToTheDishOnIt()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(-1)]
+    public void PouringOverAPlateAddsTheCondimentToTheDishOnIt(int draggerMask)
     {
         DishComponent dish = null, other = null;
         GameObject plate = null;
@@ -89,7 +91,7 @@ public class CondimentTests
         {
             bottle.transform.position = new Vector3(0, -1, 5);
             bottle.gameObject.AddComponent<SpicyComponent>().Level = 2;
-            drag.draggerMask = 0;
+            drag.draggerMask = draggerMask;
             drag.releaseMask = 1 << LayerUtilities.InputAnchorLayer;
             plate = WorktopTests.Box<Transform>("Plate", new Vector3(1.5f, -1, 5), LayerUtilities.InputAnchorLayer).gameObject;
             dish = new GameObject("Dish").AddComponent<DishComponent>();
