@@ -50,10 +50,10 @@ public class RecipeCustomCondimentsLoadingSystem : SystemBehaviour
 
             List<GameObject> addedItems = null;
 
-            // RecipeType.None leaves addedItems null, yet an entry is still added and ForEachRun
-            // then runs on null.
+            // RecipeType.None has no items, so nothing is spawned and no entry is added.
             if (StageNavigationEntities.CurrentStageEvent.RecipeName == RecipeType.None)
             {
+                return;
             }
             else if (StageNavigationEntities.CurrentStageEvent.RecipeName == RecipeType.Smoothie)
             {

@@ -397,4 +397,22 @@ public class RecipeMenuTests
         Assert.True(Loaded("Intro"));
         Assert.False(button.ConfirmableToggle.IsOn);
     }
+
+    [Fact]
+    public void AStartOutsideAnyRecipeSpawnsNoCondimentBoxes()
+    {
+        GameHost.Start();
+        StreamSystem streams = null;
+        RecipeCustomCondimentsLoadingSystem condiments = null;
+        GameHost.Load(Kitchen, () =>
+        {
+            streams = new GameObject("StreamSystem").AddComponent<StreamSystem>();
+            condiments = new GameObject("Condiments").AddComponent<RecipeCustomCondimentsLoadingSystem>();
+            condiments.NormalItems.Add(new GameObject("Ketchup"));
+        });
+        ProjectInstaller.Container.Resolve<StageNavigationEntities>().CurrentStageEvent = new StageNavigationEvent(new StepStage(Step.Step1, Stage.Stage1), RecipeType.None, CameraState.Idle, null, CameraTargetTag.Table);
+
+        streams.RecipeStartedAndFaded.Value = Recipe(RecipeType.Pizza).GetComponent<EntityBehaviour>().Entity;
+        Assert.Equal(0, condiments.transform.childCount);
+    }
 }
