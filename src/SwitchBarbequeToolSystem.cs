@@ -79,6 +79,12 @@ public class SwitchBarbequeToolSystem : SystemBehaviour
                 // Drops the per-recipe warm-up subscription before destroying the instances it
                 // created.
                 ToolDisposer.Clear();
+                // The active tool goes back to its list first, so it is destroyed with the rest.
+                if (BarbequeTool != null)
+                {
+                    Pool[BarbequePrefab].Add(BarbequeTool);
+                    BarbequeTool = null;
+                }
                 StartCoroutine(DestroyUtilities.Destroy(Pool.Values.ToList(), 0f));
                 Pool.Clear();
             }).AddTo(Disposer);

@@ -125,4 +125,17 @@ public class BarbecueTests
         Host.Seconds(0.3f);
         Assert.Equal(0, pool.childCount);
     }
+
+    [Fact]
+    public void AtTheCleaningTheToolInUseIsDestroyedToo()
+    {
+        LoadBarbecue();
+        Tap(grillTool);
+        var pool = Object.FindObjectOfType<SwitchBarbequeToolSystem>().transform;
+
+        CameraTests.Rig.CameraTarget.Value = CameraTests.Target(CameraTargetTag.Cleaning, Vector3.zero, 0.1f);
+        Host.Seconds(0.3f);
+        Assert.Equal(0, pool.childCount);
+        Tap(skewerTool);
+    }
 }
