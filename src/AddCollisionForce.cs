@@ -45,6 +45,10 @@ public class AddCollisionForce : MonoBehaviour
         if (IsEnabled == false)
             return;
 
+        // A static collider has no rigidbody to push.
+        if (collision.collider.attachedRigidbody == null)
+            return;
+
         //We don't want to affect the object more than once this frame.
         if (AffectedBodies.Contains(collision.collider.attachedRigidbody))
             return;

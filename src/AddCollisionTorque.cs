@@ -42,6 +42,10 @@ public class AddCollisionTorque : MonoBehaviour
         if (IsEnabled == false)
             return;
 
+        // A static collider has no rigidbody to spin.
+        if (collision.collider.attachedRigidbody == null)
+            return;
+
         //We don't want to affect the object more than once this frame.
         if (AffectedBodies.Contains(collision.collider.attachedRigidbody))
             return;

@@ -1,6 +1,7 @@
 using AlphaECS;
 using AlphaECS.Unity;
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
@@ -51,31 +52,31 @@ public class PhysicsMaterialSystem : SystemBehaviour
                 if (!CachedValues.ContainsKey(collider)) return;
 
                 // Restores only if this effector's material is still applied, leaving any material
-                // set meanwhile in place.
+                // set meanwhile in place; a collider held by another effector keeps its entry.
                 if(collider.sharedMaterial == physicsMaterialEffector.PhysicMaterial)
                 {
                     collider.sharedMaterial = CachedValues[collider];
+                    CachedValues.Remove(collider);
                 }
-                CachedValues.Remove(collider);
 
             }).AddTo(Disposer).AddTo(physicsMaterialEffector.Disposer);
 
             physicsMaterialEffector.TriggerArea.OnDisableAsObservable().Subscribe(_ =>
             {
-                foreach (var pair in CachedValues)
+                foreach (var pair in CachedValues.ToList())
                 {
                     // Colliders destroyed while cached compare equal to null in Unity and are
                     // skipped.
                     if (pair.Key == null) continue;
 
+                    // Only this effector's entries are dropped; colliders held by other effectors
+                    // keep theirs.
                     if (pair.Key.sharedMaterial == physicsMaterialEffector.PhysicMaterial)
                     {
                         pair.Key.sharedMaterial = CachedValues[pair.Key];
+                        CachedValues.Remove(pair.Key);
                     }
                 }
-                // Clears every cached entry, including colliders that entered through other
-                // effectors.
-                CachedValues.Clear();
 
             }).AddTo(Disposer).AddTo(physicsMaterialEffector.Disposer);
 

@@ -124,7 +124,8 @@ public class TouchItemSystem : SystemBehaviour
                 && toggle.IsOn && touchItem.gameObject.activeInHierarchy;
             })
             .AddTo(Disposer)
-            .AddTo(CameraComponent.Disposer);
+            .AddTo(CameraComponent.Disposer)
+            .AddTo(touchItem.Disposer);
         }).AddTo(Disposer);
     }
 

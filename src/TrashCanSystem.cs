@@ -98,8 +98,9 @@ public class TrashCanSystem : SystemBehaviour
                 {
                     ParticleSystem particle = null;
                     // TryGetValue writes the pooled list into SelectedSmokeParticles, so later
-                    // edits to that field change the pooled list itself.
-                    if (Pool.TryGetValue(SmokePrefab, out SelectedSmokeParticles))
+                    // edits to that field change the pooled list itself. Without a SmokePrefab
+                    // there is no pool to look in.
+                    if (SmokePrefab != null && Pool.TryGetValue(SmokePrefab, out SelectedSmokeParticles))
                     {
                         foreach (var smoke in SelectedSmokeParticles)
                         {
@@ -137,13 +138,14 @@ public class TrashCanSystem : SystemBehaviour
                             particle.Play();
 
                             // Puts the instance back in the pool after its first frame with
-                            // isPlaying false; FirstOrDefault ends the watch after that single
-                            // return.
+                            // isPlaying false, unless the pool was emptied meanwhile;
+                            // FirstOrDefault ends the watch after that single return.
                             particle.ObserveEveryValueChanged(p => p.isPlaying).Where(b => !b).FirstOrDefault().Subscribe(
                                 _ =>
                                 {
                                     particle.gameObject.SetActive(false);
-                                    Pool[SmokePrefab].Add(particle.gameObject);
+                                    if (Pool.ContainsKey(SmokePrefab))
+                                        Pool[SmokePrefab].Add(particle.gameObject);
                                 }).AddTo(Disposer);
                         }
                     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AlphaECS;
 using AlphaECS.Unity;
 using UniRx;
@@ -321,6 +322,71 @@ public class WorktopTests
         Assert.NotSame(ice, eggCollider.sharedMaterial);
     }
 
+    [Fact]
+    public void AKickerTouchingAStaticColliderSkipsItAndStillKicksBodies()
+    {
+        Load(() => { });
+        var kicker = Box<AddCollisionForce>("Kicker", Vector3.zero);
+        kicker.XForce = new RangedFloat(10, 10);
+        kicker.gameObject.AddComponent<AddCollisionTorque>().YTorque = new RangedFloat(10, 10);
+        var egg = Box<Rigidbody>("Egg", Vector3.zero, LayerUtilities.FoodLayer);
+
+        Physics.SendCollisionEnter(kicker.GetComponent<Collider>(), Box<BoxCollider>("Shelf", Vector3.zero));
+        Physics.SendCollisionStay(kicker.GetComponent<Collider>(), egg.GetComponent<Collider>());
+        Assert.True(egg.velocity.x > 0 && egg.angularVelocity.y > 0);
+    }
+
+    static PhysicsMaterialEffectorComponent Zone(string name)
+    {
+        var zone = Box<PhysicsMaterialEffectorComponent>(name, Vector3.zero);
+        zone.TriggerArea = zone.GetComponent<Collider>();
+        zone.Layers = 1 << LayerUtilities.FoodLayer;
+        zone.PhysicMaterial = new PhysicMaterial(name);
+        return zone;
+    }
+
+    [Fact]
+    public void LeavingOverlappingZonesOrTurningOneOffHandsEachColliderItsMaterialBack()
+    {
+        PhysicsMaterialEffectorComponent ice = null, mud = null;
+        Load(() => { ice = Zone("Ice"); mud = Zone("Mud"); }, typeof(PhysicsMaterialSystem));
+        var egg = Box<Collider>("Egg", Vector3.zero, LayerUtilities.FoodLayer);
+        var bun = Box<Collider>("Bun", Vector3.zero, LayerUtilities.FoodLayer);
+
+        Physics.SendTriggerEnter(ice.TriggerArea, egg);
+        Physics.SendTriggerEnter(mud.TriggerArea, egg);
+        Physics.SendTriggerExit(mud.TriggerArea, egg);
+        Assert.Same(ice.PhysicMaterial, egg.sharedMaterial);
+        Physics.SendTriggerExit(ice.TriggerArea, egg);
+        Assert.NotSame(ice.PhysicMaterial, egg.sharedMaterial);
+
+        Physics.SendTriggerEnter(ice.TriggerArea, egg);
+        Physics.SendTriggerEnter(mud.TriggerArea, bun);
+        mud.gameObject.SetActive(false);
+        Assert.NotSame(mud.PhysicMaterial, bun.sharedMaterial);
+        Physics.SendTriggerExit(ice.TriggerArea, egg);
+        Assert.NotSame(ice.PhysicMaterial, egg.sharedMaterial);
+    }
+
+    [Fact]
+    public void ADestroyedTouchItemIsNoLongerUpdatedAsTheCameraMoves()
+    {
+        TouchItemComponent item = null;
+        Load(() =>
+        {
+            item = new GameObject("SliceTouch").AddComponent<TouchItemComponent>();
+            item.gameObject.AddComponent<CameraTagComponent>().Tag = CameraTargetTag.Table;
+            item.gameObject.AddComponent<StageToggle>().IsOn = true;
+            CameraTests.Rig.CameraTarget.Value = CameraTests.Target(CameraTargetTag.Table, Vector3.zero, 0.1f);
+        }, typeof(TouchItemSystem));
+        Assert.True(item.Interactable.Value);
+
+        Object.Destroy(item.gameObject);
+        Host.Frame();
+        CameraTests.Rig.CameraTarget.Value = CameraTests.Target(CameraTargetTag.Stove, Vector3.zero);
+        Assert.True(item.Interactable.Value);
+    }
+
     ObjectRetrieverComponent retriever;
     Rigidbody dropped;
 
@@ -376,6 +442,50 @@ public class WorktopTests
         Assert.False(dropped.isKinematic);
         ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new ObjectRetrievalEvent(dropped.GetComponent<Collider>(), CameraTargetTag.Table));
         Assert.True(dropped.isKinematic);
+    }
+
+    /// <summary>The bin with the trash can system (smoke or not) and the recipe started.</summary>
+    static AbsorberComponent LoadBin(bool smoke)
+    {
+        AbsorberComponent absorber = null;
+        Load(() =>
+        {
+            var trash = new GameObject("TrashCanSystem").AddComponent<TrashCanSystem>();
+            if (smoke) trash.SmokePrefab = new GameObject("Smoke", typeof(ParticleSystem));
+            trash.ParticleParent = new GameObject("Lid").transform;
+            var can = new GameObject("TrashCan").AddComponent<TrashCanComponent>();
+            can.gameObject.AddComponent<Animator>();
+            can.Absorber = absorber = Box<AbsorberComponent>("Bin", new Vector3(0, -1, 5));
+        }, typeof(CachedIngredientsSystem));
+        CameraTests.Streams.RecipeStartedAndFaded.Value = Entity(absorber);
+        return absorber;
+    }
+
+    [Fact]
+    public void ABinWithoutSmokeStillDestroysWhatFallsIn()
+    {
+        var absorber = LoadBin(false);
+        var destroyed = Record<DestroyIngredientEvent>();
+        var bun = Box<Rigidbody>("Bun", new Vector3(0, -1, 5));
+
+        Physics.SendTriggerEnter(absorber.GetComponent<Collider>(), bun.GetComponent<Collider>());
+        Assert.Same(bun.gameObject, destroyed.Single().Ingredient);
+    }
+
+    [Fact]
+    public void SmokeStillPlayingWhenTheCleaningEmptiesThePoolEndsQuietly()
+    {
+        var absorber = LoadBin(true);
+        var bun = Box<Rigidbody>("Bun", new Vector3(0, -1, 5));
+        Physics.SendTriggerEnter(absorber.GetComponent<Collider>(), bun.GetComponent<Collider>());
+        var smoke = GameObject.Find("Lid").GetComponentInChildren<ParticleSystem>();
+        Assert.True(smoke.isPlaying);
+
+        CameraTests.Rig.CameraTarget.Value = CameraTests.Target(CameraTargetTag.Cleaning, Vector3.zero, 0.1f);
+        Host.Seconds(0.2f);
+        smoke.Stop();
+        Host.Frame();
+        Assert.False(smoke.gameObject.activeSelf);
     }
 
     [Fact]
