@@ -89,9 +89,8 @@ public class FixedSliceSystem : SystemBehaviour
     {
         base.OnEnable();
 
-        // CombineLatest fires again whenever a later camera or knife is added, so
-        // OnDependenciesLoaded can run more than once and add another set of subscriptions each
-        // time.
+        // CombineLatest fires again whenever a later camera or knife is added; only the first
+        // pairing is taken, so OnDependenciesLoaded adds its subscriptions once.
         cameras.OnAdd().CombineLatest(knives.OnAdd(), (cameraEntity, knifeEntity) =>
         {
             mainCamera = cameraEntity.GetComponent<Camera>();
@@ -100,7 +99,7 @@ public class FixedSliceSystem : SystemBehaviour
             OnDependenciesLoaded();
 
             return true;
-        }).Subscribe().AddTo(Disposer);
+        }).FirstOrDefault().Subscribe().AddTo(Disposer);
     }
 
     private void OnDependenciesLoaded()
@@ -176,8 +175,8 @@ public class FixedSliceSystem : SystemBehaviour
                     SliceComponent sliceComponent = entity.GetComponent<SliceComponent>();
 
                     int lastRemainingCut = fixedSlice.RemainingCut;
-                    // TakeWhile ends the subscription once RemainingCut changes from its value at
-                    // subscribe time, so a touch cut stops the volume tracking. Zero volumes are
+                    // TakeWhile ends the subscription once RemainingCut changes from the value
+                    // last seen here, so a touch cut stops the volume tracking. Zero volumes are
                     // filtered out to avoid a division by zero.
                     sliceComponent.Volume.DistinctUntilChanged().Where((float v) => v > 0f && sliceComponent.StartingVolume > 0f).TakeWhile((float _) => fixedSlice.RemainingCut > 0 && fixedSlice.RemainingCut == lastRemainingCut).Subscribe(
                         (f) =>
@@ -189,6 +188,7 @@ public class FixedSliceSystem : SystemBehaviour
 
                             // Min keeps RemainingCut from rising when volume grows back.
                             fixedSlice.RemainingCut = Mathf.Clamp(Mathf.Min(remaining, fixedSlice.RemainingCut), 0, fixedSlice.TotalCut);
+                            lastRemainingCut = fixedSlice.RemainingCut;
                         }
                     ).AddTo(Disposer).AddTo(viewComponent.Disposer);
                 }

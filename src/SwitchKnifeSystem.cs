@@ -95,10 +95,11 @@ public class SwitchKnifeSystem : SystemBehaviour
                 CuttingBoardComponent cuttingBoardComponent = entity.GetComponent<CuttingBoardComponent>();
                 DragComponent dragComponent = entity.GetComponent<DragComponent>();
 
-                // A selection counts on a click that was not a drag, or when a drag ends.
+                // A selection counts on a click that was not a drag, or when a drag ends; the
+                // flag's current value, given at once on subscribing, is skipped.
                 cuttingBoardComponent.OnPointerClickAsObservable().Where(e => !e.dragging)
                 .Select(_ => true)
-                .Merge(dragComponent.Dragging.DistinctUntilChanged().Where(b => !b).Select(_ => true))
+                .Merge(dragComponent.Dragging.DistinctUntilChanged().Skip(1).Where(b => !b).Select(_ => true))
                 .Subscribe(_ =>
                 {
                     PlayerSelectedKnife = cuttingBoardComponent.Type;

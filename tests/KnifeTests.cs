@@ -61,6 +61,22 @@ public class KnifeTests
     }
 
     [Fact]
+    public void ABoardAddedLaterDoesNotPickItsKnifeOverThePlayersChoice()
+    {
+        LoadBoard();
+        Assert.Equal(KnifeType.None, knife.Type.Value);
+
+        PointerInput.Click(boards[KnifeType.Grater]);
+        var board = new GameObject("SlicerBoard").AddComponent<CuttingBoardComponent>();
+        board.Type = KnifeType.Slicer;
+        board.gameObject.AddComponent<DragComponent>();
+        board.gameObject.AddComponent<StageToggle>();
+        Host.Frame();
+
+        Assert.Equal(KnifeType.Grater, knife.Type.Value);
+    }
+
+    [Fact]
     public void TheBreadKnifeBringsOutTheAlternateBreadBoardAndADragEndAlsoPicks()
     {
         LoadBoard();
@@ -238,6 +254,17 @@ public class KnifeTests
         Assert.Equal(2, carrot.RemainingCut);
         volume.Value = 50f;
         Assert.Equal(1, carrot.RemainingCut);
+    }
+
+    [Fact]
+    public void EachFurtherLossOfVolumeSpendsMoreCuts()
+    {
+        LoadCarrot(KnifeType.None, DevicePerformance.High);
+        var volume = carrot.GetComponent<SliceComponent>().Volume;
+
+        volume.Value = 50f;
+        volume.Value = 20f;
+        Assert.Equal(0, carrot.RemainingCut);
     }
 
     BreadComponent bread;
