@@ -161,8 +161,12 @@ public class DragOutsideSystem : SystemBehaviour
                                                    ingredientTransform.SetParent(null);
                                                }
 
-                                               EventSystem.Publish(new RecordIngredientAdd(outsideFoodComponent, outsideFood.Pieces[0],
-                                                                                           ingredientTransform.gameObject));
+                                               // A piece destroyed during the drag has no object left to record.
+                                               if (ingredientTransform != null)
+                                               {
+                                                   EventSystem.Publish(new RecordIngredientAdd(outsideFoodComponent, outsideFood.Pieces[0],
+                                                                                               ingredientTransform.gameObject));
+                                               }
                                            }
 
                                            outsideFood.Pieces.RemoveAt(0);

@@ -56,6 +56,8 @@ public class InventoryUISystem : SystemBehaviour {
             // on the most recently built icon.
             Transform wholePiece = null;
             Transform pieces = null;
+            // Holds the current ItemPrefab subscription, so each trigger replaces the last one.
+            var iconDisposer = new CompositeDisposable().AddTo(Disposer).AddTo(inventory.Disposer);
             
             // Rebuilds on the frame after the entity is added, and again on undo or piece-add
             // events for this inventory only.
@@ -66,8 +68,8 @@ public class InventoryUISystem : SystemBehaviour {
                 ),
                 EventSystem.OnEvent<AddPieceToInventory>().Where(e => e.Inventory.GetComponent<InventoryComponent>() == inventory).Select(_ => inventory)
             ).Subscribe(_ => {
-                // Each trigger adds another ItemPrefab subscription to Disposer; none is removed
-                // until Disposer is.
+                // Each trigger drops the previous ItemPrefab subscription before adding its own.
+                iconDisposer.Clear();
                 inventory.ItemPrefab.DistinctUntilChanged().Subscribe(prefab => {
                     // Children are unparented before Destroy so that childCount drops at once;
                     // Destroy is deferred to frame end, so without this the loop would never end.
@@ -78,7 +80,7 @@ public class InventoryUISystem : SystemBehaviour {
                     }
 
                     // Resetting to 0 drives the count display, hiding pieces and the badge until
-                    // the recount runs.
+                    // the recount at the end of the rebuild.
                     dragOutside.Count.Value = 0;
                     if (prefab == null)
                         return;
@@ -103,9 +105,13 @@ public class InventoryUISystem : SystemBehaviour {
                         if (Icons[t].material != null && Icons[t].material != Icons[t].defaultMaterial)
                             Icons[t].material = new Material(Icons[t].material);
                     }
-                }).AddTo(Disposer);
+
+                    // The recount subscribed earlier has already run for this change, so the count
+                    // is restored here for the new icon.
+                    dragOutside.Count.Value = Mathf.Clamp(inventory.SerializedItems.Count, 1, int.MaxValue);
+                }).AddTo(iconDisposer);
                     
-            }).AddTo(Disposer);
+            }).AddTo(Disposer).AddTo(inventory.Disposer);
 
             // Every source maps to false, so the SetValueAndForceNotify branch below never runs
             // here; the count only notifies when it really changes.

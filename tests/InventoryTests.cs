@@ -152,6 +152,47 @@ public class InventoryTests
     }
 
     [Fact]
+    public void SlicedFoodPutInTheSlotShowsItsCountAndBadgeAtOnce()
+    {
+        LoadFridge();
+        slot.Intact.Value = false;
+        dragOutside.GroupsSize.AddRange(new[] { 2, 2 });
+        slot.SerializedItems.AddRange(new[] { "a", "b", "c", "d" });
+        Host.Frames(2);
+
+        slot.ItemPrefab.Value = tomato;
+        Host.Frames(2);
+        Assert.Equal(4, dragOutside.Count.Value);
+        Assert.True(slot.transform.Find("Amount").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AfterUndosAFoodChangeBuildsTheSlotIconOnce()
+    {
+        LoadFridge();
+        for (var i = 0; i < 3; i++)
+            ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new UndoInventoryEvent(slot));
+
+        slot.ItemPrefab.Value = tomato;
+        Assert.Single(Object.FindObjectsOfType<FoodTypeComponent>(), f => f.name == "TomatoIcon(Clone)");
+    }
+
+    [Fact]
+    public void APieceDestroyedDuringTheDragIsLeftOutOfTheRecordsWhenItIsLetGo()
+    {
+        LoadFridge();
+        var recorded = WorktopTests.Record<RecordIngredientAdd>();
+        var ended = WorktopTests.Record<DragOutsideEnd>();
+        ProjectInstaller.Container.Resolve<IEventSystem>().OnEvent<DragOutsideStart>()
+            .Subscribe(e => Object.Destroy(e.Entity.GetComponent<AlphaECS.Unity.ViewComponent>().Transforms[0].gameObject));
+        slot.ItemPrefab.Value = tomato;
+
+        DragToBoard(slot.gameObject, board.gameObject);
+        Assert.Empty(recorded);
+        Assert.Single(ended);
+    }
+
+    [Fact]
     public void UsingAStoredPieceEmptiesItsSlotAndTheEndOfTheRecipeEmptiesEverySlot()
     {
         LoadFridge();
