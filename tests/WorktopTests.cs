@@ -127,6 +127,37 @@ public class WorktopTests
         Assert.Null(slot.Target.Value);
     }
 
+    [Fact]
+    public void DeactivatingWhileDraggingPutsBackThePiecesLayersAndPhysics()
+    {
+        LoadSlot();
+        PointerInput.Down(slot.gameObject);
+        Assert.Equal(LayerUtilities.IgnorePhysicsLayer, tomato.gameObject.layer);
+
+        slot.Activate.Value = false;
+        Assert.Equal(LayerUtilities.FoodLayer, tomato.gameObject.layer);
+        Assert.False(tomato.GetComponent<Rigidbody>().isKinematic);
+    }
+
+    [Fact]
+    public void ATapOnAnAnchorWithoutAnActionReleasesAndLaterTapsStillWork()
+    {
+        LoadSlot();
+        board.transform.position = new Vector3(0, 0, 5);
+        board.InputAnchor.position = new Vector3(0, 1, 5);
+        var action = board.InputAction;
+        board.InputAction = null;
+
+        PointerInput.Click(slot.gameObject);
+        Host.Seconds(0.5f);
+        Assert.Null(slot.Target.Value);
+
+        board.InputAction = action;
+        PointerInput.Click(slot.gameObject);
+        Host.Seconds(0.5f);
+        Assert.Equal(board.InputAnchor.position, tomato.position);
+    }
+
     DragItemComponent pan;
     Rigidbody steak;
 

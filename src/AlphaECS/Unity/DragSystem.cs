@@ -193,8 +193,27 @@ namespace AlphaECS.Unity
 									}
 								}
 
-								// Deactivating drops the current target without restoring layers
-								// or rigidbodies.
+								// Deactivating drops the current target, first putting back the
+								// layers and rigidbodies that the drag changed.
+								if (dragComponent.Target.Value != null)
+								{
+									for (int i = 0; i < targets.Count; i++)
+									{
+										if (targets[i] == null)
+											continue;
+
+										targets[i].layer = layers[i];
+									}
+
+									for (int i = 0; i < rigidbodies.Count; i++)
+									{
+										if (rigidbodies[i] == null)
+											continue;
+
+										rigidbodies[i].isKinematic = false;
+									}
+								}
+
 								dragComponent.Target.Value = null;
 								targets.Clear();
 								layers.Clear();
@@ -653,7 +672,10 @@ namespace AlphaECS.Unity
 											// the last one reached wins.
 											if (inputAnchor != null)
 											{
-												inputAnchor.InputAction.Execute(inputAnchor, dragComponent.Target.Value.transform, 0);
+												if (inputAnchor.InputAction != null)
+												{
+													inputAnchor.InputAction.Execute(inputAnchor, dragComponent.Target.Value.transform, 0);
+												}
 												dragComponent.Release = true;
 												
 												break;
