@@ -87,7 +87,7 @@ public class LanguageTests : IDisposable
         Assert.Equal("More Games", manager.GetModuleLocalizedText("DPCrosspromotion", "More Games"));
         Host.Frame();
 
-        Assert.Equal(new[] { "second" }, loaded);
+        Assert.Equal(new[] { "first", "second" }, loaded);
         Assert.Equal("Mehr Spiele", manager.GetModuleLocalizedText("DPCrosspromotion", "More Games"));
         Assert.Equal("Unknown", manager.GetModuleLocalizedText("DPCrosspromotion", "Unknown"));
         Assert.Equal("More Games", manager.GetModuleLocalizedText("DPCrosspromotion", "More Games", isCustom: true));
@@ -122,6 +122,31 @@ public class LanguageTests : IDisposable
         Assert.Equal(new[] { "DPCrosspromotion" }, live.Modules);
         Assert.Empty(gone.Modules);
         Assert.Equal("更多游戏", DPBaseLanguageManager.Instance.GetModuleLocalizedText("DPCrosspromotion", "More Games"));
+    }
+
+    static List<string> staticModules = new List<string>();
+    static void Static() { }
+    static void Static(string module) { staticModules.Add(module); }
+    static void Static(string module, bool loaded) { }
+
+    [Fact]
+    public void StaticLanguageListenersAreKeptAndCalled()
+    {
+        GameHost.Start();
+        DeviceLanguage(SystemLanguage.German);
+        staticModules.Clear();
+        DPBaseLanguageManager.Instance.OnModuleLanguageLoaded += Static;
+
+        DPBaseLanguageManager.Instance.LoadModuleLanguage("DPCrosspromotion", null);
+        Host.Frame();
+        Assert.Equal(new[] { "DPCrosspromotion" }, staticModules);
+
+        Action none = Static;
+        Action<string, bool> two = Static;
+        DRATEREX.Base.DPBaseActionCleaner.CleanAction(ref none);
+        DRATEREX.Base.DPBaseActionCleaner.CleanAction(ref two);
+        Assert.NotNull(none);
+        Assert.NotNull(two);
     }
 
     class Listener : MonoBehaviour

@@ -24,8 +24,8 @@ namespace DRATEREX.Base
                 for (int k = actionsDelegate.Length - 1; k >= 0; k--)
                 {
                     // Relies on Unity's overloaded equality, where a destroyed object equals null.
-                    // A static method has a null Target, and calling Equals on it throws.
-                    if (actionsDelegate[k].Target.Equals(null))
+                    // A static method has a null Target and is kept.
+                    if (actionsDelegate[k].Target != null && actionsDelegate[k].Target.Equals(null))
                     {
                         // Delegate.Remove returns a new delegate, or null when the last one is
                         // removed; ref hands the result back to the caller.
@@ -46,9 +46,9 @@ namespace DRATEREX.Base
 
                 for (int k = actionsDelegate.Length - 1; k >= 0; k--)
                 {
-                    // Same Target check as the version without parameters, with the same throw for
-                    // static methods.
-                    if (actionsDelegate[k].Target.Equals(null))
+                    // Same Target check as the version without parameters; static methods are
+                    // kept.
+                    if (actionsDelegate[k].Target != null && actionsDelegate[k].Target.Equals(null))
                     {
                         action = (Action<T>)Delegate.Remove(action, (Action<T>)actionsDelegate[k]);
                     }
@@ -67,9 +67,8 @@ namespace DRATEREX.Base
 
                 for (int k = actionsDelegate.Length - 1; k >= 0; k--)
                 {
-                    // Same Target check as the versions above, with the same throw for static
-                    // methods.
-                    if (actionsDelegate[k].Target.Equals(null))
+                    // Same Target check as the versions above; static methods are kept.
+                    if (actionsDelegate[k].Target != null && actionsDelegate[k].Target.Equals(null))
                     {
                         action = (Action<T1, T2>)Delegate.Remove(action, (Action<T1, T2>)actionsDelegate[k]);
                     }

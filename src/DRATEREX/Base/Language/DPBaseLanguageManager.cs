@@ -33,8 +33,8 @@ namespace DRATEREX.Base.Language
         /// </summary>
         private Dictionary<string, Dictionary<string, string>> moduleLanguageDictionaryLookupCustom = new Dictionary<string, Dictionary<string, string>>();
         /// <summary>
-        /// Holds at most one completion callback per module key; a later request for the same
-        /// module replaces the earlier one.
+        /// Holds one completion callback per module key; a later request for the same module
+        /// while its file is read is combined with the earlier one.
         /// </summary>
         private Dictionary<string, System.Action> languageLoadCallbackLookup = new Dictionary<string, Action>();
 
@@ -175,9 +175,10 @@ namespace DRATEREX.Base.Language
             else
             {
                 // When a read is already underway, no second read starts; the earlier callback is
-                // dropped so only the newest one runs on completion.
+                // joined by the new one, so both run on completion.
                 if(languageFileReader.IsReadingLanguageFile(moduleKey))
                 {
+                    OnComplete = languageLoadCallbackLookup[moduleKey] + OnComplete;
                     languageLoadCallbackLookup.Remove(moduleKey);
                 }
                 else
