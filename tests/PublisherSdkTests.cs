@@ -42,6 +42,34 @@ public class PublisherSdkTests
     }
 
     [Fact]
+    public void AnSdkHandlerThatUnsubscribesWhilePublishedSkipsNoOtherSubscriber()
+    {
+        var calls = new List<string>();
+        var initialized = new OnModuleInitializedEvent();
+        OnModuleInitializedEvent.EventAction once = null;
+        once = m => initialized.Unsubscribe(once);
+        initialized.Subscribe(once);
+        initialized.Subscribe(calls.Add);
+        initialized.Publish("initialized");
+
+        var onScreen = new OnModuleOnScreenEvent();
+        OnModuleOnScreenEvent.EventAction leave = null;
+        leave = (m, shown) => onScreen.Unsubscribe(leave);
+        onScreen.Subscribe(leave);
+        onScreen.Subscribe((m, shown) => calls.Add(m));
+        onScreen.Publish("on screen", true);
+
+        var launched = new OnUtilitiesAndModulesLaunchedEvent();
+        OnUtilitiesAndModulesLaunchedEvent.EventAction go = null;
+        go = () => launched.Unsubscribe(go);
+        launched.Subscribe(go);
+        launched.Subscribe(() => calls.Add("launched"));
+        launched.Publish();
+
+        Assert.Equal(new[] { "initialized", "on screen", "launched" }, calls);
+    }
+
+    [Fact]
     public void RateUsOpensTheStorePage()
     {
         CPRateUs.ShowRateUsPopup("market://details?id=com.example.game");

@@ -36,11 +36,12 @@ namespace DRATEREX.Base.EventAggregator
         // Notify subscribers
         public void Publish(T arg)
         {
-            // Count is read on every pass, so a handler that subscribes while Publish runs is also
-            // called in that pass. One that unsubscribes can make the next handler be skipped.
-            for (var index = 0; index < _subscriptions.Count; index++)
+            // A copy is walked, so a handler that subscribes or unsubscribes while Publish runs
+            // changes only later publications and no handler is skipped.
+            var subscriptions = _subscriptions.ToArray();
+            for (var index = 0; index < subscriptions.Length; index++)
             {
-                _subscriptions[index].Invoke(arg);
+                subscriptions[index].Invoke(arg);
             }
         }
     }
@@ -67,9 +68,10 @@ namespace DRATEREX.Base.EventAggregator
 
         public void Publish(T1 arg1, T2 arg2)
         {
-            for (var index = 0; index < _subscriptions.Count; index++)
+            var subscriptions = _subscriptions.ToArray();
+            for (var index = 0; index < subscriptions.Length; index++)
             {
-                _subscriptions[index].Invoke(arg1, arg2);
+                subscriptions[index].Invoke(arg1, arg2);
             }
         }
     }
@@ -105,10 +107,11 @@ namespace DRATEREX.Base.EventAggregator
         // Notify subscribers
         public void Publish()
         {
-            // Count is read on every pass, so a list changed by a handler affects this same pass.
-            for (var i = 0; i < _subscriptions.Count; i++)
+            // A copy is walked, so a list changed by a handler affects only later passes.
+            var subscriptions = _subscriptions.ToArray();
+            for (var i = 0; i < subscriptions.Length; i++)
             {
-                _subscriptions[i]();
+                subscriptions[i]();
             }
         }
     }
