@@ -137,6 +137,21 @@ public class IntroSceneTests
     }
 
     [Fact]
+    public void ModulesLaunchedOnceTheIntroIsIdleStillOfferTheCrossPromotionAndFreeStart()
+    {
+        LoadIntro();
+        Host.Seconds(5f);
+        Assert.True(AllIn("Idle"));
+
+        DPBase.Instance.LaunchUtilitiesAndModules();
+        Host.Seconds(2.1f);
+        Assert.True(DRATEREX.CrossPromotion3.CP3Controller.IsIn);
+        Assert.True(PointerInput.Click(Start));
+        Host.Seconds(2f);
+        Assert.False(SceneManager.GetSceneByPath(Intro).IsValid());
+    }
+
+    [Fact]
     public void BuyingEveryBundleButTheThemesTakesTheStarterOfferDown()
     {
         LoadIntro();

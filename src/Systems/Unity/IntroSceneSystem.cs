@@ -183,6 +183,18 @@ namespace Systems.Unity
           {
             this.AnimateDPIn();
             this.GameDataSystem.HasPlayedIntroAnySession.Value = true;
+
+            // Start becomes clickable two seconds after the offers animate in.
+            Observable
+              .Timer(System.TimeSpan.FromSeconds(2.0f))
+              .Subscribe(___ =>
+              {
+                this.StartButton.targetGraphic.raycastTarget = true;
+              }).AddTo(this.Disposer)
+              .AddTo(this.UIAnimator)
+              .AddTo(this.SkipIntroButton);
+
+            DRATEREX.CrossPromotion3.CP3Controller.AnimateIn();
           }
           else
           {
