@@ -70,7 +70,7 @@ public static class TransformExtensions
             var closes = boundsList.Where(b => b.Contains(target.position)).ToList();
             if (closes.Count == 0)
             {
-                closes.Add(combined.OrderBy(b => b.ClosestPoint(target.position).magnitude).FirstOrDefault());
+                closes.Add(combined.OrderBy(b => (b.ClosestPoint(target.position) - target.position).magnitude).FirstOrDefault());
             }
             boundsList.Clear();
             while (boundsList.Count != closes.Count)

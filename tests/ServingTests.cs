@@ -140,6 +140,27 @@ public class ServingTests
         Assert.Equal(new Vector3(0, 0, 2), part.transform.position);
     }
 
+    [Fact]
+    public void APartsVisibleBoundsStartFromThePieceNearestItWhenNoneHoldsIt()
+    {
+        DishPartComponent part = null;
+        CustomerTests.Load(() =>
+        {
+            new GameObject("Selection").AddComponent<DishPartSelectionSystem>();
+            part = Part("Part", new Vector3(0, 0, 2));
+            foreach (var at in new[] { new Vector3(0.3f, 0, 2), new Vector3(0, 0, 1.5f) })
+            {
+                var piece = new GameObject("Piece").AddComponent<MeshRenderer>();
+                piece.transform.SetParent(part.transform);
+                piece.transform.position = at;
+            }
+        });
+        Host.Frame();
+        part.IsReady.Value = true;
+        Assert.Equal(0.3f, part.VisibleBounds.size.x, 3);
+        Assert.Equal(0f, part.VisibleBounds.size.z, 3);
+    }
+
     // ---- feed, eat, score ----
 
     CharacterComponent bip;
