@@ -39,6 +39,7 @@ public class ToggleActivationSystem : SystemBehaviour
         var activatable = entity.GetComponent<ActivatableComponent>();
         var targetTransform = viewComponent.Transforms[0];
         var toggle = entity.GetComponent<StageToggle>();
+        IDisposable pending = Disposable.Empty;
 
         // Turn on/off the target transform depending on its toggle's activation.
         toggle.isOn
@@ -46,17 +47,18 @@ public class ToggleActivationSystem : SystemBehaviour
           .Where(_ => !(viewComponent is null) && targetTransform != null)
           .Subscribe(b =>
           {
+            // A flip cancels the delayed change still pending from the flip before.
+            pending.Dispose();
+
             // A delay is used only when the delay for that direction is above zero; otherwise the
             // change is applied at once.
             if (b && activatable.EnableDelay > 0f || !b && activatable.DisableDelay > 0f)
             {
               var timer = !b ? activatable.DisableDelay : activatable.EnableDelay;
 
-              Observable.Timer(TimeSpan.FromSeconds(timer))
+              pending = Observable.Timer(TimeSpan.FromSeconds(timer))
                 .Subscribe(_ =>
                 {
-                  // The delayed call applies the value captured at the flip even if the toggle has
-                  // flipped back since.
                   targetTransform.gameObject.SetActive(b);
                 }).AddTo(Disposer)
                 .AddTo(viewComponent.Disposer);

@@ -275,4 +275,22 @@ public class StageNavigationTests
         toggle.IsOn = false;
         Assert.False(toggle.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void AToggleSwitchedOffBeforeItsDelayEndsStaysHidden()
+    {
+        StageToggle toggle = null;
+        LoadKitchen(() =>
+        {
+            toggle = new GameObject("Lid").AddComponent<StageToggle>();
+            toggle.gameObject.AddComponent<ActivatableComponent>().EnableDelay = 0.5f;
+        });
+        Host.Frames(2);
+
+        toggle.IsOn = true;
+        Host.Seconds(0.3f);
+        toggle.IsOn = false;
+        Host.Seconds(0.5f);
+        Assert.False(toggle.gameObject.activeSelf);
+    }
 }
