@@ -60,8 +60,10 @@ public class ClockSystem : SystemBehaviour
                 hourFloat -= clock.HourOffset;
                 minuteFloat -= clock.MinuteOffset;
 
-                clock.HourHand.localEulerAngles = new Vector3(0, 0, hourFloat);
-                clock.MinuteHand.localEulerAngles = new Vector3(0, 0, minuteFloat);
+                // The hands turn clockwise, and a positive z rotation turns counterclockwise, so
+                // the angles are negated.
+                clock.HourHand.localEulerAngles = new Vector3(0, 0, -hourFloat);
+                clock.MinuteHand.localEulerAngles = new Vector3(0, 0, -minuteFloat);
             }).AddTo(Disposer).AddTo(view.Disposer);
 
 

@@ -217,12 +217,16 @@ public class StationSystemsTests
         Host.Seconds(1.05f);
         var now = DateTime.Now;
         Assert.Equal(now.Hour % 12, clock.Hour.Value);
-        Assert.Equal(0f, Mathf.DeltaAngle(now.Minute * 6f - 10f, clock.MinuteHand.localEulerAngles.z), 2);
+        Assert.Equal(0f, Mathf.DeltaAngle(10f - now.Minute * 6f, clock.MinuteHand.localEulerAngles.z), 2);
 
         clock.Hour.Value = 15;
         clock.Minute.Value = 30;
-        Assert.Equal(345f, clock.HourHand.localEulerAngles.z, 2);
-        Assert.Equal(170f, clock.MinuteHand.localEulerAngles.z, 2);
+        Assert.Equal(15f, clock.HourHand.localEulerAngles.z, 2);
+        Assert.Equal(190f, clock.MinuteHand.localEulerAngles.z, 2);
+
+        clock.Hour.Value = 3;
+        clock.Minute.Value = 0;
+        Assert.Equal(1f, clock.HourHand.up.x, 3);
     }
 
     [Fact]
