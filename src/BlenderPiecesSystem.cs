@@ -94,12 +94,15 @@ public class BlenderPiecesSystem : SystemBehaviour
 
                 var childColor = Color.white;
 
-                // Averages the current vertex colours; with no vertices it stays white.
-                if (meshFilter.mesh.colors.Length > 0)
-                    childColor = new Color(meshFilter.mesh.colors.Average(c => c.r), meshFilter.mesh.colors.Average(c => c.g), meshFilter.mesh.colors.Average(c => c.b));
+                // Averages the ingredient's vertex colours; with none it stays white.
+                if (childColors.Length > 0)
+                    childColor = new Color(childColors.Average(c => c.r), childColors.Average(c => c.g), childColors.Average(c => c.b));
 
-                for (var i = 0; i < meshFilter.mesh.colors.Length; i++)
-                    meshFilter.mesh.colors[i] = childColor;
+                // The getter hands out a copy, so the colours are written back as a whole.
+                var pieceColors = meshFilter.mesh.colors;
+                for (var i = 0; i < pieceColors.Length; i++)
+                    pieceColors[i] = childColor;
+                meshFilter.mesh.colors = pieceColors;
 
                 
 

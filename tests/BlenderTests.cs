@@ -311,12 +311,12 @@ public class BlenderTests
             chopped = Child("Chopped", blender.transform, 0f).gameObject;
             foreach (var type in new[] { typeof(ChoppedComponent), typeof(MeshRenderer), typeof(ColorComponent), typeof(HeatableComponent) })
                 chopped.AddComponent(type);
-            chopped.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            chopped.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[3] };
             foreach (var piece in pieces)
             {
                 piece.AddComponent<ColorComponent>().BlenderColor.Value = Color.red;
                 piece.AddComponent<HeatableComponent>().GrilledPercent = new FloatReactiveProperty(0.5f);
-                piece.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+                piece.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[2], colors = new[] { Color.red, Color.red } };
             }
         });
         Assert.False(chopped.activeSelf);
@@ -333,6 +333,7 @@ public class BlenderTests
         Assert.Contains(chopped.GetComponent<MeshRenderer>().sharedMaterial, pieces.Select(p => p.GetComponent<MeshRenderer>().sharedMaterial));
         Assert.Equal(Color.red, chopped.GetComponent<ColorComponent>().BlenderColor.Value);
         Assert.Equal(0.5f, chopped.GetComponent<HeatableComponent>().GrilledPercent.Value);
+        Assert.Equal(new[] { Color.red, Color.red, Color.red }, chopped.GetComponent<MeshFilter>().sharedMesh.colors);
         glass.Offset = new Vector2(0.3f, 0f);
         glass.Alpha = 0.2f;
         Host.Frame();
