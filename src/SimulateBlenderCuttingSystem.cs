@@ -86,7 +86,7 @@ public class SimulateBlenderCuttingSystem : SystemBehaviour
                                         // Horizontal pull toward the centre is capped at Speed per
                                         // frame and is not scaled by deltaTime.
                                         var horizontal = Vector3.ClampMagnitude(projectedDir, simulateBlenderCuttingComponent.Speed);
-                                        viewComponent.Transforms[0].Translate(vertical + horizontal);
+                                        viewComponent.Transforms[0].Translate(vertical + horizontal, Space.World);
                                     }
                                     else
                                     {
@@ -133,7 +133,7 @@ public class SimulateBlenderCuttingSystem : SystemBehaviour
                             }
                             // Tweens percent from 0 to 1 over 2 seconds after a 1.5 second delay,
                             // fading the colour from clear to TargetColor.
-                            tweener = DOTween.To(() => 0, setter => { percent = setter; }, 1, 2)
+                            tweener = DOTween.To(() => 0f, setter => { percent = setter; }, 1f, 2)
                                 .SetDelay(1.5f)
                                 .OnUpdate(() =>
                                 {
@@ -146,21 +146,24 @@ public class SimulateBlenderCuttingSystem : SystemBehaviour
                         // not every frame.
                         Observable.EveryUpdate().Buffer(bufferTime).Subscribe(_ =>
                         {
-                            // Items cannot be empty here: the loop is cleared in the same step
-                            // that clears the items.
-                            var currantTransform = items[Random.Range(0, items.Count)];
-                            var currantColor = currantTransform.GetComponent<ColorComponent>().BlenderColor.Value;
-                            foreach (var system in particleSystems)
+                            // Items are empty here once another blender switched off and
+                            // cleared the shared list; the colours are then left as they are.
+                            if (items.Count > 0)
                             {
-                                var main = system.main;
-                                var colorOverLifetime = system.colorOverLifetime;
-                                var colorBySpeed = system.colorBySpeed;
-                                // Both colour keys are the same colour; alpha fades from 1 to 0
-                                // across the particle life.
-                                var gradient = new Gradient {colorKeys = new[] {new GradientColorKey(currantColor, 0), new GradientColorKey(currantColor, 1)}, alphaKeys = new[] {new GradientAlphaKey(1, 0), new GradientAlphaKey(0, 1)}};
-                                main.startColor = gradient;
-                                colorOverLifetime.color = gradient;
-                                colorBySpeed.color = gradient;
+                                var currantTransform = items[Random.Range(0, items.Count)];
+                                var currantColor = currantTransform.GetComponent<ColorComponent>().BlenderColor.Value;
+                                foreach (var system in particleSystems)
+                                {
+                                    var main = system.main;
+                                    var colorOverLifetime = system.colorOverLifetime;
+                                    var colorBySpeed = system.colorBySpeed;
+                                    // Both colour keys are the same colour; alpha fades from 1 to 0
+                                    // across the particle life.
+                                    var gradient = new Gradient {colorKeys = new[] {new GradientColorKey(currantColor, 0), new GradientColorKey(currantColor, 1)}, alphaKeys = new[] {new GradientAlphaKey(1, 0), new GradientAlphaKey(0, 1)}};
+                                    main.startColor = gradient;
+                                    colorOverLifetime.color = gradient;
+                                    colorBySpeed.color = gradient;
+                                }
                             }
 
                             // With the blender off, everything resets and this loop disposes

@@ -365,11 +365,12 @@ public class BlenderTests
         }
     }
 
-    [Fact]
-    public void ThreePiecesSpinningInTheRunningBlenderFillItInTheirColourUntilItStops()
+    ParticleSystem spray;
+    readonly List<GameObject> spinning = new List<GameObject>();
+
+    /// <summary>The blender, switched on, with the cutting simulation and three pieces that spin once they are enabled.</summary>
+    void LoadSpinning(System.Action build = null)
     {
-        ParticleSystem spray = null;
-        var spinning = new List<GameObject>();
         LoadBlender(() =>
         {
             var system = new GameObject("SimulateBlenderCuttingSystem").AddComponent<SimulateBlenderCuttingSystem>();
@@ -388,13 +389,25 @@ public class BlenderTests
                 piece.AddComponent<ColorComponent>().BlenderColor.Value = Color.green;
                 spinning.Add(piece);
             }
+            if (build != null) build();
         });
         animator.SetBool(AnimatorParameters.IsOn, true);
+    }
+
+    void Spin()
+    {
         foreach (var piece in spinning)
         {
             piece.SetActive(false);
             piece.SetActive(true);
         }
+    }
+
+    [Fact]
+    public void ThreePiecesSpinningInTheRunningBlenderFillItInTheirColourUntilItStops()
+    {
+        LoadSpinning();
+        Spin();
         Assert.Equal(Vector3.zero, spinning[0].transform.localPosition);
         Assert.Equal(Color.blue, liquid.TargetColor.Value);
         Assert.Equal(new[] { Color.green }, liquid.ItemColors);
@@ -408,5 +421,43 @@ public class BlenderTests
         Assert.Equal(Color.clear, liquid.CurrentColor.Value);
         Assert.Equal(0f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
         Assert.Empty(liquid.ItemColors);
+    }
+
+    [Fact]
+    public void TheFillFadesInOverTwoSecondsAndATurnedPieceIsStillPulledToTheCentre()
+    {
+        LoadSpinning();
+        Spin();
+        var turned = spinning[0].transform;
+        turned.rotation = Quaternion.Euler(0, 180, 0);
+        turned.position = new Vector3(1, 0, 0);
+        turned.GetComponent<SimulateBlenderCuttingComponent>().IsEnabled = true;
+        Host.Frame();
+        Assert.True(turned.position.x < 0.1f);
+        Host.Seconds(2.4f);
+        var percent = animator.GetFloat(AnimatorParameters.ProcessedPercentage);
+        Assert.InRange(percent, 0.1f, 0.9f);
+        Assert.Equal(Color.Lerp(Color.clear, Color.blue, percent), liquid.CurrentColor.Value);
+    }
+
+    [Fact]
+    public void SwitchingOffOneOfTwoBlendersEmptiesItWhileTheOtherRunsOn()
+    {
+        Animator other = null;
+        LoadSpinning(() =>
+        {
+            var go = new GameObject("OtherBlender");
+            other = go.AddComponent<Animator>();
+            go.AddComponent<BlenderComponent>().Particles = Child("OtherParticles", go.transform, 0f);
+            var otherLiquid = go.AddComponent<ProcessedLiquidComponent>();
+            otherLiquid.TargetColor = new ColorReactiveProperty();
+            otherLiquid.CurrentColor = new ColorReactiveProperty();
+        });
+        other.SetBool(AnimatorParameters.IsOn, true);
+        Spin();
+        animator.SetBool(AnimatorParameters.IsOn, false);
+        Host.Seconds(2.1f);
+        Assert.Equal(Color.clear, liquid.CurrentColor.Value);
+        Assert.Equal(0f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
     }
 }
