@@ -80,6 +80,8 @@ public class FoodProcessingSystem : SystemBehaviour
                 }
                 itemRenderers.Clear();
                 itemRigidbodies.Clear();
+                itemGameObjects.Clear();
+                itemDirectionsTable.Clear();
             })
             .AddTo(Disposer);
         foodProcessors.OnAdd().Subscribe(entity =>
@@ -116,7 +118,7 @@ public class FoodProcessingSystem : SystemBehaviour
                     float startingDistance = Vector3.Distance(foodProcessor.ClipPlane.position, foodProcessor.ItemTarget.position);
                     updateLoop = Observable
                         .EveryUpdate()
-                        .TakeWhile(_ => foodProcessor.CurrentProcessingSpeed.Value > 0 && itemGameObjects.Count > 0)
+                        .Where(_ => foodProcessor.CurrentProcessingSpeed.Value > 0 && itemGameObjects.Count > 0)
                         .Subscribe(_ =>
                         {
                             // The total is rebuilt from zero every frame, so ProcessedAmount

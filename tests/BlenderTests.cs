@@ -151,6 +151,40 @@ public class BlenderTests
         Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
     }
 
+    [Fact]
+    public void PiecesDroppedIntoTheRunningBlenderAreBlended()
+    {
+        LoadBlender();
+        processor.CurrentProcessingSpeed.Value = 0.2f;
+        Host.Frames(2);
+        Drop(2);
+        Host.Seconds(10f);
+        Assert.True(pieces[0].GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(1f, processor.ProcessedAmount.Value, 4);
+    }
+
+    [Fact]
+    public void LeavingTheRunningBlenderLetsItsPiecesGo()
+    {
+        LoadBlender(() =>
+        {
+            blenderTarget = CameraTests.Target(CameraTargetTag.Blender, Vector3.zero, 0.1f);
+            table = CameraTests.Target(CameraTargetTag.Table, Vector3.one, 0.1f);
+        });
+        CameraTests.Rig.CameraTarget.Value = blenderTarget;
+        Drop(2);
+        Host.Frames(16);
+        PointerInput.Down(high.gameObject);
+        PointerInput.Up();
+        Host.Seconds(1f);
+        CameraTests.Rig.CameraTarget.Value = table;
+        Host.Frame();
+        var left = pieces[0].transform.position;
+        Host.Seconds(1f);
+        Assert.False(pieces[0].GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(left, pieces[0].transform.position);
+    }
+
     InventoryComponent empty;
     CameraTarget blenderTarget, table;
     GameObject prefab;
