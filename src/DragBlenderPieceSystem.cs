@@ -135,7 +135,7 @@ public class DragBlenderPieceSystem : SystemBehaviour {
                                     {
                                         pieces.SetActive(false);
                                     }
-                                    foodProcessor.CurrentAmount.Value = foodProcessor.Absorber.Items.Count;
+                                    foodProcessor.CurrentAmount.Value = foodProcessor.Absorber != null ? foodProcessor.Absorber.Items.Count : 0;
                                     foodProcessor.ProcessedAmount.Value = processedAmount;
                                 }
                                 else

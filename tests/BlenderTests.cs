@@ -262,6 +262,19 @@ public class BlenderTests
     }
 
     [Fact]
+    public void BlendedPiecesLetGoWhileTheBlenderHasNoJarGoBackIntoIt()
+    {
+        LoadChopped();
+        var from = PointerInput.ScreenPointOf(handle.gameObject);
+        PointerInput.Drag(handle.gameObject, from + new Vector2(100, 0));
+        Assert.Equal(0f, processor.ProcessedAmount.Value);
+        processor.Absorber = null;
+        PointerInput.Up();
+        Assert.Equal(1f, processor.ProcessedAmount.Value);
+        Assert.Null(handle.GetComponent<DragComponent>().Target.Value);
+    }
+
+    [Fact]
     public void BlendedPiecesDroppedOnAnEmptySlotAreKeptThereAndTakenOutOntoTheWorktopAgain()
     {
         InventoryComponent full = null;
