@@ -171,12 +171,12 @@ public class PourSystem : SystemBehaviour
             })
             .AddTo(Disposer);
 
-        // CombineLatest runs the setup for each pour entity added once a camera entity exists; it
+        // SelectMany runs the setup for each pour entity added once a camera entity exists; it
         // is also run again for every pour entity seen so far whenever a new camera entity is
         // added.
         CameraEntities
             .OnAdd()
-            .CombineLatest(PourEntities.OnAdd(), (cameraEntity, pourEntity) =>
+            .SelectMany(_ => PourEntities.OnAdd(), (cameraEntity, pourEntity) =>
             {
                 var dragComponent = pourEntity.GetComponent<DragComponent>();
                 var pourComponent = pourEntity.GetComponent<PourComponent>();

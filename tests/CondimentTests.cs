@@ -81,6 +81,23 @@ public class CondimentTests
     }
 
     [Fact]
+    public void EveryBottleThereBeforeTheCameraIsHandedItsItem()
+    {
+        DragComponent other = null;
+        LoadBottle(() =>
+        {
+            other = new GameObject("Chili2").AddComponent<DragComponent>();
+            other.gameObject.AddComponent<PourComponent>().ItemPrefab = bottle.ItemPrefab;
+            CameraTests.Rig.gameObject.SetActive(false);
+        });
+        CameraTests.Rig.gameObject.SetActive(true);
+        Host.Frame();
+        drag.Dragging.Value = true;
+        Assert.NotNull(bottle.Target.Value);
+        Assert.Same(bottle.Target.Value, drag.Target.Value);
+    }
+
+    [Fact]
     public void PouringOverAPlateAddsTheCondimentToTheDishOnIt()
     {
         DishComponent dish = null, other = null;
