@@ -238,9 +238,10 @@ public class PourSystem : SystemBehaviour
                         {
                             var go = pourComponent.Target.Value;
                             go.SetActive(false);
-                            // Throws if the prefab has no pool entry, for example after a recipe
-                            // change cleared the pool.
-                            Pool[pourComponent.ItemPrefab].Add(go);
+                            // A recipe change that cleared the pool leaves no entry for the
+                            // prefab; the wrapper is then destroyed with the old pool.
+                            if (Pool.ContainsKey(pourComponent.ItemPrefab))
+                                Pool[pourComponent.ItemPrefab].Add(go);
                             pourComponent.Target.Value = null;
                         }
                     })

@@ -81,6 +81,24 @@ public class CondimentTests
     }
 
     [Fact]
+    public void ABottleHeldWhileAnotherRecipeStartsIsLetGo()
+    {
+        GameObject smoothie = null;
+        LoadBottle(() =>
+        {
+            bottle.gameObject.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pizza;
+            smoothie = new GameObject("Smoothie");
+            smoothie.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Smoothie;
+        });
+        drag.Dragging.Value = true;
+        Assert.NotNull(bottle.Target.Value);
+        CameraTests.Streams.RecipeStartedAndFaded.Value = smoothie.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity;
+        drag.Dragging.Value = false;
+        drag.Target.Value = null;
+        Assert.Null(bottle.Target.Value);
+    }
+
+    [Fact]
     public void EveryBottleThereBeforeTheCameraIsHandedItsItem()
     {
         DragComponent other = null;
