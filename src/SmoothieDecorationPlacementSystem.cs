@@ -72,11 +72,12 @@ using DG.Tweening;
                             if (previousTarget != null && go == null && previousTarget.activeSelf)
                             {
                                 var creamEntity = creams.Entities.Where(ce => ce.GetComponent<CreamComponent>().Liquid == liquidComponent).FirstOrDefault();
-                                var creamComponent = creamEntity.GetComponent<CreamComponent>();
-                                var creamRenderer = creamEntity.GetComponent<SkinnedMeshRenderer>();
+                                var creamComponent = creamEntity != null ? creamEntity.GetComponent<CreamComponent>() : null;
+                                var creamRenderer = creamEntity != null ? creamEntity.GetComponent<SkinnedMeshRenderer>() : null;
                                 var creamVerticies = new List<Vector3>();
                                 var verticies2 = new List<Vector3>();
-                                if (creamComponent.Percent.Value > 0)
+                                // Without cream on this drink the topping lands on the drink alone.
+                                if (creamComponent != null && creamComponent.Percent.Value > 0)
                                 {
                                     var mesh2 = new Mesh();
                                     creamRenderer.BakeMesh(mesh2);

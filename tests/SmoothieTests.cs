@@ -161,10 +161,11 @@ public class SmoothieTests
         Assert.Null(cheesePoint.PreviousEntity);
     }
 
-    [Fact]
-    public void AToppingLetGoOverTheFullDrinkSettlesOnItsSurfaceAndFollowsItsLevel()
+    DragComponent sprinkles;
+
+    /// <summary>The topping placement system, a drink 0.5 high, filled to the top, and sprinkles whose topping, held at (0.9, 2, 0), is let go.</summary>
+    Rigidbody LetGoOverTheFullDrink(System.Action build = null)
     {
-        DragComponent sprinkles = null;
         Load(() =>
         {
             new GameObject("SmoothieDecorationPlacementSystem").AddComponent<SmoothieDecorationPlacementSystem>();
@@ -172,6 +173,7 @@ public class SmoothieTests
             GameHost.SetField(drink.Renderer, "meshValue", new Mesh { vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 0.5f, 0), new Vector3(1, 0.5f, 0) } });
             sprinkles = new GameObject("Sprinkles").AddComponent<DragComponent>();
             sprinkles.gameObject.AddComponent<DragCondimentComponent>();
+            if (build != null) build();
         });
         drink.Percent.Value = 0.5f;
         Host.Seconds(3.1f);
@@ -181,12 +183,26 @@ public class SmoothieTests
         topping.transform.position = new Vector3(0.9f, 2f, 0);
         sprinkles.Target.Value = topping.gameObject;
         sprinkles.Target.Value = null;
+        return topping;
+    }
 
+    [Fact]
+    public void AToppingLetGoOverTheFullDrinkSettlesOnItsSurfaceAndFollowsItsLevel()
+    {
+        var topping = LetGoOverTheFullDrink();
         Assert.True(topping.isKinematic);
         Host.Seconds(0.2f);
         Assert.Equal(new Vector3(0.9f, 0.5f, 0), topping.transform.position);
         drink.Percent.Value = 0.5f;
         Assert.Equal(new Vector3(0.9f, 0.25f, 0), topping.transform.position);
         Assert.Equal(0.5f * Vector3.one, topping.transform.localScale);
+    }
+
+    [Fact]
+    public void AToppingLetGoOverAFullDrinkWithoutCreamSettlesOnTheDrink()
+    {
+        var topping = LetGoOverTheFullDrink(() => cream.Liquid = null);
+        Host.Seconds(0.2f);
+        Assert.Equal(new Vector3(0.9f, 0.5f, 0), topping.transform.position);
     }
 }
