@@ -39,10 +39,13 @@ using DG.Tweening;
             {
                 var liquidViewComponent = entity.GetComponent<ViewComponent>();
                 var liquidComponent = entity.GetComponent<LiquidComponent>();
+                // The topping subscriptions made the last time the drink was full.
+                var targetDisposer = new CompositeDisposable();
                 // Runs only when the level reaches exactly 1, a cream entity exists and the drink
                 // view is active; DistinctUntilChanged keeps a repeated 1 from resubscribing.
                 liquidComponent.Percent.DistinctUntilChanged().Where(p => p == 1 && creams.Entities.Count > 0 && liquidViewComponent.Transforms[0].gameObject.activeInHierarchy).Subscribe(unused =>
                 {
+                    targetDisposer.Clear();
                     var verticies = new List<Vector3>();
 
                     var mesh = new Mesh();
@@ -118,7 +121,7 @@ using DG.Tweening;
                                 }
                             }
                             previousTarget = go;
-                        }).AddTo(Disposer).AddTo(liquidComponent.Disposer).AddTo(draggableCondimentComponent.Disposer);
+                        }).AddTo(Disposer).AddTo(liquidComponent.Disposer).AddTo(draggableCondimentComponent.Disposer).AddTo(targetDisposer);
                     }
                 }).AddTo(Disposer).AddTo(liquidComponent.Disposer);
             }).AddTo(Disposer);
