@@ -23,7 +23,7 @@ public class SmoothieStageSystem : SystemBehaviour
     private IGroup juicers;
 
     /// <summary>
-    /// Written on every Idle event but not read in this class.
+    /// The step and stage of the last Idle event.
     /// </summary>
     StepStage previousStepStage = new StepStage(Step.None, Stage.Stage1);
 
@@ -117,11 +117,11 @@ public class SmoothieStageSystem : SystemBehaviour
 
                                     stagePanel.IsOn = true;
                                 }
-                                else if (e.State.Step == Step.Step4 && e.State.Stage == Stage.Stage1)
+                                else if (e.State.Step == Step.Step4 && e.State.Stage == Stage.Stage1 && !previousStepStage.Equals(e.State))
                                 {
-                                    // Scales the first transform of each dish part by 1.5. This
-                                    // compounds, so an Idle event that arrives twice for this step
-                                    // enlarges the parts twice (1 becomes 1.5, then 2.25).
+                                    // Scales the first transform of each dish part by 1.5 when this
+                                    // step is reached; an Idle event that arrives again for it, e.g.
+                                    // after the camera target changes and returns, leaves them be.
                                     foreach (var part in dishParts.Entities
                                                 .Select(g => g.GetComponent<ViewComponent>().Transforms[0]))
                                         part.localScale *= 1.5f;

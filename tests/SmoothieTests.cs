@@ -106,6 +106,17 @@ public class SmoothieTests
         Assert.True(strawAnimator.GetBool(AnimatorParameters.IsOn));
     }
 
+    [Fact]
+    public void TheDishIsEnlargedOnceAtTheLastStepHoweverOftenTheCameraSettlesThere()
+    {
+        Transform part = null;
+        Load(() => part = new GameObject("Part").AddComponent<DishPartComponent>().transform);
+        Publish(Step.Step3, Stage.Stage3, CameraState.Idle, CameraTargetTag.Recipe);
+        foreach (var target in new[] { CameraTargetTag.Recipe, CameraTargetTag.Table, CameraTargetTag.Recipe })
+            Publish(Step.Step4, Stage.Stage1, CameraState.Idle, target);
+        Assert.Equal(1.5f * Vector3.one, part.localScale);
+    }
+
     DragComponent Stick(ContainerType type)
     {
         var stick = new GameObject(type + "Stick").AddComponent<DragComponent>();
