@@ -171,12 +171,12 @@ public class PourSystem : SystemBehaviour
             })
             .AddTo(Disposer);
 
-        // CombineLatest runs the setup for each pour entity added once a camera entity exists; it
+        // SelectMany runs the setup for each pour entity added once a camera entity exists; it
         // is also run again for every pour entity seen so far whenever a new camera entity is
         // added.
         CameraEntities
             .OnAdd()
-            .CombineLatest(PourEntities.OnAdd(), (cameraEntity, pourEntity) =>
+            .SelectMany(_ => PourEntities.OnAdd(), (cameraEntity, pourEntity) =>
             {
                 var dragComponent = pourEntity.GetComponent<DragComponent>();
                 var pourComponent = pourEntity.GetComponent<PourComponent>();
@@ -238,9 +238,10 @@ public class PourSystem : SystemBehaviour
                         {
                             var go = pourComponent.Target.Value;
                             go.SetActive(false);
-                            // Throws if the prefab has no pool entry, for example after a recipe
-                            // change cleared the pool.
-                            Pool[pourComponent.ItemPrefab].Add(go);
+                            // A recipe change that cleared the pool leaves no entry for the
+                            // prefab; the wrapper is then destroyed with the old pool.
+                            if (Pool.ContainsKey(pourComponent.ItemPrefab))
+                                Pool[pourComponent.ItemPrefab].Add(go);
                             pourComponent.Target.Value = null;
                         }
                     })

@@ -39,10 +39,13 @@ using DG.Tweening;
             {
                 var liquidViewComponent = entity.GetComponent<ViewComponent>();
                 var liquidComponent = entity.GetComponent<LiquidComponent>();
+                // The topping subscriptions made the last time the drink was full.
+                var targetDisposer = new CompositeDisposable();
                 // Runs only when the level reaches exactly 1, a cream entity exists and the drink
                 // view is active; DistinctUntilChanged keeps a repeated 1 from resubscribing.
                 liquidComponent.Percent.DistinctUntilChanged().Where(p => p == 1 && creams.Entities.Count > 0 && liquidViewComponent.Transforms[0].gameObject.activeInHierarchy).Subscribe(unused =>
                 {
+                    targetDisposer.Clear();
                     var verticies = new List<Vector3>();
 
                     var mesh = new Mesh();
@@ -72,11 +75,12 @@ using DG.Tweening;
                             if (previousTarget != null && go == null && previousTarget.activeSelf)
                             {
                                 var creamEntity = creams.Entities.Where(ce => ce.GetComponent<CreamComponent>().Liquid == liquidComponent).FirstOrDefault();
-                                var creamComponent = creamEntity.GetComponent<CreamComponent>();
-                                var creamRenderer = creamEntity.GetComponent<SkinnedMeshRenderer>();
+                                var creamComponent = creamEntity != null ? creamEntity.GetComponent<CreamComponent>() : null;
+                                var creamRenderer = creamEntity != null ? creamEntity.GetComponent<SkinnedMeshRenderer>() : null;
                                 var creamVerticies = new List<Vector3>();
                                 var verticies2 = new List<Vector3>();
-                                if (creamComponent.Percent.Value > 0)
+                                // Without cream on this drink the topping lands on the drink alone.
+                                if (creamComponent != null && creamComponent.Percent.Value > 0)
                                 {
                                     var mesh2 = new Mesh();
                                     creamRenderer.BakeMesh(mesh2);
@@ -117,7 +121,7 @@ using DG.Tweening;
                                 }
                             }
                             previousTarget = go;
-                        }).AddTo(Disposer).AddTo(liquidComponent.Disposer).AddTo(draggableCondimentComponent.Disposer);
+                        }).AddTo(Disposer).AddTo(liquidComponent.Disposer).AddTo(draggableCondimentComponent.Disposer).AddTo(targetDisposer);
                     }
                 }).AddTo(Disposer).AddTo(liquidComponent.Disposer);
             }).AddTo(Disposer);

@@ -151,6 +151,40 @@ public class BlenderTests
         Assert.False(animator.GetBool(AnimatorParameters.IsOpen));
     }
 
+    [Fact]
+    public void PiecesDroppedIntoTheRunningBlenderAreBlended()
+    {
+        LoadBlender();
+        processor.CurrentProcessingSpeed.Value = 0.2f;
+        Host.Frames(2);
+        Drop(2);
+        Host.Seconds(10f);
+        Assert.True(pieces[0].GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(1f, processor.ProcessedAmount.Value, 4);
+    }
+
+    [Fact]
+    public void LeavingTheRunningBlenderLetsItsPiecesGo()
+    {
+        LoadBlender(() =>
+        {
+            blenderTarget = CameraTests.Target(CameraTargetTag.Blender, Vector3.zero, 0.1f);
+            table = CameraTests.Target(CameraTargetTag.Table, Vector3.one, 0.1f);
+        });
+        CameraTests.Rig.CameraTarget.Value = blenderTarget;
+        Drop(2);
+        Host.Frames(16);
+        PointerInput.Down(high.gameObject);
+        PointerInput.Up();
+        Host.Seconds(1f);
+        CameraTests.Rig.CameraTarget.Value = table;
+        Host.Frame();
+        var left = pieces[0].transform.position;
+        Host.Seconds(1f);
+        Assert.False(pieces[0].GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(left, pieces[0].transform.position);
+    }
+
     InventoryComponent empty;
     CameraTarget blenderTarget, table;
     GameObject prefab;
@@ -225,6 +259,19 @@ public class BlenderTests
         Host.Seconds(0.2f);
         Assert.True(dragged == null);
         Assert.All(pieces, p => Assert.False(p == null));
+    }
+
+    [Fact]
+    public void BlendedPiecesLetGoWhileTheBlenderHasNoJarGoBackIntoIt()
+    {
+        LoadChopped();
+        var from = PointerInput.ScreenPointOf(handle.gameObject);
+        PointerInput.Drag(handle.gameObject, from + new Vector2(100, 0));
+        Assert.Equal(0f, processor.ProcessedAmount.Value);
+        processor.Absorber = null;
+        PointerInput.Up();
+        Assert.Equal(1f, processor.ProcessedAmount.Value);
+        Assert.Null(handle.GetComponent<DragComponent>().Target.Value);
     }
 
     [Fact]
@@ -311,12 +358,12 @@ public class BlenderTests
             chopped = Child("Chopped", blender.transform, 0f).gameObject;
             foreach (var type in new[] { typeof(ChoppedComponent), typeof(MeshRenderer), typeof(ColorComponent), typeof(HeatableComponent) })
                 chopped.AddComponent(type);
-            chopped.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            chopped.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[3] };
             foreach (var piece in pieces)
             {
                 piece.AddComponent<ColorComponent>().BlenderColor.Value = Color.red;
                 piece.AddComponent<HeatableComponent>().GrilledPercent = new FloatReactiveProperty(0.5f);
-                piece.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+                piece.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[2], colors = new[] { Color.red, Color.red } };
             }
         });
         Assert.False(chopped.activeSelf);
@@ -333,6 +380,7 @@ public class BlenderTests
         Assert.Contains(chopped.GetComponent<MeshRenderer>().sharedMaterial, pieces.Select(p => p.GetComponent<MeshRenderer>().sharedMaterial));
         Assert.Equal(Color.red, chopped.GetComponent<ColorComponent>().BlenderColor.Value);
         Assert.Equal(0.5f, chopped.GetComponent<HeatableComponent>().GrilledPercent.Value);
+        Assert.Equal(new[] { Color.red, Color.red, Color.red }, chopped.GetComponent<MeshFilter>().sharedMesh.colors);
         glass.Offset = new Vector2(0.3f, 0f);
         glass.Alpha = 0.2f;
         Host.Frame();
@@ -364,11 +412,12 @@ public class BlenderTests
         }
     }
 
-    [Fact]
-    public void ThreePiecesSpinningInTheRunningBlenderFillItInTheirColourUntilItStops()
+    ParticleSystem spray;
+    readonly List<GameObject> spinning = new List<GameObject>();
+
+    /// <summary>The blender, switched on, with the cutting simulation and three pieces that spin once they are enabled.</summary>
+    void LoadSpinning(System.Action build = null)
     {
-        ParticleSystem spray = null;
-        var spinning = new List<GameObject>();
         LoadBlender(() =>
         {
             var system = new GameObject("SimulateBlenderCuttingSystem").AddComponent<SimulateBlenderCuttingSystem>();
@@ -387,13 +436,25 @@ public class BlenderTests
                 piece.AddComponent<ColorComponent>().BlenderColor.Value = Color.green;
                 spinning.Add(piece);
             }
+            if (build != null) build();
         });
         animator.SetBool(AnimatorParameters.IsOn, true);
+    }
+
+    void Spin()
+    {
         foreach (var piece in spinning)
         {
             piece.SetActive(false);
             piece.SetActive(true);
         }
+    }
+
+    [Fact]
+    public void ThreePiecesSpinningInTheRunningBlenderFillItInTheirColourUntilItStops()
+    {
+        LoadSpinning();
+        Spin();
         Assert.Equal(Vector3.zero, spinning[0].transform.localPosition);
         Assert.Equal(Color.blue, liquid.TargetColor.Value);
         Assert.Equal(new[] { Color.green }, liquid.ItemColors);
@@ -407,5 +468,43 @@ public class BlenderTests
         Assert.Equal(Color.clear, liquid.CurrentColor.Value);
         Assert.Equal(0f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
         Assert.Empty(liquid.ItemColors);
+    }
+
+    [Fact]
+    public void TheFillFadesInOverTwoSecondsAndATurnedPieceIsStillPulledToTheCentre()
+    {
+        LoadSpinning();
+        Spin();
+        var turned = spinning[0].transform;
+        turned.rotation = Quaternion.Euler(0, 180, 0);
+        turned.position = new Vector3(1, 0, 0);
+        turned.GetComponent<SimulateBlenderCuttingComponent>().IsEnabled = true;
+        Host.Frame();
+        Assert.True(turned.position.x < 0.1f);
+        Host.Seconds(2.4f);
+        var percent = animator.GetFloat(AnimatorParameters.ProcessedPercentage);
+        Assert.InRange(percent, 0.1f, 0.9f);
+        Assert.Equal(Color.Lerp(Color.clear, Color.blue, percent), liquid.CurrentColor.Value);
+    }
+
+    [Fact]
+    public void SwitchingOffOneOfTwoBlendersEmptiesItWhileTheOtherRunsOn()
+    {
+        Animator other = null;
+        LoadSpinning(() =>
+        {
+            var go = new GameObject("OtherBlender");
+            other = go.AddComponent<Animator>();
+            go.AddComponent<BlenderComponent>().Particles = Child("OtherParticles", go.transform, 0f);
+            var otherLiquid = go.AddComponent<ProcessedLiquidComponent>();
+            otherLiquid.TargetColor = new ColorReactiveProperty();
+            otherLiquid.CurrentColor = new ColorReactiveProperty();
+        });
+        other.SetBool(AnimatorParameters.IsOn, true);
+        Spin();
+        animator.SetBool(AnimatorParameters.IsOn, false);
+        Host.Seconds(2.1f);
+        Assert.Equal(Color.clear, liquid.CurrentColor.Value);
+        Assert.Equal(0f, animator.GetFloat(AnimatorParameters.ProcessedPercentage));
     }
 }

@@ -80,6 +80,41 @@ public class CondimentTests
         Assert.Equal(new[] { PourState.None, PourState.Start, PourState.Completed, PourState.None }, states);
     }
 
+    [Fact]
+    public void ABottleHeldWhileAnotherRecipeStartsIsLetGo()
+    {
+        GameObject smoothie = null;
+        LoadBottle(() =>
+        {
+            bottle.gameObject.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Pizza;
+            smoothie = new GameObject("Smoothie");
+            smoothie.AddComponent<RecipeTagComponent>().RecipeName = RecipeType.Smoothie;
+        });
+        drag.Dragging.Value = true;
+        Assert.NotNull(bottle.Target.Value);
+        CameraTests.Streams.RecipeStartedAndFaded.Value = smoothie.GetComponent<AlphaECS.Unity.EntityBehaviour>().Entity;
+        drag.Dragging.Value = false;
+        drag.Target.Value = null;
+        Assert.Null(bottle.Target.Value);
+    }
+
+    [Fact]
+    public void EveryBottleThereBeforeTheCameraIsHandedItsItem()
+    {
+        DragComponent other = null;
+        LoadBottle(() =>
+        {
+            other = new GameObject("Chili2").AddComponent<DragComponent>();
+            other.gameObject.AddComponent<PourComponent>().ItemPrefab = bottle.ItemPrefab;
+            CameraTests.Rig.gameObject.SetActive(false);
+        });
+        CameraTests.Rig.gameObject.SetActive(true);
+        Host.Frame();
+        drag.Dragging.Value = true;
+        Assert.NotNull(bottle.Target.Value);
+        Assert.Same(bottle.Target.Value, drag.Target.Value);
+    }
+
     [Theory]
     [InlineData(0)]
     [InlineData(-1)]
