@@ -51,9 +51,13 @@ public class ZenleTixSystem : SystemBehaviour
                     {
                         animator.transform.position = a.Anchor.position;
                         animator.transform.rotation = a.Anchor.rotation;
-                        // The previous anchor trigger is not cleared here, so moving from one
-                        // anchor straight to another leaves both bools true.
+                        // The previous anchor trigger is cleared first, so moving from one
+                        // anchor straight to another leaves only the new bool true.
                         animator.SetBool(ZenleTix.Default.Trigger, false);
+                        if(lastTrigger != null && !lastTrigger.Equals(string.Empty))
+                        {
+                            animator.SetBool(lastTrigger, false);
+                        }
                         animator.SetBool(a.Trigger, true);
 
                         lastTrigger = a.Trigger;
@@ -67,13 +71,13 @@ public class ZenleTixSystem : SystemBehaviour
                         // Only agnes has anchor points
                         var anchors = ZenleTix.AnimationAnchors;
 
-                        if (pair.Previous != null)
+                        if (pair.Previous != null && ZenleTix.AnimationAnchors.Count > 1)
                         {
                             // Remove the one nearest to the previous position
                             Vector3 originPosition = pair.Previous.TargetTransform.position;
                             // Skipping the anchor nearest the previous camera target keeps the
-                            // character from standing where the camera just was; with one anchor
-                            // the list becomes empty and the random pick throws.
+                            // character from standing where the camera just was; a single anchor
+                            // is kept, so the random pick always has one.
                             anchors = ZenleTix.AnimationAnchors.OrderBy(a => Vector3.Distance(a.Anchor.position, originPosition)).Skip(1).ToList();
                         }
 

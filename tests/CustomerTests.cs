@@ -544,4 +544,39 @@ public class CustomerTests
         Assert.True(animator.GetBool("Default"));
         Assert.False(animator.GetBool("Dance"));
     }
+
+    static ZenleTixComponent Mascot(params float[] anchors)
+    {
+        var mascot = new GameObject("Panda", typeof(Animator)).AddComponent<ZenleTixComponent>();
+        mascot.CurrentAnimationAnchor = new AnimationAnchorReactiveProperty();
+        mascot.Default = new AnimationAnchor { Anchor = new GameObject("Default").transform, Trigger = "Default" };
+        mascot.AnimationAnchors = anchors.Select(x => new AnimationAnchor { Anchor = new GameObject("A" + x).transform, Trigger = "A" + x }).ToList();
+        mascot.AnimationAnchors.ForEach(a => a.Anchor.position = new Vector3(float.Parse(a.Trigger.Substring(1)), 0, 0));
+        return mascot;
+    }
+
+    [Fact]
+    public void AMascotWithOneAnchorTakesItAndMovingStraightToAnotherAnchorClearsThePreviousOne()
+    {
+        ZenleTixComponent two = null, one = null;
+        CameraTarget agnes = null, agnes2 = null;
+        Load(() =>
+        {
+            new GameObject("ZenleTix").AddComponent<ZenleTixSystem>();
+            agnes = CameraTests.Target(CameraTargetTag.Agnes, new Vector3(5, 0, 0), 0.1f);
+            agnes2 = CameraTests.Target(CameraTargetTag.Agnes, new Vector3(2, 0, 0), 0.1f);
+            two = Mascot(1, 6);
+            one = Mascot(3);
+        });
+        LookAt(Table);
+        LookAt(agnes);
+        Assert.Equal(new Vector3(3, 0, 0), one.transform.position);
+        Assert.True(one.GetComponent<Animator>().GetBool("A3"));
+        Assert.True(two.GetComponent<Animator>().GetBool("A6"));
+
+        LookAt(agnes2);
+        Assert.Equal(new Vector3(1, 0, 0), two.transform.position);
+        Assert.True(two.GetComponent<Animator>().GetBool("A1"));
+        Assert.False(two.GetComponent<Animator>().GetBool("A6"));
+    }
 }
