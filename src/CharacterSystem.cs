@@ -58,8 +58,7 @@ public class CharacterSystem : SystemBehaviour
     {
         base.OnEnable();
 
-        // Only the first camera is kept; characters added before it exist would find
-        // cameraComponent null.
+        // Only the first camera is kept; characters added before it exists wait for it.
         this.cameras.OnAdd().First<IEntity>().Subscribe(entity => this.cameraComponent = entity.GetComponent<CameraComponent>()).AddTo(base.Disposer);
 
         this.characters.OnAdd().Subscribe(delegate(IEntity entity)
@@ -72,7 +71,7 @@ public class CharacterSystem : SystemBehaviour
 
             // When the camera settles on the table or feeding view, a waiting customer goes to
             // feeding if a dish is present, otherwise back to sitting.
-            this.cameraComponent.State.DistinctUntilChanged().Where(s => s == CameraState.Idle).Subscribe(s =>
+            this.cameras.OnAdd().First<IEntity>().SelectMany(c => c.GetComponent<CameraComponent>().State.DistinctUntilChanged()).Where(s => s == CameraState.Idle).Subscribe(s =>
             {
                 var ct = cameraComponent.CameraTarget.Value;
                 if (ct.Type == CameraTargetTag.Table || ct.Type == CameraTargetTag.Feeding)

@@ -208,6 +208,20 @@ public class CustomerTests
     }
 
     [Fact]
+    public void ACustomerThereBeforeTheCameraSitsAgainOnceTheCameraComesAndRestsOnTheTable()
+    {
+        GameHost.Start();
+        GameHost.Load("Assets/Scenes/Characters.unity", () =>
+        {
+            new GameObject("Customers", typeof(CharacterSystem)).AddComponent<CustomerSystem>();
+            bip = Customer("Bip", new Vector3(1, 0, 1), CharacterState.Waiting);
+        });
+        CameraTests.Load(Kitchen, () => Table = CameraTests.Target(CameraTargetTag.Table, Vector3.zero, 0.1f));
+        LookAt(Table);
+        Assert.Equal(CharacterState.Sitting, bip.State.Value);
+    }
+
+    [Fact]
     public void WithoutADishAWaitingCustomerSitsAgainAndABlockedMealKeepsThemSeatedUntilFreed()
     {
         LoadVisit(CharacterState.Waiting);
