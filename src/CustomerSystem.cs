@@ -64,12 +64,12 @@ public class CustomerSystem : SystemBehaviour
             // Show Menu?
             EventSystem.OnEvent<EnablerPreferenceChangedEvent>()
             .Where(evt => evt.Preference.Value != null && evt.Preference.Value.Enablables.Any(ec => ec.Type == EnablableType.FoodMenu && ec.Command == AnimatorCommands.Maximizing))
-            .Subscribe(_ => foodOrderComponent.Customer.Value.GetComponent<CharacterComponent>().State.Value = CharacterState.Ordering).AddTo(Disposer);
+            .Subscribe(_ => foodOrderComponent.Customer.Value.GetComponent<CharacterComponent>().State.Value = CharacterState.Ordering).AddTo(Disposer).AddTo(foodOrderComponent.Disposer);
 
             // Hide food menu?
             EventSystem.OnEvent<EnablerPreferenceChangedEvent>()
             .Where(evt => evt.Preference.Value != null && evt.Preference.Value.Enablables.Any(ec => ec.Type == EnablableType.FoodMenu && ec.Command == AnimatorCommands.Minimizing))
-            .Subscribe(_ => foodOrderComponent.Customer.Value.GetComponent<CharacterComponent>().State.Value = CharacterState.Sitting).AddTo(Disposer);
+            .Subscribe(_ => foodOrderComponent.Customer.Value.GetComponent<CharacterComponent>().State.Value = CharacterState.Sitting).AddTo(Disposer).AddTo(foodOrderComponent.Disposer);
         }).AddTo(Disposer);
 
         // Check for food order changes

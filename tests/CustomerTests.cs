@@ -269,6 +269,21 @@ public class CustomerTests
         Assert.Null(seat.CustomerTransform.Value);
     }
 
+    [Fact]
+    public void AGoneOrderNoLongerMakesItsCustomerOrderFromTheMenu()
+    {
+        LoadVisit(CharacterState.Sitting);
+        var order = new GameObject("Order").AddComponent<FoodOrderComponent>();
+        order.Customer = new EntityReactiveProperty(Entity(bip));
+        Host.Frame();
+        Object.Destroy(order.gameObject);
+        Host.Frame();
+        var preference = ScriptableObject.CreateInstance<EnablerPreference>();
+        preference.Enablables = new List<EnablableCommand> { new EnablableCommand(EnablableType.FoodMenu, AnimatorCommands.Maximizing, Vector2.zero) };
+        ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new EnablerPreferenceChangedEvent(new EnablerPreferenceReactiveProperty(preference)));
+        Assert.Equal(CharacterState.Sitting, bip.State.Value);
+    }
+
     // ---- queue and patrol ----
 
     [Fact]
