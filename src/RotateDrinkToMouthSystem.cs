@@ -74,8 +74,9 @@ public class RotateDrinkToMouthSystem : SystemBehaviour
     public override void OnDisable()
     {
         base.OnDisable();
-        // Only drinkParts is cleared; customerMouths keeps its entries across a disable.
+        // Both lists are refilled from the groups when the system is enabled again.
         drinkParts.Clear();
+        customerMouths.Clear();
     }
 
     void Update()

@@ -64,6 +64,13 @@ using Zenject;
             }).AddTo(Disposer);
         }
 
+        public override void OnDisable()
+        {
+            base.OnDisable();
+            // The list is refilled from SeatedCustomers when the system is enabled again.
+            customerMouths.Clear();
+        }
+
         private void Update()
         {
             foreach (var entity in straws.Entities)

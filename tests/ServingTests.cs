@@ -361,6 +361,33 @@ public class ServingTests
         Assert.True((straw.Target.position - bip.transform.position).magnitude < 0.01f);
     }
 
+    [Fact]
+    public void DrinkSystemsTurnedOffAndOnAgainFollowOnlyTheCustomersSeatedNow()
+    {
+        GameObject drinks = null;
+        DishPartComponent drink = null;
+        CharacterComponent moo = null;
+        LoadTable(() =>
+        {
+            drinks = new GameObject("Drinks", typeof(RotateDrinkToMouthSystem), typeof(StrawSystem));
+            moo = CustomerTests.Customer("Moo", new Vector3(6, 0, 3));
+            moo.GetComponent<EaterComponent>().Lips = moo.transform;
+            drink = Part("Drink", new Vector3(0.3f, 0, 2.7f));
+            drink.Affordance = FoodAffordance.Drink;
+            var straw = new GameObject("Straw", typeof(Animator)).AddComponent<StrawComponent>();
+            straw.transform.SetParent(Part("Juice", new Vector3(6.3f, 0, 2.7f)).transform, false);
+            straw.Target = straw.transform;
+        });
+        drinks.SetActive(false);
+        Host.Frame();
+        drinks.SetActive(true);
+        moo.State.Value = CharacterState.Sitting;
+        bip.State.Value = CharacterState.Leaving;
+        drink.GetComponent<InteractableComponent>().IsSelected.Value = true;
+        Host.Seconds(3f);
+        Assert.Equal(0f, Vector3.Angle(drink.transform.forward, new Vector3(5.7f, 0, 0.3f)), 0);
+    }
+
     // ---- uniform and garnish ----
 
     [Fact]
