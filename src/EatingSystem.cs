@@ -153,7 +153,7 @@ public class EatingSystem : SystemBehaviour
                     Destroy(instance, 2);
 
                     EventSystem.Publish(new FoodEatenEvent(entity, dishPart));
-                }).AddTo(Disposer);
+                }).AddTo(Disposer).AddTo(view.Disposer);
 
             // Taste and affection values reach the animator only on Swallow, so reactions play
             // after swallowing rather than on the bite.
@@ -209,6 +209,7 @@ public class EatingSystem : SystemBehaviour
                 else if (eater.SelectedFood.Value != null)
                 {
                     animator.SetBool(AnimatorParameters.FollowFood, true);
+                    animator.SetInteger(AnimatorParameters.FoodAffordance, (int) eater.SelectedFood.Value.Affordance);
                 }
             }).AddTo(view.Disposer);
 

@@ -236,6 +236,28 @@ public class ServingTests
     }
 
     [Fact]
+    public void ADrinkSelectedBeforeTheEaterIsReadyIsFollowedAsADrinkOnceReady()
+    {
+        LoadTable(() =>
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.BaseLayer.AddState("SitIdle");
+            var body = controller.AddLayer("Body");
+            body.AddBehaviour(ScriptableObject.CreateInstance<AnimatorStateBehaviour>());
+            body.AddState("Sit", 1f, "None");
+            body.AddState("None");
+            bip.GetComponent<Animator>().runtimeAnimatorController = controller;
+            part.Affordance = FoodAffordance.Drink;
+        });
+        var animator = bip.GetComponent<Animator>();
+        part.GetComponent<InteractableComponent>().IsSelected.Value = true;
+        Assert.False(animator.GetBool(AnimatorParameters.FollowFood));
+        Host.Seconds(1f);
+        Assert.True(animator.GetBool(AnimatorParameters.FollowFood));
+        Assert.Equal((int)FoodAffordance.Drink, animator.GetInteger(AnimatorParameters.FoodAffordance));
+    }
+
+    [Fact]
     public void TheCustomerWhoSitsDownOrdersFromTheMenuAndTheirEatenMealIsScored()
     {
         EnablerComponent menuButton = null;
