@@ -65,6 +65,7 @@ public class CustomerOrderingSystem : SystemBehaviour
 
                 Tweener FoodMenuMovementTween = null;
                 Tweener FoodMenuRotationTween = null;
+                IDisposable FoodMenuCloseTimer = null;
 
                 // The rest pose is captured on add and is where every close animation returns the
                 // menu.
@@ -92,8 +93,8 @@ public class CustomerOrderingSystem : SystemBehaviour
 
                             cameraComponent.CameraTarget.Value = targetCameraTarget;
 
-                            // Both tweens are killed before new ones start so an open and a close
-                            // never fight over the same transform.
+                            // Both tweens and the close timer are stopped before new tweens start
+                            // so an open and a close never fight over the same transform.
                             if (FoodMenuMovementTween != null)
                             {
                                 FoodMenuMovementTween.Kill(false);
@@ -102,6 +103,11 @@ public class CustomerOrderingSystem : SystemBehaviour
                             if (FoodMenuRotationTween != null)
                             {
                                 FoodMenuRotationTween.Kill(false);
+                            }
+
+                            if (FoodMenuCloseTimer != null)
+                            {
+                                FoodMenuCloseTimer.Dispose();
                             }
 
                             // The offset is applied in the target's local space, so the menu keeps
@@ -132,6 +138,11 @@ public class CustomerOrderingSystem : SystemBehaviour
                                 FoodMenuRotationTween.Kill(false);
                             }
 
+                            if (FoodMenuCloseTimer != null)
+                            {
+                                FoodMenuCloseTimer.Dispose();
+                            }
+
                             FoodMenuMovementTween = foodMenu.Root.DOLocalMove(originalFoodMenuPosition, 1.8f, false);
                             FoodMenuRotationTween = foodMenu.Root.DOLocalRotateQuaternion(originalFoodMenuRotation, 1.8f);
                             // The menu counts as closed only once the move back ends; a kill
@@ -153,8 +164,9 @@ public class CustomerOrderingSystem : SystemBehaviour
                             }
 
                             // After one second the menu snaps back to its rest pose without
-                            // animating, and only then is marked closed.
-                            Observable.Timer(nonInteractableTimer).Subscribe(_ =>
+                            // animating, and only then is marked closed, unless the menu opens or
+                            // closes again first.
+                            FoodMenuCloseTimer = Observable.Timer(nonInteractableTimer).Subscribe(_ =>
                             {
                                 foodMenu.Root.localPosition = originalFoodMenuPosition;
                                 foodMenu.Root.localRotation = originalFoodMenuRotation;

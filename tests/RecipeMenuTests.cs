@@ -220,6 +220,33 @@ public class RecipeMenuTests
         Assert.True(menu.IsClosed.Value);
     }
 
+    [Fact]
+    public void ACustomerWhoOrdersAgainSoonAfterWaitingKeepsTheMenuOpen()
+    {
+        GameHost.Start();
+        FoodMenuComponent menu = null;
+        CharacterComponent customer = null;
+        CameraTests.Load(Kitchen, () =>
+        {
+            CameraTests.Target(CameraTargetTag.Table, Vector3.zero);
+            menu = new GameObject("FoodMenu").AddComponent<FoodMenuComponent>();
+            menu.Root = menu.transform;
+            menu.Offset = new Vector3(0, 0, 1);
+            menu.CameraTargets = new[] { CameraTests.Target(CameraTargetTag.Recipe, new Vector3(0, 0, 5)) };
+            customer = new GameObject("Customer").AddComponent<CharacterComponent>();
+            MakeAnimator(customer.gameObject);
+            new GameObject("CustomerOrderingSystem").AddComponent<CustomerOrderingSystem>();
+        });
+        customer.State.Value = CharacterState.Ordering;
+        Host.Seconds(1.4f);
+        customer.State.Value = CharacterState.Waiting;
+        Host.Seconds(0.5f);
+        customer.State.Value = CharacterState.Ordering;
+        Host.Seconds(1.4f);
+        Assert.Equal(new Vector3(0, 0, 6), menu.transform.position);
+        Assert.False(menu.IsClosed.Value);
+    }
+
     internal static MultiSceneSetup Setup(params string[] paths)
     {
         foreach (var path in paths) SceneManager.RegisterScene(path, () => { });
