@@ -74,8 +74,9 @@ public class SimpleDishwareSystem : SystemBehaviour
                                   }).AddTo(Disposer)
                         .AddTo(components.Disposer);
 
-                   // touchable blocks a new press until the return or drop tween completes.
-                   bool touchable = true; Vector2 offset = Vector2.zero; Vector3 origin = plateTransform.position; Plane plane = default(Plane); bool draggable = true;
+                   // touchable blocks a new press until the return or drop tween completes, and
+                   // pressed lets only an accepted press drag the plate and start a tween.
+                   bool touchable = true; Vector2 offset = Vector2.zero; Vector3 origin = plateTransform.position; Plane plane = default(Plane); bool draggable = true; bool pressed = false;
                    plateTransform.OnPointerDownAsObservable().Where(a => touchable)
                     .Subscribe(delegate (PointerEventData e)
                     {
@@ -89,6 +90,7 @@ public class SimpleDishwareSystem : SystemBehaviour
                         plane = new Plane(Vector3.up, plateTransform.position);
 
                         touchable = false;
+                        pressed = true;
                         // Only the first bucket is checked; without an active one the press still
                         // locks touch but no drag happens.
                         BucketComponent bucket = buckets.Entities.Select(en => en.GetComponent<BucketComponent>()).FirstOrDefault();
@@ -102,7 +104,7 @@ public class SimpleDishwareSystem : SystemBehaviour
                         }
                     }).AddTo(Disposer).AddTo(components.Disposer);
 
-                   plateTransform.OnDragAsObservable().Where(a => draggable)
+                   plateTransform.OnDragAsObservable().Where(a => pressed && draggable)
                     .Subscribe(delegate (PointerEventData e)
                     {
                         Vector2 position = e.position + offset;
@@ -115,9 +117,10 @@ public class SimpleDishwareSystem : SystemBehaviour
                         }
                     }).AddTo(Disposer).AddTo(components.Disposer);
 
-                   plateTransform.OnPointerUpAsObservable()
+                   plateTransform.OnPointerUpAsObservable().Where(a => pressed)
                     .Subscribe(delegate (PointerEventData e)
                     {
+                        pressed = false;
                         Vector3 position = origin;
                         // A downward ray up to 10 units against kitchenware decides whether the
                         // plate was dropped over a bucket.

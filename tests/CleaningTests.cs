@@ -176,6 +176,19 @@ public class CleaningTests
         Assert.Equal(new[] { plate.transform }, bucket.Dishware);
     }
 
+    [Fact]
+    public void PressingAndReleasingAPlateOnItsWayToTheBucketHandsItOverOnce()
+    {
+        LoadWashing();
+        PointerInput.DragObject(plate.gameObject, Screen(plate.transform.position), Screen(new Vector3(2, -2, 5)));
+        Host.Seconds(0.2f);
+        PointerInput.Down(plate.gameObject);
+        PointerInput.Up();
+        Host.Seconds(1f);
+        Assert.True(plate.transform.position == new Vector3(2, -2.5f, 5));
+        Assert.Equal(new[] { plate.transform }, bucket.Dishware);
+    }
+
     TableclothComponent cloth;
     SpongeComponent sponge;
     IEntity customer;
