@@ -64,6 +64,7 @@ public class DishPartSelectionSystem : SystemBehaviour
 				Vector3 origin = view.Transforms[0].position;
 				Vector3 targetPosition = origin;
 				Vector3 velocity = Vector3.zero;
+				float offsetVelocity = 0f;
 
 				Tweener tweener = null;
 
@@ -81,11 +82,13 @@ public class DishPartSelectionSystem : SystemBehaviour
 					.AddTo(Disposer)
 					.AddTo(dishPart.Disposer);
 
-				// The pointer wiring below runs each time IsReady turns true, so it subscribes
-				// again every time.
+				// The pointer wiring below runs each time IsReady turns true; the handlers of the
+				// previous time are disposed first, so they do not pile up.
+				CompositeDisposable pointerWiring = new CompositeDisposable().AddTo(Disposer).AddTo(dishPart.Disposer);
 				dishPart.IsReady.DistinctUntilChanged().Where(b => b)
 				.Subscribe(unused =>
 				{
+					pointerWiring.Clear();
 					float offset = 0f;
 
 					// Make all piece bodies kinematic by default, prevents jumping
@@ -161,7 +164,7 @@ public class DishPartSelectionSystem : SystemBehaviour
 							}
 
 							targetPosition = dishPart.transform.position;
-						}).AddTo(Disposer).AddTo(dishPart.Disposer);
+						}).AddTo(pointerWiring);
 
 					onDrag.Where(_ => interactableComponent.IsSelected.Value)
 						.Subscribe(e =>
@@ -174,9 +177,9 @@ public class DishPartSelectionSystem : SystemBehaviour
 							// Converts mouse to world position and sets the dishpart position to the same XY
 							targetPosition = MainCamera.ScreenToWorldPoint(new Vector3(e.position.x, e.position.y, dishPart.transform.position.z));
 							targetPosition.z = dishPart.transform.position.z;
-							offset = Mathf.SmoothDamp(offset, view.Transforms[0].GetOffset(dishPart.VisibleBounds), ref velocity.y, dishPart.SmoothTime);
+							offset = Mathf.SmoothDamp(offset, view.Transforms[0].GetOffset(dishPart.VisibleBounds), ref offsetVelocity, dishPart.SmoothTime);
 							targetPosition = view.Transforms[0].GetClampedHeight(dishPart.ConstraintMask, dishPart.VisibleBounds, targetPosition, offset);
-						}).AddTo(Disposer).AddTo(dishPart.Disposer);
+						}).AddTo(pointerWiring);
 
 					// Either stop dragging or disabled during drag
 					onPointerUp
@@ -200,7 +203,7 @@ public class DishPartSelectionSystem : SystemBehaviour
 							.SetEase(Ease.Linear)
 							.OnUpdate(() =>
 								{
-									offset = Mathf.SmoothDamp(offset, view.Transforms[0].GetOffset(dishPart.VisibleBounds), ref velocity.y, dishPart.SmoothTime);
+									offset = Mathf.SmoothDamp(offset, view.Transforms[0].GetOffset(dishPart.VisibleBounds), ref offsetVelocity, dishPart.SmoothTime);
 									targetPosition = view.Transforms[0].GetClampedHeight(dishPart.ConstraintMask, dishPart.VisibleBounds, dishPart.transform.position, offset);
 								})
 							.OnComplete(() => 
@@ -212,7 +215,7 @@ public class DishPartSelectionSystem : SystemBehaviour
 									dishPart.transform.DOMove(origin, duration).SetEase(Ease.Linear);
 								});
 						})
-						.AddTo(Disposer).AddTo(dishPart.Disposer);
+						.AddTo(pointerWiring);
 
 					// A part disabled mid-drag has IsSelected cleared one frame later.
 					dishPart.OnDisableAsObservable()
@@ -221,11 +224,11 @@ public class DishPartSelectionSystem : SystemBehaviour
 						{
 							interactableComponent.IsSelected.Value = false;
 						})
-						.AddTo(Disposer).AddTo(dishPart.Disposer);
+						.AddTo(pointerWiring);
 				}).AddTo(Disposer).AddTo(dishPart.Disposer);
 
-				// Position is only driven here while selected. velocity is shared with the offset
-				// smoothing, which also uses velocity.y.
+				// Position is only driven here while selected. The offset smoothing keeps its own
+				// offsetVelocity.
 				Observable.EveryUpdate().Subscribe(_ =>
 				{
 					if (interactableComponent.IsSelected.Value)

@@ -140,6 +140,35 @@ public class ServingTests
         Assert.Equal(new Vector3(0, 0, 2), part.transform.position);
     }
 
+    [Fact]
+    public void APartReadiedSeveralTimesIsDraggedAsOneReadiedOnce()
+    {
+        DishPartComponent once = null, thrice = null;
+        CustomerTests.Load(() =>
+        {
+            new GameObject("Selection").AddComponent<DishPartSelectionSystem>();
+            once = Part("Once", new Vector3(-1, 0, 2));
+            thrice = Part("Thrice", new Vector3(1, 0, 2));
+        });
+        Host.Frame();
+        once.IsReady.Value = true;
+        foreach (var ready in new[] { true, false, true, false, true }) thrice.IsReady.Value = ready;
+        FoodReady();
+        var heights = new List<float>();
+        foreach (var part in new[] { once, thrice })
+        {
+            part.VisibleBounds = new Bounds(Vector3.zero, Vector3.one);
+            part.SmoothTime = 0.05f;
+            PointerInput.Down(part.gameObject);
+            PointerInput.Drag(part.gameObject, PointerInput.ScreenPointOf(part.gameObject) + new Vector2(0, -300));
+            Host.Seconds(1f);
+            heights.Add(part.transform.position.y);
+            PointerInput.Up();
+        }
+        Assert.True(heights[0] > 0.1f);
+        Assert.Equal(heights[0], heights[1], 4);
+    }
+
     // ---- feed, eat, score ----
 
     CharacterComponent bip;
