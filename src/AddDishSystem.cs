@@ -48,7 +48,7 @@ public class AddDishSystem : SystemBehaviour {
             AbsorberComponent absorber = addDish.transform.parent.GetComponentInChildren<AbsorberComponent>();
 
             // Nothing happens while Target is null; only changes from off to on do the transfer.
-            toggle.isOn.DistinctUntilChanged().Where(_ => addDish.Target != null).Subscribe(b => {
+            toggle.isOn.DistinctUntilChanged().Where(_ => addDish.Target.Value != null).Subscribe(b => {
                 if(b) {
                     DishComponent dishComponent = DishEntities.GetDishAsync();
 

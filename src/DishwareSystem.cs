@@ -220,7 +220,7 @@ public class DishwareSystem : SystemBehaviour
                        }
 
                        // Takes the first inactive pooled copy; if both are active, simpleDishware
-                       // keeps whichever copy was assigned last.
+                       // keeps whichever copy was assigned last, and with no pool none is marked dirty.
                        foreach(SimpleDishwareComponent simpleDish in dishwareComponent.SimpleDishwares)
                        {
                            if (simpleDish.gameObject.activeSelf)
@@ -242,7 +242,7 @@ public class DishwareSystem : SystemBehaviour
                            break;
                        }
 
-                       var dirt = simpleDishware.GetComponent<DirtComponent>();
+                       var dirt = simpleDishware != null ? simpleDishware.GetComponent<DirtComponent>() : null;
                        if (dirt != null)
                        {
                            dirt.IsDirty.Value = true;
