@@ -208,6 +208,20 @@ public class CustomerTests
     }
 
     [Fact]
+    public void ACustomerThereBeforeTheCameraSitsAgainOnceTheCameraComesAndRestsOnTheTable()
+    {
+        GameHost.Start();
+        GameHost.Load("Assets/Scenes/Characters.unity", () =>
+        {
+            new GameObject("Customers", typeof(CharacterSystem)).AddComponent<CustomerSystem>();
+            bip = Customer("Bip", new Vector3(1, 0, 1), CharacterState.Waiting);
+        });
+        CameraTests.Load(Kitchen, () => Table = CameraTests.Target(CameraTargetTag.Table, Vector3.zero, 0.1f));
+        LookAt(Table);
+        Assert.Equal(CharacterState.Sitting, bip.State.Value);
+    }
+
+    [Fact]
     public void WithoutADishAWaitingCustomerSitsAgainAndABlockedMealKeepsThemSeatedUntilFreed()
     {
         LoadVisit(CharacterState.Waiting);
@@ -253,6 +267,21 @@ public class CustomerTests
         events.Publish(new AnimatorStateEvent(animator, AnimatorState.State, CharacterStates.Stand));
         Host.Frame();
         Assert.Null(seat.CustomerTransform.Value);
+    }
+
+    [Fact]
+    public void AGoneOrderNoLongerMakesItsCustomerOrderFromTheMenu()
+    {
+        LoadVisit(CharacterState.Sitting);
+        var order = new GameObject("Order").AddComponent<FoodOrderComponent>();
+        order.Customer = new EntityReactiveProperty(Entity(bip));
+        Host.Frame();
+        Object.Destroy(order.gameObject);
+        Host.Frame();
+        var preference = ScriptableObject.CreateInstance<EnablerPreference>();
+        preference.Enablables = new List<EnablableCommand> { new EnablableCommand(EnablableType.FoodMenu, AnimatorCommands.Maximizing, Vector2.zero) };
+        ProjectInstaller.Container.Resolve<IEventSystem>().Publish(new EnablerPreferenceChangedEvent(new EnablerPreferenceReactiveProperty(preference)));
+        Assert.Equal(CharacterState.Sitting, bip.State.Value);
     }
 
     // ---- queue and patrol ----
@@ -543,5 +572,40 @@ public class CustomerTests
         Assert.Equal(new Vector3(-9, 0, 0), mascot.transform.position);
         Assert.True(animator.GetBool("Default"));
         Assert.False(animator.GetBool("Dance"));
+    }
+
+    static ZenleTixComponent Mascot(params float[] anchors)
+    {
+        var mascot = new GameObject("Panda", typeof(Animator)).AddComponent<ZenleTixComponent>();
+        mascot.CurrentAnimationAnchor = new AnimationAnchorReactiveProperty();
+        mascot.Default = new AnimationAnchor { Anchor = new GameObject("Default").transform, Trigger = "Default" };
+        mascot.AnimationAnchors = anchors.Select(x => new AnimationAnchor { Anchor = new GameObject("A" + x).transform, Trigger = "A" + x }).ToList();
+        mascot.AnimationAnchors.ForEach(a => a.Anchor.position = new Vector3(float.Parse(a.Trigger.Substring(1)), 0, 0));
+        return mascot;
+    }
+
+    [Fact]
+    public void AMascotWithOneAnchorTakesItAndMovingStraightToAnotherAnchorClearsThePreviousOne()
+    {
+        ZenleTixComponent two = null, one = null;
+        CameraTarget agnes = null, agnes2 = null;
+        Load(() =>
+        {
+            new GameObject("ZenleTix").AddComponent<ZenleTixSystem>();
+            agnes = CameraTests.Target(CameraTargetTag.Agnes, new Vector3(5, 0, 0), 0.1f);
+            agnes2 = CameraTests.Target(CameraTargetTag.Agnes, new Vector3(2, 0, 0), 0.1f);
+            two = Mascot(1, 6);
+            one = Mascot(3);
+        });
+        LookAt(Table);
+        LookAt(agnes);
+        Assert.Equal(new Vector3(3, 0, 0), one.transform.position);
+        Assert.True(one.GetComponent<Animator>().GetBool("A3"));
+        Assert.True(two.GetComponent<Animator>().GetBool("A6"));
+
+        LookAt(agnes2);
+        Assert.Equal(new Vector3(1, 0, 0), two.transform.position);
+        Assert.True(two.GetComponent<Animator>().GetBool("A1"));
+        Assert.False(two.GetComponent<Animator>().GetBool("A6"));
     }
 }

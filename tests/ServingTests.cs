@@ -161,6 +161,35 @@ public class ServingTests
         Assert.Equal(0f, part.VisibleBounds.size.z, 3);
     }
 
+    [Fact]
+    public void APartReadiedSeveralTimesIsDraggedAsOneReadiedOnce()
+    {
+        DishPartComponent once = null, thrice = null;
+        CustomerTests.Load(() =>
+        {
+            new GameObject("Selection").AddComponent<DishPartSelectionSystem>();
+            once = Part("Once", new Vector3(-1, 0, 2));
+            thrice = Part("Thrice", new Vector3(1, 0, 2));
+        });
+        Host.Frame();
+        once.IsReady.Value = true;
+        foreach (var ready in new[] { true, false, true, false, true }) thrice.IsReady.Value = ready;
+        FoodReady();
+        var heights = new List<float>();
+        foreach (var part in new[] { once, thrice })
+        {
+            part.VisibleBounds = new Bounds(Vector3.zero, Vector3.one);
+            part.SmoothTime = 0.05f;
+            PointerInput.Down(part.gameObject);
+            PointerInput.Drag(part.gameObject, PointerInput.ScreenPointOf(part.gameObject) + new Vector2(0, -300));
+            Host.Seconds(1f);
+            heights.Add(part.transform.position.y);
+            PointerInput.Up();
+        }
+        Assert.True(heights[0] > 0.1f);
+        Assert.Equal(heights[0], heights[1], 4);
+    }
+
     // ---- feed, eat, score ----
 
     CharacterComponent bip;
@@ -254,6 +283,28 @@ public class ServingTests
         Assert.Equal(1, gameData.PlayerLevel.Value);
         Assert.Equal(8, PlayerPrefs.GetInt(PlayerKeys.Score));
         Assert.Equal(CharacterState.Leaving, bip.State.Value);
+    }
+
+    [Fact]
+    public void ADrinkSelectedBeforeTheEaterIsReadyIsFollowedAsADrinkOnceReady()
+    {
+        LoadTable(() =>
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.BaseLayer.AddState("SitIdle");
+            var body = controller.AddLayer("Body");
+            body.AddBehaviour(ScriptableObject.CreateInstance<AnimatorStateBehaviour>());
+            body.AddState("Sit", 1f, "None");
+            body.AddState("None");
+            bip.GetComponent<Animator>().runtimeAnimatorController = controller;
+            part.Affordance = FoodAffordance.Drink;
+        });
+        var animator = bip.GetComponent<Animator>();
+        part.GetComponent<InteractableComponent>().IsSelected.Value = true;
+        Assert.False(animator.GetBool(AnimatorParameters.FollowFood));
+        Host.Seconds(1f);
+        Assert.True(animator.GetBool(AnimatorParameters.FollowFood));
+        Assert.Equal((int)FoodAffordance.Drink, animator.GetInteger(AnimatorParameters.FoodAffordance));
     }
 
     [Fact]
@@ -380,6 +431,33 @@ public class ServingTests
         Assert.Equal(0f, Vector3.Angle(drink.transform.forward, new Vector3(-1, 0, 1)), 0);
         Assert.Same(drink, bip.GetComponent<EaterComponent>().CaughtFood);
         Assert.True((straw.Target.position - bip.transform.position).magnitude < 0.01f);
+    }
+
+    [Fact]
+    public void DrinkSystemsTurnedOffAndOnAgainFollowOnlyTheCustomersSeatedNow()
+    {
+        GameObject drinks = null;
+        DishPartComponent drink = null;
+        CharacterComponent moo = null;
+        LoadTable(() =>
+        {
+            drinks = new GameObject("Drinks", typeof(RotateDrinkToMouthSystem), typeof(StrawSystem));
+            moo = CustomerTests.Customer("Moo", new Vector3(6, 0, 3));
+            moo.GetComponent<EaterComponent>().Lips = moo.transform;
+            drink = Part("Drink", new Vector3(0.3f, 0, 2.7f));
+            drink.Affordance = FoodAffordance.Drink;
+            var straw = new GameObject("Straw", typeof(Animator)).AddComponent<StrawComponent>();
+            straw.transform.SetParent(Part("Juice", new Vector3(6.3f, 0, 2.7f)).transform, false);
+            straw.Target = straw.transform;
+        });
+        drinks.SetActive(false);
+        Host.Frame();
+        drinks.SetActive(true);
+        moo.State.Value = CharacterState.Sitting;
+        bip.State.Value = CharacterState.Leaving;
+        drink.GetComponent<InteractableComponent>().IsSelected.Value = true;
+        Host.Seconds(3f);
+        Assert.Equal(0f, Vector3.Angle(drink.transform.forward, new Vector3(5.7f, 0, 0.3f)), 0);
     }
 
     // ---- uniform and garnish ----
