@@ -86,24 +86,32 @@ public class StationPanelTests
         Assert.True(panel.gameObject.activeSelf);
     }
 
-    [Fact]
-    public void AToggledPanelSlidesToTheOtherCornerAndSnapsBackWhenItsParentCloses()
+    /// <summary>A sliding panel under an open drawer, at its right corner.</summary>
+    static RectTransform Slide(out StageToggle parent, out StageToggle toggle)
     {
         GameHost.Start();
-        StageToggle parent = null, toggle = null;
-        RectTransform rect = null;
+        StageToggle drawer = null, slide = null;
         GameHost.Load("Assets/Scenes/Kitchen.unity", () =>
         {
             new GameObject("MoveUISystem").AddComponent<MoveUISystem>();
-            parent = new GameObject("Drawer").AddComponent<StageToggle>();
+            drawer = new GameObject("Drawer").AddComponent<StageToggle>();
             var move = new GameObject("Slide", typeof(RectTransform)).AddComponent<UIMoveComponent>();
-            move.transform.SetParent(parent.transform);
+            move.transform.SetParent(drawer.transform);
             move.DismissOnClick = true;
-            rect = (RectTransform)move.transform;
-            rect.anchoredPosition = new Vector2(89f, 0);
-            toggle = move.gameObject.AddComponent<StageToggle>();
+            ((RectTransform)move.transform).anchoredPosition = new Vector2(89f, 0);
+            slide = move.gameObject.AddComponent<StageToggle>();
         });
-        parent.IsOn = true;
+        drawer.IsOn = true;
+        parent = drawer;
+        toggle = slide;
+        return (RectTransform)slide.transform;
+    }
+
+    [Fact]
+    public void AToggledPanelSlidesToTheOtherCornerAndSnapsBackWhenItsParentCloses()
+    {
+        StageToggle parent, toggle;
+        var rect = Slide(out parent, out toggle);
 
         PointerInput.Click(toggle.gameObject);
         Assert.True(toggle.IsOn);
@@ -121,21 +129,8 @@ public class StationPanelTests
     [Fact]
     public void AFlipMidSlideTurnsBackFromWhereThePanelIs_AndAParentClosingMidSlideSnapsItHome()
     {
-        GameHost.Start();
-        StageToggle parent = null, toggle = null;
-        RectTransform rect = null;
-        GameHost.Load("Assets/Scenes/Kitchen.unity", () =>
-        {
-            new GameObject("MoveUISystem").AddComponent<MoveUISystem>();
-            parent = new GameObject("Drawer").AddComponent<StageToggle>();
-            var move = new GameObject("Slide", typeof(RectTransform)).AddComponent<UIMoveComponent>();
-            move.transform.SetParent(parent.transform);
-            move.DismissOnClick = true;
-            rect = (RectTransform)move.transform;
-            rect.anchoredPosition = new Vector2(89f, 0);
-            toggle = move.gameObject.AddComponent<StageToggle>();
-        });
-        parent.IsOn = true;
+        StageToggle parent, toggle;
+        var rect = Slide(out parent, out toggle);
 
         PointerInput.Click(toggle.gameObject);
         Host.Seconds(0.5f);
