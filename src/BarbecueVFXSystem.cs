@@ -10,8 +10,8 @@ using UniRx;
 /// </summary>
 public class BarbecueVFXSystem : SystemBehaviour
 {
-    IGroup BarbecueEntity;
-    IGroup BarbecueVFXEntity;
+    IGroup BarbecueEntities;
+    IGroup BarbecueVFXEntities;
 
     private ParticleSystem smokeParticle;
 
@@ -19,9 +19,9 @@ public class BarbecueVFXSystem : SystemBehaviour
     {
         base.Initialize(eventSystem, poolManager, groupFactory);
 
-        BarbecueEntity = CreateGroup(typeof(BarbecueComponent), typeof(HeaterComponent), typeof(StageToggle), typeof(Animator));
+        BarbecueEntities = CreateGroup(typeof(BarbecueComponent), typeof(HeaterComponent), typeof(StageToggle), typeof(Animator));
 
-        BarbecueVFXEntity = CreateGroup(typeof(BarbecueVFXComponent),typeof(Animator));
+        BarbecueVFXEntities = CreateGroup(typeof(BarbecueVFXComponent),typeof(Animator));
     }
 
     public override void OnEnable()
@@ -30,8 +30,8 @@ public class BarbecueVFXSystem : SystemBehaviour
 
         // CombineLatest runs this setup once per pairing, so a later add on either group wires the
         // subscriptions again.
-        BarbecueVFXEntity.OnAdd()
-            .CombineLatest(BarbecueEntity.OnAdd(), (BBQFVXEntity, BBQEntity) =>
+        BarbecueVFXEntities.OnAdd()
+            .CombineLatest(BarbecueEntities.OnAdd(), (BBQFVXEntity, BBQEntity) =>
         {
             Animator fallOilAnimator = BBQFVXEntity.GetComponent<Animator>();
             BarbecueComponent barbecue = BBQEntity.GetComponent<BarbecueComponent>();
