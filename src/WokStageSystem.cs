@@ -31,10 +31,10 @@ public class WokStageSystem : SystemBehaviour
 
     public override void OnEnable() {
         base.OnEnable();
-        var c1 = StageToggleEntities.GetStageToggleAsync("StagePanel", true);
-        var c2 = StageToggleEntities.GetStageToggleAsync("OverviewPanel", true);
-        var c3 = StageToggleEntities.GetStageToggleAsync("RicePlate/MoveToOrigin", true);
-        c1.CombineLatest(c2, c3, (stagePanel, overviewPanel, ricePlate) => {
+        var stagePanelStream = StageToggleEntities.GetStageToggleAsync("StagePanel", true);
+        var overviewPanelStream = StageToggleEntities.GetStageToggleAsync("OverviewPanel", true);
+        var ricePlateStream = StageToggleEntities.GetStageToggleAsync("RicePlate/MoveToOrigin", true);
+        stagePanelStream.CombineLatest(overviewPanelStream, ricePlateStream, (stagePanel, overviewPanel, ricePlate) => {
             this.stagePanel = stagePanel;
             this.overviewPanel = overviewPanel;
             this.ricePlate = ricePlate;
@@ -49,13 +49,13 @@ public class WokStageSystem : SystemBehaviour
         ).Subscribe(_ => {
             // Only rice targets lose their condiment object on restart or when feeding ends. Other
             // container types keep theirs.
-            foreach (var iGameObject in CondimentTargets.Entities.Where(
+            foreach (var condiment in CondimentTargets.Entities.Where(
                       e => e.GetComponent<CondimentTarget>().Type ==
                            ContainerType.Rice
                   )
                   .Select(e => e.GetComponent<CondimentTarget>().Condiment.Value))
             {
-                UnityEngine.GameObject.Destroy(iGameObject);
+                UnityEngine.GameObject.Destroy(condiment);
             }
         }).AddTo(Disposer);
         
