@@ -93,12 +93,12 @@ public class HeatingSystem : SystemBehaviour
                             continue;
                         
                         for(var i=0;i<absorber.Items.Count;i++) {
-                            var b = absorber.Items[i].GetComponent<EntityBehaviour>();
+                            var entityBehaviour = absorber.Items[i].GetComponent<EntityBehaviour>();
                                 
-                            if(b == null)
+                            if(entityBehaviour == null)
                                 continue;
 
-                            var heatable = b.Entity.GetComponent<HeatableComponent>();
+                            var heatable = entityBehaviour.Entity.GetComponent<HeatableComponent>();
 
                             if(heatable == null)
                                 continue;
