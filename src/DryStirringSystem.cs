@@ -55,7 +55,7 @@ public class DryStirringSystem : SystemBehaviour
 		DragItemEntities.OnAdd().Subscribe(entity =>
 		{
 			var dragItem = entity.GetComponent<DragItemComponent>();
-			var c = entity.GetComponent<ViewComponent> ();
+			var viewComponent = entity.GetComponent<ViewComponent> ();
 
 			// Stays null if every entry's rigidbody is null.
 			dragItem.Dragging.DistinctUntilChanged().Subscribe(_ =>
@@ -76,7 +76,7 @@ public class DryStirringSystem : SystemBehaviour
 				{
 					dragedRigidbody = null;
 				}
-			}).AddTo(Disposer).AddTo(c.Disposer);
+			}).AddTo(Disposer).AddTo(viewComponent.Disposer);
 		}).AddTo(Disposer);
 
 		// Stirrers
