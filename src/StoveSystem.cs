@@ -94,12 +94,12 @@ public class StoveSystem : AlphaECS.Unity.SystemBehaviour
                                                             .OnPointerUpAsObservable()
                                                             .Select(e =>
                                                                     {
-                                                                        var o = mainCamera.WorldToScreenPoint(stoveComponent.Button.position);
+                                                                        var knobScreenPoint = mainCamera.WorldToScreenPoint(stoveComponent.Button.position);
                                                                         // Both vectors share the knob's screen depth, so the
                                                                         // angle and cross product only measure the on-screen
                                                                         // turn.
-                                                                        var delta1 = new Vector3(startPosition.x, startPosition.y, o.z) - o;
-                                                                        var delta2 = new Vector3(e.position.x, e.position.y, o.z) - o;
+                                                                        var delta1 = new Vector3(startPosition.x, startPosition.y, knobScreenPoint.z) - knobScreenPoint;
+                                                                        var delta2 = new Vector3(e.position.x, e.position.y, knobScreenPoint.z) - knobScreenPoint;
                                                                         var angle = Vector3.Angle(delta1, delta2);
                                                                         if (angle > stoveComponent.TuningAngle)
                                                                         {
