@@ -133,11 +133,11 @@ public class DragSauceSystem : SystemBehaviour
 
                         System.IDisposable disposable = null;
                         
-                        disposable = sauceMushComponent.IsSelected.DistinctUntilChanged().Subscribe(b =>
+                        disposable = sauceMushComponent.IsSelected.DistinctUntilChanged().Subscribe(isSelected =>
                         {
                             var vertices = mesh.vertices;
 
-                            if (b)
+                            if (isSelected)
                             {
                                 // The box is taken only on selection, so deselecting restores
                                 // exactly the vertices that were pushed down, even if the piece
@@ -149,11 +149,11 @@ public class DragSauceSystem : SystemBehaviour
                             {
                                 // Rest vertices are in mesh space, so they are moved into world
                                 // space to match the collider bounds.
-                                var position2 =
+                                var worldVertex =
                                     viewComponent.Transforms[0].TransformPoint(completedVertices[i]);
-                                if (bounds.Contains(position2))
+                                if (bounds.Contains(worldVertex))
                                 {
-                                    if (b)
+                                    if (isSelected)
                                     {
                                         // Pushes the vertex 0.05 units down in mesh space from its
                                         // rest position; it does not add to any earlier dent.
@@ -166,7 +166,7 @@ public class DragSauceSystem : SystemBehaviour
                                 }
                             }
 
-                            if (b)
+                            if (isSelected)
                             {
                                 // Shader centre sits Radius units above the sauce origin plus
                                 // Offset; e.g. Radius 0.2 puts it 0.2 above the offset point.
@@ -183,7 +183,7 @@ public class DragSauceSystem : SystemBehaviour
                                 meshRenderer.SetPropertyBlock(propertyBlock);
                             }
 
-                            animator.SetBool(AnimatorParameters.IsSelected, b);
+                            animator.SetBool(AnimatorParameters.IsSelected, isSelected);
 
                             // Assigning the array back is what makes the changed vertices take
                             // effect on the mesh.
