@@ -36,9 +36,9 @@ public class SauceMushFollowSystem : AlphaECS.Unity.SystemBehaviour
 
       sauceMushComponent.IsSelected
         .DistinctUntilChanged()
-        .Subscribe((b) =>
+        .Subscribe((isSelected) =>
         {
-          if (b)
+          if (isSelected)
           {
             // While selected, the bottom joint is reparented two levels up, so it stops following
             // this object's own transform.
@@ -51,7 +51,7 @@ public class SauceMushFollowSystem : AlphaECS.Unity.SystemBehaviour
 
           // On deselection the bottom joint, back under this object, returns to its captured
           // position.
-          if (!b) sauceMushComponent.BottomJoint.localPosition = bottomPosition;
+          if (!isSelected) sauceMushComponent.BottomJoint.localPosition = bottomPosition;
         })
         .AddTo(this.Disposer)
         .AddTo(sauceMushComponent.Disposer);
