@@ -36,7 +36,7 @@ public class TemperatureSystem : SystemBehaviour
 
                 heater.HeatIntensity
                     .DistinctUntilChanged()
-                    .Subscribe(f => {
+                    .Subscribe(intensity => {
                         // Only one tween may run per entity; without the kill, the old tween keeps
                         // writing the value alongside the new one.
                         if (tempreatureTween != null) tempreatureTween.Kill();
@@ -45,17 +45,17 @@ public class TemperatureSystem : SystemBehaviour
 
                         // No heat: cool to zero over temp / CoolingSpeed seconds, e.g. 60 at speed
                         // 2 takes 30 seconds.
-                        if (f == 0)
+                        if (intensity == 0)
                         {
                             tempreatureTween = DOTween
                                 .To(() => temp, x => temperature.Temperature.Value = Mathf.Clamp(x, 0, temperature.MaxTemperature), 0, temp / temperature.CoolingSpeed);
                         }
                         else
                         {
-                            // Target is 1 - clamp(3 - f/conductivity, 0, 2) * 0.15, so it lies
-                            // between 0.7 and 1; f/conductivity of 2 gives 0.85.
+                            // Target is 1 - clamp(3 - intensity/conductivity, 0, 2) * 0.15, so it
+                            // lies between 0.7 and 1; intensity/conductivity of 2 gives 0.85.
                             tempreatureTween = DOTween
-                                .To(() => temp, x => temperature.Temperature.Value = Mathf.Clamp(x, 0, temperature.MaxTemperature), (1 - Mathf.Clamp(3 - f/heater.HeatConductivity, 0, 2) * 0.15f), (1 - temp) / (f * temperature.HeatingSpeed));
+                                .To(() => temp, x => temperature.Temperature.Value = Mathf.Clamp(x, 0, temperature.MaxTemperature), (1 - Mathf.Clamp(3 - intensity/heater.HeatConductivity, 0, 2) * 0.15f), (1 - temp) / (intensity * temperature.HeatingSpeed));
                         }
                     })
                     .AddTo(Disposer)
