@@ -468,18 +468,18 @@ public class DeformableSauceSystem : SystemBehaviour
             // are ignored.
             deformableSauce.HitPosition.DistinctUntilChanged().Skip(1).Where(_ => deformableSauce.Interactive).Subscribe(pos =>
             {
-                var tmpHit = deformableSauce.transform.InverseTransformPoint(pos);
-                var tmpHit2d = new Vector2(tmpHit.x, tmpHit.z);
+                var localHit = deformableSauce.transform.InverseTransformPoint(pos);
+                var localHit2d = new Vector2(localHit.x, localHit.z);
                 foreach (var deformSauceItem in DeformSauceList) {
-                    if (Vector2.Distance(tmpHit2d, deformSauceItem.HitVector2) < 0.0001f) {
+                    if (Vector2.Distance(localHit2d, deformSauceItem.HitVector2) < 0.0001f) {
                         return;
                     }
                 }
                 DeformSauceList.Add(new DeformSauce
                 {
                     DeformableSauceComponent = deformableSauce,
-                    HitPoint = tmpHit,
-                    HitVector2 = tmpHit2d,
+                    HitPoint = localHit,
+                    HitVector2 = localHit2d,
                     HeighMap = heighMap,
                     Option = option,
                     BumpRange = bumpRange,
