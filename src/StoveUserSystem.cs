@@ -66,7 +66,7 @@ public class StoveUserSystem : AlphaECS.Unity.SystemBehaviour
 		.OnAdd()
 		.SelectMany(entity => entity.GetComponent<StageToggle>().isOn)
 		.BatchFrame(1, FrameCountType.Update)
-		.Subscribe(isSelected =>
+		.Subscribe(_ =>
 		{
 			var target = toolSelectors.Entities.Where(e => e.GetComponent<StageToggle>().isOn.Value).FirstOrDefault();
 			if (target != null)
@@ -132,8 +132,8 @@ public class StoveUserSystem : AlphaECS.Unity.SystemBehaviour
 					  // stays selected.
 					  toolSelectors.Entities.ForEachRun(entity =>
 					  {
-						  var t2 = entity.GetComponent<StageToggle>();
-						  t2.isOn.Value = t2 == toggle;
+						  var selectorToggle = entity.GetComponent<StageToggle>();
+						  selectorToggle.isOn.Value = selectorToggle == toggle;
 					  });
 				  })
 				  .AddTo(Disposer)
