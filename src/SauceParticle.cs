@@ -9,10 +9,10 @@ public class SauceParticle
     public GameObject HitObject;
     public int CollisionCount;
 
-    public SauceParticle(ParticleSystem part, GameObject col)
+    public SauceParticle(ParticleSystem origin, GameObject hitObject)
     {
-        Origin = part;
-        HitObject = col;
+        Origin = origin;
+        HitObject = hitObject;
         // Each tracked hit begins with zero collisions.
         CollisionCount = 0;
     }
