@@ -46,7 +46,7 @@ public class DragItemSystem : SystemBehaviour
         // Subscriptions stop being made for new drag items once the camera is gone.
         DragItemEntities.OnAdd().TakeWhile(_ => Camera != null).Subscribe(entity =>
         {
-            var c = entity.GetComponent<ViewComponent>();
+            var itemView = entity.GetComponent<ViewComponent>();
             var touchItem = entity.GetComponent<TouchItemComponent>();
             var dragItem = entity.GetComponent<DragItemComponent>();
 
@@ -92,7 +92,7 @@ public class DragItemSystem : SystemBehaviour
                         dragItem.DragItemTable.Add(eventData.pointerId, new DragItemData { Rigidbody = hitInfo.rigidbody, Collider = hitInfo.collider });
                     }
                 }
-            }).AddTo(Disposer).AddTo(c.Disposer);
+            }).AddTo(Disposer).AddTo(itemView.Disposer);
 
             // Prepare dragging
             touchItem.OnBeginDrag.Where(eventData =>
@@ -124,7 +124,7 @@ public class DragItemSystem : SystemBehaviour
                 // jumping to sit under the finger.
                 data.Offset = new Vector2(p.x, p.y) - eventData.position;
                 // Stored in local space so the pivot to centre offset survives rotation; it is
-                // added back in world space at line 295.
+                // added back in world space on each drag.
                 data.CenterOffset = hitTransform.InverseTransformVector(hitTransform.position - hitCollider.bounds.center);
                 data.Bounds = hitTransform.GetComponentInChildren<MeshRenderer>().bounds;
                     
@@ -135,7 +135,7 @@ public class DragItemSystem : SystemBehaviour
                 dragItem.Dragging.Value = true;
 
                 dragItem.DragItemTable[eventData.pointerId] = data;
-            }).AddTo(Disposer).AddTo(c.Disposer);
+            }).AddTo(Disposer).AddTo(itemView.Disposer);
 
             // Dragging
             touchItem.OnDrag.Where(eventData => 
@@ -263,7 +263,7 @@ public class DragItemSystem : SystemBehaviour
                 }
 
                 EventSystem.Publish(new DraggedIngredientEvent());
-            }).AddTo(Disposer).AddTo(c.Disposer);
+            }).AddTo(Disposer).AddTo(itemView.Disposer);
 
             // Release dragging when a release has been done
             touchItem.OnPointerUp.Where(eventData => dragItem.DragItemTable.Count > 0 && dragItem.DragItemTable.ContainsKey(eventData.pointerId)).DelayFrame(1).Subscribe(eventData =>
@@ -280,7 +280,7 @@ public class DragItemSystem : SystemBehaviour
                 // Retrieval clears every pointer's drag at once.
                 dragItem.DragItemTable.Clear();
                 dragItem.Dragging.Value = false;
-            }).AddTo(Disposer).AddTo(c.Disposer);
+            }).AddTo(Disposer).AddTo(itemView.Disposer);
         }).AddTo(Disposer);
     }
 }
