@@ -57,33 +57,33 @@ public class TouchItemSystem : SystemBehaviour
         // Each subscription is added to both disposers, so it ends when either this system or that
         // component is disposed.
         DraggableEntities.OnAdd().Subscribe(entity => {
-            var dragComponent = entity.GetComponent<DraggableComponent>();
+            var draggable = entity.GetComponent<DraggableComponent>();
 
-            dragComponent.OnPointerDownAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.pointerDownHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnBeginDragAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.beginDragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnDragAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.dragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnEndDragAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.endDragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnPointerUpAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.pointerUpHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
+            draggable.OnPointerDownAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.pointerDownHandler); }).AddTo(Disposer).AddTo(draggable.Disposer);
+            draggable.OnBeginDragAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.beginDragHandler); }).AddTo(Disposer).AddTo(draggable.Disposer);
+            draggable.OnDragAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.dragHandler); }).AddTo(Disposer).AddTo(draggable.Disposer);
+            draggable.OnEndDragAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.endDragHandler); }).AddTo(Disposer).AddTo(draggable.Disposer);
+            draggable.OnPointerUpAsObservable().Subscribe(eventData => { PassEvent(eventData, ExecuteEvents.pointerUpHandler); }).AddTo(Disposer).AddTo(draggable.Disposer);
         }).AddTo(Disposer);
 
         InputAnchorEntities.OnAdd().Subscribe(entity => {
-            var dragComponent = entity.GetComponent<InputAnchorComponent>();
+            var inputAnchor = entity.GetComponent<InputAnchorComponent>();
 
-            dragComponent.OnPointerDownAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerDownHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnBeginDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.beginDragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.dragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnEndDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.endDragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnPointerUpAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerUpHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
+            inputAnchor.OnPointerDownAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerDownHandler); }).AddTo(Disposer).AddTo(inputAnchor.Disposer);
+            inputAnchor.OnBeginDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.beginDragHandler); }).AddTo(Disposer).AddTo(inputAnchor.Disposer);
+            inputAnchor.OnDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.dragHandler); }).AddTo(Disposer).AddTo(inputAnchor.Disposer);
+            inputAnchor.OnEndDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.endDragHandler); }).AddTo(Disposer).AddTo(inputAnchor.Disposer);
+            inputAnchor.OnPointerUpAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerUpHandler); }).AddTo(Disposer).AddTo(inputAnchor.Disposer);
         }).AddTo(Disposer);
 
         AreaEffectorEntities.OnAdd().Subscribe(entity => {
-            var dragComponent = entity.GetComponent<AreaEffectorComponent>();
+            var areaEffector = entity.GetComponent<AreaEffectorComponent>();
 
-            dragComponent.OnPointerDownAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerDownHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnBeginDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.beginDragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.dragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnEndDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.endDragHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
-            dragComponent.OnPointerUpAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerUpHandler); }).AddTo(Disposer).AddTo(dragComponent.Disposer);
+            areaEffector.OnPointerDownAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerDownHandler); }).AddTo(Disposer).AddTo(areaEffector.Disposer);
+            areaEffector.OnBeginDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.beginDragHandler); }).AddTo(Disposer).AddTo(areaEffector.Disposer);
+            areaEffector.OnDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.dragHandler); }).AddTo(Disposer).AddTo(areaEffector.Disposer);
+            areaEffector.OnEndDragAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.endDragHandler); }).AddTo(Disposer).AddTo(areaEffector.Disposer);
+            areaEffector.OnPointerUpAsObservable().Subscribe(eventData =>{ PassEvent(eventData, ExecuteEvents.pointerUpHandler); }).AddTo(Disposer).AddTo(areaEffector.Disposer);
         }).AddTo(Disposer);
 
         // TakeWhile ends the whole stream the first time Camera is null when an item is added, so
