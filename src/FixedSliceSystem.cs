@@ -195,13 +195,13 @@ public class FixedSliceSystem : SystemBehaviour
 
                 // Any of these events rebuilds the piece's look, but only for entities already
                 // flagged as slices.
-                IObservable<bool> cb = EventSystem.OnEvent<FixedSliceStart>().Where(x => x.Entities.Contains(entity)).Where(_ => fixedSlice.IsSlice).Select(_ => true)
+                IObservable<bool> rebuildTriggers = EventSystem.OnEvent<FixedSliceStart>().Where(x => x.Entities.Contains(entity)).Where(_ => fixedSlice.IsSlice).Select(_ => true)
                     .Merge(EventSystem.OnEvent<DragOutsideStart>().Where(x => x.Entity == entity).Where(_ => fixedSlice.IsSlice).Select(_ => true))
                     .Merge(EventSystem.OnEvent<UndoPizzaIngredient>().Where(x => x.Entity == entity).Where(_ => fixedSlice.IsSlice).Select(_ => true))
                     .Merge(EventSystem.OnEvent<UndoIngredientEvent>().Where(x => x.Entity == entity).Where(_ => fixedSlice.IsSlice).Select(_ => true))
                     .Merge(EventSystem.OnEvent<RecoverIngredientEvent>().Where(x => x.Entity == entity).Where(_ => fixedSlice.IsSlice).Select(_ => true));
 
-                cb.Where((b) => b).Subscribe((b) =>
+                rebuildTriggers.Where((b) => b).Subscribe((b) =>
                 {
                     // A grater piece whose shreds were already spawned has ShredNum 0 and is
                     // skipped, so replayed events do not multiply shreds.
@@ -399,24 +399,24 @@ public class FixedSliceSystem : SystemBehaviour
                                      // EntityBehaviour.
                                      IEntity hitEntity = raycastHits[hitIndex].rigidbody.GetComponent<EntityBehaviour>().Entity;
                                      Transform entityTransform = hitEntity.GetComponent<ViewComponent>().Transforms[0];
-                                     FixedSliceableComponent sliceComponent = hitEntity.GetComponent<FixedSliceableComponent>();
+                                     FixedSliceableComponent fixedSlice = hitEntity.GetComponent<FixedSliceableComponent>();
 
                                      // Tries further hits along the ray until one cuttable piece
                                      // is found.
-                                     if (sliceComponent == null || sliceComponent.IsSlice || sliceComponent.RemainingCut <= 0) { continue; }
-                                     else if (knifeComponent.Type.Value == KnifeType.Slicer && sliceComponent.SliceMesh == null) { continue; }
-                                     else if (knifeComponent.Type.Value == KnifeType.Grater && sliceComponent.GrateMesh == null) { continue; }
+                                     if (fixedSlice == null || fixedSlice.IsSlice || fixedSlice.RemainingCut <= 0) { continue; }
+                                     else if (knifeComponent.Type.Value == KnifeType.Slicer && fixedSlice.SliceMesh == null) { continue; }
+                                     else if (knifeComponent.Type.Value == KnifeType.Grater && fixedSlice.GrateMesh == null) { continue; }
 
                                      // Spent before slicing, so a piece with 1 remaining cut takes
                                      // exactly one more.
-                                     sliceComponent.RemainingCut--;
+                                     fixedSlice.RemainingCut--;
 
                                      Mesh mesh = hitEntity.GetComponent<MeshFilter>().mesh;
 
-                                     float distanceFromCenter = Vector3.Dot(sliceComponent.transform.InverseTransformPoint(raycastHits[hitIndex].point) - sliceComponent.StartPoint, -sliceComponent.CutLocalDirection);
-                                     float distanceFromOrigin = Vector3.Dot(mesh.bounds.center - sliceComponent.StartPoint, -sliceComponent.CutLocalDirection);
+                                     float distanceFromCenter = Vector3.Dot(fixedSlice.transform.InverseTransformPoint(raycastHits[hitIndex].point) - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
+                                     float distanceFromOrigin = Vector3.Dot(mesh.bounds.center - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
 
-                                     Vector3 cutLocalDirection = sliceComponent.CutLocalDirection;
+                                     Vector3 cutLocalDirection = fixedSlice.CutLocalDirection;
                                      Vector3 cutPoint = Vector3.zero;
 
                                      // A hit past the mesh centre cuts from the far end, so the
@@ -428,11 +428,11 @@ public class FixedSliceSystem : SystemBehaviour
                                          // Uses the last key time of the X slice curve as the
                                          // farthest fraction of Length a cut may reach. Vertices
                                          // beyond it score 0 and sort first.
-                                         float lengthLimit = sliceComponent.Length * sliceComponent.SliceScaleCurve.X[sliceComponent.SliceScaleCurve.X.length - 1].time;
+                                         float lengthLimit = fixedSlice.Length * fixedSlice.SliceScaleCurve.X[fixedSlice.SliceScaleCurve.X.length - 1].time;
 
                                          cutPoint = mesh.vertices.OrderBy(v =>
                                          {
-                                             float vertexDistance = Vector3.Dot(v - sliceComponent.StartPoint, -sliceComponent.CutLocalDirection);
+                                             float vertexDistance = Vector3.Dot(v - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
 
                                              if (vertexDistance > lengthLimit)
                                              {
@@ -447,11 +447,11 @@ public class FixedSliceSystem : SystemBehaviour
                                          // Mirror case: vertices before the first key time score
                                          // 100, pushing them to the end so the nearest vertex
                                          // still within range is picked.
-                                         float lengthLimit = sliceComponent.Length * sliceComponent.SliceScaleCurve.X[0].time;
+                                         float lengthLimit = fixedSlice.Length * fixedSlice.SliceScaleCurve.X[0].time;
 
                                          cutPoint = mesh.vertices.OrderBy(v =>
                                          {
-                                             float vertexDistance = Vector3.Dot(v - sliceComponent.StartPoint, -sliceComponent.CutLocalDirection);
+                                             float vertexDistance = Vector3.Dot(v - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
 
                                              if (vertexDistance < lengthLimit)
                                              {
@@ -464,14 +464,14 @@ public class FixedSliceSystem : SystemBehaviour
                                       
                                      // Steps one Thickness inward from the end vertex, so each cut
                                      // removes one slice width.
-                                     cutPoint = cutPoint - (cutLocalDirection * sliceComponent.Thickness);
+                                     cutPoint = cutPoint - (cutLocalDirection * fixedSlice.Thickness);
 
-                                     sliceComponent.CutKnife = knifeComponent.Type.Value;
+                                     fixedSlice.CutKnife = knifeComponent.Type.Value;
                                      // Projects the cut onto the axis line and moves half a
                                      // thickness back toward the end, giving the centre of the
                                      // removed slice.
-                                     sliceComponent.CutPoint = sliceComponent.StartPoint + (-sliceComponent.CutLocalDirection) * Vector3.Dot(cutPoint - sliceComponent.StartPoint, -sliceComponent.CutLocalDirection) + (cutLocalDirection * sliceComponent.Thickness * 0.5f);
-                                     sliceComponent.CurrentCutDirection = sliceComponent.transform.TransformDirection(cutLocalDirection);
+                                     fixedSlice.CutPoint = fixedSlice.StartPoint + (-fixedSlice.CutLocalDirection) * Vector3.Dot(cutPoint - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection) + (cutLocalDirection * fixedSlice.Thickness * 0.5f);
+                                     fixedSlice.CurrentCutDirection = fixedSlice.transform.TransformDirection(cutLocalDirection);
                                      // Blocks further cuts until the next frame, so one drag event
                                      // yields at most one slice per frame.
                                      canCut = false;
@@ -483,9 +483,9 @@ public class FixedSliceSystem : SystemBehaviour
 
                                      var planeInObjectSpace = Helpers.PlaneFromPointAndNormal(cutPoint, cutLocalDirection);
 
-                                     var localCutPlaneNormal = sliceComponent.CurrentCutDirection;
+                                     var localCutPlaneNormal = fixedSlice.CurrentCutDirection;
                                      var localUp = Vector3.Cross(localCutPlaneNormal, UnityEngine.Vector3.up);
-                                     var cutWorldPoint = entityTransform.TransformPoint(sliceComponent.CutPoint);
+                                     var cutWorldPoint = entityTransform.TransformPoint(fixedSlice.CutPoint);
 
                                      EventSystem.Publish(new SlicedDataEvent(hitEntity, new SliceData()
                                      {
@@ -494,7 +494,7 @@ public class FixedSliceSystem : SystemBehaviour
                                      }));
 
                                      // The piece in front of the plane is the slice taken off; both pieces are handed on.
-                                     var pieces = TurboSlicerSingleton.Instance.Slice(sliceComponent.gameObject, planeInObjectSpace, false);
+                                     var pieces = TurboSlicerSingleton.Instance.Slice(fixedSlice.gameObject, planeInObjectSpace, false);
                                      pieces[0].GetComponent<FixedSliceableComponent>().IsSlice = true;
                                      EventSystem.Publish(new FixedSliceStart(pieces.Select(p => p.GetComponent<EntityBehaviour>().Entity).ToList()));
 
