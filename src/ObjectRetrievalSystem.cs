@@ -86,9 +86,9 @@ public class ObjectRetrievalSystem : SystemBehaviour
       .Subscribe(collider =>
       {
         // Only colliders whose rigidbody belongs to a food entity are retrieved.
-        var hasFoodType = PhysicalFood.Entities.Where( e => e.GetComponent<Rigidbody>() == collider.attachedRigidbody ).FirstOrDefault();
+        var foodEntity = PhysicalFood.Entities.Where( e => e.GetComponent<Rigidbody>() == collider.attachedRigidbody ).FirstOrDefault();
 
-        if( hasFoodType == null )
+        if( foodEntity == null )
         {
           return;
         }
