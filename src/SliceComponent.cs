@@ -17,7 +17,7 @@ public class SliceComponent : ComponentBehaviour
 	/// Volume is in cm^3, and the default is 128 cm^3.
 	/// </summary>
 	[Tooltip("The minimum effective size that can be cut (cm^3)")]
-	public float minSize = 128;
+	public float minSize = SliceUtilities.DefaultGlobalMinCutVolume;
 	[Tooltip("g/cm^3")]
 	public float density = 0.95f;
 
