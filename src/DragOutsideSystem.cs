@@ -126,9 +126,7 @@ public class DragOutsideSystem : SystemBehaviour
 
                                    // A copy of the shared material is made so the tint applied to
                                    // dragged pieces does not change the prefab's own asset.
-                                   var newMaterial = new Material(itemRendererMaterial);
-
-                                   inventoryComponent.ItemMaterial = newMaterial;
+                                   inventoryComponent.ItemMaterial = new Material(itemRendererMaterial);
                                })
                     .AddTo(Disposer)
                     .AddTo(dragComponent.Disposer);
