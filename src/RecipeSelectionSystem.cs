@@ -166,7 +166,7 @@ public class RecipeSelectionSystem : SystemBehaviour
                     EventSystem
                         .OnEvent<AnimatorStateEvent>()
                         .Where(evt => evt.Animator == animator &&
-                                      evt.State == 0 &&
+                                      evt.State == AnimatorState.State &&
                                       evt.PathHash == CharacterPortraitStates.Minimizing)
                         .Select(_ => true))
                 .ThrottleFirstFrame(
