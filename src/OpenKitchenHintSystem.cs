@@ -83,10 +83,10 @@ public class OpenKitchenHintSystem : SystemBehaviour
             {
                 // Removes the entity's own tag and animator, whatever order the dictionaries list
                 // them in.
-                var key = entity.GetComponent<OpenKitchenHintComponent>().Tag;
-                hintsTable.Remove(key);
-                var value = entity.GetComponent<Animator>();
-                layerTable.Remove(value);
+                var hintTag = entity.GetComponent<OpenKitchenHintComponent>().Tag;
+                hintsTable.Remove(hintTag);
+                var animator = entity.GetComponent<Animator>();
+                layerTable.Remove(animator);
             })
             .AddTo(Disposer);
 
