@@ -45,7 +45,7 @@ public class RecipeProgressionSystem : SystemBehaviour
                  .Subscribe(entity =>
       {
          var view = entity.GetComponent<ViewComponent>();
-         var recipeType = entity.GetComponent<RecipeTagComponent>();
+         var recipeTag = entity.GetComponent<RecipeTagComponent>();
          var levelRequirement = entity.GetComponent<LevelRequirementComponent>();
          var unlockable = entity.GetComponent<UnlockableComponent>();
          // May be null; items without InteractableComponent only track unlock state.
@@ -62,7 +62,7 @@ public class RecipeProgressionSystem : SystemBehaviour
          // Waits for the first matching recipe; one already in the group may not be replayed by
          // OnAdd.
          recipes.OnAdd()
-                .Where(e => e.GetComponent<RecipeTagComponent>().RecipeName == recipeType.RecipeName)
+                .Where(e => e.GetComponent<RecipeTagComponent>().RecipeName == recipeTag.RecipeName)
                 .FirstOrDefault()
                 .Subscribe(e =>
          {

@@ -45,7 +45,7 @@ public class StageNavigationSystem : SystemBehaviour
                                     var stageNavigation = entity.GetComponent<StageNavigationComponent>();
                                     var stageStream = stageNavigation.CurrentStage.DistinctUntilChanged();
                                     var previousStepStage = new StepStage();
-                                    var recipeType = entity.GetComponent<RecipeTagComponent>();
+                                    var recipeTag = entity.GetComponent<RecipeTagComponent>();
 
                                     Cameras.OnAdd()
                                             .Subscribe(cameraEntity =>
@@ -72,7 +72,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                     if (previousStepStage.Step == Step.Step3 && previousStepStage.Stage == Stage.Stage1 && stepStage.Step < previousStepStage.Step)
                                                         availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type == CameraTargetTag.Overview);
                                                     else
-                                                        availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type.Equals(stageBehaviours.Camera.Name) && ((e.HasComponent<RecipeTagComponent>() && e.GetComponent<RecipeTagComponent>().RecipeName.Equals(recipeType.RecipeName)) || !e.HasComponent<RecipeTagComponent>()) &&
+                                                        availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type.Equals(stageBehaviours.Camera.Name) && ((e.HasComponent<RecipeTagComponent>() && e.GetComponent<RecipeTagComponent>().RecipeName.Equals(recipeTag.RecipeName)) || !e.HasComponent<RecipeTagComponent>()) &&
                                                                 (!e.HasComponent<StageTagComponent>() || (e.HasComponent<StageTagComponent>() &&
                                                                     StepStageExtensions.Contains(e.GetComponent<StageTagComponent>().State.Step, stepStage.Step) &&
                                                                     StepStageExtensions.Contains(e.GetComponent<StageTagComponent>().State.Stage, stepStage.Stage))))
@@ -107,7 +107,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                 // A stage with no matching target leaves CameraTarget.Value
                                                                 // null; its tag then counts as None.
                                                                 var targetTag = cameraComponent.CameraTarget.Value != null ? cameraComponent.CameraTarget.Value.Type : CameraTargetTag.None;
-                                                                StageNavigationEntities.CurrentStageEvent = new StageNavigationEvent(state, recipeType.RecipeName, cameraComponent.State.Value, cameraComponent.CameraTarget.Value,
+                                                                StageNavigationEntities.CurrentStageEvent = new StageNavigationEvent(state, recipeTag.RecipeName, cameraComponent.State.Value, cameraComponent.CameraTarget.Value,
                                                                                                             targetTag);
                                                                 EventSystem.Publish(StageNavigationEntities.CurrentStageEvent);
 
