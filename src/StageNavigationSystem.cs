@@ -61,7 +61,7 @@ public class StageNavigationSystem : SystemBehaviour
 
                                                 stageStream.Subscribe(stepStage =>
                                                 {
-                                                    var stageBehaviours = stageNavigation.Preference.Stages.Where(x => x.Step == stepStage.Step &&
+                                                    var stageStep = stageNavigation.Preference.Stages.Where(x => x.Step == stepStage.Step &&
                                                                                                                         x.Stage == stepStage.Stage)
                                                                                                                             .FirstOrDefault();
 
@@ -72,7 +72,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                     if (previousStepStage.Step == Step.Step3 && previousStepStage.Stage == Stage.Stage1 && stepStage.Step < previousStepStage.Step)
                                                         availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type == CameraTargetTag.Overview);
                                                     else
-                                                        availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type.Equals(stageBehaviours.Camera.Name) && ((e.HasComponent<RecipeTagComponent>() && e.GetComponent<RecipeTagComponent>().RecipeName.Equals(recipeTag.RecipeName)) || !e.HasComponent<RecipeTagComponent>()) &&
+                                                        availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type.Equals(stageStep.Camera.Name) && ((e.HasComponent<RecipeTagComponent>() && e.GetComponent<RecipeTagComponent>().RecipeName.Equals(recipeTag.RecipeName)) || !e.HasComponent<RecipeTagComponent>()) &&
                                                                 (!e.HasComponent<StageTagComponent>() || (e.HasComponent<StageTagComponent>() &&
                                                                     StepStageExtensions.Contains(e.GetComponent<StageTagComponent>().State.Step, stepStage.Step) &&
                                                                     StepStageExtensions.Contains(e.GetComponent<StageTagComponent>().State.Stage, stepStage.Stage))))
@@ -137,9 +137,9 @@ public class StageNavigationSystem : SystemBehaviour
                                                                     {
                                                                         for (var j = 0; j < stageBehaviours[i].Count; j++)
                                                                         {
-                                                                            var list = stageBehaviours[i][j];
+                                                                            var behaviour = stageBehaviours[i][j];
 
-                                                                            if (list.State == cameraComponent.State.Value)
+                                                                            if (behaviour.State == cameraComponent.State.Value)
                                                                             {
                                                                                 // Each camera state's operations run at most once
                                                                                 // per cycle. Returning here also skips the tracker
@@ -147,20 +147,20 @@ public class StageNavigationSystem : SystemBehaviour
                                                                                 if (cameraComponent.State.Value == CameraState.Transitioning && transitioningActionsFired) return;
                                                                                 if (cameraComponent.State.Value == CameraState.Idle && idleActionsFired) return;
 
-                                                                                for (var k = 0; k < list.Operations.Count; k++)
+                                                                                for (var k = 0; k < behaviour.Operations.Count; k++)
                                                                                 {
                                                                                     // Copies k so the deferred Subscribe callback sees
                                                                                     // this iteration's index.
                                                                                     var index = k;
                                                                                     IObservable<StageToggle> toggle = null;
-                                                                                    if(list.Operations[index].Name == PanelTag.Custom)
-                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(list.Operations[index].customName, true);
+                                                                                    if(behaviour.Operations[index].Name == PanelTag.Custom)
+                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(behaviour.Operations[index].customName, true);
                                                                                     else
-                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(PanelTagUtilities.AsString(list.Operations[index].Name), true);
+                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(PanelTagUtilities.AsString(behaviour.Operations[index].Name), true);
 
                                                                                     // Forcing the notification re-applies the state even
                                                                                     // when isOn already holds that value.
-                                                                                    toggle.Subscribe(t => t.isOn.SetValueAndForceNotify(list.Operations[index].isOn)).AddTo(Disposer).AddTo(actionsDisposer);
+                                                                                    toggle.Subscribe(t => t.isOn.SetValueAndForceNotify(behaviour.Operations[index].isOn)).AddTo(Disposer).AddTo(actionsDisposer);
                                                                                 }
 
                                                                                 if (cameraComponent.State.Value == CameraState.Transitioning) transitioningActionsFired = true;
