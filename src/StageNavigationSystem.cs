@@ -92,7 +92,7 @@ public class StageNavigationSystem : SystemBehaviour
 
                                                 var transitioningActionsFired = false;
                                                 var idleActionsFired = false;
-                                                var previousStepStage2 = new StepStage();
+                                                var previousEventStepStage = new StepStage();
                                                 var previousCameraTargetTag = CameraTargetTag.None;
                                                 var actionsDisposer = new CompositeDisposable();
 
@@ -116,7 +116,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                 // once-per-state flags reset, and toggle
                                                                 // subscriptions still pending from the last cycle
                                                                 // are dropped.
-                                                                if (state.Step != previousStepStage2.Step || state.Stage != previousStepStage2.Stage || state.Step == Step.None ||
+                                                                if (state.Step != previousEventStepStage.Step || state.Stage != previousEventStepStage.Stage || state.Step == Step.None ||
                                                                     previousCameraTargetTag != targetTag)
                                                                 {
                                                                     transitioningActionsFired = false;
@@ -175,7 +175,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                     transitioningActionsFired = true;
                                                                 }
 
-                                                                previousStepStage2 = state;
+                                                                previousEventStepStage = state;
                                                                 previousCameraTargetTag = targetTag;
                                                             })
                                                             .AddTo(Disposer).AddTo(cameraComponent.Disposer).AddTo(stageNavigation.Disposer).AddTo(stagePanel.Disposer);
