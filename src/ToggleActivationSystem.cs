@@ -76,9 +76,7 @@ public class ToggleActivationSystem : SystemBehaviour
         Observable.NextFrame()
           .Subscribe(_ =>
           {
-            var isOn = toggle.gameObject.activeSelf;
-
-            if (!isOn)
+            if (!toggle.gameObject.activeSelf)
             {
               toggle.gameObject.SetActive(true);
               Observable.NextFrame().Subscribe(__ =>
