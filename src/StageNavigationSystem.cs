@@ -45,7 +45,7 @@ public class StageNavigationSystem : SystemBehaviour
                                     var stageNavigation = entity.GetComponent<StageNavigationComponent>();
                                     var stageStream = stageNavigation.CurrentStage.DistinctUntilChanged();
                                     var previousStepStage = new StepStage();
-                                    var recipeType = entity.GetComponent<RecipeTagComponent>();
+                                    var recipeTag = entity.GetComponent<RecipeTagComponent>();
 
                                     Cameras.OnAdd()
                                             .Subscribe(cameraEntity =>
@@ -61,7 +61,7 @@ public class StageNavigationSystem : SystemBehaviour
 
                                                 stageStream.Subscribe(stepStage =>
                                                 {
-                                                    var stageBehaviours = stageNavigation.Preference.Stages.Where(x => x.Step == stepStage.Step &&
+                                                    var stageStep = stageNavigation.Preference.Stages.Where(x => x.Step == stepStage.Step &&
                                                                                                                         x.Stage == stepStage.Stage)
                                                                                                                             .FirstOrDefault();
 
@@ -72,7 +72,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                     if (previousStepStage.Step == Step.Step3 && previousStepStage.Stage == Stage.Stage1 && stepStage.Step < previousStepStage.Step)
                                                         availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type == CameraTargetTag.Overview);
                                                     else
-                                                        availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type.Equals(stageBehaviours.Camera.Name) && ((e.HasComponent<RecipeTagComponent>() && e.GetComponent<RecipeTagComponent>().RecipeName.Equals(recipeType.RecipeName)) || !e.HasComponent<RecipeTagComponent>()) &&
+                                                        availableTargets = CameraTargets.Entities.Where(e => e.GetComponent<CameraTarget>().Type.Equals(stageStep.Camera.Name) && ((e.HasComponent<RecipeTagComponent>() && e.GetComponent<RecipeTagComponent>().RecipeName.Equals(recipeTag.RecipeName)) || !e.HasComponent<RecipeTagComponent>()) &&
                                                                 (!e.HasComponent<StageTagComponent>() || (e.HasComponent<StageTagComponent>() &&
                                                                     StepStageExtensions.Contains(e.GetComponent<StageTagComponent>().State.Step, stepStage.Step) &&
                                                                     StepStageExtensions.Contains(e.GetComponent<StageTagComponent>().State.Stage, stepStage.Stage))))
@@ -92,7 +92,7 @@ public class StageNavigationSystem : SystemBehaviour
 
                                                 var transitioningActionsFired = false;
                                                 var idleActionsFired = false;
-                                                var previousStepStage2 = new StepStage();
+                                                var previousEventStepStage = new StepStage();
                                                 var previousCameraTargetTag = CameraTargetTag.None;
                                                 var actionsDisposer = new CompositeDisposable();
 
@@ -107,7 +107,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                 // A stage with no matching target leaves CameraTarget.Value
                                                                 // null; its tag then counts as None.
                                                                 var targetTag = cameraComponent.CameraTarget.Value != null ? cameraComponent.CameraTarget.Value.Type : CameraTargetTag.None;
-                                                                StageNavigationEntities.CurrentStageEvent = new StageNavigationEvent(state, recipeType.RecipeName, cameraComponent.State.Value, cameraComponent.CameraTarget.Value,
+                                                                StageNavigationEntities.CurrentStageEvent = new StageNavigationEvent(state, recipeTag.RecipeName, cameraComponent.State.Value, cameraComponent.CameraTarget.Value,
                                                                                                             targetTag);
                                                                 EventSystem.Publish(StageNavigationEntities.CurrentStageEvent);
 
@@ -116,7 +116,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                 // once-per-state flags reset, and toggle
                                                                 // subscriptions still pending from the last cycle
                                                                 // are dropped.
-                                                                if (state.Step != previousStepStage2.Step || state.Stage != previousStepStage2.Stage || state.Step == Step.None ||
+                                                                if (state.Step != previousEventStepStage.Step || state.Stage != previousEventStepStage.Stage || state.Step == Step.None ||
                                                                     previousCameraTargetTag != targetTag)
                                                                 {
                                                                     transitioningActionsFired = false;
@@ -137,9 +137,9 @@ public class StageNavigationSystem : SystemBehaviour
                                                                     {
                                                                         for (var j = 0; j < stageBehaviours[i].Count; j++)
                                                                         {
-                                                                            var list = stageBehaviours[i][j];
+                                                                            var behaviour = stageBehaviours[i][j];
 
-                                                                            if (list.State == cameraComponent.State.Value)
+                                                                            if (behaviour.State == cameraComponent.State.Value)
                                                                             {
                                                                                 // Each camera state's operations run at most once
                                                                                 // per cycle. Returning here also skips the tracker
@@ -147,20 +147,20 @@ public class StageNavigationSystem : SystemBehaviour
                                                                                 if (cameraComponent.State.Value == CameraState.Transitioning && transitioningActionsFired) return;
                                                                                 if (cameraComponent.State.Value == CameraState.Idle && idleActionsFired) return;
 
-                                                                                for (var k = 0; k < list.Operations.Count; k++)
+                                                                                for (var k = 0; k < behaviour.Operations.Count; k++)
                                                                                 {
                                                                                     // Copies k so the deferred Subscribe callback sees
                                                                                     // this iteration's index.
                                                                                     var index = k;
                                                                                     IObservable<StageToggle> toggle = null;
-                                                                                    if(list.Operations[index].Name == PanelTag.Custom)
-                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(list.Operations[index].customName, true);
+                                                                                    if(behaviour.Operations[index].Name == PanelTag.Custom)
+                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(behaviour.Operations[index].customName, true);
                                                                                     else
-                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(PanelTagUtilities.AsString(list.Operations[index].Name), true);
+                                                                                        toggle = StageToggleEntities.GetStageToggleAsync(PanelTagUtilities.AsString(behaviour.Operations[index].Name), true);
 
                                                                                     // Forcing the notification re-applies the state even
                                                                                     // when isOn already holds that value.
-                                                                                    toggle.Subscribe(t => t.isOn.SetValueAndForceNotify(list.Operations[index].isOn)).AddTo(Disposer).AddTo(actionsDisposer);
+                                                                                    toggle.Subscribe(t => t.isOn.SetValueAndForceNotify(behaviour.Operations[index].isOn)).AddTo(Disposer).AddTo(actionsDisposer);
                                                                                 }
 
                                                                                 if (cameraComponent.State.Value == CameraState.Transitioning) transitioningActionsFired = true;
@@ -175,7 +175,7 @@ public class StageNavigationSystem : SystemBehaviour
                                                                     transitioningActionsFired = true;
                                                                 }
 
-                                                                previousStepStage2 = state;
+                                                                previousEventStepStage = state;
                                                                 previousCameraTargetTag = targetTag;
                                                             })
                                                             .AddTo(Disposer).AddTo(cameraComponent.Disposer).AddTo(stageNavigation.Disposer).AddTo(stagePanel.Disposer);
