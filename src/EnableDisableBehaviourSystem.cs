@@ -67,12 +67,12 @@ public class EnableDisableSystem : SystemBehaviour {
                             )).Subscribe((_) => {
                                 // Skip animators not visible in hierarchy
                                 foreach (var animator in enablableComponent.Animators) {
-                                    var commandHash = AnimatorCommandData.AsString(enablableCommand.Command);
+                                    var commandName = AnimatorCommandData.AsString(enablableCommand.Command);
                                     // Plays only when the animator is active and its layer has a
                                     // state with the command's name, and restarts that state from
                                     // its start.
-                                    if (animator.gameObject.activeInHierarchy && animator.HasState(enablable.EnablableLayer, Animator.StringToHash(commandHash))) {
-                                        animator.Play(Animator.StringToHash(commandHash), enablable.EnablableLayer, 0f);
+                                    if (animator.gameObject.activeInHierarchy && animator.HasState(enablable.EnablableLayer, Animator.StringToHash(commandName))) {
+                                        animator.Play(Animator.StringToHash(commandName), enablable.EnablableLayer, 0f);
                                     }
                                 }
 
