@@ -27,7 +27,7 @@ public class MoveUISystem : SystemBehaviour {
         UIMoveEntities.OnAdd().Subscribe(entity => {
             var uiMove = entity.GetComponent<UIMoveComponent>();
             // Assumes the parent carries a StageToggle; its closing snaps this panel shut.
-            var moveTarget = uiMove.transform.parent.GetComponent<StageToggle>();
+            var parentToggle = uiMove.transform.parent.GetComponent<StageToggle>();
             var rect = uiMove.transform as RectTransform;
             var toggle = entity.GetComponent<StageToggle>();
 
@@ -65,13 +65,13 @@ public class MoveUISystem : SystemBehaviour {
             }).AddTo(Disposer)
                 .AddTo(uiMove.Disposer);
 
-            moveTarget.isOn.DistinctUntilChanged().Where(b => !b && toggle.IsOn).Subscribe(_ => {
+            parentToggle.isOn.DistinctUntilChanged().Where(b => !b && toggle.IsOn).Subscribe(_ => {
                 // A zero duration makes the close instant; OnComplete restores Duration
                 // afterwards.
                 duration = 0;
                 toggle.IsOn = false;
             }).AddTo(Disposer)
-                .AddTo(moveTarget.Disposer);
+                .AddTo(parentToggle.Disposer);
 
             // Skip(1) ignores the current value delivered on subscribe, so only real flips move
             // the panel.
