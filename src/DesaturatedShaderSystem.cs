@@ -62,13 +62,13 @@ public class DesaturatedShaderSystem : SystemBehaviour {
 
                 // Any level above zero counts as desaturated; zero or below uses the default
                 // shader.
-                Shader desaturated = desaturationLevel > 0 ? desaturationComponent.DesaturatedShader : desaturationComponent.DefaultShader;
+                Shader shader = desaturationLevel > 0 ? desaturationComponent.DesaturatedShader : desaturationComponent.DefaultShader;
 
                 foreach(Renderer renderer in desaturationComponent.Renderers) {
                     if(renderer == null) continue;
                     if(renderer.sharedMaterial == null) continue;
                     
-                    renderer.sharedMaterial.shader = desaturated;
+                    renderer.sharedMaterial.shader = shader;
 
                     // Toggling the renderer off and on makes the shader change show up straight
                     // away.
