@@ -221,9 +221,7 @@ public class GameDataSystem : SystemBehaviour
     {
         StreamWriter writer = fileInfo.CreateText();
 
-        Type[] ignoredTypes = this.IgnoredTypes;
-
-        string data = entity.Serialize(null, ignoredTypes);
+        string data = entity.Serialize(null, IgnoredTypes);
         writer.WriteLine(data);
         writer.Flush();
         writer.Close();
