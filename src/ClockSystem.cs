@@ -51,9 +51,9 @@ public class ClockSystem : SystemBehaviour
                 int validatedMinute = Mathf.Clamp(clock.Minute.Value, 0, 59);
 
                 // 30 degrees per hour plus the minute fraction; 3:30 gives (3 + 0.5) * 30 = 105.
-                float hourFloat = ((float)validatedHour + ((float)validatedMinute / 60f)) * 30f;
+                float hourFloat = (validatedHour + (validatedMinute / 60f)) * 30f;
                 // 6 degrees per minute; 30 minutes gives 180.
-                float minuteFloat = (float)validatedMinute * 6f;
+                float minuteFloat = validatedMinute * 6f;
 
                 // Offsets are subtracted so the hand model's rest rotation lines up with twelve
                 // o'clock.
