@@ -9,7 +9,7 @@ using UniRx;
 /// </summary>
 public class CameraVFXSystem : SystemBehaviour
 {
-    private CameraVFXComponent MainCameraSFX;
+    private CameraVFXComponent MainCameraVFX;
     private IGroup Cameras;
 
     public CameraVFXSystem()
@@ -25,19 +25,19 @@ public class CameraVFXSystem : SystemBehaviour
     public override void OnEnable()
     {
         base.OnEnable();
-        // First() binds only the first camera added, so MainCameraSFX and every subscription below
+        // First() binds only the first camera added, so MainCameraVFX and every subscription below
         // belong to that one entity.
         this.Cameras.OnAdd().First<IEntity>().Subscribe(new System.Action<IEntity>(delegate (IEntity entity) {
             ViewComponent component = entity.GetComponent<ViewComponent>();
             UnityEngine.Transform targetTransform = component.Transforms[0];
-            CameraVFXComponent SFXComponent = entity.GetComponent<CameraVFXComponent>();
-            MainCameraSFX = SFXComponent;
+            CameraVFXComponent vfxComponent = entity.GetComponent<CameraVFXComponent>();
+            MainCameraVFX = vfxComponent;
             Tweener Tweener = null;
             base.EventSystem.OnEvent<CameraVFXEvent>().Subscribe(new System.Action<CameraVFXEvent>(delegate (CameraVFXEvent e) {
-                SFXComponent.VFX.Value = e.VFX;
+                vfxComponent.VFX.Value = e.VFX;
             })).AddTo(base.Disposer).AddTo(component.Disposer);
 
-            (from a in SFXComponent.VFX.DistinctUntilChanged<CameraVFX>()
+            (from a in vfxComponent.VFX.DistinctUntilChanged<CameraVFX>()
              where a != CameraVFX.None
              select a).Subscribe(delegate (CameraVFX e) {
                  // Killing without completing skips the old tween's OnComplete, so a new effect is
@@ -49,22 +49,22 @@ public class CameraVFXSystem : SystemBehaviour
                  switch (e)
                  {
                      case CameraVFX.Shake:
-                         Tweener = targetTransform.DOShakePosition(SFXComponent.ShakeDuration, SFXComponent.ShakeStrength, 100, 90f, false, true);
+                         Tweener = targetTransform.DOShakePosition(vfxComponent.ShakeDuration, vfxComponent.ShakeStrength, 100, 90f, false, true);
                          break;
 
                      case CameraVFX.FadeIn:
-                         Tweener = SFXComponent.CameraMask.DOFade(1f, SFXComponent.FadeDuration);
+                         Tweener = vfxComponent.CameraMask.DOFade(1f, vfxComponent.FadeDuration);
                          break;
 
                      case CameraVFX.FadeOut:
-                         Tweener = SFXComponent.CameraMask.DOFade(0f, SFXComponent.FadeDuration);
+                         Tweener = vfxComponent.CameraMask.DOFade(0f, vfxComponent.FadeDuration);
                          break;
                  }
                  // Resetting to None after the tween ends is what lets the same effect be
                  // requested again through the distinct filter.
                  Tweener.OnComplete<Tweener>(delegate ()
                  {
-                     SFXComponent.VFX.Value = CameraVFX.None;
+                     vfxComponent.VFX.Value = CameraVFX.None;
                  }); ;
              }).AddTo(base.Disposer).AddTo(component.Disposer);
         })).AddTo(base.Disposer);
@@ -73,11 +73,11 @@ public class CameraVFXSystem : SystemBehaviour
     public override void Dispose()
     {
         base.Dispose();
-        if (this.MainCameraSFX != null)
+        if (this.MainCameraVFX != null)
         {
             // On dispose the camera is asked to fade in, so the mask is set back to opaque
             // whenever this system is torn down.
-            this.MainCameraSFX.VFX.Value = CameraVFX.FadeIn;
+            this.MainCameraVFX.VFX.Value = CameraVFX.FadeIn;
         }
     }
 }
