@@ -32,7 +32,7 @@ public class CameraVFXSystem : SystemBehaviour
             UnityEngine.Transform targetTransform = component.Transforms[0];
             CameraVFXComponent vfxComponent = entity.GetComponent<CameraVFXComponent>();
             MainCameraVFX = vfxComponent;
-            Tweener Tweener = null;
+            Tweener tweener = null;
             base.EventSystem.OnEvent<CameraVFXEvent>().Subscribe(new System.Action<CameraVFXEvent>(delegate (CameraVFXEvent e) {
                 vfxComponent.VFX.Value = e.VFX;
             })).AddTo(base.Disposer).AddTo(component.Disposer);
@@ -42,27 +42,27 @@ public class CameraVFXSystem : SystemBehaviour
              select a).Subscribe(delegate (CameraVFX e) {
                  // Killing without completing skips the old tween's OnComplete, so a new effect is
                  // not cut short by a stale reset to None.
-                 if (Tweener != null)
+                 if (tweener != null)
                  {
-                     Tweener.Kill(false);
+                     tweener.Kill(false);
                  }
                  switch (e)
                  {
                      case CameraVFX.Shake:
-                         Tweener = targetTransform.DOShakePosition(vfxComponent.ShakeDuration, vfxComponent.ShakeStrength, 100, 90f, false, true);
+                         tweener = targetTransform.DOShakePosition(vfxComponent.ShakeDuration, vfxComponent.ShakeStrength, 100, 90f, false, true);
                          break;
 
                      case CameraVFX.FadeIn:
-                         Tweener = vfxComponent.CameraMask.DOFade(1f, vfxComponent.FadeDuration);
+                         tweener = vfxComponent.CameraMask.DOFade(1f, vfxComponent.FadeDuration);
                          break;
 
                      case CameraVFX.FadeOut:
-                         Tweener = vfxComponent.CameraMask.DOFade(0f, vfxComponent.FadeDuration);
+                         tweener = vfxComponent.CameraMask.DOFade(0f, vfxComponent.FadeDuration);
                          break;
                  }
                  // Resetting to None after the tween ends is what lets the same effect be
                  // requested again through the distinct filter.
-                 Tweener.OnComplete<Tweener>(delegate ()
+                 tweener.OnComplete<Tweener>(delegate ()
                  {
                      vfxComponent.VFX.Value = CameraVFX.None;
                  }); ;
