@@ -27,15 +27,15 @@ public class CameraVFXSystem : SystemBehaviour
         base.OnEnable();
         // First() binds only the first camera added, so MainCameraVFX and every subscription below
         // belong to that one entity.
-        this.Cameras.OnAdd().First<IEntity>().Subscribe(new System.Action<IEntity>(delegate (IEntity entity) {
+        this.Cameras.OnAdd().First<IEntity>().Subscribe(delegate (IEntity entity) {
             ViewComponent component = entity.GetComponent<ViewComponent>();
             UnityEngine.Transform targetTransform = component.Transforms[0];
             CameraVFXComponent vfxComponent = entity.GetComponent<CameraVFXComponent>();
             MainCameraVFX = vfxComponent;
             Tweener tweener = null;
-            base.EventSystem.OnEvent<CameraVFXEvent>().Subscribe(new System.Action<CameraVFXEvent>(delegate (CameraVFXEvent e) {
+            base.EventSystem.OnEvent<CameraVFXEvent>().Subscribe(delegate (CameraVFXEvent e) {
                 vfxComponent.VFX.Value = e.VFX;
-            })).AddTo(base.Disposer).AddTo(component.Disposer);
+            }).AddTo(base.Disposer).AddTo(component.Disposer);
 
             (from a in vfxComponent.VFX.DistinctUntilChanged<CameraVFX>()
              where a != CameraVFX.None
@@ -67,7 +67,7 @@ public class CameraVFXSystem : SystemBehaviour
                      vfxComponent.VFX.Value = CameraVFX.None;
                  }); ;
              }).AddTo(base.Disposer).AddTo(component.Disposer);
-        })).AddTo(base.Disposer);
+        }).AddTo(base.Disposer);
     }
 
     public override void Dispose()
