@@ -36,10 +36,10 @@ public class LightTransitionSystem : SystemBehaviour
         StreamSystem.CameraReady.DelayFrame(1).Subscribe(
             entity =>
             {
-                var CameraComponent = entity.GetComponent<CameraComponent>();
+                var cameraComponent = entity.GetComponent<CameraComponent>();
                 CameraTarget previousCameraTarget = null;
 
-                CameraComponent.CameraTarget.DistinctUntilChanged().Subscribe(target => 
+                cameraComponent.CameraTarget.DistinctUntilChanged().Subscribe(target => 
                 {
                     // A stage with no matching camera target sets none; the light stays.
                     if (target == previousCameraTarget || target == null)
@@ -67,7 +67,7 @@ public class LightTransitionSystem : SystemBehaviour
                     Sequence = lightTarget.SequenceDelegate.GetSequence(this, Sequence, DirectionalLight.Entity, lightTargetEntity, options);
                     previousCameraTarget = target;
 
-                }).AddTo(Disposer).AddTo(CameraComponent.Disposer);
+                }).AddTo(Disposer).AddTo(cameraComponent.Disposer);
 
 
             }).AddTo(Disposer);
