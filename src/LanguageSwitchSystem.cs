@@ -95,7 +95,7 @@ public class LanguageSwitchSystem : SystemBehaviour
                     (_) => Languages.Any(languageAsset => CurrentLanguage.Value == languageAsset.Language.Value) &&
                         languagePacks.Any(language => CurrentLanguage.Value.ToString() == language.LanguageID) &&
                         languagePacks.Last(language => CurrentLanguage.Value.ToString() == language.LanguageID).StringKeyValueList.Any(stringKeyValue => stringKeyValue.Key == textComponent.StringKey.Value)).Subscribe(
-                    (cl) =>
+                    (_) =>
                     {
                         var languageText = languagePacks.Last(l => l.LanguageID == CurrentLanguage.Value.ToString()).StringKeyValueList.Last(stringKeyValue => stringKeyValue.Key == textComponent.StringKey.Value).Value;
                         if (textMesh != null)
