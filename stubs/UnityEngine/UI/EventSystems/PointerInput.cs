@@ -327,8 +327,8 @@ namespace UnityEngine.EventSystems
             pressed.Remove(data.pointerId);
             ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
 
-            var pointerUpHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(currentOverGo);
-            if (data.pointerPress != null && data.pointerPress == pointerUpHandler && data.eligibleForClick)
+            var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(currentOverGo);
+            if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
             else if (data.pointerDrag != null && data.dragging)
                 ExecuteEvents.ExecuteHierarchy(currentOverGo, data, ExecuteEvents.dropHandler);
