@@ -65,7 +65,7 @@ namespace UnityEngine
 
         // ----- binding -----
 
-        Runtime R
+        Runtime BoundRuntime
         {
             get
             {
@@ -175,7 +175,7 @@ namespace UnityEngine
         /// fires the animation events passed, takes at most one transition per layer, and calls OnStateUpdate when it stays.</summary>
         public void Update(float deltaTime)
         {
-            var r = R;
+            var r = BoundRuntime;
             foreach (var layer in r.Layers)
             {
                 if (destroyed) return;
@@ -360,7 +360,7 @@ namespace UnityEngine
 
         LayerRun Layer(int layerIndex)
         {
-            var r = R;
+            var r = BoundRuntime;
             if (layerIndex < 0 || layerIndex >= r.Layers.Length) return null;
             return r.Layers[layerIndex];
         }
@@ -389,7 +389,7 @@ namespace UnityEngine
         /// A normalized time of -infinity keeps a state that is already playing as it is, and starts another at 0.</summary>
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
-            var r = R;
+            var r = BoundRuntime;
             LayerRun target = null;
             AnimatorControllerState state = null;
             foreach (var l in r.Layers)
@@ -414,7 +414,7 @@ namespace UnityEngine
 
         public int GetLayerIndex(string layerName)
         {
-            foreach (var l in R.Layers)
+            foreach (var l in BoundRuntime.Layers)
                 if (l.Def.name == layerName) return l.Index;
             return -1;
         }
@@ -422,7 +422,7 @@ namespace UnityEngine
         /// <summary>The stored parameter of that hash. One the controller does not declare is kept all the same (typed by the first setter), so values always read back.</summary>
         Param Find(int id, AnimatorControllerParameterType setterType, bool create)
         {
-            var r = R;
+            var r = BoundRuntime;
             Param p;
             if (r.Params.TryGetValue(id, out p)) return p;
             if (!create) return null;
