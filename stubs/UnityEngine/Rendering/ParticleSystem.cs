@@ -282,7 +282,7 @@ namespace UnityEngine
                     var old = D.bursts;
                     var bursts = new Burst[Math.Max(0, value)];
                     for (int i = 0; i < bursts.Length; i++)
-                        bursts[i] = i < old.Length ? old[i] : (old.Length > 0 ? old[old.Length - 1] : new Burst(0f, (short)30));
+                        bursts[i] = i < old.Length ? old[i] : (old.Length > 0 ? old[old.Length - 1] : new Burst(0f, 30));
                     D.bursts = bursts;
                 }
             }

@@ -153,7 +153,7 @@ namespace UnityEngine.UI
                 if (rt == null) continue;
                 Vector3 world;
                 if (!RectTransformUtility.ScreenPointToWorldPointInRectangle(rt, pos, cam, out world)) continue;
-                if (!rt.rect.Contains((Vector2)rt.InverseTransformPoint(world))) continue;
+                if (!rt.rect.Contains(rt.InverseTransformPoint(world))) continue;
                 if (m_IgnoreReversedGraphics && cam != null && Vector3.Dot(cam.transform.forward, rt.forward) < 0f) continue;
                 if (!g.Raycast(pos, cam)) continue;
                 hits.Add(new RaycastResult
