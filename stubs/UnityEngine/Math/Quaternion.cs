@@ -279,12 +279,11 @@ namespace UnityEngine
                 wa = Math.Sin((1.0 - t) * theta) / sinTheta;
                 wb = Math.Sin(t * theta) / sinTheta;
             }
-            Quaternion result = new Quaternion(
+            return Normalize(new Quaternion(
                 (float)(wa * a.x + wb * b.x),
                 (float)(wa * a.y + wb * b.y),
                 (float)(wa * a.z + wb * b.z),
-                (float)(wa * a.w + wb * b.w));
-            return Normalize(result);
+                (float)(wa * a.w + wb * b.w)));
         }
 
         /// <summary>Combined rotation: rhs is applied first, then lhs.</summary>

@@ -27,8 +27,7 @@ namespace UnityEngine
         /// <summary>Random float between min and max, both included (order of the bounds does not matter).</summary>
         public static float Range(float minInclusive, float maxInclusive)
         {
-            float t = value;
-            return minInclusive + (maxInclusive - minInclusive) * t;
+            return minInclusive + (maxInclusive - minInclusive) * value;
         }
 
         /// <summary>

@@ -130,8 +130,7 @@ namespace UnityEngine
             var below = new List<KeyValuePair<RectTransform, Vector2>>();
             CollectAnchored(this, below);
             var own = anchoredPosition;
-            var newOwn = change();
-            anchoredPosition = newOwn ?? own;
+            anchoredPosition = change() ?? own;
             foreach (var pair in below)
                 if (pair.Key != null) pair.Key.anchoredPosition = pair.Value;
             hasChanged = true;
