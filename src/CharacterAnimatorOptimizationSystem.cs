@@ -86,11 +86,11 @@ public class CharacterAnimatorOptimizationSystem : SystemBehaviour
 
                 AnimatorExtensions.MapAnimatorToParameters(animator, animatorControllerParameterList);
 
-                var newAnimatorController = animator.runtimeAnimatorController;
+                var oldAnimatorController = animator.runtimeAnimatorController;
                 // The controller is detached before it is unloaded, so the animator never points
                 // at an unloaded asset.
                 animator.runtimeAnimatorController = null;
-                Resources.UnloadAsset(newAnimatorController);
+                Resources.UnloadAsset(oldAnimatorController);
 
                 // Clones are named "X(Clone)", so stripping that suffix gives, for a
                 // "Chef(Clone)", the path "RuntimeControllers/ChefFridgeAnimator".
@@ -107,9 +107,9 @@ public class CharacterAnimatorOptimizationSystem : SystemBehaviour
             {
                 var animator = keyValuePair.Key;
 
-                var newAnimatorController = animator.runtimeAnimatorController;
+                var oldAnimatorController = animator.runtimeAnimatorController;
                 animator.runtimeAnimatorController = null;
-                Resources.UnloadAsset(newAnimatorController);
+                Resources.UnloadAsset(oldAnimatorController);
 
                 var path = CharacterAnimatorOptimizationSystem.pathPrefix + animator.name.Replace("(Clone)", string.Empty) + CharacterAnimatorOptimizationSystem.mainAnimatorPathSuffix;
                 animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>(path);
