@@ -45,8 +45,8 @@ public class RotateDrinkToMouthSystem : SystemBehaviour
         //set observers to add and remove DishPartComponents into lists as they come in and out of existence,(easier to do this with lists)
         drinkDishParts.OnAdd().Subscribe(entity =>
         {
-            InteractableComponent dish = entity.GetComponent<InteractableComponent>();
-            drinkParts.Add(dish);
+            InteractableComponent drinkPart = entity.GetComponent<InteractableComponent>();
+            drinkParts.Add(drinkPart);
         }).AddTo(Disposer);
 
         drinkDishParts.OnPreRemove().Subscribe(entity =>
@@ -60,8 +60,8 @@ public class RotateDrinkToMouthSystem : SystemBehaviour
 
         SeatedCustomers.OnAdd().Subscribe(entity =>
         {
-            EaterComponent dish = entity.GetComponent<EaterComponent>();
-            customerMouths.Add(dish.Lips);
+            EaterComponent eater = entity.GetComponent<EaterComponent>();
+            customerMouths.Add(eater.Lips);
         }).AddTo(Disposer);
 
         SeatedCustomers.OnPreRemove().Subscribe(entity =>
