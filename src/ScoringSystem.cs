@@ -243,11 +243,11 @@ public class ScoringSystem : SystemBehaviour
 
 		// The seasoning bonus is given once if any dish has some seasoning and every level under
 		// 8.
-		foreach (var dishPart in dishes)
+		foreach (var dish in dishes)
 		{
-			if (dishPart.SpicyLevel.Value > 0 || dishPart.PepperLevel.Value > 0 || dishPart.SourLevel.Value > 0 || dishPart.SaltyLevel.Value > 0)
+			if (dish.SpicyLevel.Value > 0 || dish.PepperLevel.Value > 0 || dish.SourLevel.Value > 0 || dish.SaltyLevel.Value > 0)
 			{
-				if (dishPart.SpicyLevel.Value < 8 && dishPart.PepperLevel.Value < 8 && dishPart.SourLevel.Value < 8 && dishPart.SaltyLevel.Value < 8)
+				if (dish.SpicyLevel.Value < 8 && dish.PepperLevel.Value < 8 && dish.SourLevel.Value < 8 && dish.SaltyLevel.Value < 8)
 				{
 					if (Debug.isDebugBuild) Debug.Log(character.name + " ATE WELL SPICED FOOD. SCORE = " + score + " + " + WellSpicedModifier + " = " + (score + WellSpicedModifier));
 					score += WellSpicedModifier;
