@@ -24,7 +24,7 @@ public class FeedingSystem : SystemBehaviour
 
     private bool foodSelected = false;
     private Group dishParts;
-    private DishPartComponent selectedDish;
+    private DishPartComponent selectedDishPart;
 
     public override void Initialize(IEventSystem eventSystem, IPoolManager poolManager, GroupFactory groupFactory)
     {
@@ -39,7 +39,7 @@ public class FeedingSystem : SystemBehaviour
 
         dishParts.OnAdd().Subscribe(entity =>
         {
-            var dish = entity.GetComponent<DishPartComponent>();
+            var dishPart = entity.GetComponent<DishPartComponent>();
             var interactable = entity.GetComponent<InteractableComponent>();
 
             interactableComponents.Add(interactable);
@@ -58,25 +58,25 @@ public class FeedingSystem : SystemBehaviour
                     //deselect
                     if (!foodSelected)
                     {
-                        selectedDish = null;
+                        selectedDishPart = null;
                     }
                     else
                     {
                         // Takes the first selected part in group order when several are selected.
-                        selectedDish = dishParts.Entities.FirstOrDefault(e => e.GetComponent<InteractableComponent>().IsSelected.Value).GetComponent<DishPartComponent>();
+                        selectedDishPart = dishParts.Entities.FirstOrDefault(e => e.GetComponent<InteractableComponent>().IsSelected.Value).GetComponent<DishPartComponent>();
                         EventSystem.Publish(new DishPartSelectedEvent());
                     }
 
                     this.SeatedCustomers.Entities.ForEachRun((e) =>
                     {
-                        if (this.selectedDish == null)
+                        if (this.selectedDishPart == null)
                         {
                             e.GetComponent<EaterComponent>().SelectedFood.Value = null;
                             return;
                         }
-                        e.GetComponent<EaterComponent>().SelectedFood.Value = this.selectedDish;
+                        e.GetComponent<EaterComponent>().SelectedFood.Value = this.selectedDishPart;
                     });
-                }).AddTo(Disposer).AddTo(dish.Disposer);
+                }).AddTo(Disposer).AddTo(dishPart.Disposer);
         }).AddTo(Disposer);
 
         dishParts.OnPreRemove().Subscribe(entity =>
