@@ -49,8 +49,7 @@ public class DishwareSystem : SystemBehaviour
                    var dishwareComponent = entity.GetComponent<DishwareComponent>();
                    var viewComponent = entity.GetComponent<ViewComponent>();
                    StageToggle toggle = entity.GetComponent<StageToggle>();
-                   var components = entity.GetComponent<ViewComponent>();
-                   Transform dishwareTransform = components.Transforms[0];
+                   Transform dishwareTransform = viewComponent.Transforms[0];
                    // Shared by every source below; the last source to fire sets the colour the
                    // next tint uses.
                    Color color = Color.gray;
@@ -122,7 +121,7 @@ public class DishwareSystem : SystemBehaviour
                            mesh.colors = colors;
                        }
                    }).AddTo(Disposer)
-                    .AddTo(components.Disposer);
+                    .AddTo(viewComponent.Disposer);
 
                    EventSystem.OnEvent<FoodEatenEvent>().Where(e => dishwareComponent.gameObject.activeSelf && e.Food.transform.IsChildOf(dishwareTransform) && dishwareComponent.MeshRenderer != null && dishwareComponent.MeshFilter != null).Subscribe(delegate (FoodEatenEvent e)
                        {
@@ -136,7 +135,7 @@ public class DishwareSystem : SystemBehaviour
                                tintPosition.Value = vertices[index];
                            }
                        }).AddTo(Disposer)
-                       .AddTo(components.Disposer);
+                       .AddTo(viewComponent.Disposer);
 
                    // Every liquid added to the scene can tint this dish; only a rise in Percent
                    // counts as pouring.
@@ -200,7 +199,7 @@ public class DishwareSystem : SystemBehaviour
                                           tintPosition.Value = dishwareComponent.MeshFilter.transform.InverseTransformPoint(collisionEvents[0].intersection);
                                       }
                                   }).AddTo(Disposer)
-                              .AddTo(components.Disposer);
+                              .AddTo(viewComponent.Disposer);
 
                    EventSystem.OnEvent<StepStageChangedEvent>().Where(e => e.State.Step == Step.None && toggle.IsOn).Subscribe(delegate
                    {
