@@ -58,8 +58,8 @@ public class SimpleDishwareSystem : SystemBehaviour
                    var simpleDishwareComponent = entity.GetComponent<SimpleDishwareComponent>();
                    DirtComponent dirty = entity.GetComponent<DirtComponent>();
 
-                   var components = entity.GetComponent<ViewComponent>();
-                   Transform plateTransform = components.Transforms[0];
+                   var view = entity.GetComponent<ViewComponent>();
+                   Transform plateTransform = view.Transforms[0];
                    // Cleaning a plate resets every vertex to gray, the value DishwareSystem treats
                    // as untinted.
                    dirty.IsDirty.DistinctUntilChanged().Where(b => !b && simpleDishwareComponent.MeshFilter != null)
@@ -72,7 +72,7 @@ public class SimpleDishwareSystem : SystemBehaviour
                                       }
                                       simpleDishwareComponent.MeshFilter.mesh.colors = colors;
                                   }).AddTo(Disposer)
-                        .AddTo(components.Disposer);
+                        .AddTo(view.Disposer);
 
                    // touchable blocks a new press until the return or drop tween completes, and
                    // pressed lets only an accepted press drag the plate and start a tween.
@@ -102,7 +102,7 @@ public class SimpleDishwareSystem : SystemBehaviour
                         {
                             draggable = false;
                         }
-                    }).AddTo(Disposer).AddTo(components.Disposer);
+                    }).AddTo(Disposer).AddTo(view.Disposer);
 
                    plateTransform.OnDragAsObservable().Where(a => pressed && draggable)
                     .Subscribe(delegate (PointerEventData e)
@@ -115,7 +115,7 @@ public class SimpleDishwareSystem : SystemBehaviour
                             // The 0.3 lift keeps the plate above the surface while it moves.
                             plateTransform.position = ray.origin + enter * ray.direction + new Vector3(0 ,0.3f, 0);
                         }
-                    }).AddTo(Disposer).AddTo(components.Disposer);
+                    }).AddTo(Disposer).AddTo(view.Disposer);
 
                    plateTransform.OnPointerUpAsObservable().Where(a => pressed)
                     .Subscribe(delegate (PointerEventData e)
@@ -150,7 +150,7 @@ public class SimpleDishwareSystem : SystemBehaviour
                                                                                      bucket.Dishware.Add(plateTransform);
                                                                                  }
                                                                              });
-                    }).AddTo(Disposer).AddTo(components.Disposer);
+                    }).AddTo(Disposer).AddTo(view.Disposer);
 
                }).AddTo(Disposer);
     }
