@@ -46,9 +46,9 @@ public static class CharacterUtilities
         { CharacterID.Moo, "Moo" },
         { CharacterID.Olette, "Olette" },
     };
-    public static string AsString(this CharacterID command)
+    public static string AsString(this CharacterID value)
     {
-        return IDStringTable[command];
+        return IDStringTable[value];
     }
 }
 [Serializable]
