@@ -102,15 +102,15 @@ public class AffectionSystem : SystemBehaviour
     /// The slider maximum is the threshold of the next level, held at the last threshold once no
     /// higher level exists.
     /// </summary>
-    private void UpdateBar(int value)
+    private void UpdateBar(int level)
     {
-        if(value + 1 > ScoringSystem.MaxScores.Length - 1)
+        if(level + 1 > ScoringSystem.MaxScores.Length - 1)
         {
             AffectionSlider.maxValue = ScoringSystem.MaxScores[ScoringSystem.MaxScores.Length - 1];
         }
         else
         {
-            AffectionSlider.maxValue = ScoringSystem.MaxScores[value + 1];
+            AffectionSlider.maxValue = ScoringSystem.MaxScores[level + 1];
         }
 
         var leftBottom = AffectionBarTransform.LeftBottom();
@@ -118,8 +118,8 @@ public class AffectionSystem : SystemBehaviour
 
         // Width shrinks as the level rises: with four thresholds, level 0 gives InverseLerp(3, 0,
         // 1) = 2/3, or 40 at factor 60, and level 2 or above gives 0.
-        var score = Mathf.InverseLerp(ScoringSystem.MaxScores.Length - 1, 0, value + 1);
+        var widthFraction = Mathf.InverseLerp(ScoringSystem.MaxScores.Length - 1, 0, level + 1);
 
-        AffectionBarTransform.SetRect(leftBottom.x, leftBottom.y, AffectionBarSizeChangeFactor * score, rightTop.y);
+        AffectionBarTransform.SetRect(leftBottom.x, leftBottom.y, AffectionBarSizeChangeFactor * widthFraction, rightTop.y);
     }
 }
