@@ -41,7 +41,7 @@ public class MichelinStarUniformSystem : SystemBehaviour
       
       // If this star count is not yet in AwardsSeen, dress one level below it, so the upgrade
       // animation can step up; e.g. 3 stars unseen gives texture index 2.
-      var texture = !GameDataSystem.AwardsSeen.Contains( (int)msc.Amount.Value ) ? (int)msc.Amount.Value - 1 : (int)msc.Amount.Value;  
+      var texture = !GameDataSystem.AwardsSeen.Contains( msc.Amount.Value ) ? msc.Amount.Value - 1 : msc.Amount.Value;  
       TryUpgradeUniform( uniform, texture );
       TryUpgradeHat( uniform, texture );
 
