@@ -41,9 +41,9 @@ public class MichelinStarUniformSystem : SystemBehaviour
       
       // If this star count is not yet in AwardsSeen, dress one level below it, so the upgrade
       // animation can step up; e.g. 3 stars unseen gives texture index 2.
-      var texture = !GameDataSystem.AwardsSeen.Contains( msc.Amount.Value ) ? msc.Amount.Value - 1 : msc.Amount.Value;  
-      TryUpgradeUniform( uniform, texture );
-      TryUpgradeHat( uniform, texture );
+      var level = !GameDataSystem.AwardsSeen.Contains( msc.Amount.Value ) ? msc.Amount.Value - 1 : msc.Amount.Value;  
+      TryUpgradeUniform( uniform, level );
+      TryUpgradeHat( uniform, level );
 
       // set the appropriate animator ints based on how many stars
       StreamSystem.MichelinStarAwardStream.Where( evt => evt.Progress == AwardProgress.UpgradingPanda ).Subscribe( evt =>
