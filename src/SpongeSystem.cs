@@ -108,21 +108,21 @@ public class SpongeSystem : SystemBehaviour
                     if (hit.transform.gameObject.layer == LayerUtilities.SpriteLayer)
                     {
                         hit.transform.gameObject.SetActive(false);
-                        var num = 0;
+                        var activeCount = 0;
                         foreach (var g in tablecloth.DirtySpotsPool)
                         {
                             if (g.activeSelf)
                             {
-                                num++;
+                                activeCount++;
                             }
                         }
                         // An empty pool divides zero by zero, giving NaN, which fails the
                         // comparison, so the cloth is never marked clean that way.
-                        var per = (float)num / (float)tablecloth.DirtySpotsPool.Count;
+                        var activeFraction = (float)activeCount / (float)tablecloth.DirtySpotsPool.Count;
 
                         // At or below one in eight spots still showing, the rest are hidden and
                         // the cloth counts as clean; with 16 spots, 2 left is enough.
-                        if (per <= 0.125f)
+                        if (activeFraction <= 0.125f)
                         {
                             foreach (var g in tablecloth.DirtySpotsPool)
                             {
