@@ -118,7 +118,7 @@ public class SpongeSystem : SystemBehaviour
                         }
                         // An empty pool divides zero by zero, giving NaN, which fails the
                         // comparison, so the cloth is never marked clean that way.
-                        var activeFraction = (float)activeCount / (float)tablecloth.DirtySpotsPool.Count;
+                        var activeFraction = (float)activeCount / tablecloth.DirtySpotsPool.Count;
 
                         // At or below one in eight spots still showing, the rest are hidden and
                         // the cloth counts as clean; with 16 spots, 2 left is enough.
