@@ -57,15 +57,15 @@ public class DivideDishSystem : SystemBehaviour
                         {
                             var dishPart = PrefabFactory.Instantiate(divideDish.DishPartPrefab, divideDish.Container, true);
                             dishPart.transform.position = divideDish.Center.position;
-                            var it = dishPart.GetComponent<DishPartComponent>();
+                            var dishPartComponent = dishPart.GetComponent<DishPartComponent>();
                             // A prefab without DishPartComponent is instantiated but not tracked.
                             // DishParts can end up shorter than divideDish.Count.
-                            if (it == null)
+                            if (dishPartComponent == null)
                             {
                                 continue;
                             }
-                            it.ParentDish = dish;
-                            dish.DishParts.Add(it);
+                            dishPartComponent.ParentDish = dish;
+                            dish.DishParts.Add(dishPartComponent);
                         }
                         // With at least as many parts as ingredients, each ingredient gets its own
                         // part in list order and is moved to its position.
@@ -105,16 +105,16 @@ public class DivideDishSystem : SystemBehaviour
                                     // The angle is then measured from Center.right.
                                     var pieceCenter = Vector3.ProjectOnPlane(piece.position - divideDish.Center.position, divideDish.Center.up);
                                     var dotResult = Vector3.Dot(pieceCenter, divideDish.Center.forward);
-                                    var subc = divideDish.Center.right;
-                                    var angle_1 = Vector3.Angle(subc, pieceCenter);
+                                    var centerRight = divideDish.Center.right;
+                                    var pieceAngle = Vector3.Angle(centerRight, pieceCenter);
                                     // Vector3.Angle only returns 0 to 180, so the forward sign
                                     // picks the half-circle and turns the result into 0 to 360.
                                     // With 4 parts (90° each), an angle of 200° gives index 2.
                                     if (dotResult < 0f)
                                     {
-                                        angle_1 = 360.0f - angle_1;
+                                        pieceAngle = 360.0f - pieceAngle;
                                     }
-                                    var index = (int)(angle_1 / angle);
+                                    var index = (int)(pieceAngle / angle);
                                     // Pieces whose index falls past the tracked parts are not
                                     // assigned anywhere.
                                     if (index < dish.DishParts.Count) 
