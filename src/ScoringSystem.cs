@@ -157,9 +157,9 @@ public class ScoringSystem : SystemBehaviour
 			var time = 0.0f;
 			for (var i = 0; i < emission.burstCount; i++)
 			{
-				var bst = emission.GetBurst(i);
-				bst.time = time;
-				emission.SetBurst(i, bst);
+				var burst = emission.GetBurst(i);
+				burst.time = time;
+				emission.SetBurst(i, burst);
 				time += 0.5f;
 			}
 
