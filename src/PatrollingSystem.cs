@@ -75,7 +75,7 @@ public class PatrollingSystem : SystemBehaviour
           .DistinctUntilChanged()
           .Where(path => path == null)
           .StartWith(walker.Path.Value)
-          .Subscribe(_1 =>
+          .Subscribe(_ =>
           {
             // The first try comes 1 to 7 seconds after the path clears, then every 3 to 5 seconds
             // until a free path is found while no recipe is in progress.
@@ -84,7 +84,7 @@ public class PatrollingSystem : SystemBehaviour
 
             Observable
             .Timer(time, waitTime)
-            .Select(_2 => Paths.Where(p => p.CurrentOccupant.Value == null))
+            .Select(__ => Paths.Where(p => p.CurrentOccupant.Value == null))
             .Where(paths => paths.Count() > 0 && !isPreparingRecipe)
             .Select(paths =>
             {
