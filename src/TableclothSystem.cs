@@ -134,27 +134,27 @@ public class TableclothSystem : SystemBehaviour
                    dirt.IsDirty.Value = true;
                    EventSystem.Publish(new CleaningEvent(false));
 
-                   var p = tablecloth.ConstrainArea.ClosestPointOnBounds(entityTransform.position);
-                   var v = Vector3.zero;
+                   var edgePoint = tablecloth.ConstrainArea.ClosestPointOnBounds(entityTransform.position);
+                   var spotPosition = Vector3.zero;
 
                    // Shows up to half of RaycastNum spots, rounded up; with RaycastNum 5 the loop
                    // runs 3 times. Runs stop early in effect when no hidden spot is left.
                    for (var i = 0; i < 0.5f * tablecloth.RaycastNum; ++i)
                    {
-                       var r = Random.Range(tablecloth.RangeMin, tablecloth.RangeMax);
-                       var d = Random.Range(-tablecloth.RangeAngle, tablecloth.RangeAngle);
+                       var distance = Random.Range(tablecloth.RangeMin, tablecloth.RangeMax);
+                       var angle = Random.Range(-tablecloth.RangeAngle, tablecloth.RangeAngle);
                        // Spots scatter within RangeAngle degrees either side of the direction from
                        // the character to the food, RangeMin to RangeMax from the edge point.
-                       v = p + r * (Quaternion.AngleAxis(d, Vector3.up) * dir).normalized;
-                       v = tablecloth.ConstrainArea.ClosestPointOnBounds(v);
+                       spotPosition = edgePoint + distance * (Quaternion.AngleAxis(angle, Vector3.up) * dir).normalized;
+                       spotPosition = tablecloth.ConstrainArea.ClosestPointOnBounds(spotPosition);
                        // The small lift keeps the sprite above the cloth surface.
-                       v += 0.015f * Vector3.up;
+                       spotPosition += 0.015f * Vector3.up;
 
                        var g = tablecloth.DirtySpotsPool.Where(spot => spot.activeSelf == false).FirstOrDefault();
                        if (g != null)
                        {
                            g.SetActive(true);
-                           g.transform.position = v;
+                           g.transform.position = spotPosition;
 
                            var sr = g.GetComponent<SpriteRenderer>();
                            // Alpha is kept between 0.3 and 1 so a stain is never nearly invisible.
