@@ -40,7 +40,6 @@ public class CustomerSystem : SystemBehaviour
 
             customers.ForEachRun(e =>
             {
-                var characterComponent = e.GetComponent<CharacterComponent>();
 					 e.GetComponent<CharacterComponent> ().State.Value = CharacterState.Sitting;
             });
 
