@@ -40,10 +40,10 @@ public class ClearDishSystem : SystemBehaviour {
                 ResetDishEntities.Entities.Select(x => x.GetComponent<StageToggle>()).ForEachRun<StageToggle, bool>(x => { return x.IsOn = true; });
 
                 for(int i = 0; i < DishEntities.Entities.Count; i++) {
-                    ViewComponent views = DishEntities.Entities[i].GetComponent<ViewComponent>();
+                    ViewComponent view = DishEntities.Entities[i].GetComponent<ViewComponent>();
                     // Destroy runs at the end of the frame, so the lists walked here stay intact
                     // during the loops.
-                    Object.Destroy(views.Transforms[0].gameObject);
+                    Object.Destroy(view.Transforms[0].gameObject);
                 }
 
                 foreach(IEntity entry in AddDishEntities.Entities) {
