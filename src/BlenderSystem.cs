@@ -171,7 +171,7 @@ public class BlenderSystem : SystemBehaviour
                 // The lid can be opened only while the motor is off.
                 blenderComponent.InteractiveLid.IsInteractable.Value = power == 0;
                 // Example: power 2 with a max of 4 runs at half of MaxProcessingSpeed.
-                foodProcessor.CurrentProcessingSpeed.Value = ((float)power / maxPower) * foodProcessor.MaxProcessingSpeed;
+                foodProcessor.CurrentProcessingSpeed.Value = (power / maxPower) * foodProcessor.MaxProcessingSpeed;
                 animator.SetFloat(AnimatorParameters.Power, power);
             }).AddTo(this.Disposer).AddTo(blenderComponent.Disposer);
 

@@ -272,7 +272,7 @@ public class JuicerSystem : SystemBehaviour
 
                 // Speed scales linearly with the button: power 2 of maxPower 3 gives two thirds of
                 // MaxProcessingSpeed, and power 0 gives 0.
-                foodProcessor.CurrentProcessingSpeed.Value = (float)power / maxPower * foodProcessor.MaxProcessingSpeed;
+                foodProcessor.CurrentProcessingSpeed.Value = power / maxPower * foodProcessor.MaxProcessingSpeed;
                 animator.SetInteger(AnimatorParameters.Power, (int)power);
 
             }).AddTo(Disposer).AddTo(juicerComponent.Disposer);
