@@ -62,7 +62,7 @@ public class DragBlenderPieceSystem : SystemBehaviour {
                         // A drag ends either when it is released or when the blender is powered on
                         // again. It only counts if this subscription started the drag.
                         IObservable<bool> dragEnd = Observable.Merge(dragComponent.Dragging.DistinctUntilChanged().Where(b => !b).Select(_ => true), blenderComponent.Power.DistinctUntilChanged().Where(p => p > 0f).Select(_ => true))
-                            .Where(_ => BlenderPiecePrefab != null && isDragging != false);
+                            .Where(_ => BlenderPiecePrefab != null && isDragging);
 
                         inventoryEntity.DistinctUntilChanged()
                             .Subscribe(e =>

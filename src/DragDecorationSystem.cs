@@ -135,9 +135,7 @@ public class DragDecorationSystem : SystemBehaviour
                                                                     {
                                                                         // Only reacts to Dragging becoming true, that is,
                                                                         // the start of a drag.
-                                                                        const bool a = true;
-
-                                                                        return b == a;
+                                                                        return b;
                                                                     }
                                                                    )
                                                                    .Subscribe(_ =>
