@@ -69,17 +69,17 @@ public class BlenderSystem : SystemBehaviour
             int maxPower = 0;
             bool isAddingItems = false;
             IDisposable addingItemsTimer = null;
-            foreach (PowerSelectorComponent powerButtons in blenderComponent.PowerButtons)
+            foreach (PowerSelectorComponent powerButton in blenderComponent.PowerButtons)
             {
 
-                StageToggle blenderToggle = powerButtons.GetComponent<StageToggle>();
-                if (powerButtons.Power > maxPower)
+                StageToggle blenderToggle = powerButton.GetComponent<StageToggle>();
+                if (powerButton.Power > maxPower)
                 {
-                    maxPower = powerButtons.Power;
+                    maxPower = powerButton.Power;
                 }
                 // Start only from rest, with something in the absorber, and not within 15 frames
                 // of the last item arriving.
-                powerButtons.OnPointerDownAsObservable().Where(_ => blenderComponent.Power.Value == 0 && foodProcessor.Absorber.Items.Count > 0 && !isAddingItems).Subscribe(_ =>
+                powerButton.OnPointerDownAsObservable().Where(_ => blenderComponent.Power.Value == 0 && foodProcessor.Absorber.Items.Count > 0 && !isAddingItems).Subscribe(_ =>
                 {
                     int foodCount = 0;
                     // Total pieces still held across all inventories; blending starts only when
@@ -104,7 +104,7 @@ public class BlenderSystem : SystemBehaviour
                             blenderToggle.isOn.Value = true;
                         }
                     }
-                }).AddTo(this.Disposer).AddTo(powerButtons.Disposer);
+                }).AddTo(this.Disposer).AddTo(powerButton.Disposer);
 
                 // Turning a toggle on closes the lid and sets this button's power; turning it off
                 // stops the motor.
@@ -113,15 +113,15 @@ public class BlenderSystem : SystemBehaviour
                     if (b)
                     {
                         animator.SetBool(AnimatorParameters.IsOpen, false);
-                        blenderComponent.Power.Value = powerButtons.Power;
-                        animator.SetInteger(AnimatorParameters.Power, powerButtons.Power);
+                        blenderComponent.Power.Value = powerButton.Power;
+                        animator.SetInteger(AnimatorParameters.Power, powerButton.Power);
                     }
                     else
                     {
                         blenderComponent.Power.Value = 0f;
                         animator.SetInteger(AnimatorParameters.Power, 0);
                     }
-                }).AddTo(this.Disposer).AddTo(blenderComponent.Disposer).AddTo(powerButtons.Disposer);
+                }).AddTo(this.Disposer).AddTo(blenderComponent.Disposer).AddTo(powerButton.Disposer);
             }
 
             for (int i = 0; i < blenderComponent.InteractiveLid.TouchAreas.Length; i++)
@@ -229,9 +229,9 @@ public class BlenderSystem : SystemBehaviour
                     {
                         if (blenderComponent.Power.Value > 0)
                         {
-                            foreach (GameObject obj in blenderComponent.Absorber.Items)
+                            foreach (GameObject item in blenderComponent.Absorber.Items)
                             {
-                                obj.SetActive(false);
+                                item.SetActive(false);
                             }
                         }
                         blenderComponent.Power.Value = 0f;
