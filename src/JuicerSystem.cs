@@ -52,19 +52,19 @@ public class JuicerSystem : SystemBehaviour
 
         // Group filter: a dishware entity joins the glasses group only when its type is Glass,
         // read once when the predicate runs.
-        Func<IEntity, ReactiveProperty<bool>> fep = delegate (IEntity entity)
+        Func<IEntity, ReactiveProperty<bool>> isGlass = delegate (IEntity entity)
         {
-            ReactiveProperty<bool> rp = new ReactiveProperty<bool>();
+            ReactiveProperty<bool> result = new ReactiveProperty<bool>();
 
-            rp.Value = entity.GetComponent<DishwareComponent>().DishwareType == DishwareType.GlassPortion;
+            result.Value = entity.GetComponent<DishwareComponent>().DishwareType == DishwareType.GlassPortion;
 
-            return rp;
+            return result;
         };
 
         glasses = CreateGroup(new HashSet<Type>
         {
             typeof(DishwareComponent),
-        }, fep);
+        }, isGlass);
 
         mainLiquidColorID = Shader.PropertyToID("_MainColor");
         propertyBlock = new MaterialPropertyBlock();
@@ -101,9 +101,9 @@ public class JuicerSystem : SystemBehaviour
         {
             if (StageNavigationEntities.CurrentStepStage.Value.Step == Step.Step1)
             {
-                foreach (var @juicer in juicers.Entities)
+                foreach (var juicerEntity in juicers.Entities)
                 {
-                    JuicerComponent jc = @juicer.GetComponent<JuicerComponent>();
+                    JuicerComponent jc = juicerEntity.GetComponent<JuicerComponent>();
 
                     foreach (PowerSelectorComponent powerButton in jc.PowerButtons)
                     {
@@ -241,8 +241,8 @@ public class JuicerSystem : SystemBehaviour
                                 if (foodProcessor.ProcessedAmount.Value <= foodProcessor.CurrentAmount.Value)
                                 {
                                     foodLiquid.LiquidRenderers[0].GetPropertyBlock(propertyBlock);
-                                    Color c0 = propertyBlock.GetColor(mainLiquidColorID);
-                                    foodLiquid.CurrentColor.Value = c0 != Color.clear ? Color.Lerp(c0, foodLiquid.TargetColor.Value, foodProcessor.ProcessedAmount.Value) : foodLiquid.TargetColor.Value;
+                                    Color mainColor = propertyBlock.GetColor(mainLiquidColorID);
+                                    foodLiquid.CurrentColor.Value = mainColor != Color.clear ? Color.Lerp(mainColor, foodLiquid.TargetColor.Value, foodProcessor.ProcessedAmount.Value) : foodLiquid.TargetColor.Value;
                                 }
                             })
                             .AddTo(Disposer).AddTo(juicerComponent.Disposer).AddTo(disposer);
