@@ -54,8 +54,8 @@ public class JuicerParticlesSystem : SystemBehaviour
                         // These modules are struct handles; assigning through the copies still
                         // changes the particle system.
                         ParticleSystem.MainModule main = particleSystem.main;
-                        ParticleSystem.ColorOverLifetimeModule col = particleSystem.colorOverLifetime;
-                        ParticleSystem.ColorBySpeedModule col2 = particleSystem.colorBySpeed;
+                        ParticleSystem.ColorOverLifetimeModule colorOverLifetime = particleSystem.colorOverLifetime;
+                        ParticleSystem.ColorBySpeedModule colorBySpeed = particleSystem.colorBySpeed;
 
                         // The colour stays constant over the gradient while alpha fades from 1 to
                         // 0.
@@ -64,8 +64,8 @@ public class JuicerParticlesSystem : SystemBehaviour
                 new GradientAlphaKey[] { new GradientAlphaKey(1.0f, 0.0f), new GradientAlphaKey(0.0f, 1.0f) });
 
                         main.startColor = grad;
-                        col.color = grad;
-                        col2.color = grad;
+                        colorOverLifetime.color = grad;
+                        colorBySpeed.color = grad;
                     }
 
                 }).AddTo(Disposer).AddTo(foodProcessor.Disposer); ;
