@@ -64,13 +64,13 @@ public class LiquidColorSystem : SystemBehaviour
 
             foodLiquidComponent.Absorber.Items.ObserveAdd()
                 .Select(x => x.Value)
-                .Subscribe((GameObject i) =>
+                .Subscribe((GameObject addedItem) =>
                 {
-                    var SliceComponent = i.GetComponent<SliceComponent>();
+                    var sliceComponent = addedItem.GetComponent<SliceComponent>();
                     // The fraction of the new slice that remains, for example a volume of 30 out
                     // of a starting volume of 60 gives 0.5.
-                    var floodedAmount = SliceComponent.Volume.Value / SliceComponent.StartingVolume;
-                    var targetColor = i.GetComponent<ColorComponent>().BlenderColor.Value;
+                    var floodedAmount = sliceComponent.Volume.Value / sliceComponent.StartingVolume;
+                    var targetColor = addedItem.GetComponent<ColorComponent>().BlenderColor.Value;
 
                     var floodLiquidabsorbableObjectAmount = 0f;
 
