@@ -127,13 +127,13 @@ public class PlaceDecorationSystem : SystemBehaviour {
         SeatsEntities
             .OnAdd ()
             .Subscribe (entity => {
-                var s = entity.GetComponent<SeatComponent> ();
+                var seat = entity.GetComponent<SeatComponent> ();
                 // Index 0 is taken as the left seat and every other index as the right. A later
                 // seat with the same side replaces the earlier one.
-                if (s.Index == 0) {
-                    LeftSeat = s;
+                if (seat.Index == 0) {
+                    LeftSeat = seat;
                 } else {
-                    RightSeat = s;
+                    RightSeat = seat;
                 }
             })
             .AddTo (Disposer);
