@@ -68,9 +68,9 @@ public class PourSystem : SystemBehaviour
                 }
                 // ToList copies the values, so the dictionary is never read while it is being
                 // cleared.
-                foreach (var go in Pool.Values.ToList())
+                foreach (var pooledItems in Pool.Values.ToList())
                 {
-                    foreach (var item in go)
+                    foreach (var item in pooledItems)
                     {
                         UnityEngine.Object.Destroy(item);
                     }
