@@ -62,10 +62,10 @@ public class SimulateBlenderCuttingSystem : SystemBehaviour
                         {
                             viewComponent.Transforms[0].localPosition = Vector3.zero;
                             simulateBlenderCuttingComponent.IsEnabled = false;
-                            foreach (var mesh in ChoppedEntities.Entities.Select(e => e.GetComponent<MeshRenderer>()))
+                            foreach (var choppedRenderer in ChoppedEntities.Entities.Select(e => e.GetComponent<MeshRenderer>()))
                             {
                                 var rand = Random.Range(0, MeshRenderers.Length);
-                                mesh.material = MeshRenderers[rand].material;
+                                choppedRenderer.material = MeshRenderers[rand].material;
                             }
                             // The previous per-frame loop is disposed on disable, so only one loop
                             // runs per piece while enabled.
