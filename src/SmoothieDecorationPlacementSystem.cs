@@ -78,26 +78,26 @@ using DG.Tweening;
                                 var creamComponent = creamEntity != null ? creamEntity.GetComponent<CreamComponent>() : null;
                                 var creamRenderer = creamEntity != null ? creamEntity.GetComponent<SkinnedMeshRenderer>() : null;
                                 var creamVerticies = new List<Vector3>();
-                                var verticies2 = new List<Vector3>();
+                                var landingVerticies = new List<Vector3>();
                                 // Without cream on this drink the topping lands on the drink alone.
                                 if (creamComponent != null && creamComponent.Percent.Value > 0)
                                 {
-                                    var mesh2 = new Mesh();
-                                    creamRenderer.BakeMesh(mesh2);
-                                    creamVerticies.AddRange(mesh2.vertices.Select(vert => creamRenderer.transform.TransformPoint(vert)));
+                                    var creamMesh = new Mesh();
+                                    creamRenderer.BakeMesh(creamMesh);
+                                    creamVerticies.AddRange(creamMesh.vertices.Select(vert => creamRenderer.transform.TransformPoint(vert)));
                                     // Drops the lowest cream layer so the topping can only land on
                                     // the cream's raised surface.
                                     creamVerticies = creamVerticies.Where(vert => Mathf.Abs(vert.y - creamVerticies.Min(vert2 => vert2.y)) > deviation).ToList();
-                                    verticies2.AddRange(creamVerticies);
+                                    landingVerticies.AddRange(creamVerticies);
                                 }
                                 var rb = previousTarget.GetComponent<Rigidbody>();
                                 if (rb != null)
                                 {
                                     rb.isKinematic = true;
-                                    verticies2.AddRange(verticies.Select(vert => liquidComponent.Renderer.transform.TransformPoint(vert)));
+                                    landingVerticies.AddRange(verticies.Select(vert => liquidComponent.Renderer.transform.TransformPoint(vert)));
                                     // Picks the surface point most directly beneath the topping,
                                     // breaking ties by full 3D distance.
-                                    var closestVertex = verticies2.OrderBy(vert => Vector3.ProjectOnPlane(previousTarget.transform.position - vert, Vector3.up).magnitude).ThenBy(vert => Vector3.Distance(previousTarget.transform.position, vert)).FirstOrDefault();
+                                    var closestVertex = landingVerticies.OrderBy(vert => Vector3.ProjectOnPlane(previousTarget.transform.position - vert, Vector3.up).magnitude).ThenBy(vert => Vector3.Distance(previousTarget.transform.position, vert)).FirstOrDefault();
                                     var decoration = previousTarget;
                                     // The duration scales with the target height, e.g. y 0.5 gives
                                     // 0.1 s; a height of zero or below gives a zero or negative
