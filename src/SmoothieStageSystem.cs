@@ -165,8 +165,8 @@ public class SmoothieStageSystem : SystemBehaviour
                                 {
                                     // Straws start animating while the camera is still moving to
                                     // step 4.
-                                    foreach (var a in straws.Entities.Select(se => se.GetComponent<Animator>()))
-                                        a.SetBool(AnimatorParameters.IsOn, true);
+                                    foreach (var animator in straws.Entities.Select(se => se.GetComponent<Animator>()))
+                                        animator.SetBool(AnimatorParameters.IsOn, true);
                                 }
                             })
                                 .AddTo(Disposer);
