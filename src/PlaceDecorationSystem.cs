@@ -87,8 +87,8 @@ public class PlaceDecorationSystem : SystemBehaviour {
                                 var exist = false;
                                 for (var i = 0; i < dg.transform.childCount; i++) {
                                     // Children are matched by name, so a prefab already under the
-                                    // group is never instantiated again. Line 102 renames
-                                    // instances to the prefab name so this check keeps working.
+                                    // group is never instantiated again. Below, new
+                                    // instances take the prefab's name so this check keeps working.
                                     if (dg.transform.GetChild (i).name == prefab.name) {
                                         exist = true;
                                         break;
