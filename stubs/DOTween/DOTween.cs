@@ -60,7 +60,7 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>Creates tweens and sequences, and kills them by target or id.</summary>
+    /// <summary>Creates tweens and sequences.</summary>
     public static class DOTween
     {
         /// <summary>A new empty sequence, playing from the next frame.</summary>

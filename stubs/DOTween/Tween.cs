@@ -37,7 +37,7 @@ namespace DG.Tweening
     {
         internal const double Epsilon = 1e-6;
 
-        /// <summary>The target given by a shortcut (DOTween.Kill accepts it; a destroyed Unity target kills the tween).</summary>
+        /// <summary>The target given by a shortcut (a destroyed Unity target kills the tween).</summary>
         public object target;
 
         internal Ease easeType;

@@ -94,12 +94,12 @@ namespace UniRx
             return Rx.StartWith(source, System.Reactive.Concurrency.ImmediateScheduler.Instance, value);
         }
 
-        /// <summary>Calls the factory at each subscription and gives its value first.</summary>
         public static IObservable<T> StartWith<T>(this IObservable<T> source, IEnumerable<T> values)
         {
             return Rx.StartWith(source, System.Reactive.Concurrency.ImmediateScheduler.Instance, values);
         }
 
+        /// <summary>Calls the factory at each subscription and gives its value first.</summary>
         public static IObservable<T> StartWith<T>(this IObservable<T> source, Func<T> valueFactory)
         {
             return Rx.Defer(() => Rx.StartWith(source, System.Reactive.Concurrency.ImmediateScheduler.Instance, valueFactory()));
@@ -181,7 +181,7 @@ namespace UniRx
             });
         }
 
-        // Threads: everything runs on the frame loop's one thread, so these pass the values straight on.
+        // Threads: everything runs on the frame loop's one thread.
 
         /// <summary>As UniRx queues values to the main thread dispatcher, which runs them on its next Update: each value is passed on at the next frame's Update, in order.</summary>
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source)

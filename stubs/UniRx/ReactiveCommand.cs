@@ -1,4 +1,4 @@
-// Replacement for UniRx's ReactiveCommand (UniRx): a stream of executions with a CanExecute property fed by an optional bool stream.
+// Replacement for UniRx's ReactiveCommand (UniRx): a stream of executions with a CanExecute property.
 using System;
 
 namespace UniRx

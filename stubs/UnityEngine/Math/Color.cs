@@ -1,4 +1,4 @@
-// Stand-in for Unity's Color (UnityEngine): RGBA float colour with arithmetic, Lerp, named colours, HSV and Vector4/Color32 conversions.
+// Stand-in for Unity's Color (UnityEngine): RGBA float colour with arithmetic, Lerp, named colours and Vector4 conversions.
 using System;
 using System.Globalization;
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Color32 (UnityEngine): RGBA colour with byte channels, convertible to and from Color.
+// Stand-in for Unity's Color32 (UnityEngine): RGBA colour with byte channels, convertible from Color.
 using System;
 using System.Globalization;
 
@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// RGBA colour with 0..255 byte channels. Converting from Color clamps each channel to 0..1
-    /// and rounds to the nearest byte; converting back divides by 255.
+    /// and rounds to the nearest byte.
     /// </summary>
     [Serializable]
     public struct Color32 : IFormattable

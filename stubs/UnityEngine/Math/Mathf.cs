@@ -1,4 +1,4 @@
-// Stand-in for Unity's Mathf (UnityEngine): float math helpers (clamping, interpolation, damping, rounding, noise) in plain C#.
+// Stand-in for Unity's Mathf (UnityEngine): float math helpers (clamping, interpolation, damping, rounding) in plain C#.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Plane (UnityEngine): infinite plane as unit normal + distance, with side tests, projection and ray casting.
+// Stand-in for Unity's Plane (UnityEngine): infinite plane as unit normal + distance, with distance and side tests and ray casting.
 using System;
 using System.Globalization;
 

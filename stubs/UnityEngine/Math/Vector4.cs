@@ -1,11 +1,11 @@
-// Stand-in for Unity's Vector4 (UnityEngine): 4D vector with Unity's operators, approximate ==, and Vector2/Vector3 conversions.
+// Stand-in for Unity's Vector4 (UnityEngine): 4D vector with Unity's operators, approximate ==, and the conversion from Vector3.
 using System;
 
 namespace UnityEngine
 {
     /// <summary>
-    /// 4D vector. Converts implicitly to and from Vector3 and Vector2 (extra components dropped
-    /// or set to 0). == and != compare approximately; Equals is exact.
+    /// 4D vector. Converts implicitly from Vector3 (w set to 0). == and != compare approximately;
+    /// Equals is exact.
     /// </summary>
     [Serializable]
     public struct Vector4 : IEquatable<Vector4>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Light and AudioListener: their settings are kept and read back; nothing is lit or heard.
+// Stand-in for Unity's Light and AudioListener: components with no settings; nothing is lit or heard.
 namespace UnityEngine
 {
     public sealed class Light : Behaviour

@@ -669,7 +669,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>One particle hitting a collider. The constructor is the stand-in's, for the host to describe a hit.</summary>
+    /// <summary>One particle hitting a collider.</summary>
     public struct ParticleCollisionEvent
     {
         Vector3 m_Intersection;

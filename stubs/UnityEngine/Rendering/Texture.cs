@@ -1,4 +1,4 @@
-// Stand-in for Unity's Texture and Sprite: sizes and pixels are stored and read back; nothing is drawn.
+// Stand-in for Unity's Texture and Sprite: a sprite keeps its rect, pivot and pixels per unit for its bounds; nothing is drawn.
 
 namespace UnityEngine
 {

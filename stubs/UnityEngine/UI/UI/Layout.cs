@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's LayoutGroup and GridLayoutGroup: the settings are stored; the game only holds a reference to the grid, so no layout is computed.
+// Stand-in for Unity UI's LayoutGroup and GridLayoutGroup: the game only holds a reference to the grid, so no layout is computed.
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
