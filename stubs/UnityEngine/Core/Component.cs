@@ -171,9 +171,8 @@ namespace UnityEngine
             }
         }
 
-        readonly List<KeyValuePair<float, string>> invokes = new List<KeyValuePair<float, string>>();
-
-        public void CancelInvoke() { invokes.Clear(); }
+        /// <summary>Nothing is ever scheduled with Invoke, so there is nothing to cancel.</summary>
+        public void CancelInvoke() { }
     }
 
     public class YieldInstruction { }

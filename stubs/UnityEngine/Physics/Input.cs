@@ -14,7 +14,6 @@ namespace UnityEngine
     /// </summary>
     public static class Input
     {
-        static Vector3 mousePositionValue;
         static readonly bool[] held = new bool[7];
         static readonly bool[] down = new bool[7];
         static readonly bool[] up = new bool[7];
@@ -28,7 +27,6 @@ namespace UnityEngine
 
         static void Reset()
         {
-            mousePositionValue = Vector3.zero;
             System.Array.Clear(held, 0, held.Length);
             ClearFrameEdges();
             touchList.Clear();

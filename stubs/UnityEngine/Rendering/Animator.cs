@@ -275,25 +275,31 @@ namespace UnityEngine
         {
             var info = Info(layer);
             foreach (var b in BehavioursOf(layer))
-                Guard(() => { b.OnStateEnter(this, info, layer.Index); b.OnStateEnter(this, info, layer.Index, AnimatorControllerPlayable.Null); });
+            {
+                b.OnStateEnter(this, info, layer.Index);
+                b.OnStateEnter(this, info, layer.Index, AnimatorControllerPlayable.Null);
+            }
         }
 
         void CallUpdate(LayerRun layer)
         {
             var info = Info(layer);
             foreach (var b in BehavioursOf(layer))
-                Guard(() => { b.OnStateUpdate(this, info, layer.Index); b.OnStateUpdate(this, info, layer.Index, AnimatorControllerPlayable.Null); });
+            {
+                b.OnStateUpdate(this, info, layer.Index);
+                b.OnStateUpdate(this, info, layer.Index, AnimatorControllerPlayable.Null);
+            }
         }
 
         void CallExit(LayerRun layer)
         {
             var info = Info(layer);
             foreach (var b in BehavioursOf(layer))
-                Guard(() => { b.OnStateExit(this, info, layer.Index); b.OnStateExit(this, info, layer.Index, AnimatorControllerPlayable.Null); });
+            {
+                b.OnStateExit(this, info, layer.Index);
+                b.OnStateExit(this, info, layer.Index, AnimatorControllerPlayable.Null);
+            }
         }
-
-        /// <summary>Runs one callback. Exceptions are not swallowed (Unity would log them and go on): they surface in the host, as the core's messages do.</summary>
-        static void Guard(Action a) { a(); }
 
         void FireEvents(LayerRun layer, AnimatorControllerState state, float before, float after)
         {
@@ -315,7 +321,7 @@ namespace UnityEngine
             {
                 var evt = pair.Value.CopyFired(info, clipInfo);
                 foreach (var b in gameObject.GetComponents<MonoBehaviour>())
-                    Guard(() => InvokeEvent(b, evt));
+                    InvokeEvent(b, evt);
             }
         }
 
