@@ -164,7 +164,7 @@ namespace AlphaECS.Unity
 
 					dragComponent.Activate
 						.DistinctUntilChanged()
-						.Subscribe(b =>
+						.Subscribe(isActive =>
 						{
 							var unlockableComponent = entity.GetComponent<UnlockableComponent>();
 							// A locked unlockable ignores Activate changes, so its renderers and
@@ -174,7 +174,7 @@ namespace AlphaECS.Unity
 								return;
 							}
 							
-							if (b)
+							if (isActive)
 							{
 								foreach (var renderer in dragComponent.Renderers)
 								{
