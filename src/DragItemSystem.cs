@@ -119,10 +119,10 @@ public class DragItemSystem : SystemBehaviour
 
                 data.Plane = new Plane(planeNormal, hitCollider.bounds.center);
 
-                Vector2 p = Camera.WorldToScreenPoint(hitCollider.bounds.center);
+                Vector2 centerScreenPoint = Camera.WorldToScreenPoint(hitCollider.bounds.center);
                 // Keeping the screen offset between finger and collider centre stops the item
                 // jumping to sit under the finger.
-                data.Offset = new Vector2(p.x, p.y) - eventData.position;
+                data.Offset = new Vector2(centerScreenPoint.x, centerScreenPoint.y) - eventData.position;
                 // Stored in local space so the pivot to centre offset survives rotation; it is
                 // added back in world space on each drag.
                 data.CenterOffset = hitTransform.InverseTransformVector(hitTransform.position - hitCollider.bounds.center);
