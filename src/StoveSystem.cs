@@ -143,15 +143,15 @@ public class StoveSystem : AlphaECS.Unity.SystemBehaviour
 
                           stoveComponent.Button.localEulerAngles = new Vector3(0f, gears * stoveComponent.TuningAngle, 0f);
 
-                          var light = stoveComponent.Light.GetComponent<MeshRenderer>().material;
+                          var lightMaterial = stoveComponent.Light.GetComponent<MeshRenderer>().material;
 
                           this.EventSystem.Publish(new StoveButtonClickedEvent(heat));
                           animator.SetInteger(AnimatorParameters.BBQState, gears);
                           // LightMaterials[0] is the lit material and [1] the off one; the
                           // material read above is always replaced.
-                          if (gears > 0) { light = stoveComponent.LightMaterials[0]; }
-                          else { light = stoveComponent.LightMaterials[1]; }
-                          stoveComponent.Light.GetComponent<MeshRenderer>().material = light;
+                          if (gears > 0) { lightMaterial = stoveComponent.LightMaterials[0]; }
+                          else { lightMaterial = stoveComponent.LightMaterials[1]; }
+                          stoveComponent.Light.GetComponent<MeshRenderer>().material = lightMaterial;
                           // Gears outside 0 to 3 keep the previous heatStrength, because
                           // heatStrength lives outside the handler.
                           switch (gears)
