@@ -139,8 +139,8 @@ public class SimpleDishwareSystem : SystemBehaviour
 
                         // Tween time is half the distance, so a plate 4 units away takes 2 seconds
                         // to settle.
-                        var distance = Vector3.Distance(position, plateTransform.position) / 2;
-                        plateTransform.DOMove(position, distance).OnComplete(() =>
+                        var duration = Vector3.Distance(position, plateTransform.position) / 2;
+                        plateTransform.DOMove(position, duration).OnComplete(() =>
                                                                              {
                                                                                  touchable = true;
                                                                                  if (bucket != null)
