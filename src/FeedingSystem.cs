@@ -53,7 +53,7 @@ public class FeedingSystem : SystemBehaviour
 
                     // Checks every part, so deselecting one part keeps food selected while another
                     // is still selected.
-                    foodSelected = interactableComponents.Any(dpc => dpc.IsSelected.Value);
+                    foodSelected = interactableComponents.Any(ic => ic.IsSelected.Value);
 
                     //deselect
                     if (!foodSelected)
