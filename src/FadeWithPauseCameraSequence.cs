@@ -34,15 +34,15 @@ public class FadeWithPauseCameraSequence : CameraSequence {
     fxComponent.CameraMask.raycastTarget = true;
     // The phases split the duration 10/80/10. With a 2 s duration that is 0.2 s to black, a 1.6 s
     // hold and 0.2 s back.
-    var tween1 = fxComponent.CameraMask.DOFade( 1f, options.Duration * .1f );
+    var fadeOut = fxComponent.CameraMask.DOFade( 1f, options.Duration * .1f );
 
     var delay = options.Duration * .8f;
     // A dummy tween that counts the local down to zero, used only to fill time in the sequence.
-    var tween = DOTween.To( () => delay, x => delay = x, 0f, delay );
-    var tween2 = fxComponent.CameraMask.DOFade( 0f, options.Duration * .1f );
+    var hold = DOTween.To( () => delay, x => delay = x, 0f, delay );
+    var fadeIn = fxComponent.CameraMask.DOFade( 0f, options.Duration * .1f );
 
     // The camera jumps only once the screen is fully covered, so the cut itself is never seen.
-    tween1.OnComplete( () => {
+    fadeOut.OnComplete( () => {
       nestedCamera.TranslationTransform.position = cameraTarget.TargetTransform.position;
       // The target's world rotation is written into a local rotation, so the two agree only when
       // the rotation transform's parent is unrotated.
@@ -50,10 +50,10 @@ public class FadeWithPauseCameraSequence : CameraSequence {
       nestedCamera.ZoomTransform.localPosition = new Vector3( 0, 0, cameraTarget.Zoom );
     } );
 
-    tween2.OnComplete( () => { fxComponent.CameraMask.raycastTarget = false; } );
+    fadeIn.OnComplete( () => { fxComponent.CameraMask.raycastTarget = false; } );
 
     var sequence = DOTween.Sequence();
-    sequence.Append( tween1 ).Append( tween ).Append( tween2 );
+    sequence.Append( fadeOut ).Append( hold ).Append( fadeIn );
     sequence.SetDelay( options.Delay );
 
     return sequence;
