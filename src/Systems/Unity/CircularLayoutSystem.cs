@@ -50,11 +50,11 @@ namespace Systems.Unity
           ).AddTo(this.Disposer).AddTo(circularLayout.Disposer);
 
           circularLayout.ObserveEveryValueChanged(x => x.transform.childCount)
-          .Subscribe((x) =>
+          .Subscribe((childCount) =>
             {
               // Each child gets a watcher for its sibling index that relayouts on reorder and ends
               // once the child leaves this parent or the command cannot execute.
-              for (var i = 0; i < x; ++i)
+              for (var i = 0; i < childCount; ++i)
               {
                 var child = circularLayout.transform.GetChild(i);
                 child.ObserveEveryValueChanged(y => y.GetSiblingIndex())
@@ -68,7 +68,7 @@ namespace Systems.Unity
           ).AddTo(this.Disposer).AddTo(circularLayout.Disposer);
 
           circularLayout.ObserveEveryValueChanged(x => x.transform.localEulerAngles)
-          .Subscribe((x) =>
+          .Subscribe((eulerAngles) =>
             {
               for (int i = 0; i < circularLayout.transform.childCount; ++i)
               {
@@ -77,7 +77,7 @@ namespace Systems.Unity
                 {
                   // Children take the opposite of the parent's rotation so they stay upright while
                   // the circle turns.
-                  child.localEulerAngles = -x;
+                  child.localEulerAngles = -eulerAngles;
                 }
               }
             }
