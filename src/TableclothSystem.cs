@@ -57,15 +57,15 @@ public class TableclothSystem : SystemBehaviour
                     tablecloth.CleanUpParticle.Play();
                     EventSystem.Publish<AudioEvent>(new AudioEvent { EventName = cleaningSuccess, Options = new AudioOptions { PlayType = PlayType.Play } });
 
-                    var tableclothSpriteTransforms = new List<GameObject>();
+                    var tableclothSprites = new List<GameObject>();
 
                     // These are this system's own children, which include the spawned dirt spots.
                     for (var i = 0; i < transform.childCount; i++)
                     {
-                        tableclothSpriteTransforms.Add(transform.GetChild(i).gameObject);
+                        tableclothSprites.Add(transform.GetChild(i).gameObject);
                     }
 
-                    StartCoroutine(DestroyUtilities.Destroy(tableclothSpriteTransforms, 0));
+                    StartCoroutine(DestroyUtilities.Destroy(tableclothSprites, 0));
                     StartCoroutine(DestroyUtilities.Destroy(tablecloth.DirtySpotsPool, 0));
                     EventSystem.Publish(new CleaningEvent(true));
                 })
