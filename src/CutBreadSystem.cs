@@ -62,7 +62,7 @@ public class CutBreadSystem : SystemBehaviour
                 List<Vector3> boundsFrontTopVertices = new List<Vector3>();
                 List<Vector3> boundsFrontBottomVertices = new List<Vector3>();
 
-                var calculated = true;
+                var needsCalculating = true;
 
                 EventSystem
                     .OnEvent<SliceData>()
@@ -71,7 +71,7 @@ public class CutBreadSystem : SystemBehaviour
                     {
                         // Corners are computed once, on the first bread-knife SliceData after the
                         // loaf is added. Later moves of the loaf are never reflected in them.
-                        if (calculated)
+                        if (needsCalculating)
                         {
                             boundsFrontVertices[0] = (bounds.center + new Vector3(bounds.extents.x, bounds.extents.y, bounds.extents.z)); //top up right corner
                             boundsFrontVertices[1] = (bounds.center + new Vector3(-bounds.extents.x, bounds.extents.y, bounds.extents.z)); //top up left corner
@@ -89,7 +89,7 @@ public class CutBreadSystem : SystemBehaviour
                             boundsFrontTopVertices = boundsFrontVertices.Select(v => breadMeshFilter.transform.TransformPoint(v)).OrderBy(v => Vector3.Distance(v, MainCamera.transform.position)).ToList().GetRange(0, 2);
                             boundsFrontBottomVertices = boundsBackVertices.Select(v => breadMeshFilter.transform.TransformPoint(v)).OrderBy(v => Vector3.Distance(v, MainCamera.transform.position)).ToList().GetRange(0, 2);
 
-                            calculated = false;
+                            needsCalculating = false;
                         }
 
 
