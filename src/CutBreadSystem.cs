@@ -56,8 +56,8 @@ public class CutBreadSystem : SystemBehaviour
 
                 var bounds = breadMeshFilter.mesh.bounds;
 
-                var boundsFrontVertices = new Vector3[4];
-                var boundsBackVertices = new Vector3[4];
+                var boundsTopVertices = new Vector3[4];
+                var boundsBottomVertices = new Vector3[4];
 
                 List<Vector3> boundsFrontTopVertices = new List<Vector3>();
                 List<Vector3> boundsFrontBottomVertices = new List<Vector3>();
@@ -73,21 +73,21 @@ public class CutBreadSystem : SystemBehaviour
                         // loaf is added. Later moves of the loaf are never reflected in them.
                         if (needsCalculating)
                         {
-                            boundsFrontVertices[0] = (bounds.center + new Vector3(bounds.extents.x, bounds.extents.y, bounds.extents.z)); //top up right corner
-                            boundsFrontVertices[1] = (bounds.center + new Vector3(-bounds.extents.x, bounds.extents.y, bounds.extents.z)); //top up left corner
-                            boundsFrontVertices[2] = (bounds.center + new Vector3(bounds.extents.x, bounds.extents.y, -bounds.extents.z)); // top down right corner
-                            boundsFrontVertices[3] = (bounds.center + new Vector3(-bounds.extents.x, bounds.extents.y, -bounds.extents.z)); // top down lef corner
-                            boundsBackVertices[0] = (bounds.center + new Vector3(bounds.extents.x, -bounds.extents.y, bounds.extents.z)); //bottom up right corner
-                            boundsBackVertices[1] = (bounds.center + new Vector3(-bounds.extents.x, -bounds.extents.y, bounds.extents.z)); //bottom up left corner
-                            boundsBackVertices[2] = (bounds.center + new Vector3(bounds.extents.x, -bounds.extents.y, -bounds.extents.z)); // bottom down right corner
-                            boundsBackVertices[3] = (bounds.center + new Vector3(-bounds.extents.x, -bounds.extents.y, -bounds.extents.z)); // bottom down lef corner
+                            boundsTopVertices[0] = (bounds.center + new Vector3(bounds.extents.x, bounds.extents.y, bounds.extents.z)); //top up right corner
+                            boundsTopVertices[1] = (bounds.center + new Vector3(-bounds.extents.x, bounds.extents.y, bounds.extents.z)); //top up left corner
+                            boundsTopVertices[2] = (bounds.center + new Vector3(bounds.extents.x, bounds.extents.y, -bounds.extents.z)); // top down right corner
+                            boundsTopVertices[3] = (bounds.center + new Vector3(-bounds.extents.x, bounds.extents.y, -bounds.extents.z)); // top down lef corner
+                            boundsBottomVertices[0] = (bounds.center + new Vector3(bounds.extents.x, -bounds.extents.y, bounds.extents.z)); //bottom up right corner
+                            boundsBottomVertices[1] = (bounds.center + new Vector3(-bounds.extents.x, -bounds.extents.y, bounds.extents.z)); //bottom up left corner
+                            boundsBottomVertices[2] = (bounds.center + new Vector3(bounds.extents.x, -bounds.extents.y, -bounds.extents.z)); // bottom down right corner
+                            boundsBottomVertices[3] = (bounds.center + new Vector3(-bounds.extents.x, -bounds.extents.y, -bounds.extents.z)); // bottom down lef corner
 
                             // Of the four top corners in world space, only the two nearest the
                             // camera are kept. They form the loaf's front top edge, the face the
                             // knife line crosses. GetRange(0, 2) relies on the array always
                             // holding four entries.
-                            boundsFrontTopVertices = boundsFrontVertices.Select(v => breadMeshFilter.transform.TransformPoint(v)).OrderBy(v => Vector3.Distance(v, MainCamera.transform.position)).ToList().GetRange(0, 2);
-                            boundsFrontBottomVertices = boundsBackVertices.Select(v => breadMeshFilter.transform.TransformPoint(v)).OrderBy(v => Vector3.Distance(v, MainCamera.transform.position)).ToList().GetRange(0, 2);
+                            boundsFrontTopVertices = boundsTopVertices.Select(v => breadMeshFilter.transform.TransformPoint(v)).OrderBy(v => Vector3.Distance(v, MainCamera.transform.position)).ToList().GetRange(0, 2);
+                            boundsFrontBottomVertices = boundsBottomVertices.Select(v => breadMeshFilter.transform.TransformPoint(v)).OrderBy(v => Vector3.Distance(v, MainCamera.transform.position)).ToList().GetRange(0, 2);
 
                             needsCalculating = false;
                         }
