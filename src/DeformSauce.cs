@@ -16,7 +16,7 @@ public class DeformSauce
     public float Coefficient;
     public float Incresement;
     public float Dist;
-    public float BumpRange;
+    public float InverseBumpRange;
     public int VertexCount;
     public float[] HeighMap;
     public ReactiveProperty<DeformableSauceSystem.DeformableSauceOption> Option;

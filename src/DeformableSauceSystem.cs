@@ -274,10 +274,10 @@ public class DeformableSauceSystem : SystemBehaviour
             var heighMap = new float[mesh.vertexCount];
             var previewHeighMap = new float[mesh.vertexCount];
             var option = new ReactiveProperty<DeformableSauceOption>();
-            // This stores the reciprocal so that distance times bumpRange equals distance /
+            // This stores the reciprocal so that distance times inverseBumpRange equals distance /
             // BumpRange. For example, a BumpRange of 0.5 gives 2. A BumpRange of zero gives
             // infinity.
-            var bumpRange = 1 / deformableSauce.BumpRange;
+            var inverseBumpRange = 1 / deformableSauce.BumpRange;
             deformableSauce.PreviewPercentage = deformableSauce.CurrentPercentage.Value;
             deformableSauce.CurrentMesh = new SimpleMesh(mesh);
             // Meshes with no per-vertex colours, or the wrong number of them, are filled with the
@@ -482,7 +482,7 @@ public class DeformableSauceSystem : SystemBehaviour
                     HitVector2 = localHit2d,
                     HeighMap = heighMap,
                     Option = option,
-                    BumpRange = bumpRange,
+                    InverseBumpRange = inverseBumpRange,
                     VertexCount = mesh.vertexCount,
                 });
                 // On Low performance Update only processes items index to index + max, which are
@@ -567,7 +567,7 @@ public class DeformableSauceSystem : SystemBehaviour
                                 // The coefficient falls linearly from 1 at the hit point to 0 at
                                 // BumpRange. For example, with a BumpRange of 0.5 and a distance
                                 // of 0.25, the coefficient is 1 - 0.25 * 2 = 0.5.
-                                DeformSauceItem.Coefficient = Mathf.Clamp01(1 - DeformSauceItem.Dist * DeformSauceItem.BumpRange);
+                                DeformSauceItem.Coefficient = Mathf.Clamp01(1 - DeformSauceItem.Dist * DeformSauceItem.InverseBumpRange);
                                 if (DeformSauceItem.HeighMap[j] < DeformSauceItem.DeformableSauceComponent.BumpHeight * DeformSauceItem.Coefficient)
                                 {
                                     // The step is the square root of the coefficient times
