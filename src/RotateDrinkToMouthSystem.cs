@@ -26,16 +26,16 @@ public class RotateDrinkToMouthSystem : SystemBehaviour
         base.Initialize(eventSystem, poolManager, groupFactory);
 
         // Only dish parts whose affordance is Drink join the group.
-        Func<IEntity, ReactiveProperty<bool>> initializeSelected = (entity) =>
+        Func<IEntity, ReactiveProperty<bool>> isDrink = (entity) =>
         {
-            var selected = new ReactiveProperty<bool>();
-            selected.Value = (entity.GetComponent<DishPartComponent>().Affordance == FoodAffordance.Drink);
-            return selected;
+            var result = new ReactiveProperty<bool>();
+            result.Value = (entity.GetComponent<DishPartComponent>().Affordance == FoodAffordance.Drink);
+            return result;
         };
 
         drinkDishParts = CreateGroup(
             new HashSet<Type>() { typeof(DishPartComponent), typeof(InteractableComponent) },
-            initializeSelected);
+            isDrink);
     }
 
     public override void OnEnable()
