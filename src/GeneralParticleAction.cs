@@ -135,10 +135,10 @@ public class GeneralParticleAction : ParticleDelegate {
   /// <summary>
   /// Finds a mesh for the hit object. It searches in this order: cached filter, parent's cached
   /// filter, own filter, child filter, skinned renderer on self and children, then the parent's
-  /// filter. t receives the transform that owns the mesh.
+  /// filter. meshTransform receives the transform that owns the mesh.
   /// </summary>
-  private Mesh GetMesh( GameObject hitObject, out Transform t ) {
-    t = null;
+  private Mesh GetMesh( GameObject hitObject, out Transform meshTransform ) {
+    meshTransform = null;
 
     MeshFilter meshFilter = null;
     if ( meshFilterIndex.ContainsKey( hitObject ) ) {
@@ -215,7 +215,7 @@ public class GeneralParticleAction : ParticleDelegate {
 
 
     if ( meshFilter != null ) {
-      t = meshFilter.transform;
+      meshTransform = meshFilter.transform;
       // Reading MeshFilter.mesh gives the filter its own mesh instance rather than the shared
       // asset.
       return meshFilter.mesh;
@@ -227,7 +227,7 @@ public class GeneralParticleAction : ParticleDelegate {
         skinnedMesh = new Mesh();
       }
 
-      t = skinnedMeshRenderer.transform;
+      meshTransform = skinnedMeshRenderer.transform;
       // Baking captures the current skinned pose, so the vertices match the animation at the
       // moment of the hit.
       skinnedMeshRenderer.BakeMesh( skinnedMesh );
