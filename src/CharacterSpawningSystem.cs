@@ -204,10 +204,10 @@ public class CharacterSpawningSystem : SystemBehaviour
     {
         // The root object is taken from the first view transform. IndexOf returns -1 if it isn't
         // in spawnedCharacters, and RemoveAt then throws.
-        var characterObject = view.Transforms[0];
-        var index = spawnedCharacters.IndexOf(characterObject.gameObject);
+        var characterTransform = view.Transforms[0];
+        var index = spawnedCharacters.IndexOf(characterTransform.gameObject);
         spawnedCharacters.RemoveAt(index);
-        GameObject.Destroy(characterObject.gameObject);
+        GameObject.Destroy(characterTransform.gameObject);
         Resources.UnloadUnusedAssets();
     }
 }
