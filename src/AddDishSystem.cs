@@ -48,8 +48,8 @@ public class AddDishSystem : SystemBehaviour {
             AbsorberComponent absorber = addDish.transform.parent.GetComponentInChildren<AbsorberComponent>();
 
             // Nothing happens while Target is null; only changes from off to on do the transfer.
-            toggle.isOn.DistinctUntilChanged().Where(_ => addDish.Target.Value != null).Subscribe(b => {
-                if(b) {
+            toggle.isOn.DistinctUntilChanged().Where(_ => addDish.Target.Value != null).Subscribe(isOn => {
+                if(isOn) {
                     DishComponent dishComponent = DishEntities.GetDishAsync();
 
                     if(dishComponent != null) {

@@ -200,9 +200,9 @@ public class EatingSystem : SystemBehaviour
                 }
             }).AddTo(view.Disposer);
 
-            eater.IsReady.DistinctUntilChanged().Subscribe(b =>
+            eater.IsReady.DistinctUntilChanged().Subscribe(isReady =>
             {
-                if (!b)
+                if (!isReady)
                 {
                     animator.SetBool(AnimatorParameters.FollowFood, false);
                 }

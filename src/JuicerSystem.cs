@@ -180,9 +180,9 @@ public class JuicerSystem : SystemBehaviour
                 toggle
                     .isOn
                     .DistinctUntilChanged()
-                    .Subscribe(b =>
+                    .Subscribe(isOn =>
                     {
-                        if (b)
+                        if (isOn)
                         {
                             animator.SetBool(AnimatorParameters.IsOpen, false);
                             juicerComponent.Power.Value = powerButton.Power;
