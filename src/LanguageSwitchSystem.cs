@@ -76,9 +76,9 @@ public class LanguageSwitchSystem : SystemBehaviour
 
         /* function we perform for every text component we spawn */
         textComponents.OnAdd().Subscribe(
-            (t) =>
+            (entity) =>
             {
-                var textComponent = t.GetComponent<TextComponent>();
+                var textComponent = entity.GetComponent<TextComponent>();
                 // A text component may carry either a world-space or a UI text mesh; the
                 // world-space one is checked first.
                 var textMesh = textComponent.GetComponent<TextMeshPro>();

@@ -27,7 +27,7 @@ public class RemovedFromInventorySystem : SystemBehaviour
             .Merge(EventSystem.OnEvent<BlenderSpeedChangedAboveZeroEvent>().Select(x => x.Ingredients))
             .Merge(EventSystem.OnEvent<PizzaInTheOven>().Select(x => x.Ingredients))
             .Merge(EventSystem.OnEvent<ItemAddedToTrashCan>().Select(x => x.Ingredients))
-            .Subscribe(x =>
+            .Subscribe(ingredients =>
             {
                 // Snapshot into a list, because the loop below changes inventory state.
                 var inventoryComponents = this.InventoryEntities.Entities.Select(y => y.GetComponent<InventoryComponent>()).ToList();
@@ -54,7 +54,7 @@ public class RemovedFromInventorySystem : SystemBehaviour
                             continue;
                         }
 
-                        if (x.Contains(pieceTransform))
+                        if (ingredients.Contains(pieceTransform))
                         {
                             if (inventoryComponent.ItemContainer.Value != null)
                             {
