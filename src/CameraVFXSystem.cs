@@ -28,14 +28,14 @@ public class CameraVFXSystem : SystemBehaviour
         // First() binds only the first camera added, so MainCameraVFX and every subscription below
         // belong to that one entity.
         this.Cameras.OnAdd().First<IEntity>().Subscribe(delegate (IEntity entity) {
-            ViewComponent component = entity.GetComponent<ViewComponent>();
-            UnityEngine.Transform targetTransform = component.Transforms[0];
+            ViewComponent view = entity.GetComponent<ViewComponent>();
+            UnityEngine.Transform targetTransform = view.Transforms[0];
             CameraVFXComponent vfxComponent = entity.GetComponent<CameraVFXComponent>();
             MainCameraVFX = vfxComponent;
             Tweener tweener = null;
             base.EventSystem.OnEvent<CameraVFXEvent>().Subscribe(delegate (CameraVFXEvent e) {
                 vfxComponent.VFX.Value = e.VFX;
-            }).AddTo(base.Disposer).AddTo(component.Disposer);
+            }).AddTo(base.Disposer).AddTo(view.Disposer);
 
             (from a in vfxComponent.VFX.DistinctUntilChanged<CameraVFX>()
              where a != CameraVFX.None
@@ -66,7 +66,7 @@ public class CameraVFXSystem : SystemBehaviour
                  {
                      vfxComponent.VFX.Value = CameraVFX.None;
                  }); ;
-             }).AddTo(base.Disposer).AddTo(component.Disposer);
+             }).AddTo(base.Disposer).AddTo(view.Disposer);
         }).AddTo(base.Disposer);
     }
 
