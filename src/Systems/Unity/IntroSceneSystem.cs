@@ -216,9 +216,8 @@ namespace Systems.Unity
                   this.GameDataSystem.HasPlayedIntroAnySession.Value = true;
 
                   // Start becomes clickable two seconds after the offers animate in.
-                  System.TimeSpan waitTime = System.TimeSpan.FromSeconds(2.0f);
                   Observable
-                    .Timer(waitTime)
+                    .Timer(System.TimeSpan.FromSeconds(2.0f))
                     .Subscribe(___ =>
                     {
                       this.StartButton.targetGraphic.raycastTarget = true;
