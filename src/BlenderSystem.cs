@@ -72,7 +72,7 @@ public class BlenderSystem : SystemBehaviour
             foreach (PowerSelectorComponent powerButton in blenderComponent.PowerButtons)
             {
 
-                StageToggle blenderToggle = powerButton.GetComponent<StageToggle>();
+                StageToggle powerToggle = powerButton.GetComponent<StageToggle>();
                 if (powerButton.Power > maxPower)
                 {
                     maxPower = powerButton.Power;
@@ -94,21 +94,21 @@ public class BlenderSystem : SystemBehaviour
                         return 0;
 
                     }).ForEachRun(c => { foodCount += c; });
-                    if (!blenderToggle.isOn.Value && foodCount > 0)
+                    if (!powerToggle.isOn.Value && foodCount > 0)
                     {
                         int inList = blenderComponent.Absorber.Items.Where(go => go.activeSelf).Count();
                         // Counts must match exactly, so a piece left outside or deactivated keeps
                         // the button inert.
                         if (foodCount == inList)
                         {
-                            blenderToggle.isOn.Value = true;
+                            powerToggle.isOn.Value = true;
                         }
                     }
                 }).AddTo(this.Disposer).AddTo(powerButton.Disposer);
 
                 // Turning a toggle on closes the lid and sets this button's power; turning it off
                 // stops the motor.
-                blenderToggle.isOn.DistinctUntilChanged().Subscribe(b =>
+                powerToggle.isOn.DistinctUntilChanged().Subscribe(b =>
                 {
                     if (b)
                     {
