@@ -107,15 +107,15 @@ public class SwitchBarbequeToolSystem : SystemBehaviour
                         // deactivate what is already pooled.
                         if (!Pool.ContainsKey(bt.ToolPrefab))
                         {
-                            List<GameObject> pools = !Pool.ContainsKey(bt.ToolPrefab) ? new List<GameObject>() : Pool[bt.ToolPrefab];
+                            List<GameObject> pooledTools = !Pool.ContainsKey(bt.ToolPrefab) ? new List<GameObject>() : Pool[bt.ToolPrefab];
                             for (int i = 0; i < WarmUpCount; i++)
                             {
                                 GameObject tool = PrefabFactory.Instantiate(bt.ToolPrefab, this.transform, true);
                                 tool.SetActive(false);
-                                pools.Add(tool);
+                                pooledTools.Add(tool);
                             }
 
-                            Pool.Add(bt.ToolPrefab, pools);
+                            Pool.Add(bt.ToolPrefab, pooledTools);
                         }
                         else
                         {
