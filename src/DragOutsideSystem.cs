@@ -146,10 +146,10 @@ public class DragOutsideSystem : SystemBehaviour
                                        // publishes its record event before leaving the list.
                                        while (outsideFood.Pieces.Count > 0)
                                        {
-                                           var o = outsideFood.Pieces[0];
-                                           if (o != null && o.HasComponent<ViewComponent>())
+                                           var piece = outsideFood.Pieces[0];
+                                           if (piece != null && piece.HasComponent<ViewComponent>())
                                            {
-                                               var ingredientView = o.GetComponent<ViewComponent>();
+                                               var ingredientView = piece.GetComponent<ViewComponent>();
                                                var ingredientTransform = ingredientView.Transforms[0];
 
                                                // Detach from the drag parent first, because that
@@ -183,11 +183,11 @@ public class DragOutsideSystem : SystemBehaviour
                                        }
                                        else if (inventoryComponent.ItemContainer.Value != null)
                                        {
-                                           foreach (var i in inventoryComponent.ItemContainer.Value.Pieces)
+                                           foreach (var piece in inventoryComponent.ItemContainer.Value.Pieces)
                                            {
-                                               if (i == null) continue;
+                                               if (piece == null) continue;
                                                
-                                               var ingredientView = i.GetComponent<ViewComponent>();
+                                               var ingredientView = piece.GetComponent<ViewComponent>();
 
                                                if (ingredientView == null || ingredientView.Transforms[0] == null) continue;
                                                
@@ -539,12 +539,12 @@ public class DragOutsideSystem : SystemBehaviour
                                                       // Each piece faces the camera's forward flattened
                                                       // onto the ground plane, then takes its own default
                                                       // rotation on top.
-                                                      foreach (var b in outsideFood.Parent.GetComponentsInChildren<EntityBehaviour>(true))
+                                                      foreach (var entityBehaviour in outsideFood.Parent.GetComponentsInChildren<EntityBehaviour>(true))
                                                       {
-                                                          var tdc = b.Entity.GetComponent<TransformDataComponent>();
+                                                          var tdc = entityBehaviour.Entity.GetComponent<TransformDataComponent>();
                                                           if (tdc == null) continue;
 
-                                                          var componentView = b.Entity.GetComponent<ViewComponent>();
+                                                          var componentView = entityBehaviour.Entity.GetComponent<ViewComponent>();
                                                           if (componentView == null) continue;
 
                                                           componentView.Transforms[0].forward = cameraForward;
