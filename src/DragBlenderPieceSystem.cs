@@ -94,8 +94,8 @@ public class DragBlenderPieceSystem : SystemBehaviour {
                                         // 2, a 5-slot ring, an offset of 0.01 and an angle of 72°
                                         // × 5.
                                         int y = Mathf.FloorToInt(Mathf.Sqrt(i));
-                                        float v = 0.005f * y;
-                                        viewComponentIngredient.Transforms[0].position = dragComponent.Position + new Vector3(v, -v, 0);
+                                        float offset = 0.005f * y;
+                                        viewComponentIngredient.Transforms[0].position = dragComponent.Position + new Vector3(offset, -offset, 0);
                                         // The angle step is 360 divided by the ring's slot count,
                                         // (y+1)² − y² = 2y+1.
                                         viewComponentIngredient.Transforms[0].RotateAround(dragComponent.Position, Vector3.up, (360f / (Mathf.Pow(y + 1, 2) - Mathf.Pow(y, 2))) * i);
