@@ -73,8 +73,8 @@ public class ThrowItemSystem : SystemBehaviour {
                         // Per-frame drag delta divided by frame time gives a velocity, capped at 3
                         // so a fast flick or a tiny deltaTime can't launch the item; e.g. a 0.1
                         // delta over 0.02s is 5, clamped to 3.
-                        Vector3 delta = Vector3.ClampMagnitude(dragItemData.Delta / Time.deltaTime, 3f);
-                        rigidbody.AddForce(delta, ForceMode.Impulse);
+                        Vector3 velocity = Vector3.ClampMagnitude(dragItemData.Delta / Time.deltaTime, 3f);
+                        rigidbody.AddForce(velocity, ForceMode.Impulse);
 
                         // Pass-through only applies when a layer mask is set and no constrain area
                         // is set.
