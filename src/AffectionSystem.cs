@@ -63,9 +63,9 @@ public class AffectionSystem : SystemBehaviour
 
             // Duration scales with the distance counted: from 10 to 30 at TextUpdateSpeed 0.05 the
             // tween takes 20 * 0.05 = 1 second.
-            var score = Mathf.Abs(DisplayScore - value);
+            var distance = Mathf.Abs(DisplayScore - value);
 
-            TextTween = DOTween.To(() => DisplayScore, x => DisplayScore = x, value, TextUpdateSpeed * score).SetEase(Ease.Linear);
+            TextTween = DOTween.To(() => DisplayScore, x => DisplayScore = x, value, TextUpdateSpeed * distance).SetEase(Ease.Linear);
 
             TextTween.OnUpdate(() =>
             {
