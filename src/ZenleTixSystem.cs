@@ -32,11 +32,11 @@ public class ZenleTixSystem : SystemBehaviour
                 // lastTrigger is per pairing; empty means no anchor trigger has been set yet.
                 string lastTrigger = string.Empty; 
 
-                ZenleTix.CurrentAnimationAnchor.DistinctUntilChanged().Subscribe(a =>
+                ZenleTix.CurrentAnimationAnchor.DistinctUntilChanged().Subscribe(anchor =>
                 {
                     // A null anchor, or one without a transform, sends the character back to the
                     // default pose and clears the last anchor trigger.
-                    if (a == null || a.Anchor == null)
+                    if (anchor == null || anchor.Anchor == null)
                     {
                         animator.transform.position = ZenleTix.Default.Anchor.position;
                         animator.transform.rotation = ZenleTix.Default.Anchor.rotation;
@@ -49,8 +49,8 @@ public class ZenleTixSystem : SystemBehaviour
                     }
                     else
                     {
-                        animator.transform.position = a.Anchor.position;
-                        animator.transform.rotation = a.Anchor.rotation;
+                        animator.transform.position = anchor.Anchor.position;
+                        animator.transform.rotation = anchor.Anchor.rotation;
                         // The previous anchor trigger is cleared first, so moving from one
                         // anchor straight to another leaves only the new bool true.
                         animator.SetBool(ZenleTix.Default.Trigger, false);
@@ -58,9 +58,9 @@ public class ZenleTixSystem : SystemBehaviour
                         {
                             animator.SetBool(lastTrigger, false);
                         }
-                        animator.SetBool(a.Trigger, true);
+                        animator.SetBool(anchor.Trigger, true);
 
-                        lastTrigger = a.Trigger;
+                        lastTrigger = anchor.Trigger;
                     }
                 }).AddTo(Disposer).AddTo(ZenleTix.Disposer);
 
