@@ -29,7 +29,7 @@ namespace DRATEREX.Base
                     {
                         // Delegate.Remove returns a new delegate, or null when the last one is
                         // removed; ref hands the result back to the caller.
-                        action = (Action)Delegate.Remove(action, (Action)actionsDelegate[k]);
+                        action = (Action)Delegate.Remove(action, actionsDelegate[k]);
                     }
                 }
             }
@@ -50,7 +50,7 @@ namespace DRATEREX.Base
                     // kept.
                     if (actionsDelegate[k].Target != null && actionsDelegate[k].Target.Equals(null))
                     {
-                        action = (Action<T>)Delegate.Remove(action, (Action<T>)actionsDelegate[k]);
+                        action = (Action<T>)Delegate.Remove(action, actionsDelegate[k]);
                     }
                 }
             }
@@ -70,7 +70,7 @@ namespace DRATEREX.Base
                     // Same Target check as the versions above; static methods are kept.
                     if (actionsDelegate[k].Target != null && actionsDelegate[k].Target.Equals(null))
                     {
-                        action = (Action<T1, T2>)Delegate.Remove(action, (Action<T1, T2>)actionsDelegate[k]);
+                        action = (Action<T1, T2>)Delegate.Remove(action, actionsDelegate[k]);
                     }
                 }
             }
