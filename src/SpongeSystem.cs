@@ -100,8 +100,7 @@ public class SpongeSystem : SystemBehaviour
                 // can be hit.
                 if (Physics.Raycast(addedPosition + new Vector3(0, 1, 0), Vector3.down, out hit, 10, LayerMaskUtilities.SpongeMask))
                 {
-                    var pos = hit.transform.position;
-                    addedPosition.y = pos.y;
+                    addedPosition.y = hit.transform.position.y;
 
                     // Only hits on the sprite layer count as dirt; other hits just set the
                     // sponge's height.
