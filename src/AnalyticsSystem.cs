@@ -57,10 +57,8 @@ public class AnalyticsSystem : SystemBehaviour
             .Where(e => e.Type != KnifeType.None && currentStep == Step.Step2)
             .Subscribe(e =>
             {
-                KnifeType t = e.Type;
-
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add(TOOLUSED, KnifeTypeUtilites.AsString(t));
+                parameters.Add(TOOLUSED, KnifeTypeUtilites.AsString(e.Type));
                 DPAnalytics.LogEventFlurry(CUTTINGBOARD_TOOLS, parameters);
             })
             .AddTo(Disposer);
@@ -69,10 +67,8 @@ public class AnalyticsSystem : SystemBehaviour
             .Where(e => e.Type != OvenToolType.None && currentStep == Step.Step2)
             .Subscribe(e =>
             {
-                OvenToolType t = e.Type;
-
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add(TOOLUSED, OvenToolUtilities.AsString(t));
+                parameters.Add(TOOLUSED, OvenToolUtilities.AsString(e.Type));
                 DPAnalytics.LogEventFlurry(OVEN_TOOLS, parameters);
             })
             .AddTo(Disposer);
@@ -81,10 +77,8 @@ public class AnalyticsSystem : SystemBehaviour
             .Where(e => e.ToolType != BarbecueToolType.None && currentStep == Step.Step2)
             .Subscribe(e =>
             {
-                BarbecueToolType t = e.ToolType;
-
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add(TOOLUSED, BarbecueToolUtilities.AsString(t));
+                parameters.Add(TOOLUSED, BarbecueToolUtilities.AsString(e.ToolType));
                 DPAnalytics.LogEventFlurry(BBQ_TOOLS, parameters);
             })
             .AddTo(Disposer);
@@ -93,10 +87,8 @@ public class AnalyticsSystem : SystemBehaviour
             .Where(e => e.HeatType != HeatType.None && currentStep == Step.Step2)
             .Subscribe(e =>
             {
-                HeatType t = e.HeatType;
-
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add(TOOLUSED, HeatTypeUtilities.AsString(t));
+                parameters.Add(TOOLUSED, HeatTypeUtilities.AsString(e.HeatType));
                 DPAnalytics.LogEventFlurry(STOVE_TOOLS, parameters);
             })
             .AddTo(Disposer);
