@@ -255,20 +255,20 @@ public class FixedSliceSystem : SystemBehaviour
 
                     // Position of the cut along the axis. Dividing by Length normalises it to a
                     // 0..1 key for the scale curves.
-                    float distanceFromCenter = Vector3.Dot(fixedSlice.CutPoint - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
+                    float cutDistance = Vector3.Dot(fixedSlice.CutPoint - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
                     float scaleX = 1, scaleY = 1, scaleZ = 1;
 
                     if (fixedSlice.CutKnife == KnifeType.Slicer)
                     {
-                        scaleX = fixedSlice.SliceScaleCurve.X.Evaluate(distanceFromCenter / fixedSlice.Length);
-                        scaleY = fixedSlice.SliceScaleCurve.Y.Evaluate(distanceFromCenter / fixedSlice.Length);
-                        scaleZ = fixedSlice.SliceScaleCurve.Z.Evaluate(distanceFromCenter / fixedSlice.Length);
+                        scaleX = fixedSlice.SliceScaleCurve.X.Evaluate(cutDistance / fixedSlice.Length);
+                        scaleY = fixedSlice.SliceScaleCurve.Y.Evaluate(cutDistance / fixedSlice.Length);
+                        scaleZ = fixedSlice.SliceScaleCurve.Z.Evaluate(cutDistance / fixedSlice.Length);
                     }
                     else if (fixedSlice.CutKnife == KnifeType.Grater)
                     {
-                        scaleX = fixedSlice.GrateScaleCurve.X.Evaluate(distanceFromCenter / fixedSlice.Length);
-                        scaleY = fixedSlice.GrateScaleCurve.Y.Evaluate(distanceFromCenter / fixedSlice.Length);
-                        scaleZ = fixedSlice.GrateScaleCurve.Z.Evaluate(distanceFromCenter / fixedSlice.Length);
+                        scaleX = fixedSlice.GrateScaleCurve.X.Evaluate(cutDistance / fixedSlice.Length);
+                        scaleY = fixedSlice.GrateScaleCurve.Y.Evaluate(cutDistance / fixedSlice.Length);
+                        scaleZ = fixedSlice.GrateScaleCurve.Z.Evaluate(cutDistance / fixedSlice.Length);
                     }
 
                     // Jitters only X, so neighbouring slices differ slightly in width.
@@ -413,15 +413,15 @@ public class FixedSliceSystem : SystemBehaviour
 
                                      Mesh mesh = hitEntity.GetComponent<MeshFilter>().mesh;
 
-                                     float distanceFromCenter = Vector3.Dot(fixedSlice.transform.InverseTransformPoint(raycastHits[hitIndex].point) - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
-                                     float distanceFromOrigin = Vector3.Dot(mesh.bounds.center - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
+                                     float hitDistance = Vector3.Dot(fixedSlice.transform.InverseTransformPoint(raycastHits[hitIndex].point) - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
+                                     float centerDistance = Vector3.Dot(mesh.bounds.center - fixedSlice.StartPoint, -fixedSlice.CutLocalDirection);
 
                                      Vector3 cutLocalDirection = fixedSlice.CutLocalDirection;
                                      Vector3 cutPoint = Vector3.zero;
 
                                      // A hit past the mesh centre cuts from the far end, so the
                                      // direction flips and the outermost vertex is picked.
-                                     if (distanceFromCenter > distanceFromOrigin)
+                                     if (hitDistance > centerDistance)
                                      {
                                          cutLocalDirection *= -1;
 
