@@ -71,7 +71,7 @@ public class StoveUserSystem : AlphaECS.Unity.SystemBehaviour
 			var target = toolSelectors.Entities.Where(e => e.GetComponent<StageToggle>().isOn.Value).FirstOrDefault();
 			if (target != null)
 			{
-				var cookerType = target.GetComponent<SwitchPanComponent>();
+				var toolSelector = target.GetComponent<SwitchPanComponent>();
 				var heater = StoveUser.CurrentHeater.Value;
 
 				if (heater != null )
@@ -79,26 +79,26 @@ public class StoveUserSystem : AlphaECS.Unity.SystemBehaviour
 					// The current heater is kept when it supports the new tool's heat type,
 					// otherwise the first heater that does is chosen. GetHeater can return null
 					// when none matches.
-					if(heater.SupportedHeatTypes.Contains(cookerType.HeatType)){
-						heater.HeatType.Value = cookerType.HeatType;
+					if(heater.SupportedHeatTypes.Contains(toolSelector.HeatType)){
+						heater.HeatType.Value = toolSelector.HeatType;
 					}else{
-						heater = GetHeater(cookerType);
+						heater = GetHeater(toolSelector);
 					}
 				}
 				else
 				{
-					heater = GetHeater(cookerType);
+					heater = GetHeater(toolSelector);
 				}
 
 				// Force-notify so listeners re-run even when the same heater or heat type is
 				// chosen again; with no heater for the tool, none stays on the stove.
 				if (heater != null)
 				{
-					heater.HeatType.SetValueAndForceNotify(cookerType.HeatType);
+					heater.HeatType.SetValueAndForceNotify(toolSelector.HeatType);
 				}
 				StoveUser.CurrentHeater.SetValueAndForceNotify(heater);
 
-				this.EventSystem.Publish(new CookerUnitChangedEvent(cookerType.HeatType));
+				this.EventSystem.Publish(new CookerUnitChangedEvent(toolSelector.HeatType));
 			}
 			else
 			{
@@ -110,10 +110,10 @@ public class StoveUserSystem : AlphaECS.Unity.SystemBehaviour
 
 		this.toolSelectors.OnAdd().Subscribe(cookerEntity =>
 		{
-			var cookerType = cookerEntity.GetComponent<SwitchPanComponent>();
+			var toolSelector = cookerEntity.GetComponent<SwitchPanComponent>();
 			var dragComponent = cookerEntity.GetComponent<DragComponent>();
 			var toggle = cookerEntity.GetComponent<StageToggle>();
-			cookerType.OnPointerClickAsObservable()
+			toolSelector.OnPointerClickAsObservable()
 				.Where(e => !e.dragging)
 				.Select(_ => true)
 				.Merge(dragComponent.Dragging.DistinctUntilChanged().Where(b => !b).Skip(1).Select(_ => true))
@@ -122,7 +122,7 @@ public class StoveUserSystem : AlphaECS.Unity.SystemBehaviour
                     toggle.isOn.Value = true;
 				})
 				.AddTo(Disposer)
-				.AddTo(cookerType.Disposer);
+				.AddTo(toolSelector.Disposer);
 
 			toggle.isOn
 				  .Where(isOn => isOn)
