@@ -134,21 +134,21 @@ public class OpenKitchenHintSystem : SystemBehaviour
                     {
                         // Inventory slots with no item prefab; all empty means nothing has been
                         // taken yet, so only the fridge hint is offered.
-                        var fridges = inventoryEntities.Entities
+                        var emptyInventories = inventoryEntities.Entities
                             .Where(e => e.GetComponent<InventoryComponent>().ItemPrefab.Value == null);
 
-                        if (fridges.Count() == inventoryEntities.Entities.Count)
+                        if (emptyInventories.Count() == inventoryEntities.Entities.Count)
                         {
                             if (hintsTable.ContainsKey(CameraTargetTag.Fridge))
                                 hintsToPlay.Add(CameraTargetTag.Fridge);
                         }
-                        else if (fridges.Count() > 0)
+                        else if (emptyInventories.Count() > 0)
                         {
                             // With 4 slots and 1 empty, every station hint is offered; with none
                             // empty, everything but the fridge is offered and its hint is hidden.
                             hintsToPlay.AddRange(hintsTable.Keys.ToList());
                         }
-                        else if (fridges.Count() == 0)
+                        else if (emptyInventories.Count() == 0)
                         {
                             hintsToPlay.AddRange(hintsTable.Keys.ToList());
                             if (hintsTable.ContainsKey(CameraTargetTag.Fridge))
@@ -219,7 +219,7 @@ public class OpenKitchenHintSystem : SystemBehaviour
                 }
 
                 var randHint = UnityEngine.Random.Range(0, hintsToPlay.Count);
-                var hintEvent = hintsToPlay[randHint];
+                var hintTag = hintsToPlay[randHint];
 
                 foreach (var entity in openKitchenHints.Entities)
                 {
@@ -227,12 +227,12 @@ public class OpenKitchenHintSystem : SystemBehaviour
 
                     // Exactly one hint reports IsHinting true, which the stage hint system uses to
                     // hide its own hints.
-                    hint.IsHinting.Value = hint.Tag == hintEvent;
+                    hint.IsHinting.Value = hint.Tag == hintTag;
                 }
 
                 // Throws if the chosen tag has no animator registered.
-                hintsTable[hintEvent].enabled = true;
-                hintsTable[hintEvent].Play(OpenKitchenHintStates.Enabling);
+                hintsTable[hintTag].enabled = true;
+                hintsTable[hintTag].Play(OpenKitchenHintStates.Enabling);
 
                 hintsToPlay.RemoveAt(randHint);
             })
