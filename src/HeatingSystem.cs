@@ -43,15 +43,15 @@ public class HeatingSystem : SystemBehaviour
             var timeSpan = TimeSpan.FromSeconds(heater.HeatInterval);
             heater.HeatSource
             .DistinctUntilChanged()
-            .Subscribe(t =>
+            .Subscribe(heatSource =>
             {
-                if (t == null)
+                if (heatSource == null)
                 {
                     heater.HeatIntensity.Value = 0;
                     return;
                 }
 
-                var stove = t.GetComponent<StoveComponent>();
+                var stove = heatSource.GetComponent<StoveComponent>();
                 //If not a stove, don't do things below
                 if (stove == null)
                 {
@@ -59,7 +59,7 @@ public class HeatingSystem : SystemBehaviour
                 }
                 stove.stoveHeat
                     .DistinctUntilChanged()
-                    .TakeWhile(_ => heater.HeatSource.Value == t)
+                    .TakeWhile(_ => heater.HeatSource.Value == heatSource)
                     .Subscribe(heat =>
                     {
                         heater.HeatIntensity.Value = heat * heater.HeatConductivity;
@@ -68,10 +68,10 @@ public class HeatingSystem : SystemBehaviour
 
                 heater.transform
                 .ObserveEveryValueChanged(a => a.position)
-                .TakeWhile(_ => heater.HeatSource.Value == t)
+                .TakeWhile(_ => heater.HeatSource.Value == heatSource)
                 .Subscribe(position =>
                 {
-                    var localPos = t.InverseTransformPoint(position);
+                    var localPos = heatSource.InverseTransformPoint(position);
                     // Raising the cookware above the stove's heat distance cuts the heat; it comes
                     // back only when stoveHeat emits a new value.
                     if (localPos.y > stove.stoveHeatDistance)
