@@ -66,11 +66,11 @@ public class BarbecueVFXSystem : SystemBehaviour
                 {
                     float capacity = 6;
                     // Skewer fill fraction out of 6 slots: 3 items give an oil ratio of 0.5.
-                    float oilCapacity = absorb.Items.Count / capacity;
+                    float oilRatio = absorb.Items.Count / capacity;
 
                     if (intensity != 0 && absorb.Items.Count != 0)
                     {
-                        fallOilAnimator.SetFloat(AnimatorParameters.FallOilRatio, oilCapacity);
+                        fallOilAnimator.SetFloat(AnimatorParameters.FallOilRatio, oilRatio);
                     }
                     else
                     {
