@@ -54,9 +54,9 @@ public class ToggleActivationSystem : SystemBehaviour
             // change is applied at once.
             if (b && activatable.EnableDelay > 0f || !b && activatable.DisableDelay > 0f)
             {
-              var timer = !b ? activatable.DisableDelay : activatable.EnableDelay;
+              var delay = !b ? activatable.DisableDelay : activatable.EnableDelay;
 
-              pending = Observable.Timer(TimeSpan.FromSeconds(timer))
+              pending = Observable.Timer(TimeSpan.FromSeconds(delay))
                 .Subscribe(_ =>
                 {
                   targetTransform.gameObject.SetActive(b);
