@@ -1,11 +1,11 @@
-// Replacement for DOTween's Sequence (DOTween): a timeline of nested tweens, intervals and callbacks, played as one tween.
+// Replacement for DOTween's Sequence (DOTween): a timeline of nested tweens, played as one tween.
 using System;
 using System.Collections.Generic;
 
 namespace DG.Tweening
 {
     /// <summary>
-    /// A timeline: nested tweens placed at positions (Append, Join), intervals and callbacks.
+    /// A timeline: nested tweens placed at positions (Append, Join).
     /// The nested tweens are driven only by the sequence; each captures its start value when the timeline first
     /// reaches it. The sequence's own ease (Linear by default) maps its time onto the timeline.
     /// </summary>

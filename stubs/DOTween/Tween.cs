@@ -254,7 +254,7 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                // A setter on a destroyed or broken target: the tween dies silently, as in DOTween's safe mode.
+                // A setter on a destroyed or broken target: the exception is logged and the tween dies, as in DOTween's safe mode.
                 Debug.LogException(e);
                 KillInternal();
             }

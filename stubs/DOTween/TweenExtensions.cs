@@ -20,7 +20,7 @@ namespace DG.Tweening
             t.KillInternal();
         }
 
-        /// <summary>True while the tween is alive, not paused and not complete (true from its creation).</summary>
+        /// <summary>True while the tween is alive and not complete (true from its creation).</summary>
         public static bool IsPlaying(this Tween t)
         {
             return t != null && t.active && t.isPlaying;

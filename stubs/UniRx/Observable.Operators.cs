@@ -105,7 +105,7 @@ namespace UniRx
             return Rx.Defer(() => Rx.StartWith(source, System.Reactive.Concurrency.ImmediateScheduler.Instance, valueFactory()));
         }
 
-        // Single values: UniRx's First, Last and Single are observables that never block (System.Reactive's ...Async).
+        // Single values: UniRx's First and FirstOrDefault are observables that never block (System.Reactive's ...Async).
 
         public static IObservable<T> First<T>(this IObservable<T> source)
         {

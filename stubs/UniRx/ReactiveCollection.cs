@@ -1,4 +1,4 @@
-// Replacement for UniRx's ReactiveCollection (UniRx): a Collection<T> whose adds, removes, replaces, moves, resets and count changes are streams.
+// Replacement for UniRx's ReactiveCollection (UniRx): a Collection<T> whose adds, removes and count changes are streams.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

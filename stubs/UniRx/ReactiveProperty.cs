@@ -1,4 +1,4 @@
-// Replacement for UniRx's ReactiveProperty (UniRx): a [Serializable] value (in a [SerializeField] field) whose changes are a stream; subscribing gives the current value first. Also the inspector attributes.
+// Replacement for UniRx's ReactiveProperty (UniRx): a [Serializable] value (in a [SerializeField] field) whose changes are a stream; subscribing gives the current value first. Also its inspector range attribute.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
