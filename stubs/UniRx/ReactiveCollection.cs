@@ -87,7 +87,6 @@ namespace UniRx
     {
         [NonSerialized] Subject<CollectionAddEvent<T>> collectionAdd;
         [NonSerialized] Subject<int> countChanged;
-        [NonSerialized] Subject<CollectionMoveEvent<T>> collectionMove;
         [NonSerialized] Subject<CollectionRemoveEvent<T>> collectionRemove;
         [NonSerialized] Subject<CollectionReplaceEvent<T>> collectionReplace;
         [NonSerialized] Subject<Unit> collectionReset;
@@ -159,7 +158,6 @@ namespace UniRx
             isDisposed = true;
             Complete(collectionAdd);
             Complete(countChanged);
-            Complete(collectionMove);
             Complete(collectionRemove);
             Complete(collectionReplace);
             Complete(collectionReset);

@@ -18,7 +18,6 @@ namespace UniRx
     public class ReactiveCommand<T> : IReactiveCommand<T>, IDisposable
     {
         readonly Subject<T> trigger = new Subject<T>();
-        readonly IDisposable canExecuteSubscription;
         readonly ReactiveProperty<bool> canExecute;
 
         public IReadOnlyReactiveProperty<bool> CanExecute { get { return canExecute; } }
@@ -27,7 +26,6 @@ namespace UniRx
         public ReactiveCommand()
         {
             canExecute = new ReactiveProperty<bool>(true);
-            canExecuteSubscription = Disposable.Empty;
         }
 
         /// <summary>Sends the parameter to the observers if the command can execute; returns whether it did.</summary>
@@ -49,7 +47,6 @@ namespace UniRx
             IsDisposed = true;
             canExecute.Dispose();
             trigger.OnCompleted();
-            canExecuteSubscription.Dispose();
         }
     }
 }
