@@ -25,7 +25,7 @@ namespace Zenject
         public BindBuilder<TContract> Bind<TContract>()
         {
             var binding = NewBinding(new[] { typeof(TContract) });
-            return new BindBuilder<TContract>(this, binding);
+            return new BindBuilder<TContract>(binding);
         }
 
         /// <summary>Starts one binding shared by several contract types.</summary>
@@ -33,7 +33,7 @@ namespace Zenject
         {
             if (contractTypes == null || contractTypes.Length == 0)
                 throw new ZenjectException("Bind needs at least one contract type.");
-            return new BindBuilder(this, NewBinding(contractTypes));
+            return new BindBuilder(NewBinding(contractTypes));
         }
 
         public bool Unbind(Type contractType) { return bindings.Remove(contractType); }
@@ -292,12 +292,10 @@ namespace Zenject
     /// <summary>The fluent binding returned by Bind(params Type[]): To, FromInstance, and the scope.</summary>
     public class BindBuilder
     {
-        internal readonly DiContainer Container;
         internal readonly DiContainer.Binding Binding;
 
-        internal BindBuilder(DiContainer container, DiContainer.Binding binding)
+        internal BindBuilder(DiContainer.Binding binding)
         {
-            Container = container;
             Binding = binding;
         }
 
@@ -330,7 +328,7 @@ namespace Zenject
     /// <summary>The fluent binding returned by Bind&lt;TContract&gt;().</summary>
     public class BindBuilder<TContract> : BindBuilder
     {
-        internal BindBuilder(DiContainer container, DiContainer.Binding binding) : base(container, binding) { }
+        internal BindBuilder(DiContainer.Binding binding) : base(binding) { }
 
         public BindBuilder<TContract> FromInstance(TContract instance) { base.FromInstance(instance); return this; }
 
