@@ -1,4 +1,4 @@
-// Stand-in for Unity's Debug: log lines go to the console (standard error), so the example's own output stays plain.
+// Stand-in for Unity's Debug: log lines go to the console (standard error) when the host sets Echo, so the example's own output stays plain.
 using System;
 
 namespace UnityEngine

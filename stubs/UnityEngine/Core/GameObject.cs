@@ -24,7 +24,7 @@ namespace UnityEngine
                 AddComponent(t);
         }
 
-        /// <summary>Made by Instantiate: no components yet, not awake until the copy is complete.</summary>
+        /// <summary>Made by Instantiate: only its Transform yet, not awake until the copy is complete.</summary>
         internal GameObject(string name, bool active, Scene scene, Transform transformTemplate)
         {
             this.name = name;

@@ -7,7 +7,7 @@ namespace UnityEngine
     /// Rotation stored as (x, y, z, w). Euler angles follow Unity's convention: a rotation of
     /// z degrees about Z is applied first, then x about X, then y about Y (all about world axes),
     /// so Euler(x, y, z) == AngleAxis(y, up) * AngleAxis(x, right) * AngleAxis(z, forward).
-    /// == is true when the rotations are the same within about 1e-3 degrees (dot above 1 - 1e-6).
+    /// == is true when the rotations are the same within about 0.16 degrees (dot above 1 - 1e-6).
     /// </summary>
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>

@@ -52,7 +52,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Whether the camera draws and picks this canvas: none for an overlay (or a camera canvas with no camera).</summary>
+        /// <summary>The camera that draws and picks this canvas: none for an overlay (or a camera canvas with no camera).</summary>
         internal Camera EventCamera
         {
             get
