@@ -1,4 +1,4 @@
-// Stand-in for Unity's Component, Behaviour and MonoBehaviour: lifecycle messages as Unity calls them, coroutines and Invoke.
+// Stand-in for Unity's Component, Behaviour and MonoBehaviour: lifecycle messages as Unity calls them, and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;

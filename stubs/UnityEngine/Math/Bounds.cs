@@ -1,4 +1,4 @@
-// Stand-in for Unity's Bounds (UnityEngine): axis-aligned box (center + extents) with growth, containment, intersection and ray tests.
+// Stand-in for Unity's Bounds (UnityEngine): axis-aligned box (center + extents) with growth, containment, intersection and closest-point tests.
 using System;
 
 namespace UnityEngine

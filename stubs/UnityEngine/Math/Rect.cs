@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rect (UnityEngine): 2D rectangle by position and size, with edges, containment and overlap tests.
+// Stand-in for Unity's Rect (UnityEngine): 2D rectangle by position and size, with edges and a containment test.
 using System;
 using System.Globalization;
 

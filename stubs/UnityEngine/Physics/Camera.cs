@@ -1,4 +1,4 @@
-// Stand-in for Unity's Camera: its settings stored, and screen/world/viewport conversions from its transform and field of view (perspective or orthographic).
+// Stand-in for Unity's Camera: its settings stored, and screen/world/viewport conversions from its transform and field of view.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,7 +8,7 @@ namespace UnityEngine
     /// The camera looks along its transform's +Z with +Y up. Viewport (0,0) is the bottom left,
     /// (1,1) the top right; screen points are viewport points times the camera's pixel rect
     /// (rect times Screen.width/height); the z of a viewport or screen point is the distance in
-    /// world units in front of the camera. fieldOfView is vertical, in degrees.
+    /// world units in front of the camera. The field of view is vertical, 60 degrees.
     /// </summary>
     public class Camera : Behaviour
     {

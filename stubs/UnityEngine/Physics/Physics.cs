@@ -80,7 +80,7 @@ namespace UnityEngine
     /// <summary>
     /// Queries test the active, enabled colliders' world bounds (axis-aligned boxes). As in Unity:
     /// a ray starting inside a collider does not hit it; layer masks test 1 &lt;&lt; layer; triggers are
-    /// hit per QueryTriggerInteraction (UseGlobal reads queriesHitTriggers); the All/NonAlloc box
+    /// hit (UseGlobal acts as Collide, Unity's default); the NonAlloc box
     /// casts report colliders overlapping the start with distance 0, point zero and the normal
     /// against the cast, while the single BoxCast skips them. Hits come sorted by distance.
     /// There is no simulation: the host delivers triggers and collisions with the Send* calls.

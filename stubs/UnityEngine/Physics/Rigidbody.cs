@@ -21,7 +21,7 @@ namespace UnityEngine
     /// <summary>
     /// A body's physical settings. Nothing moves it: AddForce and kin change velocity by the
     /// ForceMode's rule (Force and Acceleration over one fixed step, Impulse at
-    /// once), kinematic bodies ignore forces, forces leave frozen axes alone, spin is capped at maxAngularVelocity.
+    /// once), kinematic bodies ignore forces, forces leave frozen axes alone, spin is capped at 7, Unity's default maxAngularVelocity.
     /// </summary>
     public class Rigidbody : Component
     {

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>Property values keyed by Shader.PropertyToID ids. Colors and vectors share one slot, as in Unity; ints are kept as floats.</summary>
+    /// <summary>Property values keyed by Shader.PropertyToID ids. Colors and vectors share one slot, as in Unity.</summary>
     [Serializable]
     internal sealed class ShaderPropertyStore
     {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's ParticleSystem: settings live on the system and the module structs write through to them; the system keeps a simple particle list (emitted by rate and bursts, aged each frame) so isPlaying, isEmitting and particleCount behave as in Unity. Nothing is drawn. ParticleSystem.SendCollision is the host's call for delivering a particle collision.
+// Stand-in for Unity's ParticleSystem: settings live on the system and the module structs write through to them; the system keeps a simple particle list (emitted by rate and bursts, aged each frame) so isPlaying behaves as in Unity. Nothing is drawn. ParticleSystem.SendCollision is the host's call for delivering a particle collision.
 using System;
 using System.Collections.Generic;
 using System.Linq;

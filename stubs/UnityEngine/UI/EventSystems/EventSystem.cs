@@ -115,7 +115,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    /// <summary>Base of the raycasters: each active one is asked by EventSystem.RaycastAll.</summary>
+    /// <summary>Base of the raycasters: each active one is asked by PointerInput.RaycastAll.</summary>
     public abstract class BaseRaycaster : UIBehaviour
     {
         static readonly List<BaseRaycaster> s_Raycasters = new List<BaseRaycaster>();

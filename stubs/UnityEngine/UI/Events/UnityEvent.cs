@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events (UnityEvent, UnityEvent<T...>, UnityAction): runtime listeners invoked in the order added; no persistent (inspector) calls.
+// Stand-in for Unity's UnityEngine.Events (UnityEvent, UnityEvent<T0>, UnityAction): Invoke calls the runtime listeners, and nothing here adds any; no persistent (inspector) calls.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro (TMPro): TMP_Text with its text, font and size stored, TextMeshPro (world space) and TextMeshProUGUI (UI), and TMP_FontAsset.
+// Stand-in for TextMesh Pro (TMPro): TMP_Text with its text and font stored, TextMeshPro (world space) and TextMeshProUGUI (UI), and TMP_FontAsset.
 using UnityEngine;
 using UnityEngine.UI;
 
