@@ -188,14 +188,13 @@ namespace UnityEngine
     /// <summary>A running coroutine: a stack of enumerators stepped once a frame in the phase its last yield asked for.</summary>
     public sealed class Coroutine : YieldInstruction
     {
-        internal readonly IEnumerator Routine;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         object waitingOn;
         float resumeAt;
         CoroutinePhase phase = CoroutinePhase.Update;
 
-        internal Coroutine(IEnumerator routine) { Routine = routine; stack.Push(routine); }
+        internal Coroutine(IEnumerator routine) { stack.Push(routine); }
 
         internal void Step(CoroutinePhase current, bool first)
         {

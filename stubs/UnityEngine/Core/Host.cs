@@ -26,7 +26,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> AllGameObjects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> PendingStart = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<float, Object>> pendingDestroy = new List<KeyValuePair<float, Object>>();
-        static bool inFrame;
 
         internal static void RaiseComponentAdded(Component c) { ComponentAdded?.Invoke(c); }
         internal static void RaiseComponentRemoved(Component c) { ComponentRemoved?.Invoke(c); }
@@ -34,7 +33,6 @@ namespace UnityEngine
         /// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, then destruction.</summary>
         public static void Frame()
         {
-            inFrame = true;
             Time.Advance(FrameDelta);
 
             RunPendingStarts();
@@ -49,7 +47,6 @@ namespace UnityEngine
             ForEachBehaviour(b => b.RunCoroutines(CoroutinePhase.EndOfFrame));
             EndOfFrameHooks?.Invoke();
             FlushDestroy();
-            inFrame = false;
         }
 
         /// <summary>Runs the given number of frames.</summary>

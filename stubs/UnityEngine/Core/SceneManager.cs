@@ -39,7 +39,6 @@ namespace UnityEngine.SceneManagement
             public string Path;
             public string Name;
             public bool Loaded;
-            public int BuildIndex = -1;
         }
 
         static readonly List<SceneData> scenes = new List<SceneData>();
@@ -161,7 +160,6 @@ namespace UnityEngine.SceneManagement
                 foreach (var s in scenes.Where(s => s.Handle != dontDestroyOnLoad.handle).ToArray())
                     Unload(new Scene { handle = s.Handle });
             var scene = NewScene(NameOf(path), path, false);
-            scene.Data.BuildIndex = scenes.Count - 2;
             var previous = building;
             building = scene;
             try { builders[path](); }
