@@ -15,11 +15,9 @@ namespace UnityEngine
             public string Name;
             public int Hash;
             public AnimatorControllerParameterType Type;
-            public bool Declared;
             public float F;
             public int I;
             public bool B;
-            public float Velocity;
         }
 
         sealed class LayerRun
@@ -29,7 +27,6 @@ namespace UnityEngine
             public AnimatorControllerState State;
             public float NormalizedTime;
             public bool Entered;
-            public float Weight;
             public StateMachineBehaviour[] LayerBehaviours;
             public Dictionary<AnimatorControllerState, StateMachineBehaviour[]> StateBehaviours;
         }
@@ -85,7 +82,7 @@ namespace UnityEngine
             {
                 rt.Params[p.nameHash] = new Param
                 {
-                    Name = p.name, Hash = p.nameHash, Type = p.type, Declared = true,
+                    Name = p.name, Hash = p.nameHash, Type = p.type,
                     F = p.defaultFloat, I = p.defaultInt, B = p.defaultBool,
                 };
             }
@@ -99,7 +96,6 @@ namespace UnityEngine
                     Def = def,
                     Index = i,
                     State = def.DefaultState,
-                    Weight = i == 0 ? 1f : def.defaultWeight,
                     LayerBehaviours = def.behaviours.Where(b => b != null).Select(CopyBehaviour).ToArray(),
                     StateBehaviours = new Dictionary<AnimatorControllerState, StateMachineBehaviour[]>(),
                 };
@@ -450,7 +446,7 @@ namespace UnityEngine
         public void SetFloat(int id, float value)
         {
             var p = Find(id, AnimatorControllerParameterType.Float, true);
-            if (!Mismatch(p, AnimatorControllerParameterType.Float)) { p.F = value; p.Velocity = 0f; }
+            if (!Mismatch(p, AnimatorControllerParameterType.Float)) p.F = value;
         }
 
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }

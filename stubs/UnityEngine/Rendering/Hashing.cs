@@ -11,7 +11,6 @@ namespace UnityEngine
         static readonly Dictionary<string, int> hashes = new Dictionary<string, int>();
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
         static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
-        static readonly Dictionary<int, string> propertyNames = new Dictionary<int, string>();
 
         static uint[] BuildCrcTable()
         {
@@ -64,7 +63,6 @@ namespace UnityEngine
                 if (propertyIds.TryGetValue(name, out id)) return id;
                 id = propertyIds.Count + 1;
                 propertyIds[name] = id;
-                propertyNames[id] = name;
                 return id;
             }
         }
