@@ -40,15 +40,8 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, Shader> known = new Dictionary<string, Shader>();
-        static readonly ShaderPropertyStore globals = new ShaderPropertyStore();
-        static readonly List<string> globalKeywords = new List<string>();
 
         internal readonly List<string> DeclaredProperties = new List<string>();
-
-        static Shader()
-        {
-            Host.Resetting += () => { globals.Clear(); globalKeywords.Clear(); };
-        }
 
         Shader() { }
 
@@ -90,9 +83,6 @@ namespace UnityEngine
         Shader shaderValue;
         ShaderPropertyStore properties = new ShaderPropertyStore();
         Dictionary<int, Vector2> textureOffsets = new Dictionary<int, Vector2>();
-        Dictionary<int, Vector2> textureScales = new Dictionary<int, Vector2>();
-        List<string> keywords = new List<string>();
-        int renderQueueValue = -1;
 
         /// <summary>Used by Instantiate.</summary>
         Material() { }
@@ -115,9 +105,6 @@ namespace UnityEngine
         {
             properties.CopyFrom(source.properties);
             textureOffsets = new Dictionary<int, Vector2>(source.textureOffsets);
-            textureScales = new Dictionary<int, Vector2>(source.textureScales);
-            keywords = new List<string>(source.keywords);
-            renderQueueValue = source.renderQueueValue;
             enableInstancing = source.enableInstancing;
         }
 
@@ -128,7 +115,7 @@ namespace UnityEngine
         public bool HasProperty(int nameID)
         {
             return properties.Has(nameID) || nameID == ColorId || nameID == MainTexId
-                || textureOffsets.ContainsKey(nameID) || textureScales.ContainsKey(nameID)
+                || textureOffsets.ContainsKey(nameID)
                 || (shaderValue != null && shaderValue.Declares(nameID));
         }
 

@@ -12,10 +12,6 @@ namespace UnityEngine
 {
     public enum MeshTopology { Triangles = 0 }
 
-    public struct BoneWeight
-    {
-    }
-
     public sealed class Mesh : Object
     {
         Vector3[] verticesValue = new Vector3[0];
@@ -25,8 +21,6 @@ namespace UnityEngine
         Vector2[][] uvChannels = new Vector2[8][];
         List<int[]> subMeshes = new List<int[]> { new int[0] };
         List<MeshTopology> topologies = new List<MeshTopology> { MeshTopology.Triangles };
-        BoneWeight[] boneWeightsValue = new BoneWeight[0];
-        Matrix4x4[] bindposesValue = new Matrix4x4[0];
         Bounds boundsValue;
 
         public Mesh()
@@ -47,8 +41,6 @@ namespace UnityEngine
             for (int i = 0; i < m.uvChannels.Length; i++) m.uvChannels[i] = (Vector2[])source.uvChannels[i].Clone();
             m.subMeshes = source.subMeshes.Select(s => (int[])s.Clone()).ToList();
             m.topologies = source.topologies.ToList();
-            m.boneWeightsValue = (BoneWeight[])source.boneWeightsValue.Clone();
-            m.bindposesValue = (Matrix4x4[])source.bindposesValue.Clone();
             m.boundsValue = source.boundsValue;
             m.indexFormat = source.indexFormat;
             return m;
@@ -83,7 +75,6 @@ namespace UnityEngine
                     if (tangentsValue.Length != v.Length) tangentsValue = new Vector4[0];
                     if (colorsValue.Length != v.Length) colorsValue = new Color[0];
                     for (int i = 0; i < uvChannels.Length; i++) if (uvChannels[i].Length != v.Length) uvChannels[i] = new Vector2[0];
-                    if (boneWeightsValue.Length != v.Length) boneWeightsValue = new BoneWeight[0];
                     if (subMeshes.Any(s => s.Any(i => i >= v.Length)))
                         for (int i = 0; i < subMeshes.Count; i++) subMeshes[i] = new int[0];
                 }
@@ -185,7 +176,6 @@ namespace UnityEngine
             tangentsValue = new Vector4[0];
             colorsValue = new Color[0];
             for (int i = 0; i < uvChannels.Length; i++) uvChannels[i] = new Vector2[0];
-            boneWeightsValue = new BoneWeight[0];
             subMeshes = new List<int[]> { new int[0] };
             topologies = new List<MeshTopology> { MeshTopology.Triangles };
             boundsValue = new Bounds(Vector3.zero, Vector3.zero);
