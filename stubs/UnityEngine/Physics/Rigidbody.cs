@@ -33,15 +33,14 @@ namespace UnityEngine
         bool useGravityValue = true;
         bool isKinematicValue;
 
-        bool sleeping;
         float maxAngularVelocityValue = 7f;
 
         RigidbodyConstraints constraintsValue = RigidbodyConstraints.None;
 
         public Rigidbody() { }
 
-        public Vector3 velocity { get { return velocityValue; } set { velocityValue = value; sleeping = false; } }
-        public Vector3 angularVelocity { get { return angularVelocityValue; } set { angularVelocityValue = value; sleeping = false; } }
+        public Vector3 velocity { get { return velocityValue; } set { velocityValue = value; } }
+        public Vector3 angularVelocity { get { return angularVelocityValue; } set { angularVelocityValue = value; } }
 
         public float drag { get { return dragValue; } set { dragValue = value; } }
         public float angularDrag { get { return angularDragValue; } set { angularDragValue = value; } }
